@@ -1,0 +1,38 @@
+namespace MELDARIA.LANVEMEX.Data
+{
+    /// <summary>
+    /// IOCard:CFS 機能指定
+    /// </summary>
+	public enum CFSFunction
+	{
+	    /// <summary>なし</summary>
+		None = 0,
+
+		/// <summary>メモリーチェンジ</summary>
+		MemoryChange,
+
+		/// <summary>メモリーストア</summary>
+		MemoryStore,
+
+		/// <summary>モジュールコントロール</summary>
+		ModuleCtrl,
+
+		/// <summary>ＬＥＤコントロール</summary>
+		LEDCtrl,
+	    
+		/// <summary>フェーダーレイヤー</summary>
+		FaderLayer,
+
+		/// <summary>コンソールスイッチ</summary>
+		ConsoleSwitch,
+
+		/// <summary>キーロック</summary>
+		KeyLock,
+	    
+		/// <summary>モニタークリア</summary>
+		MonitorClear,
+
+		/// <summary>外部制御機器切替</summary>
+		ExternalControlSwitch,
+	}
+}

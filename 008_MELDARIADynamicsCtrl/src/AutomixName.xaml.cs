@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using DataManager;
+
+namespace MELDARIA.DynamicsCtrl
+{
+    /// <summary>
+    /// Interaction logic for AutomixName.xaml
+    /// </summary>
+    public partial class AutomixName : UserControl
+    {
+        public AutomixName()
+        {
+            // Loads the XAML so m_lblName exists; touching it before this call fails.
+            InitializeComponent();
+        }
+    }
+}
