@@ -3,12 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
 using MELDARIA.WPFHelper;
 
-using DataGrid = Microsoft.Windows.Controls.DataGrid;
-using DataGridSelectionUnit = Microsoft.Windows.Controls.DataGridSelectionUnit;
+using DataGrid = System.Windows.Controls.DataGrid;
+using DataGridSelectionUnit = System.Windows.Controls.DataGridSelectionUnit;
 
 namespace MELDARIA.DataGridSetting
 {

@@ -12,7 +12,7 @@ using MELDARIA.MatrixCtrl.Logic;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX;
 using MELDARIA.LANVEMEXCtrl;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls;
 
 namespace MELDARIA.MatrixCtrl
 {
