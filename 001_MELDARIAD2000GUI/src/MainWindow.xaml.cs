@@ -20,7 +20,6 @@ using MELDARIA.UnitView;
 using MELDARIA.MemoryView;
 using MELDARIA.PresetHelper;
 using MELDARIA.FlowView;
-using MELDARIA.FlowLogic;
 using MELDARIA.MonitorView;
 using MELDARIA.IPConfigHelper;
 using MELDARIA.WPFHelper;
@@ -1363,7 +1362,7 @@ namespace MELDARIA.D2000GUI
 
                 // With user levels on, the unit config protection level must not exceed the logon
                 // level.
-                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UNITCONFIG) > (int)DataDynamic.UserLogonLevel)
+                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig) > (int)DataDynamic.UserLogonLevel)
                 {
                     e.CanExecute = false;
                     return;
@@ -1643,12 +1642,12 @@ namespace MELDARIA.D2000GUI
                                 // ADMINISTRATOR. Other logon levels leave it disabled.
                                 switch (DataDynamic.UserLogonLevel)
                                 {
-                                    case ProtectionLevel.ADMINISTRATOR:
+                                    case ProtectionLevel.High:
                                         e.CanExecute = true;
                                         break;
-                                    case ProtectionLevel.NONE:
-                                        if ((int)(ProtectionLevel)mniLevel.Tag < (int)ProtectionLevel.ADMINISTRATOR
-                                            && (int)BoxProtectionManager.GetProtectionLevel(unitSP.UnitID, btn.ChArea, btn.Channel, btn.Order) < (int)ProtectionLevel.ADMINISTRATOR)
+                                    case ProtectionLevel.None:
+                                        if ((int)(ProtectionLevel)mniLevel.Tag < (int)ProtectionLevel.High
+                                            && (int)BoxProtectionManager.GetProtectionLevel(unitSP.UnitID, btn.ChArea, btn.Channel, btn.Order) < (int)ProtectionLevel.High)
                                         {
                                             e.CanExecute = true;
                                         }
@@ -2055,7 +2054,7 @@ namespace MELDARIA.D2000GUI
                 }
 
 
-                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UNITCONFIG) > (int)DataDynamic.UserLogonLevel)
+                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig) > (int)DataDynamic.UserLogonLevel)
                 {
                     bResult = false;
                 }
@@ -2155,7 +2154,7 @@ namespace MELDARIA.D2000GUI
                 {
                     e.CanExecute = false;
                 }
-                if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UNITCONFIG) > (int)DataDynamic.UserLogonLevel)
+                if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig) > (int)DataDynamic.UserLogonLevel)
                 {
                     e.CanExecute = false;
                 }
@@ -2264,7 +2263,7 @@ namespace MELDARIA.D2000GUI
                 {
                     e.CanExecute = false;
                 }
-                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UNITCONFIG) > (int)DataDynamic.UserLogonLevel)
+                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig) > (int)DataDynamic.UserLogonLevel)
                 {
                     e.CanExecute = false;
                 }
@@ -2404,7 +2403,7 @@ namespace MELDARIA.D2000GUI
         {
             try
             {
-                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.NAMESETTING) > (int)DataDynamic.UserLogonLevel)
+                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.Name) > (int)DataDynamic.UserLogonLevel)
                 {
                     e.CanExecute = false;
                 }
@@ -2527,7 +2526,7 @@ namespace MELDARIA.D2000GUI
                     bRet = false;
                 }
 
-                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.MEMORYSTORE) > (int)DataDynamic.UserLogonLevel)
+                if (DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.Store) > (int)DataDynamic.UserLogonLevel)
                 {
                     bRet = false;
                 }
@@ -2551,7 +2550,7 @@ namespace MELDARIA.D2000GUI
             try
             {
                 bool bEnable = true;
-                if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.NAMESETTING) > (int)DataDynamic.UserLogonLevel)
+                if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.Name) > (int)DataDynamic.UserLogonLevel)
                 {
                     bEnable = false;
                 }
@@ -2665,7 +2664,7 @@ namespace MELDARIA.D2000GUI
         {
             try
             {
-                BeginConnect(DataSyncType.CONNECT);
+                BeginConnect(DataSyncType.Connect);
             }
             catch (Exception ex)
             {
@@ -2725,12 +2724,12 @@ namespace MELDARIA.D2000GUI
                 // EndConnectAsync through the document; apply disconnects at once.
                 switch(doc.QueryEditEnd(doc.Connected))
                 {
-                    case EditEndResult.UnConnect:
-                    case EditEndResult.EndEditWithDiscard:
+                    case EditEndResult.Nocare:
+                    case EditEndResult.Trash:
                         doc.PrepareToPendingEndConnect(new Action(EndConnectAsync));
                         
                         break;
-                    case EditEndResult.EndEditWithApply:
+                    case EditEndResult.Store:
                         doc.EndConnect();
                         break;
                 }
@@ -2911,7 +2910,7 @@ namespace MELDARIA.D2000GUI
                                 DataStatic.SetProcessorIPAddress(nUnitID, brcInstance.TargetIPAddress[nUnitID]);
                             }
 
-                            DataSyncManager dsm = new DataSyncManager(brcInstance.DataConnectList[nUnitID], DataSyncType.BULKRX, doc.FileVersion);
+                            DataSyncManager dsm = new DataSyncManager(brcInstance.DataConnectList[nUnitID], DataSyncType.BulkRx, doc.FileVersion);
                             lstDataSyncManager.Add(dsm);
                             dsm.BeginConnect();
 
@@ -3222,7 +3221,7 @@ namespace MELDARIA.D2000GUI
                     {
                         // The system name is matched against the labels of the processor and
                         // console model names.
-                        if (data.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.PROCESSOR)) == 0)
+                        if (data.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0)
                         {
                             ClearProcessorIPAddress(data.HostAddress);
                             UnitIDType nUnitID = (UnitIDType)data.UnitID;
@@ -3236,7 +3235,7 @@ namespace MELDARIA.D2000GUI
                                 DataStatic.SetProcessorIPAddress(nUnitID, data.HostAddress);
                             }
                         }
-                        else if(data.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.CONSOLE)) == 0)
+                        else if(data.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C)) == 0)
                         {
                             ClearConsoleIPAddress(data.HostAddress);
                             ConsoleIDType nConsoleID = (ConsoleIDType)data.UnitID;
@@ -3323,10 +3322,10 @@ namespace MELDARIA.D2000GUI
 
                 MELDARIA.SettingWindow.SecuritySetting securitySetting = new MELDARIA.SettingWindow.SecuritySetting(bEditable);
                 securitySetting.IsUserLevelOn = DataStatic.IsUserLevelOn();
-                securitySetting.UnitConfig = DataStatic.GetProtectedLevel(SecurityTarget.UNITCONFIG);
-                securitySetting.NameSetting = DataStatic.GetProtectedLevel(SecurityTarget.NAMESETTING);
-                securitySetting.MemoryStore = DataStatic.GetProtectedLevel(SecurityTarget.MEMORYSTORE);
-                securitySetting.ChangeSafe = DataStatic.GetProtectedLevel(SecurityTarget.CHANGESAFE);
+                securitySetting.UnitConfig = DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig);
+                securitySetting.NameSetting = DataStatic.GetProtectedLevel(SecurityTarget.Name);
+                securitySetting.MemoryStore = DataStatic.GetProtectedLevel(SecurityTarget.Store);
+                securitySetting.ChangeSafe = DataStatic.GetProtectedLevel(SecurityTarget.ChangeSafe);
                 securitySetting.Owner = this;
                 securitySetting.ShowDialog();
                 if ((bool)securitySetting.DialogResult)
@@ -3339,10 +3338,10 @@ namespace MELDARIA.D2000GUI
                     {
                         DataStatic.SetPasscodeData(securitySetting.PasscodeData);
                     }
-                    DataStatic.SetProtectedLevel(SecurityTarget.UNITCONFIG, securitySetting.UnitConfig);
-                    DataStatic.SetProtectedLevel(SecurityTarget.NAMESETTING, securitySetting.NameSetting);
-                    DataStatic.SetProtectedLevel(SecurityTarget.MEMORYSTORE, securitySetting.MemoryStore);
-                    DataStatic.SetProtectedLevel(SecurityTarget.CHANGESAFE, securitySetting.ChangeSafe);
+                    DataStatic.SetProtectedLevel(SecurityTarget.UnitConfig, securitySetting.UnitConfig);
+                    DataStatic.SetProtectedLevel(SecurityTarget.Name, securitySetting.NameSetting);
+                    DataStatic.SetProtectedLevel(SecurityTarget.Store, securitySetting.MemoryStore);
+                    DataStatic.SetProtectedLevel(SecurityTarget.ChangeSafe, securitySetting.ChangeSafe);
                     RefreshUserLogOnLevelIndicator();
 
                 }
@@ -3389,7 +3388,7 @@ namespace MELDARIA.D2000GUI
                     LANVEMEXDocument doc = LANVEMEXDocument.GetDocument();
                     bool bEditable = !(doc.Connected || doc.WaitConnecting);
                     // Protection above the logon level opens the dialog read-only.
-                    if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.CHANGESAFE) > (int)DataDynamic.UserLogonLevel)
+                    if(DataStatic.IsUserLevelOn() && (int)DataStatic.GetProtectedLevel(SecurityTarget.ChangeSafe) > (int)DataDynamic.UserLogonLevel)
                     {
                         bEditable = false;
                     }
@@ -3855,12 +3854,12 @@ namespace MELDARIA.D2000GUI
                     List<WordSyncMode> colSyncMode = new List<WordSyncMode>();
                     if (!bDante)
                     {
-                        colSyncMode.Add(WordSyncMode.INTERNAL);
-                        colSyncMode.Add(WordSyncMode.INPUT);
+                        colSyncMode.Add(WordSyncMode.Internal);
+                        colSyncMode.Add(WordSyncMode.External);
                     }
                     else
                     {
-                        colSyncMode.Add(WordSyncMode.COBRANET);
+                        colSyncMode.Add(WordSyncMode.CobraNet);
                     }
 
                     SyncModeSetting smsInstance = new SyncModeSetting(eCurrentValue, colSyncMode);
@@ -4067,7 +4066,7 @@ namespace MELDARIA.D2000GUI
 
                 // Fader layers change only on an online console, and never while its key lock LED
                 // is on.
-                if(DataDynamic.GetConnectState(eConsoleID) != ConnectState.ONLINE)
+                if(DataDynamic.GetConnectState(eConsoleID) != ConnectState.Online)
                 {
                     e.CanExecute = false;
                     return;
@@ -4144,7 +4143,7 @@ namespace MELDARIA.D2000GUI
                     FaderLayer eFaderLayer = (FaderLayer)Convert.ToInt32(e.Parameter);
                     // MAIN can always be the initial layer; others only if a function switch can
                     // call them.
-                    if(eFaderLayer == FaderLayer.MAIN)
+                    if(eFaderLayer == FaderLayer.Layer1)
                     {
                         bResult = true;
                     }
@@ -4807,11 +4806,11 @@ namespace MELDARIA.D2000GUI
                 if (logonDialog.DialogResult == false)
                 {
                     doc.UserGradeDown();
-                    DataDynamic.UserLogonLevel = ProtectionLevel.NONE;
+                    DataDynamic.UserLogonLevel = ProtectionLevel.None;
                 }
                 else
                 {
-                    DataDynamic.UserLogonLevel = ProtectionLevel.ADMINISTRATOR;
+                    DataDynamic.UserLogonLevel = ProtectionLevel.High;
                 }
                 RefreshUserLogOnLevelIndicator();
             }
@@ -4911,7 +4910,7 @@ namespace MELDARIA.D2000GUI
             {
                 // Auto connect is queued so it starts after the file has loaded and the window
                 // refreshed.
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.CONNECT);
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.Connect);
             }
 
         }
@@ -5106,7 +5105,7 @@ namespace MELDARIA.D2000GUI
                 LANVEMEXDocument doc = LANVEMEXDocument.GetDocument();
                 // The monitor panel shows only when the related unit is online and the document
                 // connected.
-                if (DataDynamic.GetDB(nUnitID).GetConnectState() == ConnectState.ONLINE
+                if (DataDynamic.GetDB(nUnitID).GetConnectState() == ConnectState.Online
                     && doc.Connected)
                 {
                     m_MonitorViewPanel.Visibility = Visibility.Visible;
@@ -5147,7 +5146,7 @@ namespace MELDARIA.D2000GUI
                 if (cioConsoleInfo != null)
                 {
                     //リンクしている１台に
-                    nUnitID = cioConsoleInfo.ConsoleLinkGroup;
+                    nUnitID = (UnitIDType)cioConsoleInfo.ConsoleLinkGroup;
                 }
             }
             return nUnitID;
@@ -5160,10 +5159,10 @@ namespace MELDARIA.D2000GUI
             {
                 default:
                     break;
-                case ProtectionLevel.ADMINISTRATOR:
+                case ProtectionLevel.High:
                     m_menuUserLevel.Header = Properties.Resources.Logon_Administrator;
                     break;
-                case ProtectionLevel.NONE:
+                case ProtectionLevel.None:
                     m_menuUserLevel.Header = Properties.Resources.Logon_Operator;
                     break;
             }

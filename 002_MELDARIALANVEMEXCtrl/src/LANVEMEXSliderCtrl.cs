@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Driver;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.LANVEMEXCtrl

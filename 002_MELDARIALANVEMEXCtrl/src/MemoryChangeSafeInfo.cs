@@ -39,21 +39,21 @@ namespace MELDARIA.LANVEMEXCtrl
             ChangeSafe = dicChangeSafe;
             // A group with no key keeps its flag false. A found value goes through the setter,
             // which writes it back into the dictionary and raises a notification.
-            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.A))
+            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.セーフI))
             {
-                Safe_a = dicChangeSafe[ChangeSafeGroup.A];
+                Safe_a = dicChangeSafe[ChangeSafeGroup.セーフI];
             }
-            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.B))
+            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.セーフII))
             {
-                Safe_b = dicChangeSafe[ChangeSafeGroup.B];
+                Safe_b = dicChangeSafe[ChangeSafeGroup.セーフII];
             }
-            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.C))
+            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.録音))
             {
-                Safe_c = dicChangeSafe[ChangeSafeGroup.C];
+                Safe_c = dicChangeSafe[ChangeSafeGroup.録音];
             }
-            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.D))
+            if (dicChangeSafe.ContainsKey(ChangeSafeGroup.ベーシック))
             {
-                Safe_d = dicChangeSafe[ChangeSafeGroup.D];
+                Safe_d = dicChangeSafe[ChangeSafeGroup.ベーシック];
             }
         }
 
@@ -86,7 +86,7 @@ namespace MELDARIA.LANVEMEXCtrl
                 m_bSafe_a = value;
                 // Indexer assignment adds the key when it is absent, so after any set the
                 // dictionary always holds an entry for this group.
-                ChangeSafe[ChangeSafeGroup.A] = value;
+                ChangeSafe[ChangeSafeGroup.セーフI] = value;
                 NotifyPropertyChange("bSafe_a");
             }
         }
@@ -99,7 +99,7 @@ namespace MELDARIA.LANVEMEXCtrl
             set
             {
                 m_bSafe_b = value;
-                ChangeSafe[ChangeSafeGroup.B] = value;
+                ChangeSafe[ChangeSafeGroup.セーフII] = value;
                 NotifyPropertyChange("bSafe_b");
             }
         }
@@ -112,7 +112,7 @@ namespace MELDARIA.LANVEMEXCtrl
             set
             {
                 m_bSafe_c = value;
-                ChangeSafe[ChangeSafeGroup.C] = value;
+                ChangeSafe[ChangeSafeGroup.録音] = value;
                 NotifyPropertyChange("bSafe_c");
             }
         }
@@ -125,7 +125,7 @@ namespace MELDARIA.LANVEMEXCtrl
             set
             {
                 m_bSafe_d = value;
-                ChangeSafe[ChangeSafeGroup.D] = value;
+                ChangeSafe[ChangeSafeGroup.ベーシック] = value;
                 NotifyPropertyChange("bSafe_d");
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows;
-using MELDARIA.LANVEMEX.Data.Driver;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.LANVEMEXCtrl
@@ -114,12 +113,12 @@ namespace MELDARIA.LANVEMEXCtrl
             // stored number as true.
             switch (nViewKind)
             {
-                case ViewKind.Main:
+                case ViewKind.LANVEMEX:
                 case ViewKind.Contents:
                 case ViewKind.Unit:
                 case ViewKind.Memory:
                 case ViewKind.Monitor:
-                case ViewKind.AllMute:
+                case ViewKind.AllMuteView:
                     // 画面表示状態
                     Visible = Convert.ToBoolean(ProfileHelper.GetProfileUInt(m_sAppName, m_sViewKindKeyName, "Visible", 1));
                     break;
@@ -131,7 +130,7 @@ namespace MELDARIA.LANVEMEXCtrl
 
             // Docking values are read only for Contents and LevelMonitor. Their defaults are
             // docked, DockHeight 320 and ViewBoxState off.
-            if (nViewKind == ViewKind.Contents || nViewKind == ViewKind.LevelMonitor)
+            if (nViewKind == ViewKind.Contents || nViewKind == ViewKind.ConsoleLevelMonitor)
             {
                 // マトリクスパネルのドッキング状態
                 DockState = Convert.ToBoolean(ProfileHelper.GetProfileUInt(m_sAppName, m_sViewKindKeyName, "DockState", 1));
@@ -150,7 +149,7 @@ namespace MELDARIA.LANVEMEXCtrl
             }
 
             // Splitter defaults to 0 (panel on top) and SplitterLowerHeight to 30.
-            if (nViewKind == ViewKind.LevelMonitor)
+            if (nViewKind == ViewKind.ConsoleLevelMonitor)
             {
                 // マトリクスパネルの置き位置状態
                 Splitter = Convert.ToBoolean(ProfileHelper.GetProfileUInt(m_sAppName, m_sViewKindKeyName, "Splitter", 0));
@@ -310,7 +309,7 @@ namespace MELDARIA.LANVEMEXCtrl
                 m_bSplitter = value;
                 // The field is always updated, but it is persisted and notified only for a
                 // LevelMonitor window.
-                if (ViewKind == ViewKind.LevelMonitor)
+                if (ViewKind == ViewKind.ConsoleLevelMonitor)
                 {
                     ProfileHelper.WriteProfileString(m_sAppName, m_sViewKindKeyName, "Splitter", Convert.ToInt32(m_bSplitter).ToString());
                     // プロパティ変更時ダーティフラグを更新
@@ -331,7 +330,7 @@ namespace MELDARIA.LANVEMEXCtrl
             {
                 m_nSplitterLowerHeight = value;
                 // Persisted only for LevelMonitor, and never notified.
-                if (ViewKind == ViewKind.LevelMonitor)
+                if (ViewKind == ViewKind.ConsoleLevelMonitor)
                 {
                     ProfileHelper.WriteProfileInt(m_sAppName, m_sViewKindKeyName, "SplitterLowerHeight", m_nSplitterLowerHeight);
                 }

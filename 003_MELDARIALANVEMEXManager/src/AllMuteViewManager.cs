@@ -2,7 +2,6 @@ namespace MELDARIA.LANVEMEX.Manager {
     using System.Windows;
     using System.Windows.Controls;
     using MELDARIA.LANVEMEX.Data;
-    using MELDARIA.LANVEMEX.Data.Paramter;
     using MELDARIA.LANVEMEX.Wnd;
     using MELDARIA.LANVEMEXCtrl;
     using MELDARIA.MonitorView;

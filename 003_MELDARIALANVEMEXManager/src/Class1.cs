@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Windows.Ink;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Wnd;
-using MELDARIA.Cobra.Network;
 using MELDARIA.WPFHelper;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.FlowView;

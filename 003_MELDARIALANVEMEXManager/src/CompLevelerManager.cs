@@ -78,7 +78,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             get
             {
-                if (CompLevelerObject.ChArea == CHAREA.INPUT)
+                if (CompLevelerObject.ChArea == CHAREA.Input)
                 {
                     return string.Format("Comp/Leveler ({0} {1})",
                         DataConst.GetChannelTypeString(CompLevelerObject.ChArea),

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MELDARIA.LANVEMEX.Data;
+using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.WPFHelper;
 using System.Windows;
 using MELDARIA.MeterPanel;

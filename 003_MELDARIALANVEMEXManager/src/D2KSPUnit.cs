@@ -275,18 +275,18 @@ namespace MELDARIA.LANVEMEX.Manager
             m_lstLevelObj = DataDynamic.GetDB(this.UnitID).GetLevelStatusObj();
 
             // EQBoxオブジェクト作成
-            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.CHAREA_INPUT))
+            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.Input))
             {
-                CreateEQChnlObj(CHAREA.CHAREA_INPUT, nChannel, BOXTYPE.EQ8);
+                CreateEQChnlObj(CHAREA.Input, nChannel, BOXTYPE.IN_FILTER);
             }
-            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.CHAREA_OUTPUT))
+            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.Output))
             {
                 // 可能性のあるボックスタイプを作る
-                CreateEQChnlObj(CHAREA.CHAREA_OUTPUT, nChannel, BOXTYPE.EQ8S);
-                CreateEQChnlObj(CHAREA.CHAREA_OUTPUT, nChannel, BOXTYPE.EQ8C);
+                CreateEQChnlObj(CHAREA.Output, nChannel, BOXTYPE.NCM_FILTER);
+                CreateEQChnlObj(CHAREA.Output, nChannel, BOXTYPE.CMB_FILTER);
             }
 
-            CreateXoverChnlObj(dbConfig.ChannelEnumeration(CHAREA.CHAREA_OUTPUT));
+            CreateXoverChnlObj(dbConfig.ChannelEnumeration(CHAREA.Output));
 
             // FBSBoxオブジェクト作成
             foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.CHAREA_OUTPUT_MODULE))
@@ -304,17 +304,17 @@ namespace MELDARIA.LANVEMEX.Manager
             m_lstWindowManager = new List<IWindowManager>();
 
             m_lstFaderAllManager = new List<FaderAllManager>();
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_INPUT, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_MIXBUS, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.Input, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.AudioBus, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_OUTPUT_MODULE, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_MATRIX_MINUS, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_MIX_MINUS, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_OUTPUT, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.Output, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_CONTROLLER, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_DIMMER, m_lstFaderObj));
 
             m_lstMuteAllManager = new List<MuteAllManager>();
-            m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.CHAREA_OUTPUT, m_lstMuteObj));
+            m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.Output, m_lstMuteObj));
             m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.CHAREA_CONTROLLER, m_lstMuteObj));
 
             m_lstEQManager = new List<EQManager>();
@@ -330,9 +330,9 @@ namespace MELDARIA.LANVEMEX.Manager
 
             m_lstInputCompLevelerManager = new List<CompLevelerManager>();
             m_lstOutputCompLevelerManager = new List<CompLevelerManager>();
-            m_manInputCompAllManager = new CompAllManager(CHAREA.CHAREA_INPUT, m_lstCompLevelerObj);
-            m_manOutputCompAllManager = new CompAllManager(CHAREA.CHAREA_OUTPUT, m_lstCompLevelerObj);
-            m_manInputLevelerAllManager = new LevelerAllManager(CHAREA.CHAREA_INPUT, m_lstCompLevelerObj);
+            m_manInputCompAllManager = new CompAllManager(CHAREA.Input, m_lstCompLevelerObj);
+            m_manOutputCompAllManager = new CompAllManager(CHAREA.Output, m_lstCompLevelerObj);
+            m_manInputLevelerAllManager = new LevelerAllManager(CHAREA.Input, m_lstCompLevelerObj);
 
             m_lstAutomixManager = new List<AutomixManager>();
             m_manGateAllManager = new GateAllManager(m_lstAutomixObj);
@@ -349,7 +349,7 @@ namespace MELDARIA.LANVEMEX.Manager
 
             m_lstDelayAllManager = new List<DelayAllManager>();
             m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.CHAREA_OUTPUT_MODULE, m_lstDelayObj));
-            m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.CHAREA_OUTPUT, m_lstDelayObj));
+            m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.Output, m_lstDelayObj));
 
             m_lstSubInFaderManager = new List<SubInFaderManager>();
 
@@ -358,7 +358,7 @@ namespace MELDARIA.LANVEMEX.Manager
             m_lstMuteManager = new List<MuteManager>();
 
             m_lstLevelMonitorAllManager = new List<LevelMonitorAllManager>();
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioInput, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_CTRL, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_MTR, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_SAMPLER, m_lstLevelObj));
@@ -366,7 +366,7 @@ namespace MELDARIA.LANVEMEX.Manager
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_ONETOUCH, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_MIX, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_MIX_REMOTEPC, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_OUTPUT, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioOutput, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_OUTPUT_MTR, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_OUTPUT_SP, m_lstLevelObj));
 
@@ -384,17 +384,17 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             // Managers are made for the maximum channel count of each area, not for the configured
             // count, so they outlive later configuration changes.
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_INPUT))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.Input))
             {
-                m_lstEQManager.Add(new EQManager(CHAREA.CHAREA_INPUT, nChannel, m_lstEQChnlObj));
-                m_lstInputCompLevelerManager.Add(new CompLevelerManager(CHAREA.CHAREA_INPUT, nChannel, m_lstCompLevelerObj));
+                m_lstEQManager.Add(new EQManager(CHAREA.Input, nChannel, m_lstEQChnlObj));
+                m_lstInputCompLevelerManager.Add(new CompLevelerManager(CHAREA.Input, nChannel, m_lstCompLevelerObj));
                 m_lstAutomixManager.Add(new AutomixManager(nChannel, m_lstAutomixObj));
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_INPUT, nChannel, m_lstFaderObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.Input, nChannel, m_lstFaderObj));
                 m_lstTrimManager.Add(new TrimManager(nChannel, m_lstTrimObj));
             }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_MIXBUS))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.AudioBus))
             {
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_MIXBUS, nChannel, m_lstFaderObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.AudioBus, nChannel, m_lstFaderObj));
             }
             foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_OUTPUT_MODULE))
             {
@@ -411,13 +411,13 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_MATRIX_MINUS, nChannel, m_lstFaderObj));
             }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_OUTPUT))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.Output))
             {
-                m_lstEQManager.Add(new EQManager(CHAREA.CHAREA_OUTPUT, nChannel, m_lstEQChnlObj));
-                m_lstOutputCompLevelerManager.Add(new CompLevelerManager(CHAREA.CHAREA_OUTPUT, nChannel, m_lstCompLevelerObj));
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_OUTPUT, nChannel, m_lstFaderObj));
-                m_lstDelayManager.Add(new DelayManager(CHAREA.CHAREA_OUTPUT, nChannel, m_lstDelayObj));
-                m_lstMuteManager.Add(new MuteManager(CHAREA.CHAREA_OUTPUT, nChannel, m_lstMuteObj));
+                m_lstEQManager.Add(new EQManager(CHAREA.Output, nChannel, m_lstEQChnlObj));
+                m_lstOutputCompLevelerManager.Add(new CompLevelerManager(CHAREA.Output, nChannel, m_lstCompLevelerObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.Output, nChannel, m_lstFaderObj));
+                m_lstDelayManager.Add(new DelayManager(CHAREA.Output, nChannel, m_lstDelayObj));
+                m_lstMuteManager.Add(new MuteManager(CHAREA.Output, nChannel, m_lstMuteObj));
             }
             foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_CONTROLLER))
             {
@@ -702,12 +702,12 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public BOXTYPE GetXoverBoxType(int nChannel)
         {
-            EQCtrlLogic.EQChnlObj eqchobj = m_lstXoverChnlObj.QueryEQChnlObj(CHAREA.CHAREA_OUTPUT, nChannel);
+            EQCtrlLogic.EQChnlObj eqchobj = m_lstXoverChnlObj.QueryEQChnlObj(CHAREA.Output, nChannel);
             if( eqchobj != null )
             {
                 return eqchobj.BoxType;
             }
-            return BOXTYPE.UNKNOWN;
+            return BOXTYPE.NONE;
         }
 
         /// <summary>
@@ -739,7 +739,7 @@ namespace MELDARIA.LANVEMEX.Manager
 
             // Returns -1 when the channel has no xover object or its object is not in the list for
             // this box type.
-            EQCtrlLogic.EQChnlObj objEQChnl = m_lstXoverChnlObj.QueryEQChnlObj(CHAREA.CHAREA_OUTPUT, nChannel);
+            EQCtrlLogic.EQChnlObj objEQChnl = m_lstXoverChnlObj.QueryEQChnlObj(CHAREA.Output, nChannel);
 
             if (objEQChnl != null)
             {
@@ -787,10 +787,10 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <param name="nChannel"></param>
         private void NewSlot(UnitIDType nUnitID, CHAREA nChArea, int nChannel)
         {
-            if (nChArea == CHAREA.CHAREA_INPUT)
+            if (nChArea == CHAREA.Input)
             {
-                PhysicalNo nSlotNo = DataConfig.GetDB(nUnitID).GetSlotNo(CHAREA.CHAREA_INPUT, nChannel);
-                if (nSlotNo != PhysicalNo.Unknown)
+                PhysicalNo nSlotNo = DataConfig.GetDB(nUnitID).GetSlotNo(CHAREA.Input, nChannel);
+                if (nSlotNo != PhysicalNo.NoAssign)
                 {
                     LANVEMEXCard nCardType = DataConfig.GetDB(nUnitID).GetLANVEMEXCard(nSlotNo);
                     DataParam.GetDB(nUnitID).NewSlot(nSlotNo, nCardType);
@@ -806,10 +806,10 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <param name="nChannel"></param>
         private void FreeSlot(UnitIDType nUnitID, CHAREA nChArea, int nChannel)
         {
-            if (nChArea == CHAREA.CHAREA_INPUT)
+            if (nChArea == CHAREA.Input)
             {
-                PhysicalNo nSlotNo = DataConfig.GetDB(nUnitID).GetSlotNo(CHAREA.CHAREA_INPUT, nChannel);
-                if (nSlotNo != PhysicalNo.Unknown)
+                PhysicalNo nSlotNo = DataConfig.GetDB(nUnitID).GetSlotNo(CHAREA.Input, nChannel);
+                if (nSlotNo != PhysicalNo.NoAssign)
                 {
                     DataParam.GetDB(nUnitID).FreeSlot(nSlotNo);
                 }
@@ -863,10 +863,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     // For a slot whose card is removed, its bundle number is set to zero, and the
                     // bundle table is written only when at least one slot changed.
-                    if (DataConfig.GetDB(this.UnitID).GetLANVEMEXCard(nPhysicalNo) != LANVEMEXCard.Unknown)
+                    if (DataConfig.GetDB(this.UnitID).GetLANVEMEXCard(nPhysicalNo) != LANVEMEXCard.Blank)
                     {
                         if (!ucp.PhysicalInfo.ContainsKey(nPhysicalNo) ||
-                                    ucp.PhysicalInfo[nPhysicalNo] == LANVEMEXCard.Unknown)
+                                    ucp.PhysicalInfo[nPhysicalNo] == LANVEMEXCard.Blank)
                         {
                                 if (dicBundle.ContainsKey(nPhysicalNo))
                                 {
@@ -886,7 +886,7 @@ namespace MELDARIA.LANVEMEX.Manager
             foreach (PhysicalNo nPhysicalNo in lstChange)
             {
                 LANVEMEXCard nCardType = dic[nPhysicalNo];
-                if (nCardType != LANVEMEXCard.Unknown)
+                if (nCardType != LANVEMEXCard.Blank)
                 {
                     DataParam.GetDB(ucp.UnitID).NewSlot(nPhysicalNo, nCardType);
                 }
@@ -911,7 +911,7 @@ namespace MELDARIA.LANVEMEX.Manager
             foreach (KeyValuePair<ChannelAttribute, ChannelInfo> kvp in chinfoOri)
             {
                 ChannelAreaInfo chareainfoOri = ChannelAreaInfo.GetChannelAreaInfo(kvp.Value.ChArea, kvp.Value.Channel);
-                if (chareainfoOri.ChArea != CHAREA.UNKOWN)
+                if (chareainfoOri.ChArea != CHAREA.None)
                 {
                     dicExist[chareainfoOri] = false;
                 }
@@ -921,7 +921,7 @@ namespace MELDARIA.LANVEMEX.Manager
             foreach (KeyValuePair<ChannelAttribute, ChannelInfo> kvp in ucp.ChannelInfo)
             {
                 ChannelAreaInfo chareainfo = ChannelAreaInfo.GetChannelAreaInfo(kvp.Value.ChArea, kvp.Value.Channel);
-                if (chareainfo.ChArea != CHAREA.UNKOWN)
+                if (chareainfo.ChArea != CHAREA.None)
                 {
                     dicExist[chareainfo] = true;
                 }
@@ -949,7 +949,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     ucp.StereoCfg[chareainfoR] = false;
 
                     // Only the input and output areas have filter counts.
-                    if ((kvp.Key.ChArea == CHAREA.CHAREA_INPUT || kvp.Key.ChArea == CHAREA.CHAREA_OUTPUT))
+                    if ((kvp.Key.ChArea == CHAREA.Input || kvp.Key.ChArea == CHAREA.Output))
                     {
                         ucp.FilterNums[chareainfoL] = 0;
                         ucp.FilterNums[chareainfoR] = 0;
@@ -968,7 +968,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     // binding is left as it is.
                     if (!chinfoValue.Equals(chinfoOriValue) && chinfoValue.ChArea != chinfoOriValue.ChArea)
                     {
-                        if (chinfoOriValue.ChArea != CHAREA.UNKOWN)
+                        if (chinfoOriValue.ChArea != CHAREA.None)
                         {
                             // 放すCHAREAが入力機器ならスロット情報を放して設定する
                             this.FreeSlot(ucp.UnitID, chinfoOriValue.ChArea, chinfoOriValue.Channel);
@@ -990,7 +990,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     ChannelInfo chinfoValue = ucp.ChannelInfo[chkey];
                     if (!chinfoValue.Equals(chinfoOriValue) && chinfoValue.ChArea != chinfoOriValue.ChArea)
                     {
-                        if (chinfoValue.ChArea != CHAREA.UNKOWN)
+                        if (chinfoValue.ChArea != CHAREA.None)
                         {
                             // 新規CHAREAが入力機器ならスロット情報を作る
                             this.NewSlot(ucp.UnitID, chinfoValue.ChArea, chinfoValue.Channel);
@@ -1095,7 +1095,7 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             if (objEQChnl == null)
             {
-                objEQChnl = EQCtrlLogic.XoverChnlObj.CreateXoverChnlObj(this.UnitID, nChannel, BOXTYPE.UNKNOWN);
+                objEQChnl = EQCtrlLogic.XoverChnlObj.CreateXoverChnlObj(this.UnitID, nChannel, BOXTYPE.NONE);
             }
             this.m_lstXoverChnlObj.Add(objEQChnl);
         }
@@ -1127,11 +1127,11 @@ namespace MELDARIA.LANVEMEX.Manager
         public static XoverCombination[] CreateXoverCombination(UnitIDType nUnitID)
         {
             List<XoverCombination> lst = new List<XoverCombination>();
-            string sTableName = DataParam.TableName.EQ.ToString();
+            string sTableName = DataParam.TableName.DBEQ.ToString();
             XoverCombination xc = null;
 
             // 出力のＣＨ数だけ、
-            foreach (int nChannel in DataConfig.GetDB(nUnitID).ChannelEnumeration(CHAREA.CHAREA_OUTPUT))
+            foreach (int nChannel in DataConfig.GetDB(nUnitID).ChannelEnumeration(CHAREA.Output))
             {
                 xc = new XoverCombination(sTableName, nUnitID, string.Format("Channel {0}", nChannel), nChannel);
                 lst.Add(xc);
@@ -1198,7 +1198,7 @@ namespace MELDARIA.LANVEMEX.Manager
             bool bChanged = false;
 
             // 変更する前の設定
-            Dictionary<ChannelAreaInfo, int> dicChinfoOri = DataConfig.GetDB(this.UnitID).GetFilterNumInfo(ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.CHAREA_INPUT));
+            Dictionary<ChannelAreaInfo, int> dicChinfoOri = DataConfig.GetDB(this.UnitID).GetFilterNumInfo(ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.Input));
 
             foreach (ChannelAreaInfo chareainfo in dicChinfoOri.Keys)
             {
@@ -1206,14 +1206,14 @@ namespace MELDARIA.LANVEMEX.Manager
                 // count to another leaves the input EQ8 rows as they are.
                 if (ucp.FilterNums[chareainfo] == 0 && dicChinfoOri[chareainfo] > 0)
                 {
-                    dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.EQ8);
-                    m_dicFreeAction[chareainfo] = BOXTYPE.EQ8;
+                    dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.IN_FILTER);
+                    m_dicFreeAction[chareainfo] = BOXTYPE.IN_FILTER;
                     bChanged = true;
                 }
                 else if (ucp.FilterNums[chareainfo] > 0 && dicChinfoOri[chareainfo] == 0)
                 {
-                    dbParam.NewFilter(chareainfo.Channel, BOXTYPE.EQ8, ucp.FilterNums[chareainfo]);
-                    m_dicNewAction[chareainfo] = BOXTYPE.EQ8;
+                    dbParam.NewFilter(chareainfo.Channel, BOXTYPE.IN_FILTER, ucp.FilterNums[chareainfo]);
+                    m_dicNewAction[chareainfo] = BOXTYPE.IN_FILTER;
                     bChanged = true;
                 }
             }
@@ -1240,9 +1240,9 @@ namespace MELDARIA.LANVEMEX.Manager
                 if (ucp.FilterNums[chareainfo] == 0 && dicChinfoOri[chareainfo] > 0)
                 {
                     // チャンネル情報の削除
-                    dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.EQ2F);
-                    dbParam.Free(chareainfo.Channel, DataParam.TableName.BUS_PARAM);
-                    m_dicFreeAction[chareainfo] = BOXTYPE.EQ2F;
+                    dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.BUS_FBS);
+                    dbParam.Free(chareainfo.Channel, DataParam.TableName.DBFBSMode);
+                    m_dicFreeAction[chareainfo] = BOXTYPE.BUS_FBS;
                     bChanged = true;
                 }
             }
@@ -1254,10 +1254,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 if (ucp.FilterNums[chareainfo] > 0 && dicChinfoOri[chareainfo] == 0)
                 {
                     // チャンネル情報の作成
-                    dbParam.NewFilter(chareainfo.Channel, BOXTYPE.EQ2F, ucp.FilterNums[chareainfo]);
-                    dbParam.New(chareainfo.Channel, DataParam.TableName.BUS_PARAM);
+                    dbParam.NewFilter(chareainfo.Channel, BOXTYPE.BUS_FBS, ucp.FilterNums[chareainfo]);
+                    dbParam.New(chareainfo.Channel, DataParam.TableName.DBFBSMode);
                     // EQ情報の作成
-                    m_dicNewAction[chareainfo] = BOXTYPE.EQ2F;
+                    m_dicNewAction[chareainfo] = BOXTYPE.BUS_FBS;
                     bChanged = true;
                 }
             }
@@ -1286,7 +1286,7 @@ namespace MELDARIA.LANVEMEX.Manager
             // chosen templates.
             XoverTemplate.LoadTemplate(ucp.XoverCombInfo);
 
-            foreach (ChannelAreaInfo chareainfo in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.CHAREA_OUTPUT))
+            foreach (ChannelAreaInfo chareainfo in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.Output))
             {
                 bool bNewXoverFreeBoxes = false;
                 // Each output channel is classed from the stored settings and from the new
@@ -1320,8 +1320,8 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     if (newConfig != OutputFilterConfig.Filter)   // New
                     {
-                        dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.EQ8S);
-                        m_dicFreeAction[chareainfo] = BOXTYPE.EQ8S;
+                        dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.NCM_FILTER);
+                        m_dicFreeAction[chareainfo] = BOXTYPE.NCM_FILTER;
                         bChanged = true;
                     }
                 }
@@ -1329,8 +1329,8 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     if (newConfig != OutputFilterConfig.Xover)   // New
                     {
-                        dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.EQ8C);
-                        m_dicFreeAction[chareainfo] = BOXTYPE.EQ8C;
+                        dbParam.Free(chareainfo.ChArea, chareainfo.Channel, BOXTYPE.CMB_FILTER);
+                        m_dicFreeAction[chareainfo] = BOXTYPE.CMB_FILTER;
                         // XOVER ボックスの解放
                         dbParam.Free(chareainfo.ChArea, chareainfo.Channel, nOldXoverBoxType);
                         m_dicFreeXoverAction[chareainfo] = nOldXoverBoxType;
@@ -1377,14 +1377,14 @@ namespace MELDARIA.LANVEMEX.Manager
                     {
                         // Filter mode uses every requested stage for the EQ8S box, so "- 0" leaves
                         // the count unchanged.
-                        dbParam.NewFilter(chareainfo.Channel, BOXTYPE.EQ8S, nNewFilterNum - 0);
-                        m_dicNewAction[chareainfo] = BOXTYPE.EQ8S;
+                        dbParam.NewFilter(chareainfo.Channel, BOXTYPE.NCM_FILTER, nNewFilterNum - 0);
+                        m_dicNewAction[chareainfo] = BOXTYPE.NCM_FILTER;
                         bChanged = true;
                     }
                     else if (nNewFilterNum != nOldFilterNum)  // Filter 段数以下の設定変更のみ（同一XOVER同士の変化も含める）
                     {
-                        dbParam.ChangeFilter(chareainfo.Channel, BOXTYPE.EQ8S, nOldFilterNum - 0, nNewFilterNum - 0);
-                        m_dicChangeAction[chareainfo] = BOXTYPE.EQ8S;
+                        dbParam.ChangeFilter(chareainfo.Channel, BOXTYPE.NCM_FILTER, nOldFilterNum - 0, nNewFilterNum - 0);
+                        m_dicChangeAction[chareainfo] = BOXTYPE.NCM_FILTER;
                         bChanged = true;
                     }
                 }
@@ -1396,8 +1396,8 @@ namespace MELDARIA.LANVEMEX.Manager
                         m_dicNewXoverAction.Add(chareainfo.Channel);
                         // In Xover mode the xover HPF and LPF stages come out of the channel
                         // total; with 8 stages and HPF 2 plus LPF 2 the EQ8C box gets 4.
-                        dbParam.NewFilter(chareainfo.Channel, BOXTYPE.EQ8C, nNewFilterNum - nNewXoverFilterNum);
-                        m_dicNewAction[chareainfo] = BOXTYPE.EQ8C;
+                        dbParam.NewFilter(chareainfo.Channel, BOXTYPE.CMB_FILTER, nNewFilterNum - nNewXoverFilterNum);
+                        m_dicNewAction[chareainfo] = BOXTYPE.CMB_FILTER;
                         bChanged = true;
 
                         bNewXoverFreeBoxes = true;
@@ -1419,8 +1419,8 @@ namespace MELDARIA.LANVEMEX.Manager
                         // with 8 and 2+2 before and 8 and 3+3 after, the EQ part goes from 4 to 2.
                         if ((nNewFilterNum - nNewXoverFilterNum) != (nOldFilterNum - nOldXoverFilterNum))
                         {
-                            dbParam.ChangeFilter(chareainfo.Channel, BOXTYPE.EQ8C, (nOldFilterNum - nOldXoverFilterNum), (nNewFilterNum - nNewXoverFilterNum));
-                            m_dicChangeAction[chareainfo] = BOXTYPE.EQ8C;
+                            dbParam.ChangeFilter(chareainfo.Channel, BOXTYPE.CMB_FILTER, (nOldFilterNum - nOldXoverFilterNum), (nNewFilterNum - nNewXoverFilterNum));
+                            m_dicChangeAction[chareainfo] = BOXTYPE.CMB_FILTER;
                             bChanged = true;
                             bNewXoverFreeBoxes = true;
                         }
@@ -1430,7 +1430,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     if (bNewXoverFreeBoxes)
                     {
                         // CHのSORT
-                        if ((chareainfo.ChArea == CHAREA.CHAREA_OUTPUT))
+                        if ((chareainfo.ChArea == CHAREA.Output))
                         {
                             dbParam.SortFilter(chareainfo.Channel);
                         }
@@ -1483,7 +1483,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         private int OldFilterNum(int nChannel)
         {
-            return DataConfig.GetDB(this.UnitID).GetFilterNum(ChannelAreaInfo.GetChannelAreaInfo(CHAREA.CHAREA_OUTPUT, nChannel));
+            return DataConfig.GetDB(this.UnitID).GetFilterNum(ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, nChannel));
         }
 
         /// <summary>
@@ -1494,10 +1494,10 @@ namespace MELDARIA.LANVEMEX.Manager
         private int OldCombinationNum(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.CHAREA_OUTPUT;
+            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
-            string sTable = DataParam.TableName.EQ.ToString();
+            string sTable = DataParam.TableName.DBEQ.ToString();
             int[] arr = DataParam.GetDB(this.UnitID).GetInt32Value(sTable, "COMBINATIONNUM", wheredic);
             if (arr.Length > 0)
             {
@@ -1515,14 +1515,14 @@ namespace MELDARIA.LANVEMEX.Manager
         private BOXTYPE OldXoverBoxType(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.CHAREA_OUTPUT;
+            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
             Dictionary<string, object> selectdic = new Dictionary<string, object>();
-            selectdic["BOXNO"] = Convert.ToInt32(BOXTYPE.UNKNOWN);
+            selectdic["BOXNO"] = Convert.ToInt32(BOXTYPE.NONE);
             selectdic["COMBINATIONNUM"] = 0;
 
-            string sTable = DataParam.TableName.EQ.ToString();
+            string sTable = DataParam.TableName.DBEQ.ToString();
             DataTable dt = DataParam.GetDB(this.UnitID).GetSelectedValues(sTable, selectdic, wheredic);
             if (dt != null)
             {
@@ -1535,7 +1535,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     return (BOXTYPE)Convert.ToInt32(rows[0]["BOXNO"]);
                 }
             }
-            return BOXTYPE.UNKNOWN;
+            return BOXTYPE.NONE;
         }
 
         /// <summary>
@@ -1546,13 +1546,13 @@ namespace MELDARIA.LANVEMEX.Manager
         private int OldXoverFilterNum(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.CHAREA_OUTPUT;
+            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
             Dictionary<string, object> selectdic = new Dictionary<string, object>();
             selectdic["COMBINATIONNUM"] = 0;
 
-            string sTable = DataParam.TableName.EQ.ToString();
+            string sTable = DataParam.TableName.DBEQ.ToString();
             DataTable dt = DataParam.GetDB(this.UnitID).GetSelectedValues(sTable, selectdic, wheredic);
             if (dt != null)
             {
@@ -1573,14 +1573,14 @@ namespace MELDARIA.LANVEMEX.Manager
         private int OldHPFNum(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.CHAREA_OUTPUT;
+            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
             Dictionary<string, object> selectdic = new Dictionary<string, object>();
             selectdic["COMBINATIONNUM"] = 0;
             selectdic["EORDER"] = 0;
 
-            string sTable = DataParam.TableName.EQ.ToString();
+            string sTable = DataParam.TableName.DBEQ.ToString();
             DataTable dt = DataParam.GetDB(this.UnitID).GetSelectedValues(sTable, selectdic, wheredic);
             if (dt != null)
             {
@@ -1601,14 +1601,14 @@ namespace MELDARIA.LANVEMEX.Manager
         private int OldLPFNum(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.CHAREA_OUTPUT;
+            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
             Dictionary<string, object> selectdic = new Dictionary<string, object>();
             selectdic["COMBINATIONNUM"] = 0;
             selectdic["EORDER"] = 0;
 
-            string sTable = DataParam.TableName.EQ.ToString();
+            string sTable = DataParam.TableName.DBEQ.ToString();
             DataTable dt = DataParam.GetDB(this.UnitID).GetSelectedValues(sTable, selectdic, wheredic);
             if (dt != null)
             {
@@ -1627,7 +1627,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         private int NewFilterNum(int nChannel, UnitConfigParam ucp)
         {
-            return ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.CHAREA_OUTPUT, nChannel)];
+            return ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, nChannel)];
         }
 
         /// <summary>
@@ -1752,7 +1752,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public Dictionary<ChannelAreaInfo, string> GetNames()
         {
-            CHAREA[] aryChArea = { CHAREA.CHAREA_INPUT, CHAREA.CHAREA_MIXBUS, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.CHAREA_OUTPUT, CHAREA.CHAREA_CONTROLLER };
+            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.Output, CHAREA.CHAREA_CONTROLLER };
             return DataStatic.GetDB(this.UnitID).GetNames(ChannelAreaInfoEnumeration(aryChArea));
         }
 
@@ -1773,7 +1773,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public Dictionary<ChannelAreaInfo, ChangeSafeGroup> GetChangeSafeCh()
         {
-            CHAREA[] aryChArea = { CHAREA.CHAREA_INPUT, CHAREA.CHAREA_MIXBUS, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.CHAREA_OUTPUT, CHAREA.CHAREA_CONTROLLER };
+            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.Output, CHAREA.CHAREA_CONTROLLER };
             return DataStatic.GetDB(this.UnitID).GetChangeSafeCh(ChannelAreaInfoEnumeration(aryChArea));
         }
 
@@ -1803,7 +1803,7 @@ namespace MELDARIA.LANVEMEX.Manager
             foreach (KeyValuePair<ChannelAreaInfo, BOXTYPE> kvp in m_dicFreeAction)
             {
                     // 解放のEQオブジェクトを削除する
-                    if (kvp.Value == BOXTYPE.EQ8)
+                    if (kvp.Value == BOXTYPE.IN_FILTER)
                     {
                         EQCtrlLogic.EQChnlObj objEQChnl = this.m_lstEQChnlObj.QueryEQChnlObj(kvp.Key.ChArea, kvp.Key.Channel);
                         if (objEQChnl != null)
@@ -1812,7 +1812,7 @@ namespace MELDARIA.LANVEMEX.Manager
                             objEQChnl.Close();
                         }
                     }
-                    else if (kvp.Value == BOXTYPE.EQ2F)
+                    else if (kvp.Value == BOXTYPE.BUS_FBS)
                     {
                         FBSCtrlLogic.FBSChnlObj objFBSChnl = this.m_lstFBSChnlObj.QueryFBSChnlObj(kvp.Key.Channel);
                         if (objFBSChnl != null)
@@ -1844,7 +1844,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     objEQChnlOld.Close();
 
                     // XOVERオブジェクトを追加（現在使用できるオブジェクトは見つからず、のでXOVER None の作る）
-                    EQCtrlLogic.XoverChnlObj objEQChnlNew = EQCtrlLogic.XoverChnlObj.CreateXoverChnlObj(this.UnitID, kvp.Key.Channel, BOXTYPE.UNKNOWN);
+                    EQCtrlLogic.XoverChnlObj objEQChnlNew = EQCtrlLogic.XoverChnlObj.CreateXoverChnlObj(this.UnitID, kvp.Key.Channel, BOXTYPE.NONE);
                     if (objEQChnlNew != null)
                     {
                         this.m_lstXoverChnlObj.Add(objEQChnlNew);
@@ -1877,7 +1877,7 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 // EQ2F boxes go to the FBS list, and all other box types go to the EQ list; an
                 // object is created only when none already exists for that key.
-                if (kvp.Value != BOXTYPE.EQ2F)
+                if (kvp.Value != BOXTYPE.BUS_FBS)
                 {
                     EQCtrlLogic.EQChnlObj objEQChnl = this.m_lstEQChnlObj.QueryEQChnlObj(kvp.Key.ChArea, kvp.Key.Channel, kvp.Value);
                     if (objEQChnl == null)//old

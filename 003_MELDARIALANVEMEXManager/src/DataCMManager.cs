@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Threading;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Store;
 
 namespace MELDARIA.LANVEMEX.Manager 
 {
@@ -63,7 +62,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             try
             {
-                this.UnitID = UnitIDType.Console_None;
+                this.UnitID = UnitIDType.NONE;
                 this.ConsoleID = nConsoleID;
                 this.PortNo = nPortNo;
                 m_ipaTarget = DataStatic.GetConsoleIPAddress(nConsoleID);
@@ -319,7 +318,7 @@ namespace MELDARIA.LANVEMEX.Manager
             dicBindValue["MAINAPPVER"] = 0;
             dicBindValue["SUBAPPVER"] = 0;
 
-            DataDynamic.GetDB(UnitID).SetInt32Values(DataDynamic.TableName.Version.ToString(),
+            DataDynamic.GetDB(UnitID).SetInt32Values(DataDynamic.TableName.DBConsoleVersion.ToString(),
                 dicBindValue, dicIdBindValue);
         }
 
@@ -335,7 +334,7 @@ namespace MELDARIA.LANVEMEX.Manager
             dicBindValue["MAINAPPVER"] = 0x02000000;
             dicBindValue["SUBAPPVER"] = 0x02000000;
 
-            DataDynamic.GetDB(UnitID).SetInt32Values(DataDynamic.TableName.Version.ToString(),
+            DataDynamic.GetDB(UnitID).SetInt32Values(DataDynamic.TableName.DBConsoleVersion.ToString(),
                 dicBindValue, dicIdBindValue);
         }
 

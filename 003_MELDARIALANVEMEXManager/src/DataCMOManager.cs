@@ -80,25 +80,25 @@ namespace MELDARIA.LANVEMEX.Manager
         #region Method
         static DataCMOManager()
         {
-            m_dicSendCommand[DataDynamic.TableName.FADERPOS.ToString()] = DataCMOCommand.UpdateFaderPos;
-            m_dicSendCommand[DataDynamic.TableName.CHANNELON.ToString()] = DataCMOCommand.UpdateChannelOn;
-            m_dicSendCommand[DataDynamic.TableName.MONITOR.ToString()] = DataCMOCommand.UpdateMonitor;
-            m_dicSendCommand[DataDynamic.TableName.USERBUTTON.ToString()] = DataCMOCommand.UpdateFuncKey;
+            m_dicSendCommand[DataDynamic.TableName.DBStatusConsoleFader.ToString()] = DataCMOCommand.UpdateFaderPos;
+            m_dicSendCommand[DataDynamic.TableName.DBStatusConsoleChOn.ToString()] = DataCMOCommand.UpdateChannelOn;
+            m_dicSendCommand[DataDynamic.TableName.DBStatusConsoleMonitor.ToString()] = DataCMOCommand.UpdateMonitor;
+            m_dicSendCommand[DataDynamic.TableName.DBStatusConsoleFuncKey.ToString()] = DataCMOCommand.UpdateFuncKey;
 
-            m_dicQueryCommand[DataDynamic.TableName.FADERPOS.ToString()] = DataCMOCommand.QueryChannel;
-            m_dicQueryCommand[DataDynamic.TableName.USERBUTTON.ToString()] = DataCMOCommand.QueryFuncKey;
-            m_dicQueryCommand[DataDynamic.TableName.LOCKIO.ToString()] = DataCMOCommand.QueryLock;
-            m_dicQueryCommand[DataDynamic.TableName.FADERLAYER.ToString()] = DataCMOCommand.QueryFaderLayer;
+            m_dicQueryCommand[DataDynamic.TableName.DBStatusConsoleFader.ToString()] = DataCMOCommand.QueryChannel;
+            m_dicQueryCommand[DataDynamic.TableName.DBStatusConsoleFuncKey.ToString()] = DataCMOCommand.QueryFuncKey;
+            m_dicQueryCommand[DataDynamic.TableName.DBStatusConsoleLock.ToString()] = DataCMOCommand.QueryLock;
+            m_dicQueryCommand[DataDynamic.TableName.DBStatusConsoleFaderLayer.ToString()] = DataCMOCommand.QueryFaderLayer;
 
-            m_dicDBTableName[DataCMOCommand.QueryChannel] = DataDynamic.TableName.FADERPOS;
-            m_dicDBTableName[DataCMOCommand.QueryFuncKey] = DataDynamic.TableName.USERBUTTON;
-            m_dicDBTableName[DataCMOCommand.QueryLock] = DataDynamic.TableName.LOCKIO;
-            m_dicDBTableName[DataCMOCommand.QueryFaderLayer] = DataDynamic.TableName.FADERLAYER;
+            m_dicDBTableName[DataCMOCommand.QueryChannel] = DataDynamic.TableName.DBStatusConsoleFader;
+            m_dicDBTableName[DataCMOCommand.QueryFuncKey] = DataDynamic.TableName.DBStatusConsoleFuncKey;
+            m_dicDBTableName[DataCMOCommand.QueryLock] = DataDynamic.TableName.DBStatusConsoleLock;
+            m_dicDBTableName[DataCMOCommand.QueryFaderLayer] = DataDynamic.TableName.DBStatusConsoleFaderLayer;
 
-            m_dicDBTableName[DataCMOCommand.UpdateFaderPos] = DataDynamic.TableName.FADERPOS;
-            m_dicDBTableName[DataCMOCommand.UpdateChannelOn] = DataDynamic.TableName.CHANNELON;
-            m_dicDBTableName[DataCMOCommand.UpdateMonitor] = DataDynamic.TableName.MONITOR;
-            m_dicDBTableName[DataCMOCommand.UpdateFuncKey] = DataDynamic.TableName.USERBUTTON;
+            m_dicDBTableName[DataCMOCommand.UpdateFaderPos] = DataDynamic.TableName.DBStatusConsoleFader;
+            m_dicDBTableName[DataCMOCommand.UpdateChannelOn] = DataDynamic.TableName.DBStatusConsoleChOn;
+            m_dicDBTableName[DataCMOCommand.UpdateMonitor] = DataDynamic.TableName.DBStatusConsoleMonitor;
+            m_dicDBTableName[DataCMOCommand.UpdateFuncKey] = DataDynamic.TableName.DBStatusConsoleFuncKey;
         }
 
         protected override void DeleteResource()
@@ -253,10 +253,10 @@ namespace MELDARIA.LANVEMEX.Manager
                         DataDynamic.SetConsoleQueryFlag(name.ToString(), dicWhere);
                         m_queMustQuery.Enqueue(command);
                     };
-                action(DataDynamic.TableName.FADERPOS, DataCMOCommand.QueryChannel);
-                action(DataDynamic.TableName.USERBUTTON, DataCMOCommand.QueryFuncKey);
-                action(DataDynamic.TableName.LOCKIO, DataCMOCommand.QueryLock);
-                action(DataDynamic.TableName.FADERLAYER, DataCMOCommand.QueryFaderLayer);
+                action(DataDynamic.TableName.DBStatusConsoleFader, DataCMOCommand.QueryChannel);
+                action(DataDynamic.TableName.DBStatusConsoleFuncKey, DataCMOCommand.QueryFuncKey);
+                action(DataDynamic.TableName.DBStatusConsoleLock, DataCMOCommand.QueryLock);
+                action(DataDynamic.TableName.DBStatusConsoleFaderLayer, DataCMOCommand.QueryFaderLayer);
 
                 this.DispatcherForGUI.BeginInvoke(DispatcherPriority.Normal, new Action(OnRequestSendorQuery));
             }

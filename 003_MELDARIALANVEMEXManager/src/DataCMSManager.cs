@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Store;
 
 namespace MELDARIA.LANVEMEX.Manager
 {
@@ -88,16 +87,16 @@ namespace MELDARIA.LANVEMEX.Manager
 
         static DataCMSManager()
         {
-            m_dicTableName[DataCMSCommand.NotifyVersion] = DataDynamic.TableName.Version;
-            m_dicTableName[DataCMSCommand.NotifyFaderPos] = DataDynamic.TableName.FaderPos;
-            m_dicTableName[DataCMSCommand.NotifyChannelOn] = DataDynamic.TableName.ChannelOn;
-            m_dicTableName[DataCMSCommand.NotifyMonitor] = DataDynamic.TableName.Monitor;
-            m_dicTableName[DataCMSCommand.NotifyFuncKey] = DataDynamic.TableName.FuncKey;
-            m_dicTableName[DataCMSCommand.NotifyLock] = DataDynamic.TableName.Lock;
-            m_dicTableName[DataCMSCommand.NotifyFaderPage] = DataDynamic.TableName.FaderPage;
+            m_dicTableName[DataCMSCommand.NotifyVersion] = DataDynamic.TableName.DBConsoleVersion;
+            m_dicTableName[DataCMSCommand.NotifyFaderPos] = DataDynamic.TableName.DBStatusConsoleFader;
+            m_dicTableName[DataCMSCommand.NotifyChannelOn] = DataDynamic.TableName.DBStatusConsoleChOn;
+            m_dicTableName[DataCMSCommand.NotifyMonitor] = DataDynamic.TableName.DBStatusConsoleMonitor;
+            m_dicTableName[DataCMSCommand.NotifyFuncKey] = DataDynamic.TableName.DBStatusConsoleFuncKey;
+            m_dicTableName[DataCMSCommand.NotifyLock] = DataDynamic.TableName.DBStatusConsoleLock;
+            m_dicTableName[DataCMSCommand.NotifyFaderPage] = DataDynamic.TableName.DBStatusConsoleFaderLayer;
             // Two commands share the Version table, so both kinds of version notification update
             // the same rows.
-            m_dicTableName[DataCMSCommand.NotifyH8Version] = DataDynamic.TableName.Version;
+            m_dicTableName[DataCMSCommand.NotifyH8Version] = DataDynamic.TableName.DBConsoleVersion;
         }
 
         protected override void DeleteResource()

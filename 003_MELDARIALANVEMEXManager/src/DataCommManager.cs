@@ -67,6 +67,19 @@ namespace MELDARIA.LANVEMEX.Manager
 			}
 		}
 
+		/// <summary>
+		/// ユニットIDを持たない接続先 (ファーム更新) 用
+		/// </summary>
+		public DataCommManager(
+			IPAddress			ipaTarget,
+			int					nPortNo) {
+
+			PortNo = nPortNo;
+			m_ipaTarget = ipaTarget;
+			ReceiveBufferSize = g_nReceiveBufferLength;
+			DispatcherForGUI = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+		}
+
 		protected virtual void DeleteResource() {
 			try {
 				m_rcvQueue.Clear();
@@ -90,7 +103,7 @@ namespace MELDARIA.LANVEMEX.Manager
 
 		public UnitIDType UnitID {
 			get;
-			private set;
+			protected set;
 		}
 
 		public bool Connected {

@@ -21,22 +21,22 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         static DataSyncStatusInfo()
         {
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.CHECKING] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_CHECKING;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Checking] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_CHECKING;
             m_dicCONNECTSTATUSLabel[CONNECTSTATUS.OK] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_OK;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.DIFFERENT] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DIFFERENT;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.UNITERROR] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_UNITERROR;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.VERSIONERROR] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_VERSIONERROR;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.CONFIGERROR] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_CONFIGERROR;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.UPDATING] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_UPDATING;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.RESTARTING] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_RESTARTING;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.RECONFIG] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_RECONFIG;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.DONE] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DONE;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.DISCONNECTED] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DISCONNECTED;
-            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.NONE] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_NONE;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Different] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DIFFERENT;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.UnitError] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_UNITERROR;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.VersionError] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_VERSIONERROR;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.ConfigError] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_CONFIGERROR;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Updating] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_UPDATING;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Restarting] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_RESTARTING;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Reconfig] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_RECONFIG;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Done] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DONE;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.Disconnected] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_DISCONNECTED;
+            m_dicCONNECTSTATUSLabel[CONNECTSTATUS.None] = MELDARIA.LANVEMEX.Data.Properties.Resources.CONNECTSTATUS_NONE;
 
             m_dicDIRECTIONLabel[DIRECTION.NONE] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_NONE;
-            m_dicDIRECTIONLabel[DIRECTION.PC_TO_SP] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_PC_TO_SP;
-            m_dicDIRECTIONLabel[DIRECTION.SP_TO_PC] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_SP_TO_PC;
+            m_dicDIRECTIONLabel[DIRECTION.PCtoSP] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_PC_TO_SP;
+            m_dicDIRECTIONLabel[DIRECTION.SPtoPC] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_SP_TO_PC;
             m_dicDIRECTIONLabel[DIRECTION.MIXED] = MELDARIA.LANVEMEX.Data.Properties.Resources.DIRECTION_MIXED;
         }
         public DataSyncStatusInfo(UnitIDType nUnitID, StatusType nStatusType, int nSelection,
@@ -82,7 +82,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             get
             {
-                if (this.StatusType == StatusType.UNIT)
+                if (this.StatusType == StatusType.Unit)
                 {
                     return string.Format(MELDARIA.LANVEMEX.Data.Properties.Resources.COMM_UNIT, m_nSelection);
                 }
@@ -104,7 +104,7 @@ namespace MELDARIA.LANVEMEX.Manager
             }
         }
 
-        private CONNECTSTATUS m_nConnectStatus = CONNECTSTATUS.NONE;
+        private CONNECTSTATUS m_nConnectStatus = CONNECTSTATUS.None;
         public CONNECTSTATUS ConnectStatus
         {
             get { return m_nConnectStatus; }
@@ -117,8 +117,8 @@ namespace MELDARIA.LANVEMEX.Manager
                 // states.
                 switch (m_nConnectStatus)
                 {
-                    case CONNECTSTATUS.RESTARTING:
-                    case CONNECTSTATUS.RECONFIG:
+                    case CONNECTSTATUS.Restarting:
+                    case CONNECTSTATUS.Reconfig:
                         m_nProgress = m_nProgressRange;
                         break;
                 }
@@ -283,7 +283,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     return string.Empty;
                 }
-                else if ((ConnectStatus == CONNECTSTATUS.RESTARTING) || (ConnectStatus == CONNECTSTATUS.RECONFIG))
+                else if ((ConnectStatus == CONNECTSTATUS.Restarting) || (ConnectStatus == CONNECTSTATUS.Reconfig))
                 {
                     return string.Format(@"{0}%", 99);
                 }

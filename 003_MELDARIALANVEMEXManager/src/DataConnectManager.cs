@@ -131,37 +131,37 @@ namespace MELDARIA.LANVEMEX.Manager {
 			m_dicQueryCommand = new Dictionary<string, DataEditCommand>();
 			m_dicDBParamTableNameForQuery = new Dictionary<DataEditCommand, DataParam.TableName>();
 			
-			m_dicQueryCommand[DataParam.TableName.Fader.ToString()] = DataEditCommand.QueryFader;
-			m_dicQueryCommand[DataParam.TableName.Trim.ToString()] = DataEditCommand.QueryTrim;
-			m_dicQueryCommand[DataParam.TableName.Filter.ToString()] = DataEditCommand.QueryFilter;
-			m_dicQueryCommand[DataParam.TableName.FBS.ToString()] = DataEditCommand.QueryFBS;
-			m_dicQueryCommand[DataParam.TableName.FBSMode.ToString()] = DataEditCommand.QueryFBSMode;
-			m_dicQueryCommand[DataParam.TableName.XGD.ToString()] = DataEditCommand.QueryXGD;
-			m_dicQueryCommand[DataParam.TableName.Delay.ToString()] = DataEditCommand.QueryDelay;
-			m_dicQueryCommand[DataParam.TableName.CL.ToString()] = DataEditCommand.QueryCL;
-			m_dicQueryCommand[DataParam.TableName.Automix.ToString()] = DataEditCommand.QueryAutomix;
-			m_dicQueryCommand[DataParam.TableName.NOMAttn.ToString()] = DataEditCommand.QueryNOMAttn;
-			m_dicQueryCommand[DataParam.TableName.Matrix.ToString()] = DataEditCommand.QueryMatrix;
-			m_dicQueryCommand[DataParam.TableName.SubInFader.ToString()] = DataEditCommand.QuerySubInFader;
-			m_dicQueryCommand[DataParam.TableName.Selector.ToString()] = DataEditCommand.QuerySelector;
-			m_dicQueryCommand[DataParam.TableName.Module.ToString()] = DataEditCommand.QueryModule;
-			m_dicQueryCommand[DataParam.TableName.Mute.ToString()] = DataEditCommand.QueryMute;
+			m_dicQueryCommand[DataParam.TableName.DBFader.ToString()] = DataEditCommand.QueryFader;
+			m_dicQueryCommand[DataParam.TableName.DBTrim.ToString()] = DataEditCommand.QueryTrim;
+			m_dicQueryCommand[DataParam.TableName.DBEQ.ToString()] = DataEditCommand.QueryFilter;
+			m_dicQueryCommand[DataParam.TableName.DBFBS.ToString()] = DataEditCommand.QueryFBS;
+			m_dicQueryCommand[DataParam.TableName.DBFBSMode.ToString()] = DataEditCommand.QueryFBSMode;
+			m_dicQueryCommand[DataParam.TableName.DBXoverGainDelay.ToString()] = DataEditCommand.QueryXGD;
+			m_dicQueryCommand[DataParam.TableName.DBDelay.ToString()] = DataEditCommand.QueryDelay;
+			m_dicQueryCommand[DataParam.TableName.DBCompLeveler.ToString()] = DataEditCommand.QueryCL;
+			m_dicQueryCommand[DataParam.TableName.DBAutomix.ToString()] = DataEditCommand.QueryAutomix;
+			m_dicQueryCommand[DataParam.TableName.DBNOMAttn.ToString()] = DataEditCommand.QueryNOMAttn;
+			m_dicQueryCommand[DataParam.TableName.DBMatrix.ToString()] = DataEditCommand.QueryMatrix;
+			m_dicQueryCommand[DataParam.TableName.DBSubInFader.ToString()] = DataEditCommand.QuerySubInFader;
+			m_dicQueryCommand[DataParam.TableName.DBSelector.ToString()] = DataEditCommand.QuerySelector;
+			m_dicQueryCommand[DataParam.TableName.DBAudioModule.ToString()] = DataEditCommand.QueryModule;
+			m_dicQueryCommand[DataParam.TableName.DBMute.ToString()] = DataEditCommand.QueryMute;
 
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFader] = DataParam.TableName.Fader;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryTrim] = DataParam.TableName.Trim;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFilter] = DataParam.TableName.Filter;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBS] = DataParam.TableName.FBS;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryXGD] = DataParam.TableName.XGD;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryDelay] = DataParam.TableName.Delay;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryCL] = DataParam.TableName.CL;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryAutomix] = DataParam.TableName.Automix;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryNOMAttn] = DataParam.TableName.NOMAttn;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryMatrix] = DataParam.TableName.Matrix;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QuerySelector] = DataParam.TableName.Selector;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryModule] = DataParam.TableName.Module;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBSMode] = DataParam.TableName.FBSMode;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QuerySubInFader] = DataParam.TableName.SubInFader;
-			m_dicDBParamTableNameForQuery[DataEditCommand.QueryMute] = DataParam.TableName.Mute;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFader] = DataParam.TableName.DBFader;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryTrim] = DataParam.TableName.DBTrim;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFilter] = DataParam.TableName.DBEQ;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBS] = DataParam.TableName.DBFBS;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryXGD] = DataParam.TableName.DBXoverGainDelay;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryDelay] = DataParam.TableName.DBDelay;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryCL] = DataParam.TableName.DBCompLeveler;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryAutomix] = DataParam.TableName.DBAutomix;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryNOMAttn] = DataParam.TableName.DBNOMAttn;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryMatrix] = DataParam.TableName.DBMatrix;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QuerySelector] = DataParam.TableName.DBSelector;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryModule] = DataParam.TableName.DBAudioModule;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBSMode] = DataParam.TableName.DBFBSMode;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QuerySubInFader] = DataParam.TableName.DBSubInFader;
+			m_dicDBParamTableNameForQuery[DataEditCommand.QueryMute] = DataParam.TableName.DBMute;
 		}
 
 

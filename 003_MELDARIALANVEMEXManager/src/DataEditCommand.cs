@@ -65,6 +65,8 @@ namespace MELDARIA.LANVEMEX.Manager
 
         UpdatePCConnection = 0x60,
         UpdateConsoleIP = 0x61,
+        ReleaseApplication = 0x62,
+        NoCommand = 0xFF,
 
 
         //オーサリング時のコマンド

@@ -198,132 +198,132 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             // Send param command
             m_dicSendParamCommand = new Dictionary<string, DataEditCommand>();
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFADER).ToString()] = DataEditCommand.UpdateFader;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBTRIM).ToString()] = DataEditCommand.UpdateTrim;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFILTER).ToString()] = DataEditCommand.UpdateFilter;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFader).ToString()] = DataEditCommand.UpdateFader;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBTrim).ToString()] = DataEditCommand.UpdateTrim;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBEQ).ToString()] = DataEditCommand.UpdateFilter;
             m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFBS).ToString()] = DataEditCommand.UpdateFBS;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFBSMODE).ToString()] = DataEditCommand.UpdateFBSMode;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBXGD).ToString()] = DataEditCommand.UpdateXGD;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBDELAY).ToString()] = DataEditCommand.UpdateDelay;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBCROSSLOSS).ToString()] = DataEditCommand.UpdateCL;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBAUTOMIX).ToString()] = DataEditCommand.UpdateAutomix;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBNOMATTN).ToString()] = DataEditCommand.UpdateNOMAttn;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMATRIX).ToString()] = DataEditCommand.UpdateMatrix;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSUBINFADER).ToString()] = DataEditCommand.UpdateSubInFader;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSELECTOR).ToString()] = DataEditCommand.UpdateSelector;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMODULE).ToString()] = DataEditCommand.UpdateModule;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMUTE).ToString()] = DataEditCommand.UpdateMute;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFBSMode).ToString()] = DataEditCommand.UpdateFBSMode;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBXoverGainDelay).ToString()] = DataEditCommand.UpdateXGD;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBDelay).ToString()] = DataEditCommand.UpdateDelay;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBCompLeveler).ToString()] = DataEditCommand.UpdateCL;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBAutomix).ToString()] = DataEditCommand.UpdateAutomix;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBNOMAttn).ToString()] = DataEditCommand.UpdateNOMAttn;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMatrix).ToString()] = DataEditCommand.UpdateMatrix;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSubInFader).ToString()] = DataEditCommand.UpdateSubInFader;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSelector).ToString()] = DataEditCommand.UpdateSelector;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBAudioModule).ToString()] = DataEditCommand.UpdateModule;
+            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMute).ToString()] = DataEditCommand.UpdateMute;
 
             // Send static command
             m_dicSendStaticCommand = new Dictionary<string, DataEditCommand>();
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBNAME).ToString()] = DataEditCommand.UpdateName;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBPRESETINFO).ToString()] = DataEditCommand.UpdatePresetInfo;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBCCIO).ToString()] = DataEditCommand.UpdateContactClosure;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBFADERMODULE).ToString()] = DataEditCommand.UpdateFaderModuleAssign;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBCOBRABUNDLE).ToString()] = DataEditCommand.UpdateCobraBundle;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBSYNCMODE).ToString()] = DataEditCommand.UpdateSyncMode;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBAUXCOMM).ToString()] = DataEditCommand.UpdateAuxComm;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBCPLOGIC).ToString()] = DataEditCommand.UpdatePowerOnMemory;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBINILAYER).ToString()] = DataEditCommand.UpdateInitialFaderLayer;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBName).ToString()] = DataEditCommand.UpdateName;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBPresetInfo).ToString()] = DataEditCommand.UpdatePresetInfo;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBContactClosure).ToString()] = DataEditCommand.UpdateContactClosure;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBFaderModuleAssign).ToString()] = DataEditCommand.UpdateFaderModuleAssign;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBCobraBundle).ToString()] = DataEditCommand.UpdateCobraBundle;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBSyncMode).ToString()] = DataEditCommand.UpdateSyncMode;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBAuxComm).ToString()] = DataEditCommand.UpdateAuxComm;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBPowerOnMemory).ToString()] = DataEditCommand.UpdatePowerOnMemory;
+            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBInitialFaderLayer).ToString()] = DataEditCommand.UpdateInitialFaderLayer;
 
             // Send dynamic command
             m_dicSendDynamicCommand = new Dictionary<string, DataEditCommand>();
             // The send key is MONITORSELECTSTATUS, while the query key and query table use
             // MONITORSELECT.
-            m_dicSendDynamicCommand[((DataDynamic.TableName)DataDynamic.TableName.MONITORSELECTSTATUS).ToString()] = DataEditCommand.UpdateMonitorSel;
+            m_dicSendDynamicCommand[((DataDynamic.TableName)DataDynamic.TableName.DBStatusMonitorSelectStatus).ToString()] = DataEditCommand.UpdateMonitorSel;
             
             // Query command
             m_dicQueryCommand = new Dictionary<string, DataEditCommand>();
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFADER).ToString()] = DataEditCommand.QueryFader;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBTRIM).ToString()] = DataEditCommand.QueryTrim;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFILTER).ToString()] = DataEditCommand.QueryFilter;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFader).ToString()] = DataEditCommand.QueryFader;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBTrim).ToString()] = DataEditCommand.QueryTrim;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBEQ).ToString()] = DataEditCommand.QueryFilter;
             m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFBS).ToString()] = DataEditCommand.QueryFBS;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFBSMODE).ToString()] = DataEditCommand.QueryFBSMode;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBXGD).ToString()] = DataEditCommand.QueryXGD;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBDELAY).ToString()] = DataEditCommand.QueryDelay;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBCROSSLOSS).ToString()] = DataEditCommand.QueryCL;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBAUTOMIX).ToString()] = DataEditCommand.QueryAutomix;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBNOMATTN).ToString()] = DataEditCommand.QueryNOMAttn;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMATRIX).ToString()] = DataEditCommand.QueryMatrix;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSUBINFADER).ToString()] = DataEditCommand.QuerySubInFader;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSELECTOR).ToString()] = DataEditCommand.QuerySelector;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMODULE).ToString()] = DataEditCommand.QueryModule;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMUTE).ToString()] = DataEditCommand.QueryMute;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFBSMode).ToString()] = DataEditCommand.QueryFBSMode;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBXoverGainDelay).ToString()] = DataEditCommand.QueryXGD;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBDelay).ToString()] = DataEditCommand.QueryDelay;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBCompLeveler).ToString()] = DataEditCommand.QueryCL;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBAutomix).ToString()] = DataEditCommand.QueryAutomix;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBNOMAttn).ToString()] = DataEditCommand.QueryNOMAttn;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMatrix).ToString()] = DataEditCommand.QueryMatrix;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSubInFader).ToString()] = DataEditCommand.QuerySubInFader;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSelector).ToString()] = DataEditCommand.QuerySelector;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBAudioModule).ToString()] = DataEditCommand.QueryModule;
+            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMute).ToString()] = DataEditCommand.QueryMute;
 
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBNAME).ToString()] = DataEditCommand.QueryName;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBPRESETINFO).ToString()] = DataEditCommand.QueryPresetInfo;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBCCIO).ToString()] = DataEditCommand.QueryContactClosure;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBFADERMODULE).ToString()] = DataEditCommand.QueryFaderModuleAssign;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBCOBRABUNDLE).ToString()] = DataEditCommand.QueryCobraBundle;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBSYNCMODE).ToString()] = DataEditCommand.QuerySyncMode;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBAUXCOMM).ToString()] = DataEditCommand.QueryAuxComm;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBCPLOGIC).ToString()] = DataEditCommand.QueryPowerOnMemory;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBINILAYER).ToString()] = DataEditCommand.QueryInitialFaderLayer;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBName).ToString()] = DataEditCommand.QueryName;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBPresetInfo).ToString()] = DataEditCommand.QueryPresetInfo;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBContactClosure).ToString()] = DataEditCommand.QueryContactClosure;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBFaderModuleAssign).ToString()] = DataEditCommand.QueryFaderModuleAssign;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBCobraBundle).ToString()] = DataEditCommand.QueryCobraBundle;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBSyncMode).ToString()] = DataEditCommand.QuerySyncMode;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBAuxComm).ToString()] = DataEditCommand.QueryAuxComm;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBPowerOnMemory).ToString()] = DataEditCommand.QueryPowerOnMemory;
+            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBInitialFaderLayer).ToString()] = DataEditCommand.QueryInitialFaderLayer;
             
-            m_dicQueryCommand[((DataDynamic.TableName)DataDynamic.TableName.MONITORSELECT).ToString()] = DataEditCommand.QueryMonitorSel;
+            m_dicQueryCommand[((DataDynamic.TableName)DataDynamic.TableName.DBStatusMonitorSelectRequest).ToString()] = DataEditCommand.QueryMonitorSel;
 
             // Whole process
             m_dicDBParamTableNameForQuery = new Dictionary<DataEditCommand, DataParam.TableName>();
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFader] = DataParam.TableName.DBFADER;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryTrim] = DataParam.TableName.DBTRIM;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFilter] = DataParam.TableName.DBFILTER;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFader] = DataParam.TableName.DBFader;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryTrim] = DataParam.TableName.DBTrim;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFilter] = DataParam.TableName.DBEQ;
             m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBS] = DataParam.TableName.DBFBS;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryXGD] = DataParam.TableName.DBXGD;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryDelay] = DataParam.TableName.DBDELAY;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryCL] = DataParam.TableName.DBCROSSLOSS;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryAutomix] = DataParam.TableName.DBAUTOMIX;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryNOMAttn] = DataParam.TableName.DBNOMATTN;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryMatrix] = DataParam.TableName.DBMATRIX;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QuerySelector] = DataParam.TableName.DBSELECTOR;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryModule] = DataParam.TableName.DBMODULE;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBSMode] = DataParam.TableName.DBFBSMODE;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QuerySubInFader] = DataParam.TableName.DBSUBINFADER;
-            m_dicDBParamTableNameForQuery[DataEditCommand.QueryMute] = DataParam.TableName.DBMUTE;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryXGD] = DataParam.TableName.DBXoverGainDelay;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryDelay] = DataParam.TableName.DBDelay;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryCL] = DataParam.TableName.DBCompLeveler;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryAutomix] = DataParam.TableName.DBAutomix;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryNOMAttn] = DataParam.TableName.DBNOMAttn;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryMatrix] = DataParam.TableName.DBMatrix;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QuerySelector] = DataParam.TableName.DBSelector;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryModule] = DataParam.TableName.DBAudioModule;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryFBSMode] = DataParam.TableName.DBFBSMode;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QuerySubInFader] = DataParam.TableName.DBSubInFader;
+            m_dicDBParamTableNameForQuery[DataEditCommand.QueryMute] = DataParam.TableName.DBMute;
 
             m_dicDBStaticTableNameForQuery = new Dictionary<DataEditCommand, DataStatic.TableName>();
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryName] = DataStatic.TableName.DBNAME;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryPresetInfo] = DataStatic.TableName.DBPRESETINFO;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryContactClosure] = DataStatic.TableName.DBCCIO;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryFaderModuleAssign] = DataStatic.TableName.DBFADERMODULE;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryCobraBundle] = DataStatic.TableName.DBCOBRABUNDLE;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QuerySyncMode] = DataStatic.TableName.DBSYNCMODE;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryAuxComm] = DataStatic.TableName.DBAUXCOMM;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryPowerOnMemory] = DataStatic.TableName.DBCPLOGIC;
-            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryInitialFaderLayer] = DataStatic.TableName.DBINILAYER;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryName] = DataStatic.TableName.DBName;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryPresetInfo] = DataStatic.TableName.DBPresetInfo;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryContactClosure] = DataStatic.TableName.DBContactClosure;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryFaderModuleAssign] = DataStatic.TableName.DBFaderModuleAssign;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryCobraBundle] = DataStatic.TableName.DBCobraBundle;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QuerySyncMode] = DataStatic.TableName.DBSyncMode;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryAuxComm] = DataStatic.TableName.DBAuxComm;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryPowerOnMemory] = DataStatic.TableName.DBPowerOnMemory;
+            m_dicDBStaticTableNameForQuery[DataEditCommand.QueryInitialFaderLayer] = DataStatic.TableName.DBInitialFaderLayer;
 
             m_dicDBDynamicTableNameForQuery = new Dictionary<DataEditCommand, DataDynamic.TableName>();
-            m_dicDBDynamicTableNameForQuery[DataEditCommand.QueryMonitorSel] = DataDynamic.TableName.MONITORSELECT;
+            m_dicDBDynamicTableNameForQuery[DataEditCommand.QueryMonitorSel] = DataDynamic.TableName.DBStatusMonitorSelectRequest;
 
             m_dicDBParamTableNameForSend = new Dictionary<DataEditCommand, DataParam.TableName>();
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFader] = DataParam.TableName.DBFADER;                       
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateTrim] = DataParam.TableName.DBTRIM;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFilter] = DataParam.TableName.DBFILTER;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFader] = DataParam.TableName.DBFader;                       
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateTrim] = DataParam.TableName.DBTrim;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFilter] = DataParam.TableName.DBEQ;
             m_dicDBParamTableNameForSend[DataEditCommand.UpdateFBS] = DataParam.TableName.DBFBS;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateXGD] = DataParam.TableName.DBXGD;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateDelay] = DataParam.TableName.DBDELAY;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateCL] = DataParam.TableName.DBCROSSLOSS;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateAutomix] = DataParam.TableName.DBAUTOMIX;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateNOMAttn] = DataParam.TableName.DBNOMATTN;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateMatrix] = DataParam.TableName.DBMATRIX;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateSelector] = DataParam.TableName.DBSELECTOR;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateModule] = DataParam.TableName.DBMODULE;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFBSMode] = DataParam.TableName.DBFBSMODE;            
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateSubInFader] = DataParam.TableName.DBSUBINFADER;
-            m_dicDBParamTableNameForSend[DataEditCommand.UpdateMute] = DataParam.TableName.DBMUTE;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateXGD] = DataParam.TableName.DBXoverGainDelay;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateDelay] = DataParam.TableName.DBDelay;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateCL] = DataParam.TableName.DBCompLeveler;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateAutomix] = DataParam.TableName.DBAutomix;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateNOMAttn] = DataParam.TableName.DBNOMAttn;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateMatrix] = DataParam.TableName.DBMatrix;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateSelector] = DataParam.TableName.DBSelector;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateModule] = DataParam.TableName.DBAudioModule;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateFBSMode] = DataParam.TableName.DBFBSMode;            
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateSubInFader] = DataParam.TableName.DBSubInFader;
+            m_dicDBParamTableNameForSend[DataEditCommand.UpdateMute] = DataParam.TableName.DBMute;
 
             m_dicDBStaticTableNameForSend = new Dictionary<DataEditCommand, DataStatic.TableName>();
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateName] = DataStatic.TableName.DBNAME;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdatePresetInfo] = DataStatic.TableName.DBPRESETINFO;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateContactClosure] = DataStatic.TableName.DBCCIO;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateFaderModuleAssign] = DataStatic.TableName.DBFADERMODULE;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateCobraBundle] = DataStatic.TableName.DBCOBRABUNDLE;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateSyncMode] = DataStatic.TableName.DBSYNCMODE;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateAuxComm] = DataStatic.TableName.DBAUXCOMM;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdatePowerOnMemory] = DataStatic.TableName.DBCPLOGIC;
-            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateInitialFaderLayer] = DataStatic.TableName.DBINILAYER;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateName] = DataStatic.TableName.DBName;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdatePresetInfo] = DataStatic.TableName.DBPresetInfo;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateContactClosure] = DataStatic.TableName.DBContactClosure;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateFaderModuleAssign] = DataStatic.TableName.DBFaderModuleAssign;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateCobraBundle] = DataStatic.TableName.DBCobraBundle;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateSyncMode] = DataStatic.TableName.DBSyncMode;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateAuxComm] = DataStatic.TableName.DBAuxComm;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdatePowerOnMemory] = DataStatic.TableName.DBPowerOnMemory;
+            m_dicDBStaticTableNameForSend[DataEditCommand.UpdateInitialFaderLayer] = DataStatic.TableName.DBInitialFaderLayer;
             
             m_dicDBDynamicTableNameForSend = new Dictionary<DataEditCommand, DataDynamic.TableName>();
-            m_dicDBDynamicTableNameForSend[DataEditCommand.UpdateMonitorSel] = DataDynamic.TableName.MONITORSELECTSTATUS;
+            m_dicDBDynamicTableNameForSend[DataEditCommand.UpdateMonitorSel] = DataDynamic.TableName.DBStatusMonitorSelectStatus;
 
             m_sAppName = System.IO.Path.GetFileNameWithoutExtension(ProfileHelper.GetAppPath());
         }
@@ -1172,7 +1172,7 @@ namespace MELDARIA.LANVEMEX.Manager
                                 // The row is applied through the current dispatcher rather than
                                 // inside this receive call.
                                 Action<List<byte[]>, DataDynamic.TableName> act = DataDynamic.GetDB(UnitID).ApplyStatusDataAsync;
-                                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, act, lstData, DataDynamic.TableName.FBSEXECSTATUS);
+                                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, act, lstData, DataDynamic.TableName.DBFBSControl);
                             }                            
                             break;
                         
@@ -1771,7 +1771,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public void SyncEditStatus(NetworkConfig.DIRECTION dirForce)
         {
-            if (dirForce == NetworkConfig.DIRECTION.OUTPUT)
+            if (dirForce == NetworkConfig.DIRECTION.PCtoSP)
             {
                 IsRemoteEditing = DataDynamic.IsInEditing;
                 DataDynamic.SetEditStatus(DataDynamic.IsInEditing, true);

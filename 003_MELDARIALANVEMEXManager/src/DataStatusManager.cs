@@ -51,41 +51,41 @@ namespace MELDARIA.LANVEMEX.Manager {
             // Each change command maps to the table of exactly one of the three stores;
             // OnStatusNotify checks these maps with ContainsKey, so a command left out is still
             // acknowledged but nothing is stored.
-            m_dicDBParamTableName[DataStatusCommand.ChangeFader] = DataParam.TableName.Fader;
-            m_dicDBParamTableName[DataStatusCommand.ChangeTrim] = DataParam.TableName.Trim;
-            m_dicDBParamTableName[DataStatusCommand.ChangeFilter] = DataParam.TableName.Filter;
-            m_dicDBParamTableName[DataStatusCommand.ChangeFBS] = DataParam.TableName.FBS;
-            m_dicDBParamTableName[DataStatusCommand.ChangeXGD] = DataParam.TableName.XGD;
-            m_dicDBParamTableName[DataStatusCommand.ChangeDelay] = DataParam.TableName.Delay;
-            m_dicDBParamTableName[DataStatusCommand.ChangeCL] = DataParam.TableName.CL;
-            m_dicDBParamTableName[DataStatusCommand.ChangeAutomix] = DataParam.TableName.Automix;
-            m_dicDBParamTableName[DataStatusCommand.ChangeNOMAttn] = DataParam.TableName.NOMAttn;
-            m_dicDBParamTableName[DataStatusCommand.ChangeMatrix] = DataParam.TableName.Matrix;
-            m_dicDBParamTableName[DataStatusCommand.ChangeSelector] = DataParam.TableName.Selector;
-            m_dicDBParamTableName[DataStatusCommand.ChangeModule] = DataParam.TableName.Module;
-            m_dicDBParamTableName[DataStatusCommand.ChangeFBSMode] = DataParam.TableName.FBSMode;
-            m_dicDBParamTableName[DataStatusCommand.ChangeSubInFader] = DataParam.TableName.SubInFader;
-            m_dicDBParamTableName[DataStatusCommand.ChangeMute] = DataParam.TableName.Mute;
+            m_dicDBParamTableName[DataStatusCommand.ChangeFader] = DataParam.TableName.DBFader;
+            m_dicDBParamTableName[DataStatusCommand.ChangeTrim] = DataParam.TableName.DBTrim;
+            m_dicDBParamTableName[DataStatusCommand.ChangeFilter] = DataParam.TableName.DBEQ;
+            m_dicDBParamTableName[DataStatusCommand.ChangeFBS] = DataParam.TableName.DBFBS;
+            m_dicDBParamTableName[DataStatusCommand.ChangeXGD] = DataParam.TableName.DBXoverGainDelay;
+            m_dicDBParamTableName[DataStatusCommand.ChangeDelay] = DataParam.TableName.DBDelay;
+            m_dicDBParamTableName[DataStatusCommand.ChangeCL] = DataParam.TableName.DBCompLeveler;
+            m_dicDBParamTableName[DataStatusCommand.ChangeAutomix] = DataParam.TableName.DBAutomix;
+            m_dicDBParamTableName[DataStatusCommand.ChangeNOMAttn] = DataParam.TableName.DBNOMAttn;
+            m_dicDBParamTableName[DataStatusCommand.ChangeMatrix] = DataParam.TableName.DBMatrix;
+            m_dicDBParamTableName[DataStatusCommand.ChangeSelector] = DataParam.TableName.DBSelector;
+            m_dicDBParamTableName[DataStatusCommand.ChangeModule] = DataParam.TableName.DBAudioModule;
+            m_dicDBParamTableName[DataStatusCommand.ChangeFBSMode] = DataParam.TableName.DBFBSMode;
+            m_dicDBParamTableName[DataStatusCommand.ChangeSubInFader] = DataParam.TableName.DBSubInFader;
+            m_dicDBParamTableName[DataStatusCommand.ChangeMute] = DataParam.TableName.DBMute;
 
-            m_dicDBStaticTableName[DataStatusCommand.ChangeName] = DataStatic.TableName.Name;
-            m_dicDBStaticTableName[DataStatusCommand.ChangePresetInfo] = DataStatic.TableName.PresetInfo;
-            m_dicDBStaticTableName[DataStatusCommand.ChangeContactClosure] = DataStatic.TableName.ContactClosure;
-            m_dicDBStaticTableName[DataStatusCommand.ChangeFaderModuleAssign] = DataStatic.TableName.FaderModuleAssign;
-            m_dicDBStaticTableName[DataStatusCommand.ChangeCobraBundle] = DataStatic.TableName.CobraBundle;
-            m_dicDBStaticTableName[DataStatusCommand.ChangeSyncMode] = DataStatic.TableName.SyncMode;
-            m_dicDBStaticTableName[DataStatusCommand.ChangeAuxComm] = DataStatic.TableName.AuxComm;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeName] = DataStatic.TableName.DBName;
+            m_dicDBStaticTableName[DataStatusCommand.ChangePresetInfo] = DataStatic.TableName.DBPresetInfo;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeContactClosure] = DataStatic.TableName.DBContactClosure;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeFaderModuleAssign] = DataStatic.TableName.DBFaderModuleAssign;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeCobraBundle] = DataStatic.TableName.DBCobraBundle;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeSyncMode] = DataStatic.TableName.DBSyncMode;
+            m_dicDBStaticTableName[DataStatusCommand.ChangeAuxComm] = DataStatic.TableName.DBAuxComm;
 
             // Dynamic status tables are applied through the dispatcher; the key set decides which
             // status commands reach DataDynamic at all.
-            m_dicDBDynamicTableName[DataStatusCommand.LevelStatus] = DataDynamic.TableName.LevelStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.CompRDStatus] = DataDynamic.TableName.CompRDStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.GateStatus] = DataDynamic.TableName.GateStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.VCAFaderStatus] = DataDynamic.TableName.VCAFaderStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.ModuleSyncStatus] = DataDynamic.TableName.ModuleSyncStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.UnitStatus] = DataDynamic.TableName.UnitStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.MonitorSelectStatus] = DataDynamic.TableName.MonitorSelectStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.UnitConnectionStatus] = DataDynamic.TableName.UnitConnectionStatus;
-            m_dicDBDynamicTableName[DataStatusCommand.NotifyFBSExecuted] = DataDynamic.TableName.NotifyFBSExecuted;
+            m_dicDBDynamicTableName[DataStatusCommand.LevelStatus] = DataDynamic.TableName.DBStatusLevel;
+            m_dicDBDynamicTableName[DataStatusCommand.CompRDStatus] = DataDynamic.TableName.DBStatusCompRD;
+            m_dicDBDynamicTableName[DataStatusCommand.GateStatus] = DataDynamic.TableName.DBStatusGate;
+            m_dicDBDynamicTableName[DataStatusCommand.VCAFaderStatus] = DataDynamic.TableName.DBVcaFader;
+            m_dicDBDynamicTableName[DataStatusCommand.ModuleSyncStatus] = DataDynamic.TableName.DBStatusModuleSync;
+            m_dicDBDynamicTableName[DataStatusCommand.UnitStatus] = DataDynamic.TableName.DBStatusUnit;
+            m_dicDBDynamicTableName[DataStatusCommand.MonitorSelectStatus] = DataDynamic.TableName.DBStatusMonitorSelectStatus;
+            m_dicDBDynamicTableName[DataStatusCommand.UnitConnectionStatus] = DataDynamic.TableName.DBStatusUnitConnection;
+            m_dicDBDynamicTableName[DataStatusCommand.NotifyFBSExecuted] = DataDynamic.TableName.DBFBSControl;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 
         private void InitSlotInfo(string sTableName) {
             Dictionary<string, object> nameValues = new Dictionary<string,object>();
-            nameValues["D2KCARD"] = (int)LANVEMEXCard.None;
+            nameValues["D2KCARD"] = (int)LANVEMEXCard.Blank;
             nameValues["ENABLED"] = 0;
             ((DataBase)DataDynamic.GetDB(UnitID)).SetInt32Values(sTableName, nameValues, null);
         }

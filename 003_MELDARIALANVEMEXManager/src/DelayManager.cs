@@ -1,5 +1,6 @@
 using System;
 using MELDARIA.LANVEMEX.Data;
+using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.DelayCtrl.Logic;
 using MELDARIA.WPFHelper;
 using System.Windows;

@@ -71,15 +71,15 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             // The level meter is only placed while the active unit is online; otherwise it is left
             // out even if it is marked visible.
-            if (m_dlgIsActiveUnitOnline() && ViewSettings.GetInstance().GetVisible(ViewKind.LevelMeter))
+            if (m_dlgIsActiveUnitOnline() && ViewSettings.GetInstance().GetVisible(ViewKind.ConsoleLevelMonitor))
             {
-                if (ViewSettings.GetInstance().GetDockState(ViewKind.LevelMeter))
+                if (ViewSettings.GetInstance().GetDockState(ViewKind.ConsoleLevelMonitor))
                 {
-                    lstDockingPaneViewKind.Add(ViewKind.LevelMeter);
+                    lstDockingPaneViewKind.Add(ViewKind.ConsoleLevelMonitor);
                 }
                 else
                 {
-                    lstFloatingPaneViewKind.Add(ViewKind.LevelMeter);
+                    lstFloatingPaneViewKind.Add(ViewKind.ConsoleLevelMonitor);
                 }
             }
 

@@ -2,7 +2,6 @@ using System;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.FlowView;
-using MELDARIA.OtherCtrl;
 using MELDARIA.WPFHelper;
 using MELDARIA.EQCtrl.Logic;
 using System.Windows;

@@ -2,7 +2,6 @@ using System;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.FlowView;
-using MELDARIA.OtherCtrl;
 using MELDARIA.WPFHelper;
 using MELDARIA.FBSCtrl.Logic;
 using System.Windows;
@@ -48,7 +47,7 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 // The area is always the input side, whatever channel is passed. Only the channel
                 // number picks the FBS data.
-                this.ChArea = CHAREA.CHN_INPUT;
+                this.ChArea = CHAREA.Input;
                 this.Channel = nChannel;
                 m_lstFBSChnlData = lstFBSChnlObj;
                 m_lstFBSModeData = lstFBSModeObj;

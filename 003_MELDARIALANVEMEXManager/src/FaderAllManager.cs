@@ -106,7 +106,7 @@ namespace MELDARIA.LANVEMEX.Manager {
             // The unit defaults to UnitID1 when the first slot is empty; an empty array would
             // throw IndexOutOfRangeException here. FaderObjects is read twice, which queries the
             // collection twice.
-            UnitIDType id = UnitIDType.UnitID1;
+            UnitIDType id = UnitIDType.ID1;
             if (FaderObjects[0] != null) {
                 id = FaderObjects[0].UnitID;
             }

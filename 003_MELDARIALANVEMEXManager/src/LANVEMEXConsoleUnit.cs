@@ -47,10 +47,10 @@ namespace MELDARIA.LANVEMEX.Manager
 
             // Four managers, one per fader layer 1 to 4; the list is null until this runs.
             this.m_lstConsoleLevelMonitorManager = new List<ConsoleLevelMonitorManager>();
-            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.LAYER_1));
-            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.LAYER_2));
-            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.LAYER_3));
-            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.LAYER_4));
+            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.Layer1));
+            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.Layer2));
+            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.Layer3));
+            this.m_lstConsoleLevelMonitorManager.Add(new ConsoleLevelMonitorManager(this.ConsoleID, FaderLayer.Layer4));
 
             return true;
         }

@@ -163,14 +163,14 @@ namespace MELDARIA.LANVEMEX.Manager
             // Only the input and output types get a panel. Any other type returns null.
             switch (this.MatrixType)
             {
-                case MATRIXTYPE.MTX_INPUT:
+                case MATRIXTYPE.Input:
                     // The panel may receive a null control when no matrix objects exist for this
                     // type.
                     return new InputMatrixPanel(this.UnitID
                         , CreateMatrixCtrlView()
                         , CreateChannelLabelToolTip);
 
-                case MATRIXTYPE.MTX_OUTPUT:
+                case MATRIXTYPE.Output:
                     return new OutputMatrixPanel(this.UnitID
                         , CreateMatrixCtrlView()
                         , CreateChannelLabelToolTip);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.Cobra.Network.Message;
 using System.IO;
 
 namespace MELDARIA.LANVEMEX.Manager

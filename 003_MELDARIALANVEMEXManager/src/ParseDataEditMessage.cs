@@ -6,7 +6,6 @@ using MELDARIA.DynamicsCtrl.Logic;
 using MELDARIA.DelayCtrl.Logic;
 using MELDARIA.LANVEMEX.Command;
 using MELDARIA.FBSCtrl.Logic;
-using MELDARIA.XoverCtrl.Logic;
 using MELDARIA.LANVEMEX.Manager;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using MELDARIA.WPFHelper;
-using MELDARIA.DataManager;
 using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Logic;
 using MELDARIA;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.EQCtrl.Logic;
 using MELDARIA.DynamicsCtrl.Logic;
-using MELDARIA.WindowManager;
 
 
 namespace MELDARIA.LANVEMEX.Manager
@@ -209,38 +206,38 @@ namespace MELDARIA.LANVEMEX.Manager
                 case BOXORDERTYPE.AudioModule:
                     return GetAudioModuleManager(ChAreaInfo);
 
-                case BOXORDERTYPE.Trim:
+                case BOXORDERTYPE.IN_TRIM:
                     return GetTrimManager(ChAreaInfo);
 
-                case BOXORDERTYPE.GEQ:
-                case BOXORDERTYPE.GEQOut:
+                case BOXORDERTYPE.IN_FILTER:
+                case BOXORDERTYPE.OUT_FILTER:
                     return GetEQManager(ChAreaInfo);
 
-                case BOXORDERTYPE.Leveler:
-                case BOXORDERTYPE.LevelerOut:
+                case BOXORDERTYPE.IN_COMP:
+                case BOXORDERTYPE.OUT_COMP:
                     return GetCompLevelerManager(ChAreaInfo);
 
-                case BOXORDERTYPE.Automix:
+                case BOXORDERTYPE.IN_AUTOMIX:
                     return GetAutomixManager(ChAreaInfo);
 
-                case BOXORDERTYPE.InFader:
-                case BOXORDERTYPE.MIXFader:
-                case BOXORDERTYPE.OutFader:
+                case BOXORDERTYPE.IN_FADER:
+                case BOXORDERTYPE.BUS_FADER:
+                case BOXORDERTYPE.OUT_FADER:
                     return GetFaderManager(ChAreaInfo);
 
-                case BOXORDERTYPE.InDelay:
-                case BOXORDERTYPE.OutDelay:
+                case BOXORDERTYPE.BUS_DELAY:
+                case BOXORDERTYPE.OUT_DELAY:
                     return GetDelayManager(ChAreaInfo);
 
-                case BOXORDERTYPE.SUBInFader:
+                case BOXORDERTYPE.BUS_SUBINMIX:
                     return GetSubInFaderManager(ChAreaInfo);
 
-                case BOXORDERTYPE.FBS:
+                case BOXORDERTYPE.BUS_FBS:
                     return GetFBSManager(ChAreaInfo);
 
-                case BOXORDERTYPE.Xover:
+                case BOXORDERTYPE.OUT_XOVER:
                     return GetXoverManager(ChAreaInfo);
-                case BOXORDERTYPE.OutMute:
+                case BOXORDERTYPE.OUT_MUTE:
                     return GetMuteManager(ChAreaInfo);
 
                 // Any box type without a dedicated editor falls back to the box button manager
@@ -354,11 +351,11 @@ namespace MELDARIA.LANVEMEX.Manager
             // Leveler managers are kept in separate input and output lists. Any channel area other
             // than In or Out has no leveler, so null is returned and the caller's fallback
             // applies.
-            if (ChAreaInfo.ChArea == CHAREA.In)
+            if (ChAreaInfo.ChArea == CHAREA.Input)
             {
                 list = this.Unit.InputCompLevelerManagers;
             }
-            else if (ChAreaInfo.ChArea == CHAREA.Out)
+            else if (ChAreaInfo.ChArea == CHAREA.Output)
             {
                 list = this.Unit.OutputCompLevelerManagers;
             }
@@ -485,7 +482,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <summary>
         /// BoxTypeから、Delay全チャンネルのウィンドウマネージャを取得する。
         /// </summary>
-        /// <param name="typeBox">ボックスID。<br/>引数として入るのは、<see cref="BOXORDERTYPE.InDelay"/>か<see cref="BOXORDERTYPE.OutDelay"/>のみ。</param>
+        /// <param name="typeBox">ボックスID。<br/>引数として入るのは、<see cref="BOXORDERTYPE.BUS_DELAY"/>か<see cref="BOXORDERTYPE.OUT_DELAY"/>のみ。</param>
         /// <returns>ウィンドウマネージャ。</returns>
         public DelayAllManager GetDelayAllManager(BOXORDERTYPE typeBox)
         {
@@ -493,13 +490,13 @@ namespace MELDARIA.LANVEMEX.Manager
 
             // Only InDelay selects the InDelay area. Every other box type passed here selects the
             // Out area.
-            if (typeBox == BOXORDERTYPE.InDelay)
+            if (typeBox == BOXORDERTYPE.BUS_DELAY)
             {
                 chArea = CHAREA.InDelay;
             }
             else
             {
-                chArea = CHAREA.Out;
+                chArea = CHAREA.Output;
             }
 
             foreach (DelayAllManager manager in this.Unit.DelayAllManagers)

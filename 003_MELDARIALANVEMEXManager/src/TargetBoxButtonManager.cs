@@ -311,7 +311,7 @@ namespace MELDARIA.LANVEMEX.Manager
         public void ChangeContentsItem(ViewKind viewkind, bool bReflesh)
         {
             var bMeter = false;
-            if(viewkind == ViewKind.LevelMeter)
+            if(viewkind == ViewKind.ConsoleLevelMonitor)
             {
                 bMeter = true;
             }

@@ -31,11 +31,12 @@ namespace MELDARIA.LANVEMEX.Manager
 
                 // 初始化
                 m_dicFlowChief = new Dictionary<FlowPanelType, TargetBoxFlowChief>();
-                // Only these three flow panels are tracked; every lookup for any other panel type
-                // finds no entry, and setters ignore it.
-                m_dicFlowChief[FlowPanelType.HOME] = new TargetBoxFlowChief(FlowPanelType.HOME);
-                m_dicFlowChief[FlowPanelType.EQ] = new TargetBoxFlowChief(FlowPanelType.EQ);
-                m_dicFlowChief[FlowPanelType.CH_ENABLE] = new TargetBoxFlowChief(FlowPanelType.CH_ENABLE);
+                // Every flow panel with box buttons is tracked; a lookup for a matrix panel finds
+                // no entry, and setters ignore it.
+                foreach (FlowPanelType nFlowPanelType in DataConst.FlowPanelTypeChannelSectionEnumeration())
+                {
+                    m_dicFlowChief[nFlowPanelType] = new TargetBoxFlowChief(nFlowPanelType);
+                }
             }
             catch (Exception ex)
             {
@@ -93,11 +94,11 @@ namespace MELDARIA.LANVEMEX.Manager
             if (m_dicFlowChief.ContainsKey(nFlowPanelType))
             {
                 // Only PRE and NOW are answered; any other TargetBoxType returns null.
-                if (nTargetBoxType == TargetBoxType.PRE)
+                if (nTargetBoxType == TargetBoxType.Pre)
                 {
                     return m_dicFlowChief[nFlowPanelType].PreTargetBox;
                 }
-                else if (nTargetBoxType == TargetBoxType.NOW)
+                else if (nTargetBoxType == TargetBoxType.Now)
                 {
                     return m_dicFlowChief[nFlowPanelType].NowTargetBox;
                 }
@@ -114,7 +115,7 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 // Used when a box is handed over, to record the previous box without changing
                 // which box is current.
-                m_dicFlowChief[nFlowPanelType].SetTargetBox(boxPreTarget, TargetBoxType.PRE);
+                m_dicFlowChief[nFlowPanelType].SetTargetBox(boxPreTarget, TargetBoxType.Pre);
             }
         }
     }

@@ -165,7 +165,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     ipAddresss.Add(dcMan.TargetIPAddress);
                 }
 
-                IPSettingDlg dlgIP = new IPSettingDlg(true, ipAddresss);
+                MELDARIA.WPFHelper.IPSettingDlg dlgIP = new MELDARIA.WPFHelper.IPSettingDlg(true, ipAddresss);
                 dlgIP.Title = MELDARIA.LANVEMEX.Data.Properties.Resources.IP_ADD_TARGETUNIT;
                 dlgIP.Owner = this;
                 if (dlgIP.ShowDialog().GetValueOrDefault(false))

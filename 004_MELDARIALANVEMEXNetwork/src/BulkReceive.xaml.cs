@@ -258,7 +258,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 }
 
                 // IPSettingDlgを開く
-                MELDARIA.WPFHelper.IPSettingDlg dlg = new IPSettingDlg(true, lstIPAddress);
+                MELDARIA.WPFHelper.IPSettingDlg dlg = new MELDARIA.WPFHelper.IPSettingDlg(true, lstIPAddress);
                 dlg.Title = MELDARIA.LANVEMEX.Data.Properties.Resources.IP_ADD_TARGETUNIT;
                 dlg.Owner = this;
                 if (dlg.ShowDialog() == true)

@@ -198,7 +198,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 else if(nUnitID != -1)
                 {
                     // 연결시도 실패. Host가 인식
-                    this.GetUnitNode((UnitIDType)nUnitID).Status = ConnectingCommStatus.NoResponse;
+                    this.GetUnitNode((UnitIDType)nUnitID).Status = ConnectingCommStatus.NotFound;
                 }
             }
             catch (Exception ex)
@@ -246,7 +246,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     ConnectingCommInfo conInfo = this.GetUnitNode(dcMan.UnitID);
                     if(conInfo != null)
                     {
-                        conInfo.Status = ConnectingCommStatus.Connected;
+                        conInfo.Status = ConnectingCommStatus.OK;
                         conInfo.RemoteID = Convert.ToInt32(dcMan.UnitID);
                         conInfo.Version = dcMan.GetVertionNo(0);
 
@@ -256,12 +256,12 @@ namespace MELDARIA.LANVEMEXNetwork
                         if(conInfo.Version < 0x02010000u)
                         {
                             // 버전이 낮음
-                            conInfo.Status = ConnectingCommStatus.OldSoftware;
+                            conInfo.Status = ConnectingCommStatus.OlderVersion;
                         }
                         else if (conInfo.Version > 0x02010000u)
                         {
                             // 버전이 높음
-                            conInfo.Status = ConnectingCommStatus.NewSoftware;
+                            conInfo.Status = ConnectingCommStatus.NewerVersion;
                         }
                     }
                 }
@@ -277,14 +277,14 @@ namespace MELDARIA.LANVEMEXNetwork
                     bool bConnectButOld = false;
                     foreach (ConnectingCommInfo item in this.m_cccTarget)
                     {
-                        if (item.Status == ConnectingCommStatus.Connected)
+                        if (item.Status == ConnectingCommStatus.OK)
                         {
                             this.AvailableUnits.Add(item.LocalID);
                         }
                         else
                         {
                             bSuccess = false;
-                            if (item.Status == ConnectingCommStatus.NewSoftware)
+                            if (item.Status == ConnectingCommStatus.NewerVersion)
                             {
                                 // Set only for NewSoftware. A unit with OldSoftware or NoResponse
                                 // leaves the dialog open for the user to choose.

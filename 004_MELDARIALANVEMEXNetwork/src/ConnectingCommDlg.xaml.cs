@@ -12,7 +12,7 @@ using MELDARIA.NetworkConfig;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Command;
 using MELDARIA.WPFHelper;
-using MELDARIA.LANVEMEX.FirmUpdate;
+using MELDARIA.FirmUpdate;
 
 namespace MELDARIA.LANVEMEXNetwork
 {
@@ -168,7 +168,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     cciTemp = GetUnitNode(item.Key);
                     if (cciTemp.Status == ConnectingCommStatus.Unknown)
                     {
-                        DataDynamic.GetDB(item.Key).SetConnectState(ConnectState.Closed);
+                        DataDynamic.GetDB(item.Key).SetConnectState(ConnectState.Offline);
                     }
                 }
 

@@ -5,8 +5,6 @@ using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using System.Windows.Threading;
-using MELDARIA.CommHelper;
-using MELDARIA.DataManager;
 using MELDARIA.WPFHelper;
 using MELDARIA.NetworkConfig;
 using System.Windows.Interop;

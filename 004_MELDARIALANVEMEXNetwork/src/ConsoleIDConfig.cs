@@ -168,7 +168,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                         // 1. header
                         stmData.Write(Encoding.ASCII.GetBytes("U"));
-                        stmData.Write(Convert.ToByte(DataEditCommand.Conf)); // command
+                        stmData.Write(Convert.ToByte(DataEditCommand.QueryConsoleIP)); // command
                         // The length counts the count byte plus the payload, so 1 + 4 = 5, sent in
                         // the byte order EndianHelper.Change produces.
                         stmData.Write(EndianHelper.Change(Convert.ToInt16(1 + g_nMaxConsoleID))); // data length
@@ -199,7 +199,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                         // 1. header
                         stmData.Write(Encoding.ASCII.GetBytes("U"));
-                        stmData.Write(Convert.ToByte(DataEditCommand.TransConf)); // command
+                        stmData.Write(Convert.ToByte(DataEditCommand.UpdateConsoleIP)); // command
                         stmData.Write(EndianHelper.Change(Convert.ToInt16(1 + (g_nConsoleIDDataLength * g_nMaxConsoleID)))); // data length
                         stmData.Write(Convert.ToByte(g_nMaxConsoleID));
 
@@ -282,7 +282,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                 // A parse that returns false means the reply is not complete yet; nothing is
                 // reported and the receive timer stays stopped until more data arrives.
-                if (pm.Parsing(m_queReceive) && pm.Command == DataEditCommand.Conf)
+                if (pm.Parsing(m_queReceive) && pm.Command == DataEditCommand.QueryConsoleIP)
                 {
                     Action<byte[]> setIP = null;
                     setIP = (fromA) =>

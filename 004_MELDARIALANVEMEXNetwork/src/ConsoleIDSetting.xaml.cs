@@ -277,7 +277,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     {
                         // Only entries whose SystemName equals the Console label are treated as
                         // consoles; other devices in the draft are ignored.
-                        if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.Console)) == 0)
+                        if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C)) == 0)
                         {
                             // IPアドレスを uint に変換する。
                             byte[] bytes = tsi.HostAddress.GetAddressBytes();

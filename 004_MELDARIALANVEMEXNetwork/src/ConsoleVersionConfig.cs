@@ -175,7 +175,7 @@ namespace MELDARIA.LANVEMEXNetwork
                             DataCMSCommand command = (DataCMSCommand)temparr[0];
                             switch (command)
                             {
-                                case DataCMSCommand.Cmd_FWVersion:
+                                case DataCMSCommand.NotifyVersion:
                                     // The three value bytes are packed high to low with a final
                                     // shift, so the low byte is always 0. Example: bytes 1, 2, 3
                                     // give 0x01020300 = 16909056.

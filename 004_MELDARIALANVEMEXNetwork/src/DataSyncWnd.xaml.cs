@@ -224,12 +224,12 @@ namespace MELDARIA.LANVEMEXNetwork
 				m_gbDirection.Header = String.Format(LANVEMEX.Data.Properties.Resources.SYNC_UNITNO_ALLMEMORY, (int)m_cmCurrent.GetLocalID());
 				switch (dcsi.Direction)
 				{
-					case DIRECTION.PCtoUnit:
+					case DIRECTION.PCtoSP:
 						m_rdbPC.IsChecked = true;
 						m_rdbPC.Visibility = Visibility.Visible;
 						m_rdbUnit.Visibility = Visibility.Visible;
 						break;
-					case DIRECTION.UnittoPC:
+					case DIRECTION.SPtoPC:
 						m_rdbUnit.IsChecked = true;
 						m_rdbPC.Visibility = Visibility.Visible;
 						m_rdbUnit.Visibility = Visibility.Visible;
@@ -281,12 +281,12 @@ namespace MELDARIA.LANVEMEXNetwork
 				}
 				switch (m_dcsiCurrentParam.Direction)
 				{
-					case DIRECTION.PCtoUnit:
+					case DIRECTION.PCtoSP:
 						m_rdbPC.IsChecked = true;
 						m_rdbPC.Visibility = Visibility.Visible;
 						m_rdbUnit.Visibility = Visibility.Visible;
 						break;
-					case DIRECTION.UnittoPC:
+					case DIRECTION.SPtoPC:
 						m_rdbUnit.IsChecked = true;
 						m_rdbPC.Visibility = Visibility.Visible;
 						m_rdbUnit.Visibility = Visibility.Visible;
@@ -358,7 +358,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					{
 						// Units whose config direction is None keep it; only units that already
 						// have a direction follow the radio.
-						if (dcsi.ConfigDirection != DIRECTION.None)
+						if (dcsi.ConfigDirection != DIRECTION.NONE)
 						{
 							dcsi.ConfigDirection = nDirection;
 						}
@@ -379,11 +379,11 @@ namespace MELDARIA.LANVEMEXNetwork
 				RadioButton rdb = e.OriginalSource as RadioButton;
 				if (rdb == m_rdbPC)
 				{
-					act(DIRECTION.PCtoUnit);
+					act(DIRECTION.PCtoSP);
 				}
 				else if (rdb == m_rdbUnit)
 				{
-					act(DIRECTION.UnittoPC);
+					act(DIRECTION.SPtoPC);
 				}
 
 				DataSyncStatusInfo lviSelect = m_lvUnits.SelectedItem as DataSyncStatusInfo;
@@ -391,17 +391,17 @@ namespace MELDARIA.LANVEMEXNetwork
 				{
 					if (m_cmCurrent.HasDifferenceStatus())
 					{
-						if (m_cmCurrent.TrueForAllDirection(DIRECTION.PCtoUnit))
+						if (m_cmCurrent.TrueForAllDirection(DIRECTION.PCtoSP))
 						{
-							lviSelect.Direction = DIRECTION.PCtoUnit;
+							lviSelect.Direction = DIRECTION.PCtoSP;
 						}
-						else if (m_cmCurrent.TrueForAllDirection(DIRECTION.UnittoPC))
+						else if (m_cmCurrent.TrueForAllDirection(DIRECTION.SPtoPC))
 						{
-							lviSelect.Direction = DIRECTION.UnittoPC;
+							lviSelect.Direction = DIRECTION.SPtoPC;
 						}
 						else
 						{
-							lviSelect.Direction = DIRECTION.Can_not_decide;
+							lviSelect.Direction = DIRECTION.MIXED;
 						}
 					}
 				}
@@ -446,7 +446,7 @@ namespace MELDARIA.LANVEMEXNetwork
 		{
 			try
 			{
-				if (TrueForAllSyncStatus(SyncStatus.ConfirmingVersion))
+				if (TrueForAllSyncStatus(SyncStatus.CheckedSlot))
 				{
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
@@ -455,7 +455,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						// the unit-to-PC direction, and the loop stops at the first such manager.
 						if (!dsm.CheckSlotConfig())
 						{
-							if (dsm.DSType == DataSyncType.Normal)
+							if (dsm.DSType == DataSyncType.Connect)
 							{
 								// 事前にエラー。特殊な場合だが不正な状態で通信に入っていることになる
 								m_bBadSlotConfig = true;
@@ -473,7 +473,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					}
 
 					Dictionary<UnitIDType, MELDARIA.NetworkConfig.SlotStatusInfoCollection> dictionSlotStatus;
-					if (e.DataSyncState.ConfigDirection == DIRECTION.PCtoUnit)
+					if (e.DataSyncState.ConfigDirection == DIRECTION.PCtoSP)
 					{
 						dictionSlotStatus = SlotStatusDlg.CreateSlotStatus();
 					}
@@ -563,7 +563,7 @@ namespace MELDARIA.LANVEMEXNetwork
 		{
 			try
 			{
-				if (TrueForAllSyncStatus(SyncStatus.TransToApply))
+				if (TrueForAllSyncStatus(SyncStatus.CompleteBulkRX))
 				{
 					// Reset before new subscriptions, so the count in OnNotifySuccessionEvent
 					// starts from zero for this round.
@@ -730,7 +730,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					bool bSyncDirectionW = false;
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						if (dsm.ConfigDirection == DIRECTION.UnittoPC)
+						if (dsm.ConfigDirection == DIRECTION.SPtoPC)
 						{
 							// bSyncDirectionR comes from the config direction; bSyncDirectionW
 							// comes from the 0xFF entry's direction of any manager.
@@ -741,7 +741,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
 						DataSyncStatusInfo dssi1 = dsm.GetDSSI(0xFF);
-						if (dssi1.Direction == DIRECTION.UnittoPC)
+						if (dssi1.Direction == DIRECTION.SPtoPC)
 						{
 							bSyncDirectionW = true;
 							break;
@@ -750,9 +750,9 @@ namespace MELDARIA.LANVEMEXNetwork
 
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						if (dsm.SyncStatus == SyncStatus.Completed)
+						if (dsm.SyncStatus == SyncStatus.CompleteSync)
 						{
-							if (dsm.DSType == DataSyncType.Normal)
+							if (dsm.DSType == DataSyncType.Connect)
 							{
 								// エラーが発生したら即処理を有効にしない(書き込まない)
 								bErrorForbiddenOverWrite = true;
@@ -840,7 +840,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					// 先に実施するプリセットを反映するかだが、真のプリセットを変更、副になってから転送する
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						if (dsm.DSType != DataSyncType.Normal && dsm.IsMustApplyRemotePresetNo)
+						if (dsm.DSType != DataSyncType.Connect && dsm.IsMustApplyRemotePresetNo)
 						{
 							// The document switches preset at most once, even if several
 							// non-Normal managers ask for it.
@@ -862,7 +862,7 @@ namespace MELDARIA.LANVEMEXNetwork
 							// Units that load their initial preset have entry 0 marked as
 							// PC-to-unit and online, to match the parameters now queued for
 							// sending.
-							dssi.Direction = DIRECTION.PCtoUnit;
+							dssi.Direction = DIRECTION.PCtoSP;
 							dssi.ConnectStatus = CONNECTSTATUS.Online;
 						}
 					}
@@ -879,7 +879,7 @@ namespace MELDARIA.LANVEMEXNetwork
 		{
 			try
 			{
-				SyncStatus[] arySS = { SyncStatus.Completed, SyncStatus.Succeed };
+				SyncStatus[] arySS = { SyncStatus.CompleteSync, SyncStatus.Succeed };
 				if (TrueForAllSyncStatus(arySS))
 				{
 					Dispatcher.CurrentDispatcher.BeginInvoke(
@@ -1130,7 +1130,7 @@ namespace MELDARIA.LANVEMEXNetwork
 				DIRECTION nDirection = dcsi.Direction;
 				switch (nDirection)
 				{
-					case DIRECTION.PCtoUnit:
+					case DIRECTION.PCtoSP:
 						if (m_rdbPC.IsChecked == false)
 						{
 							m_rdbPC.IsChecked = true;
@@ -1138,7 +1138,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						m_rdbPC.Visibility = Visibility.Visible;
 						m_rdbUnit.Visibility = Visibility.Visible;
 						break;
-					case DIRECTION.UnittoPC:
+					case DIRECTION.SPtoPC:
 						if (m_rdbUnit.IsChecked == false)
 						{
 							m_rdbUnit.IsChecked = true;
@@ -1148,7 +1148,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						break;
 					// Both radios are cleared when the memories disagree, so neither direction
 					// appears chosen.
-					case DIRECTION.Can_not_decide:
+					case DIRECTION.MIXED:
 						if (m_rdbPC.IsChecked == true)
 						{
 							m_rdbPC.IsChecked = false;
@@ -1204,7 +1204,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					{
 						if (dsm.UnitID == nUnitID)
 						{
-							if (dsm.SyncStatus == SyncStatus.DataCheck)
+							if (dsm.SyncStatus == SyncStatus.NeedToSync)
 							{
 								return dsm;
 							}
@@ -1238,11 +1238,11 @@ namespace MELDARIA.LANVEMEXNetwork
 			if (dssiMaster != null)
 			{
 				// 何故か本当の値ではない場合がある
-				if (dssiMaster.Direction != DIRECTION.None)
+				if (dssiMaster.Direction != DIRECTION.NONE)
 				{
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						if (dsm.SyncStatus == SyncStatus.DataCheck)
+						if (dsm.SyncStatus == SyncStatus.NeedToSync)
 						{
 
 							if (dsm.UnitID != dssiMaster.UnitID)
@@ -1257,7 +1257,7 @@ namespace MELDARIA.LANVEMEXNetwork
 									DataSyncStatusInfo dssiUnit = dsm.GetDataUnitCommStatus();
 
 									// 配下の最低機能のステータスを変更する
-									if (dsm.ConfigDirection != DIRECTION.None)
+									if (dsm.ConfigDirection != DIRECTION.NONE)
 									{
 										dssiUnit.Direction = dssiMaster.Direction;
 										dsm.ConfigDirection = dssiMaster.Direction;
@@ -1273,7 +1273,7 @@ namespace MELDARIA.LANVEMEXNetwork
 										}
 										else
 										{
-											dssiUnit.Direction = DIRECTION.Can_not_decide;
+											dssiUnit.Direction = DIRECTION.MIXED;
 										}
 									}
 
@@ -1293,7 +1293,7 @@ namespace MELDARIA.LANVEMEXNetwork
 		/// </summary>
 		private void PrepareUpdating()
 		{
-			SyncStatus[] allsClear = { SyncStatus.DataCheck, SyncStatus.Connecting, SyncStatus.Completed };
+			SyncStatus[] allsClear = { SyncStatus.NeedToSync, SyncStatus.Connecting, SyncStatus.CompleteSync };
 			if (TrueForAllSyncStatus(allsClear))
 			{
 				SyncDirection(SearchMostTopStatusInfo());
@@ -1304,7 +1304,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					bool bCheckDataCheck = false;
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						if (dsm.SyncStatus == SyncStatus.DataCheck)
+						if (dsm.SyncStatus == SyncStatus.NeedToSync)
 						{
 							bCheckDataCheck = true;
 						}

@@ -543,7 +543,7 @@ namespace MELDARIA.LANVEMEXNetwork
             m_bIsExistingConsole = false;
             foreach (TCPIPSettingInfo tsi in m_tscDraft)
             {
-                if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.CONSOLE)) == 0)
+                if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C)) == 0)
                 {
                     m_bIsExistingConsole = true;
                     break;

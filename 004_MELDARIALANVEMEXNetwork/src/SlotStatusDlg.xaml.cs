@@ -7,7 +7,6 @@ namespace MELDARIA.LANVEMEXNetwork {
     using System.Windows.Input;
 
     using MELDARIA.WPFHelper;
-	using MELDARIA.WPFHelper.Converters;
     using MELDARIA.LANVEMEX.Data;
 	using MELDARIA.NetworkConfig;
 
@@ -172,8 +171,8 @@ namespace MELDARIA.LANVEMEXNetwork {
         {
             Dictionary<UnitIDType, SlotStatusInfoCollection> dicStatus = new Dictionary<UnitIDType, SlotStatusInfoCollection>();
 
-            String cTableName1 = DataDynamic.TableName.EMPConfigCard.ToString();
-            String cTableName2 = DataDynamic.TableName.EMPLiveCard.ToString();
+            String cTableName1 = DataDynamic.TableName.DBSlotConfig.ToString();
+            String cTableName2 = DataDynamic.TableName.DBSlotStatus.ToString();
             Dictionary<String, Object> dctQueryCondition = new Dictionary<string, object>();
             Dictionary<String, Object> dctKeyCondition = new Dictionary<string, object>();
             dctKeyCondition["D2KCARD"] = 0;
@@ -228,7 +227,7 @@ namespace MELDARIA.LANVEMEXNetwork {
         {
             Dictionary<UnitIDType, SlotStatusInfoCollection> dicStatus = new Dictionary<UnitIDType, SlotStatusInfoCollection>();
 
-            String cTableName2 = DataDynamic.TableName.EMPLiveCard.ToString();
+            String cTableName2 = DataDynamic.TableName.DBSlotStatus.ToString();
             Dictionary<String, Object> dctQueryCondition = new Dictionary<string, object>();
             Dictionary<String, Object> dctKeyCondition = new Dictionary<string, object>();
             dctKeyCondition["D2KCARD"] = 0;
@@ -268,7 +267,7 @@ namespace MELDARIA.LANVEMEXNetwork {
         /// </summary>
         public static bool CheckSlotConfig()
         {
-            String cTableName1 = DataDynamic.TableName.EMPConfigCard.ToString();
+            String cTableName1 = DataDynamic.TableName.DBSlotConfig.ToString();
             Dictionary<String, Object> dctQueryCondition = new Dictionary<string, object>();
             Dictionary<String, Object> dctKeyCondition = new Dictionary<string, object>();
             dctKeyCondition["D2KCARD"] = 0;

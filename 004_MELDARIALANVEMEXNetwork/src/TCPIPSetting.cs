@@ -565,7 +565,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     // Only the two listed models are kept. Replies from other models still clear
                     // their pending commit below.
                     if ((meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2008HA)) == 0)
-                        || (meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2008SP)) == 0))
+                        || (meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0))
                     {
                         this.m_meldariaIPCFG.Add(meldariaIPCFG);
                     }
@@ -701,7 +701,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                     this.m_tscValid.Add(tsi);
                     tsi.IsWideArea = true;
-                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D2008SP));
+                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP));
                 }
 
                 // The wait dialog closes even when both queries fail, so the user is never left

@@ -256,7 +256,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			try
 			{
 				TCPIPSettingInfo tisi = m_tsiActive;
-				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 				{
 					DoBackup2008SP( tisi );
 				}
@@ -277,7 +277,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			try
 			{
 				TCPIPSettingInfo tisi = m_tsiActive;
-				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 				{
 					ConfirmBackup dlgConfirmBackup = new ConfirmBackup();
 					dlgConfirmBackup.Owner = ParentSheet;
@@ -293,7 +293,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						}
 					}
 				}
-				else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2012C ) ) == 0)
+				else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2012C ) ) == 0)
 				{
 					DoUpdate2012C( tisi );
 				}
@@ -454,7 +454,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			{
 				TCPIPSettingInfo tisi;
 				tisi = GetInfoFromIPAddress( e.DataTransferState.TargetIPAddress );
-				if (tisi != null && e.DataTransferState.WaitMode == WAITMODE.WAIT_REBOOT)
+				if (tisi != null && e.DataTransferState.WaitMode == WAITMODE.Reboot)
 				{
 					tisi.StatusString = LANVEMEX.Data.Properties.Resources.VER_MES_RESTARTING;
 				}
@@ -521,7 +521,6 @@ namespace MELDARIA.LANVEMEXNetwork
 					case ERRORCODE.NOREPLY:
 						strMessage = Properties.Resources.NOREPLY_2008SP;
 						break;
-					case ERRORCODE.RESTARTERROR:
 					case ERRORCODE.REBOOTERROR:
 						strMessage = Properties.Resources.REBOOTERROR_2008SP;
 						break;
@@ -554,7 +553,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			{
 				TCPIPSettingInfo tisi;
 				tisi = GetInfoFromIPAddress( e.DataTransferState.TargetIPAddress );
-				if (tisi != null && e.DataTransferState.WaitMode == WAITMODE.WAIT_REBOOT)
+				if (tisi != null && e.DataTransferState.WaitMode == WAITMODE.Reboot)
 				{
 					tisi.StatusString = LANVEMEX.Data.Properties.Resources.VER_MES_RESTARTING;
 				}
@@ -628,7 +627,6 @@ namespace MELDARIA.LANVEMEXNetwork
 					case ERRORCODE.NOREPLY:
 						strMessage = Properties.Resources.NOREPLY_2012C;
 						break;
-					case ERRORCODE.RESTARTERROR:
 					case ERRORCODE.REBOOTERROR:
 						strMessage = Properties.Resources.REBOOTERROR_2012C;
 						break;
@@ -899,7 +897,7 @@ namespace MELDARIA.LANVEMEXNetwork
 				// result, Backup and Update can only be used on units from that list, while Remove
 				// depends only on the version.
 				m_tsiActive = lvCurrent.SelectedItem as TCPIPSettingInfo;
-				if (m_tsiActive.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+				if (m_tsiActive.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 				{
 					// A 2008SP unit at 0x02000000 or higher can be updated and removed. An older
 					// one can be backed up only.
@@ -912,7 +910,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						setButtonEnabled( bEnabled, false, false );
 					}
 				}
-				else if (m_tsiActive.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2012C ) ) == 0)
+				else if (m_tsiActive.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2012C ) ) == 0)
 				{
 					// A 2012C unit below 0x03000000 cannot be changed here, and the user is told
 					// to update the console.
@@ -962,11 +960,11 @@ namespace MELDARIA.LANVEMEXNetwork
 				// I send the information request to the D2008SP and D2012C one by one, wait and receive the reply.
 				foreach (TCPIPSettingInfo tisi in m_tscDraft)
 				{
-					if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+					if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 					{
 						m_lstQueryVersion.Add( new VersionConfig( tisi.meldariaIPCFG, DoResultVersionConfig ) );
 					}
-					else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2012C ) ) == 0)
+					else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2012C ) ) == 0)
 					{
 						m_lstQueryConsoleVersion.Add( new ConsoleVersionConfig( tisi.meldariaIPCFG, DoResultConsoleVersionConfig ) );
 					}
@@ -1083,7 +1081,7 @@ namespace MELDARIA.LANVEMEXNetwork
 				bool bD2008SPExist = false;
 				foreach (TCPIPSettingInfo tisi in m_tscValid)
 				{
-					if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+					if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 					{
 						bD2008SPExist = true;
 						break;
@@ -1540,7 +1538,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			bool bRet = true;
 			foreach(TCPIPSettingInfo tisi in m_tscTarget)
 			{
-				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0)
+				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0)
 				{
 					// d2008say
 					if (tisi.VersionNo < DataConst.VersionOf2008SP)
@@ -1560,7 +1558,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						}
 					}
 				}
-				else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2012C ) ) == 0)
+				else if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2012C ) ) == 0)
 				{
 					// d2012say
 					if (tisi.VersionNo < DataConst.VersionOf2012C)
@@ -1603,7 +1601,7 @@ namespace MELDARIA.LANVEMEXNetwork
 			{
 				// Only a 2008SP unit whose version is strictly above the supported version counts
 				// as newer. 2012C units are not checked.
-				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D2008SP ) ) == 0 &&
+				if (tisi.SystemName.CompareTo( LabeledEnumAttribute.GetLabel( MODELNAME.D_2008SP ) ) == 0 &&
 					tisi.VersionNo > DataConst.VersionOf2008SP)
 				{
 					ret = true;

@@ -226,8 +226,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			Dictionary<ChannelAreaInfo, ChangeSafeGroup> dic = new Dictionary<ChannelAreaInfo, ChangeSafeGroup>();
 			foreach (var kvp in OriginalChannel)
 			{
-				dic[kvp.Key] = ChangeSafeGroup.Nothing;
-				m_dicChannelInfo[kvp.Key.ChArea][kvp.Key.Channel] = CreateNewChannelChangeSafeInfo(kvp.Key, ChangeSafeGroup.Nothing);
+				dic[kvp.Key] = ChangeSafeGroup.None;
+				m_dicChannelInfo[kvp.Key.ChArea][kvp.Key.Channel] = CreateNewChannelChangeSafeInfo(kvp.Key, ChangeSafeGroup.None);
 			}
 			// After clearing, the all-Nothing map becomes the baseline, so OK reports only groups
 			// set after the reset.
@@ -267,12 +267,12 @@ namespace MELDARIA.LANVEMEXUnitConfig
  			// Order fixes the layout: sub input and mic go with buses, line in with inputs, line
  			// out with outputs.
  			dlgSetupChSafeSetting(CHAREA.LINE_IN, m_dpInput);
- 			dlgSetupChSafeSetting(CHAREA.INPUT, m_dpInput);
+ 			dlgSetupChSafeSetting(CHAREA.Input, m_dpInput);
 			dlgSetupChSafeSetting(CHAREA.SUB_INPUT, m_dpBus);
  			dlgSetupChSafeSetting(CHAREA.MIC, m_dpBus);
- 			dlgSetupChSafeSetting(CHAREA.BUS, m_dpBus);
+ 			dlgSetupChSafeSetting(CHAREA.AudioBus, m_dpBus);
  			dlgSetupChSafeSetting(CHAREA.LINE_OUT, m_dpOutput);
- 			dlgSetupChSafeSetting(CHAREA.OUTPUT, m_dpOutput);
+ 			dlgSetupChSafeSetting(CHAREA.Output, m_dpOutput);
 
 			foreach (int nMemNo in DataConst.MemoryEnumeration())
 			{
@@ -323,10 +323,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
 		private Dictionary<ChangeSafeGroup, bool> CreateNewChangeSafeInfo()
 		{
 			Dictionary<ChangeSafeGroup, bool> dicNewMmeory = new Dictionary<ChangeSafeGroup,bool>();
-			dicNewMmeory[ChangeSafeGroup.Group1] = false;
-			dicNewMmeory[ChangeSafeGroup.Group2] = false;
-			dicNewMmeory[ChangeSafeGroup.Group3] = false;
-			dicNewMmeory[ChangeSafeGroup.Group4] = false;
+			dicNewMmeory[ChangeSafeGroup.セーフI] = false;
+			dicNewMmeory[ChangeSafeGroup.セーフII] = false;
+			dicNewMmeory[ChangeSafeGroup.録音] = false;
+			dicNewMmeory[ChangeSafeGroup.ベーシック] = false;
 			return dicNewMmeory;
 		}
 

@@ -154,19 +154,19 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 case PhysicalNo.XLR7:
                 case PhysicalNo.XLR8:
                     return string.Format("{0}:{1}-{2}", ca.PhysicalNo.ToString(), ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
-                case PhysicalNo.CONSOLE:
+                case PhysicalNo.ConsoleIn:
                     // The format string has no placeholders, so the channel numbers are ignored
                     // and every console entry reads "Console Line".
                     return string.Format("Console Line", ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
-                case PhysicalNo.COBRANETA_DANTE_IN:
+                case PhysicalNo.CobraRxA:
                     return string.Format("CobraNet A:{0}-{1}", ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
-                case PhysicalNo.COBRANETB_DANTE_IN:
+                case PhysicalNo.CobraRxB:
                     return string.Format("CobraNet B:{0}-{1}", ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
                 // Output entries use the same labels as inputs; which one it is can only be told
                 // from the area the list belongs to.
-                case PhysicalNo.COBRANETA_DANTE_OUT:
+                case PhysicalNo.CobraTxA:
                     return string.Format("CobraNet A:{0}-{1}", ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
-                case PhysicalNo.COBRANETB_DANTE_OUT:
+                case PhysicalNo.CobraTxB:
                     return string.Format("CobraNet B:{0}-{1}", ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
                 default:
                     return string.Empty;

@@ -36,7 +36,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             foreach (var kvpChannelInfo in ucp.ChannelInfo as Dictionary<ChannelAttribute, ChannelInfo>)
             {
                 // Entries whose area is NONE produce no row and do not consume a channel number.
-                if (kvpChannelInfo.Value.ChArea != CHAREA.NONE)
+                if (kvpChannelInfo.Value.ChArea != CHAREA.None)
                 {
                     int nChUse = 0;
                     Visibility nVisibilityExtIn = Visibility.Visible;
@@ -157,7 +157,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                                 nVisibilityExtIn = Visibility.Hidden;
                                 #endregion
                                 break;
-                            case CHAREA.MON_OUT:
+                            case CHAREA.MonitorOutput:
                                 #region "CHAREA_MON_OUT_ANALOG"
                                 bGet = true;
                                 nChUse = 1;

@@ -675,7 +675,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 						lstCA.RemoveAt(0);
 					}
 					else
-						dicCa[uidt] = ChannelAttribute.GetAttribute(PhysicalNo.Unknown, 0);
+						dicCa[uidt] = ChannelAttribute.GetAttribute(PhysicalNo.NoAssign, 0);
 				}
 				m_ucp.ModifyInputMonitorCfg(dicCa);
 			}

@@ -95,9 +95,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			ChannelAttribute = ca;
 			ChannelGroup = nChannel;
 			Name = sName;
-			IsInSelected = (nChArea == CHAREA.INPUT);
+			IsInSelected = (nChArea == CHAREA.Input);
 			IsSubInSelected = (nChArea == CHAREA.SUB_INPUT);
-			IsBusSelected = (nChArea == CHAREA.BUS);
+			IsBusSelected = (nChArea == CHAREA.AudioBus);
 			IsInEnabled = true;
 			IsSubInEnabled = true;
 			IsBusEnabled = true;
@@ -166,9 +166,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			{
 				switch (kvp.Value.ChArea)
 				{
-					case CHAREA.INPUT:
+					case CHAREA.Input:
 					case CHAREA.SUB_INPUT:
-					case CHAREA.BUS:
+					case CHAREA.AudioBus:
 						Add(new CobraNetAssignInfo(kvp.Key, i, ChannelAssign.GetTitle(kvp.Key), kvp.Value.ChArea));
 						++i;
 						break;
@@ -184,13 +184,13 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 			// Declared outside the loop, so a row with no flag checked gets the area of the
 			// previous row, and NONE only if it is the first.
-			CHAREA nChArea = CHAREA.NONE;
+			CHAREA nChArea = CHAREA.None;
 			foreach (CobraNetAssignInfo cai in this)
 			{
 				// Input wins over sub input, which wins over bus, when more than one flag is set.
 				if (cai.IsInSelected)
 				{
-					nChArea = CHAREA.INPUT;
+					nChArea = CHAREA.Input;
 				}
 				else if (cai.IsSubInSelected)
 				{
@@ -198,7 +198,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 				}
 				else if (cai.IsBusSelected)
 				{
-					nChArea = CHAREA.BUS;
+					nChArea = CHAREA.AudioBus;
 				}
 				dic[cai.ChannelAttribute] = nChArea;
 			}

@@ -167,9 +167,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 switch (ci.ChArea)
                 {
-                    case CHAREA.CobraNet_In:    // 0x03 CobraNet入力
-                    case CHAREA.CobraNet_Out:   // 0x05 CobraNet出力
-                    case CHAREA.UnUsed:         // 0x07 未接続
+                    case CHAREA.COBRAInput:    // 0x03 CobraNet入力
+                    case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
+                    case CHAREA.None:         // 0x07 未接続
                         return true;
                     default:
                         return false;
@@ -247,11 +247,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
                     switch (dicCAInfo[ca])
                     {
-                        case CHAREA.CobraNet_In:    // 0x03 CobraNet入力
+                        case CHAREA.COBRAInput:    // 0x03 CobraNet入力
                             break;
-                        case CHAREA.CobraNet_Out:   // 0x05 CobraNet出力
+                        case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
                             break;
-                        case CHAREA.UnUsed:         // 0x07 未接続
+                        case CHAREA.None:         // 0x07 未接続
                             break;
                         default:
                             // Areas other than network input, network output and unused are
@@ -320,16 +320,16 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 // The page shows only if a channel on network input A or B has a network or unused
                 // area; with none it stays hidden.
-                if (ca.PhysicalNo == PhysicalNo.CobraNet_InA ||
-                    ca.PhysicalNo == PhysicalNo.CobraNet_InB)
+                if (ca.PhysicalNo == PhysicalNo.CobraRxA ||
+                    ca.PhysicalNo == PhysicalNo.CobraRxB)
                 {
                     ChannelInfo ci = ((Dictionary<ChannelAttribute, ChannelInfo>)m_ucp.ChannelInfo)[ca];
 
                     switch (ci.ChArea)
                     {
-                        case CHAREA.CobraNet_In:    // 0x03 CobraNet入力
-                        case CHAREA.CobraNet_Out:   // 0x05 CobraNet出力
-                        case CHAREA.UnUsed:         // 0x07 未接続
+                        case CHAREA.COBRAInput:    // 0x03 CobraNet入力
+                        case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
+                        case CHAREA.None:         // 0x07 未接続
                             return true;
                     }
                 }
@@ -343,9 +343,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
         static IEnumerable<CHAREA> ChAreaEnumeration()
         {
             // The order here sets the order in which the areas are built and compacted.
-            yield return CHAREA.CobraNet_In;    // 0x03 CobraNet入力
-            yield return CHAREA.CobraNet_Out;   // 0x05 CobraNet出力
-            yield return CHAREA.UnUsed;         // 0x07 未接続
+            yield return CHAREA.COBRAInput;    // 0x03 CobraNet入力
+            yield return CHAREA.COBRAOutput;   // 0x05 CobraNet出力
+            yield return CHAREA.None;         // 0x07 未接続
         }
     }
 }

@@ -169,9 +169,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 // TableRow相当のクラス(FilterAssign)を作りたかった・・・
                 fa.Margin   = new Thickness(10, 3, 5, 2);
                 DockPanel.SetDock(fa, Dock.Top);
-                if(nChArea == CHAREA.INPUT)
+                if(nChArea == CHAREA.Input)
                     m_dpInputs.Children.Add(fa);
-                else if(nChArea == CHAREA.OUTPUT)
+                else if(nChArea == CHAREA.Output)
                     m_dpOutputs.Children.Add(fa);
 
                 ChannelAreaInfo ca     = ChannelAreaInfo.GetChannelAreaInfo(nChArea, nChannel);
@@ -191,11 +191,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
         {
             // A working copy is taken so that edits reach m_ucp only through ModifyFilterNumInfo
             // when the page is left.
-            foreach(ChannelAreaInfo ca in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.INPUT))
+            foreach(ChannelAreaInfo ca in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.Input))
             {
                 FilterNums[ca]  = m_ucp.FilterNums[ca];
             }
-            foreach(ChannelAreaInfo ca in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.OUTPUT))
+            foreach(ChannelAreaInfo ca in ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.Output))
             {
                 FilterNums[ca]  = m_ucp.FilterNums[ca];
             }
@@ -207,7 +207,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             chinfolist.SortByChannel(false);
             foreach(System.Collections.Generic.KeyValuePair<ChannelAttribute, ChannelInfo> kvp in chinfolist)
             {
-                if(kvp.Value.ChArea == CHAREA.INPUT || kvp.Value.ChArea == CHAREA.OUTPUT)
+                if(kvp.Value.ChArea == CHAREA.Input || kvp.Value.ChArea == CHAREA.Output)
                 {
                     // Each channel entry stands for two channels, Channel and Channel + 1, and
                     // gets one row for each.
@@ -281,7 +281,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 // Slots 1 to 4 and 9 draw filters from DSP0 and slots 5 to 8 from DSP1; rows in
                 // any other slot are not checked.
                 if( fa.PhysicalNo >= PhysicalNo.Slot1 && fa.PhysicalNo <= PhysicalNo.Slot4 ||
-                    fa.PhysicalNo == PhysicalNo.Slot9)
+                    fa.PhysicalNo == PhysicalNo.ConsoleIn)
                 {
                     fa.CheckRemain(DSP0RemainFilterNum, m_ucp.StereoCfg[ca]);
                 }

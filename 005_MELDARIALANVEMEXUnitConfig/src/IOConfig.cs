@@ -155,15 +155,15 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 }
             }
 
-            pInfo[PhysicalNo.Console_In] = m_chkConsoleIn.IsChecked == true ? LANVEMEXCard.Console_In : LANVEMEXCard.Nothing;
+            pInfo[PhysicalNo.ConsoleIn] = m_chkConsoleIn.IsChecked == true ? LANVEMEXCard.Console_In : LANVEMEXCard.Blank;
 
-            pInfo[PhysicalNo.CobraNet_InA] = m_chkCobraInA.IsChecked == true ? LANVEMEXCard.CobraNet_In : LANVEMEXCard.Nothing;
-            pInfo[PhysicalNo.CobraNet_InB] = m_chkCobraInB.IsChecked == true ? LANVEMEXCard.CobraNet_In : LANVEMEXCard.Nothing;
-            pInfo[PhysicalNo.CobraNet_OutA] = m_chkCobraOutA.IsChecked == true ? LANVEMEXCard.CobraNet_Out : LANVEMEXCard.Nothing;
-            pInfo[PhysicalNo.CobraNet_OutB] = m_chkCobraOutB.IsChecked == true ? LANVEMEXCard.CobraNet_Out : LANVEMEXCard.Nothing;
+            pInfo[PhysicalNo.CobraRxA] = m_chkCobraInA.IsChecked == true ? LANVEMEXCard.CobraNetIn : LANVEMEXCard.Blank;
+            pInfo[PhysicalNo.CobraRxB] = m_chkCobraInB.IsChecked == true ? LANVEMEXCard.CobraNetIn : LANVEMEXCard.Blank;
+            pInfo[PhysicalNo.CobraTxA] = m_chkCobraOutA.IsChecked == true ? LANVEMEXCard.CobraNetOut : LANVEMEXCard.Blank;
+            pInfo[PhysicalNo.CobraTxB] = m_chkCobraOutB.IsChecked == true ? LANVEMEXCard.CobraNetOut : LANVEMEXCard.Blank;
 
             // Every slot, the console input and all four network audio ports get an entry on every
-            // call, so a cleared checkbox is written as LANVEMEXCard.Nothing and overwrites an earlier
+            // call, so a cleared checkbox is written as LANVEMEXCard.Blank and overwrites an earlier
             // selection.
             return pInfo;
         }
@@ -186,7 +186,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
             // Setting IsChecked raises Checked or Unchecked, which calls CheckNextButton while the
             // ports below are still unset; the explicit call after them gives the final state.
-            if (m_ucp.PhysicalInfo[PhysicalNo.Console_In] == LANVEMEXCard.Console_In)
+            if (m_ucp.PhysicalInfo[PhysicalNo.ConsoleIn] == LANVEMEXCard.Console_In)
             {
                 m_chkConsoleIn.IsChecked = true;
             }
@@ -195,7 +195,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 m_chkConsoleIn.IsChecked = false;
             }
 
-            if (m_ucp.PhysicalInfo[PhysicalNo.CobraNet_InA] == LANVEMEXCard.CobraNet_In)
+            if (m_ucp.PhysicalInfo[PhysicalNo.CobraRxA] == LANVEMEXCard.CobraNetIn)
             {
                 m_chkCobraInA.IsChecked = true;
             }
@@ -204,7 +204,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 m_chkCobraInA.IsChecked = false;
             }
 
-            if (m_ucp.PhysicalInfo[PhysicalNo.CobraNet_InB] == LANVEMEXCard.CobraNet_In)
+            if (m_ucp.PhysicalInfo[PhysicalNo.CobraRxB] == LANVEMEXCard.CobraNetIn)
             {
                 m_chkCobraInB.IsChecked = true;
             }
@@ -213,7 +213,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 m_chkCobraInB.IsChecked = false;
             }
 
-            if (m_ucp.PhysicalInfo[PhysicalNo.CobraNet_OutA] == LANVEMEXCard.CobraNet_Out)
+            if (m_ucp.PhysicalInfo[PhysicalNo.CobraTxA] == LANVEMEXCard.CobraNetOut)
             {
                 m_chkCobraOutA.IsChecked = true;
             }
@@ -222,7 +222,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 m_chkCobraOutA.IsChecked = false;
             }
 
-            if (m_ucp.PhysicalInfo[PhysicalNo.CobraNet_OutB] == LANVEMEXCard.CobraNet_Out)
+            if (m_ucp.PhysicalInfo[PhysicalNo.CobraTxB] == LANVEMEXCard.CobraNetOut)
             {
                 m_chkCobraOutB.IsChecked = true;
             }

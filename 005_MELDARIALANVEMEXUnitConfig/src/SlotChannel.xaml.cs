@@ -175,11 +175,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
                 switch(ca.Type)
                 {
-                case CardType.InputChannel:
+                case CardType.AudioIn:
                     m_chkInput.IsChecked    = true;
                     BindCollection(m_tblInput, cardinfo);
                     break;
-                case CardType.OutputChannel:
+                case CardType.AudioOut:
                     m_chkOutput.IsChecked   = true;
                     BindCollection(m_tblOutput, cardinfo);
                     break;

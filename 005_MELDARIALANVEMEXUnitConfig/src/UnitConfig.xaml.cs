@@ -47,7 +47,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     {
                         // 作成するのが最初のプロセッサならコンソールを作成できない
                         m_rdb2012C.IsEnabled = false;
-                        m_cmbProcessorID.Items.Add(UnitIDType.SP1);
+                        m_cmbProcessorID.Items.Add(UnitIDType.ID1);
                         m_cmbProcessorID.SelectedIndex = 0;
                     }
                     else

@@ -54,7 +54,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             CreateXoverCombInfo();
             // The bus count comes from the stored data when editing, while a new unit starts with
             // 8.
-            AudioBusNum = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.LANVEMEX_DB_AUDIO_BUS);
+            AudioBusNum = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.AudioBus);
             NewChannelsList = new List<int>();
             FreeChannelsList = new List<int>();
         }
@@ -123,7 +123,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Int32 nNum = 0;
             foreach (KeyValuePair<Data.ChannelAttribute, Data.ChannelInfo> pair in ChannelInfo)
             {
-                if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT)
+                if (pair.Value.ChArea == CHAREA.Input)
                 {
                     nNum = nNum + pair.Value.ChannelNum;
                 }
@@ -133,7 +133,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Int32 nCobraNetRxNum = 0;
             foreach (KeyValuePair<Data.ChannelAttribute, Data.ChannelInfo> pair in ChannelInfo)
             {
-                if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_COBRANET_INPUT)
+                if (pair.Value.ChArea == CHAREA.COBRAInput)
                 {
                     nCobraNetRxNum = nCobraNetRxNum + pair.Value.ChannelNum;
                 }
@@ -146,7 +146,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Int32 nNum = 0;
             foreach (KeyValuePair<Data.ChannelAttribute, Data.ChannelInfo> pair in ChannelInfo)
             {
-                if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                if (pair.Value.ChArea == CHAREA.Output)
                 {
                     nNum = nNum + pair.Value.ChannelNum;
                 }
@@ -156,7 +156,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Int32 nCobraNetTxNum = 0;
             foreach (KeyValuePair<Data.ChannelAttribute, Data.ChannelInfo> pair in ChannelInfo)
             {
-                if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_COBRANET_OUTPUT)
+                if (pair.Value.ChArea == CHAREA.COBRAOutput)
                 {
                     nCobraNetTxNum = nCobraNetTxNum + pair.Value.ChannelNum;
                 }
@@ -251,7 +251,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     bChanged = true;
                     // A slot that was UNKNOWN holds no channels, so there is nothing to remove.
                     // Any other type change clears every channel of that slot.
-                    if (card2.Type != CardType.UNKNOWN)
+                    if (card2.Type != CardType.None)
                     {
                         // 從未知變更成已知不需要移除
                         // 從已知變更成未知或是已知變更成已知需要移除
@@ -329,25 +329,25 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 Data.LANVEMEXCard card = newPhysicalInfo[ca.PhysicalNo];
                 CardAttribute info = CardAttribute.GetAttribute(card);
-                CHAREA chArea = Data.CHAREA.UNKNOWN;
+                CHAREA chArea = Data.CHAREA.None;
                 // OffsetNo從0開始
                 if (info.ChannelNum >= ((ca.OffsetNo + 1) * 2))
                 {
                     switch (info.Type)
                     {
-                        case CardType.AUDIO_INPUT: chArea = CHAREA.LANVEMEX_DB_AUDIO_INPUT;
+                        case CardType.AudioIn: chArea = CHAREA.Input;
                             break;
-                        case CardType.AUDIO_OUTPUT: chArea = CHAREA.LANVEMEX_DB_AUDIO_OUTPUT;
+                        case CardType.AudioOut: chArea = CHAREA.Output;
                             break;
-                        case CardType.COBRNET_RX: chArea = CHAREA.LANVEMEX_DB_COBRANET_INPUT;
+                        case CardType.CobraNetIn: chArea = CHAREA.COBRAInput;
                             break;
-                        case CardType.COBRNET_TX: chArea = CHAREA.LANVEMEX_DB_COBRANET_OUTPUT;
+                        case CardType.CobraNetOut: chArea = CHAREA.COBRAOutput;
                             break;
                     }
                 }
                 Data.ChannelInfo ci = this.ChannelInfo[ca];
                 ci.SetChArea(chArea);
-                if (chArea != Data.CHAREA.UNKNOWN)
+                if (chArea != Data.CHAREA.None)
                 {
                     // A channel of -1 marks this entry as new for the compaction, keeping it apart
                     // from channels that are already numbered. It is given a real number when
@@ -399,12 +399,12 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
                 // New input pairs get 6 filters on each channel of the pair, and new output pairs
                 // get 12. Other areas take no filter budget.
-                if (ci.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT)
+                if (ci.ChArea == CHAREA.Input)
                 {
                     this.AddFilterNum(ca, ci, new System.Action<ChannelAttribute, ChannelAreaInfo, int, bool>(lfDSP0.AddFilterNum), 6);
                     this.AddFilterNum(ca, ci, new System.Action<ChannelAttribute, ChannelAreaInfo, int, bool>(lfDSP1.AddFilterNum), 6);
                 }
-                else if (ci.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                else if (ci.ChArea == CHAREA.Output)
                 {
                     this.AddFilterNum(ca, ci, new System.Action<ChannelAttribute, ChannelAreaInfo, int, bool>(lfDSP0.AddFilterNum), 12);
                     this.AddFilterNum(ca, ci, new System.Action<ChannelAttribute, ChannelAreaInfo, int, bool>(lfDSP1.AddFilterNum), 12);
@@ -414,14 +414,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
             // 處理濾波器佈局
             #region 處理濾波器佈局
-            foreach (CHAREA nChArea in new CHAREA[] { CHAREA.LANVEMEX_DB_AUDIO_INPUT, CHAREA.LANVEMEX_DB_AUDIO_OUTPUT })
+            foreach (CHAREA nChArea in new CHAREA[] { CHAREA.Input, CHAREA.Output })
             {
                 ChannelCompaction objDeci = dicChannelCompaction[nChArea];
                 lfDSP0.DoCompaction(nChArea, objDeci.ChannelInfo);
                 lfDSP1.DoCompaction(nChArea, objDeci.ChannelInfo);
             }
-            ClearFilterNumInfo(CHAREA.LANVEMEX_DB_AUDIO_INPUT);
-            ClearFilterNumInfo(CHAREA.LANVEMEX_DB_AUDIO_OUTPUT);
+            ClearFilterNumInfo(CHAREA.Input);
+            ClearFilterNumInfo(CHAREA.Output);
             lfDSP0.DoLayout(this.FilterNums);
             lfDSP1.DoLayout(this.FilterNums);
             #endregion
@@ -453,14 +453,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 this.AudioOutputMaxNum = 0;
                 foreach (ChannelInfo ci in this.ChannelInfo.Values)
                 {
-                    if (ci.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT)
+                    if (ci.ChArea == CHAREA.Input)
                     {
                         // The highest channel used is Channel + ChannelNum - 1. For example,
                         // Channel 5 with ChannelNum 2 gives 6.
                         if (AudioInputMaxNum < ci.Channel + ci.ChannelNum - 1)
                             AudioInputMaxNum = ci.Channel + ci.ChannelNum - 1;
                     }
-                    else if (ci.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                    else if (ci.ChArea == CHAREA.Output)
                     {
                         if (AudioOutputMaxNum < ci.Channel + ci.ChannelNum - 1)
                             AudioOutputMaxNum = ci.Channel + ci.ChannelNum - 1;
@@ -478,7 +478,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             foreach (Data.ChannelAttribute ca in this.ChannelInfo.ChannelAttributeEnumeration(dlgIsMatch))
             {
                 Data.ChannelInfo ci = this.ChannelInfo[ca];
-                ci.SetChArea(CHAREA.UNKNOWN);
+                ci.SetChArea(CHAREA.None);
                 ci.SetChannel(0);
                 ci.ChannelNum = 0;
             }
@@ -553,11 +553,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
                 switch (img1.ChArea)
                 {
-                    case CHAREA.LANVEMEX_DB_AUDIO_INPUT:
-                    case CHAREA.LANVEMEX_DB_AUDIO_OUTPUT:
-                    case CHAREA.LANVEMEX_DB_COBRANET_INPUT:
-                    case CHAREA.LANVEMEX_DB_COBRANET_OUTPUT:
-                    case CHAREA.LANVEMEX_DB_AUDIO_BUS:
+                    case CHAREA.Input:
+                    case CHAREA.Output:
+                    case CHAREA.COBRAInput:
+                    case CHAREA.COBRAOutput:
+                    case CHAREA.AudioBus:
                     case CHAREA.LANVEMEX_DB_DTMF_INPUT:
                     case CHAREA.LANVEMEX_DB_DTMF_OUTPUT:
                         if (!img2.Equals(img1))
@@ -579,7 +579,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Data.ChannelAttribute ca = null;
             foreach (var pair in ChannelInfo)
             {
-                if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_MONITOR_OUTPUT)
+                if (pair.Value.ChArea == CHAREA.MonitorOutput)
                 {
                     ca = pair.Key;
                     break;
@@ -751,7 +751,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             for (Int32 i = nChannel; i < nChannel + nNum; i++)
             {
                 // Freed channels are reset to NOUSED with zero parameters.
-                this.XoverCombInfo[i] = new Data.XoverCombination(string.Format("Channel {0}", i), i, Data.BOXTYPE.NOUSED, 0, 0, 0, 0, false, string.Empty);
+                this.XoverCombInfo[i] = new Data.XoverCombination(string.Format("Channel {0}", i), i, Data.BOXTYPE.NONE, 0, 0, 0, 0, false, string.Empty);
             }
         }
 
@@ -776,7 +776,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Boolean bChanged = false;
             foreach (ChannelAreaInfo fnKey in newFilterNum.Keys)
             {
-                if (fnKey.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT)
+                if (fnKey.ChArea == CHAREA.Input)
                 {
                     this.FilterNums[fnKey] = newFilterNum[fnKey];
                 }
@@ -787,7 +787,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 // The output delta (new - old) is taken before overwriting, so it is known whether
                 // the count dropped.
-                if (fnKey.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                if (fnKey.ChArea == CHAREA.Output)
                 {
                     dicOutputDiff[fnKey] = newFilterNum[fnKey] - this.FilterNums[fnKey];
                     this.FilterNums[fnKey] = newFilterNum[fnKey];
@@ -828,14 +828,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
             empty = Data.DataParam.TableName.TBL_CROSSBOX_COMBINATION.ToString();
             // This depends on ChannelInfo already being loaded, which is why it runs last in the
             // modify constructor.
-            Int32 nMaxChannel = this.GetChannelNum(CHAREA.LANVEMEX_DB_AUDIO_OUTPUT);
+            Int32 nMaxChannel = this.GetChannelNum(CHAREA.Output);
             // Channels above the current output channel count get an unused crossover entry.
             // Channels within that count load their stored combination from the crossover table.
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.LANVEMEX_DB_AUDIO_OUTPUT))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.Output))
             {
                 if (nChannel > nMaxChannel)
                 {
-                    this.XoverCombInfo[nChannel] = new Data.XoverCombination(string.Format("Channel {0}", nChannel), nChannel, Data.BOXTYPE.NOUSED, 0, 0, 0, 0, false, string.Empty);
+                    this.XoverCombInfo[nChannel] = new Data.XoverCombination(string.Format("Channel {0}", nChannel), nChannel, Data.BOXTYPE.NONE, 0, 0, 0, 0, false, string.Empty);
                 }
                 else
                 {
@@ -855,7 +855,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         public Int32 GetChannelNum(Data.CHAREA nChArea)
         {
             // The bus count is held in AudioBusNum and not in ChannelInfo.
-            if (nChArea == CHAREA.LANVEMEX_DB_AUDIO_BUS)
+            if (nChArea == CHAREA.AudioBus)
             {
                 return AudioBusNum;
             }
@@ -876,7 +876,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             foreach (Data.LANVEMEXCard card in PhysicalInfo.Values)
             {
                 CardAttribute attr = CardAttribute.GetAttribute(card);
-                if (attr.Type == CardType.COBRNET_RX)
+                if (attr.Type == CardType.CobraNetIn)
                 {
                     nSum = nSum + attr.ChannelNum;
                 }
@@ -890,7 +890,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             foreach (Data.LANVEMEXCard card in PhysicalInfo.Values)
             {
                 CardAttribute attr = CardAttribute.GetAttribute(card);
-                if (attr.Type == CardType.COBRNET_TX)
+                if (attr.Type == CardType.CobraNetOut)
                 {
                     nSum = nSum + attr.ChannelNum;
                 }
@@ -916,7 +916,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 Int32 nSum = 0;
                 foreach (KeyValuePair<ChannelAttribute, ChannelInfo> pair in dicChannelInfo)
                 {
-                    if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT || pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                    if (pair.Value.ChArea == CHAREA.Input || pair.Value.ChArea == CHAREA.Output)
                     {
                         // DSP0 covers slots Input1 through Output2 plus UserController, and DSP1
                         // covers Input3 through Output4. This range test relies on the PhysicalNo
@@ -953,7 +953,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 Int32 nSum = 0;
                 foreach (KeyValuePair<ChannelAttribute, ChannelInfo> pair in dicChannelInfo)
                 {
-                    if (pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_INPUT || pair.Value.ChArea == CHAREA.LANVEMEX_DB_AUDIO_OUTPUT)
+                    if (pair.Value.ChArea == CHAREA.Input || pair.Value.ChArea == CHAREA.Output)
                     {
                         if (pair.Key.PhysicalNo >= PhysicalNo.Input3 && pair.Key.PhysicalNo <= PhysicalNo.Output4)
                         {
@@ -1003,15 +1003,15 @@ namespace MELDARIA.LANVEMEXUnitConfig
         /// </summary>
         public static IEnumerable<CHAREA> ChAreaEnumeration()
         {
-            yield return CHAREA.LANVEMEX_DB_AUDIO_INPUT;
+            yield return CHAREA.Input;
             yield return CHAREA.LANVEMEX_DB_DTMF_INPUT;
-            yield return CHAREA.LANVEMEX_DB_COBRANET_INPUT;
+            yield return CHAREA.COBRAInput;
             yield return CHAREA.LANVEMEX_DB_USER_CONTROL;
-            yield return CHAREA.LANVEMEX_DB_AUDIO_OUTPUT;
-            yield return CHAREA.LANVEMEX_DB_COBRANET_OUTPUT;
-            yield return CHAREA.LANVEMEX_DB_AUDIO_BUS;
+            yield return CHAREA.Output;
+            yield return CHAREA.COBRAOutput;
+            yield return CHAREA.AudioBus;
             yield return CHAREA.LANVEMEX_DB_DTMF_OUTPUT;
-            yield return CHAREA.LANVEMEX_DB_MONITOR_OUTPUT;
+            yield return CHAREA.MonitorOutput;
         }
         #endregion
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using MELDARIA.LANVEMEX.Data;
+using MELDARIA.EQCtrl.Logic;
 using MELDARIA.LANVEMEXCtrl;
 using MELDARIA.WPFHelper;
 
@@ -439,7 +440,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         /// <returns></returns>
         public int GetFilterType(bool bLPF, bool bSecond)
         {
-            int nType = (int)FilterType.None;
+            int nType = (int)FILTERKIND.Thru;
 
             // Unlisted codes, including 0, leave the type as None for both stages.
             switch (m_nFilter)
@@ -449,11 +450,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     // both HPF and LPF.
                     if (!bLPF)
                     {
-                        if (!bSecond) { nType = (int)FilterType.Butterworth; }
+                        if (!bSecond) { nType = (int)FILTERKIND.HPF6; }
                     }
                     else
                     {
-                        if (!bSecond) { nType = (int)FilterType.Butterworth2; }	// 2x
+                        if (!bSecond) { nType = (int)FILTERKIND.LPF6; }	// 2x
                     }
                     break;
 
@@ -463,11 +464,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 case 5:	//_ChebyshevTypeII
                     if (!bLPF)
                     {
-                        if (!bSecond) { nType = (int)FilterType.Type2; }
+                        if (!bSecond) { nType = (int)FILTERKIND.HPF12; }
                     }
                     else
                     {
-                        if (!bSecond) { nType = (int)FilterType.Type4; }
+                        if (!bSecond) { nType = (int)FILTERKIND.LPF12; }
                     }
                     break;
 
@@ -478,13 +479,13 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 case 8:	//_FlatGroupDelay
                     if (!bLPF)
                     {
-                        if (!bSecond) { nType = (int)FilterType.Type2; }
-                        else { nType = (int)FilterType.Butterworth; }
+                        if (!bSecond) { nType = (int)FILTERKIND.HPF12; }
+                        else { nType = (int)FILTERKIND.HPF6; }
                     }
                     else
                     {
-                        if (!bSecond) { nType = (int)FilterType.Type4; }
-                        else { nType = (int)FilterType.Butterworth2; }
+                        if (!bSecond) { nType = (int)FILTERKIND.LPF12; }
+                        else { nType = (int)FILTERKIND.LPF6; }
                     }
                     break;
 
@@ -496,11 +497,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 case 12:// Notch
                     if (!bLPF)
                     {
-                        nType = (int)FilterType.Type2;
+                        nType = (int)FILTERKIND.HPF12;
                     }
                     else
                     {
-                        nType = (int)FilterType.Type4;
+                        nType = (int)FILTERKIND.LPF12;
                     }
                     break;
             }

@@ -69,8 +69,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 // For example, group "3" is row 2. This holds only while rows stay in channel
                 // order starting at 1.
                 int nSelectedIndex = Convert.ToInt32(rdbSelectedRadio.GroupName) - 1;
-                // Passes the current value as the fallback, so a level above the row's maximum is
-                // rejected and the old choice is restored.
+                // Passes the current value as the previous type, so the rows of the old set are
+                // resized to the new one.
                 this.m_xcc.CalcCombination(nSelectedIndex, 0, this.m_xcc[nSelectedIndex].CombinationNum);
                 SetFinishButton();
             }
@@ -207,8 +207,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
         }
         public bool OnWizardBack()
         {
-            // The result is built from the current rows, and its shared limit values are taken
-            // from the stored info before being copied back into it.
+            // The result is built from the current rows, with box types, filter counts and
+            // templates taken from the stored info, before being copied back into it.
             this.m_xcc.GetResult(this.m_ucp.XoverCombInfo).CopyTo(m_ucp.XoverCombInfo);
             // Going back disables Finish; the page that becomes active decides again.
             ParentSheet.EnableFinishButton(false);

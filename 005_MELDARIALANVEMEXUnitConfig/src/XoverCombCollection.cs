@@ -581,7 +581,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         {
                             switch (ci.ChArea)
                             {
-                                case CHAREA.INPUT:
+                                case CHAREA.Input:
                                 case CHAREA.INPUT_FX:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;
@@ -591,7 +591,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         {
                             switch (ci.ChArea)
                             {
-                                case CHAREA.OUTPUT:
+                                case CHAREA.Output:
                                 case CHAREA.OUTPUT_FX:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;
@@ -601,7 +601,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         {
                             switch (ci.ChArea)
                             {
-                                case CHAREA.BUS:
+                                case CHAREA.AudioBus:
                                 case CHAREA.BUSOUT:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using MELDARIA.WPFHelper;
 using System.Windows.Threading;
-using MELDARIA.LANVEMEX.Control;
 using MELDARIA.LANVEMEX;
 using MELDARIA.LANVEMEX.Data;
 using System.IO;

@@ -78,7 +78,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             // No assignment, or an assignment to the NULL area, is treated as valid.
             if (CCA == null) { return true; }
-            if (CCA.ChAreaInfo.ChArea == CHAREA.NULL) { return true; }
+            if (CCA.ChAreaInfo.ChArea == CHAREA.None) { return true; }
             
             DataConfig dc = DataConfig.GetDB(CCA.TargetUnitID);
             // An unknown target unit makes the channel invalid.

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 
 using MELDARIA.WPFHelper;
+using MELDARIA.SettingWindow;
 
 namespace MELDARIA.LANVEMEX.Data
 {

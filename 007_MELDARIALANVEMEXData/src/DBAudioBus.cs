@@ -138,7 +138,7 @@ namespace MELDARIA.LANVEMEX.Data
         public int GetBusNum()
         {
             // If the table has no rows, GetBusNum returns 0.
-            int[] aryBus = GetInt32Value("BUSNUM");
+            int[] aryBus = GetInt32Value("BUSNUM", null);
 
             if ((aryBus != null) && (0 < aryBus.Length))
             {
@@ -153,7 +153,7 @@ namespace MELDARIA.LANVEMEX.Data
         /// <param name="nBusNum">系統ＩＤ</param>
         public void SetBusNum(int nBusNum)
         {
-            SetInt32Value("BUSNUM", nBusNum);
+            SetInt32Value("BUSNUM", nBusNum, null);
         }
         #endregion
         #region Override

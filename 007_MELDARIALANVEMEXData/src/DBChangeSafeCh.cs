@@ -6,9 +6,7 @@ using System.Data.Common;
 using System.IO;
 
 using MELDARIA.WPFHelper;
-using MELDARIA.CommonHelper;
 using System.Data.SQLite;
-using MELDARIA.SSPlayerWPF;
 
 namespace MELDARIA.LANVEMEX.Data
 {

@@ -92,16 +92,16 @@ namespace MELDARIA.LANVEMEX.Data
       ChangeSafeGroup changeSafeGroup = nGroup;
       switch (changeSafeGroup)
       {
-        case ChangeSafeGroup.a:
+        case ChangeSafeGroup.セーフI:
           sParamName = "GROUPA";
           break;
-        case ChangeSafeGroup.b:
+        case ChangeSafeGroup.セーフII:
           sParamName = "GROUPB";
           break;
-        case ChangeSafeGroup.c:
+        case ChangeSafeGroup.録音:
           sParamName = "GROUPC";
           break;
-        case ChangeSafeGroup.d:
+        case ChangeSafeGroup.ベーシック:
           sParamName = "GROUPD";
           break;
         default:
@@ -133,16 +133,16 @@ namespace MELDARIA.LANVEMEX.Data
       ChangeSafeGroup changeSafeGroup = nGroup;
       switch (changeSafeGroup)
       {
-        case ChangeSafeGroup.a:
+        case ChangeSafeGroup.セーフI:
           key = "GROUPA";
           break;
-        case ChangeSafeGroup.b:
+        case ChangeSafeGroup.セーフII:
           key = "GROUPB";
           break;
-        case ChangeSafeGroup.c:
+        case ChangeSafeGroup.録音:
           key = "GROUPC";
           break;
-        case ChangeSafeGroup.d:
+        case ChangeSafeGroup.ベーシック:
           key = "GROUPD";
           break;
         default:

@@ -6,7 +6,6 @@ using System.Data.SQLite;
 using System.IO;
 
 using MELDARIA.WPFHelper;
-using MELDARIA.WPFHelper.Converter;
 
 namespace MELDARIA.LANVEMEX.Data {
 	//------------------------------------------------------
@@ -128,7 +127,7 @@ namespace MELDARIA.LANVEMEX.Data {
 					var cbi = DataConfig.GetDB( UnitID ).GetChannelInfo( ChannelAttribute.GetAttribute( nPhysicalNo, 0 ) );
 					// Only ports whose attribute at index 0 maps to a channel area are reported.
 					// Ports with no row are left out of the result.
-					if ( CHAREA.NONE != cbi.ChArea ) {
+					if ( CHAREA.None != cbi.ChArea ) {
 						string sFilter = string.Format( "PHYSICALNO = {0}", (int)nPhysicalNo );
 						var rows = dtRaw.Select( sFilter );
 						if ( 0 < rows.Length ) {

@@ -299,7 +299,7 @@ namespace MELDARIA.LANVEMEX.Data
                 // change is picked up for sending whichever unit is handled.
                 foreach (UnitIDType nUnitID in DataConst.UnitIDEnumeration())
                 {
-                    DBStaticBase db = DataStatic.GetDB(nUnitID);
+                    DataStatic db = DataStatic.GetDB(nUnitID);
                     db.SetSendFlag(TableName, nRid);
                 }
             }

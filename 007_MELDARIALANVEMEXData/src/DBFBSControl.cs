@@ -74,7 +74,7 @@ namespace MELDARIA.LANVEMEX.Data
 			Dictionary<string, object> dicParam = new Dictionary<string, object>();
 			dicParam["COMMAND"] = 0;
 
-			DataDynamic.GetDB(UnitID).SetInt32Values(TableName, dicParam);
+			DataDynamic.GetDB(UnitID).SetInt32Values(TableName, dicParam, null);
 		}
 		#endregion
 

@@ -6,7 +6,7 @@ namespace MELDARIA.LANVEMEX.Data
 {
 	public abstract class DBStatusBase: DBTableBase
 	{
-		public DBStatusBase( System.Data.Common.DbConnection cnn, string sTableName, Device.UnitIDType nUnitID )
+		public DBStatusBase( System.Data.Common.DbConnection cnn, string sTableName, UnitIDType nUnitID )
 		: base( cnn, sTableName, nUnitID )
 		{
 
@@ -127,7 +127,7 @@ namespace MELDARIA.LANVEMEX.Data
 		{
 			ApplyStatusParam( br, lstStatusParam, new Dictionary<string,object>() );
 		}
-		protected void ApplyStatusParam( System.IO.BinaryReader br, List<DataParamType> lstStatusParam, Device.ConsoleIDType nConsoleID )
+		protected void ApplyStatusParam( System.IO.BinaryReader br, List<DataParamType> lstStatusParam, ConsoleIDType nConsoleID )
 		{
 			Dictionary<string, object> dicWhere = new Dictionary<string, object>();
 			dicWhere[ "CONSOLEUNITID" ] = Convert.ToInt32( nConsoleID );
@@ -204,7 +204,7 @@ namespace MELDARIA.LANVEMEX.Data
 		}
 
 		// ステータス解析
-		public void ApplyStatusData( byte[] aryData, Device.ConsoleIDType nConsoleID )
+		public void ApplyStatusData( byte[] aryData, ConsoleIDType nConsoleID )
 		{
 			List<DataParamType> lstStatusParam = GetStatusParams();
 			// The first byte of the packet is skipped before parsing begins.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using MELDARIA.WPFHelper;
-using MELDARIA.CommonDefined;
 
 namespace MELDARIA.LANVEMEX.Data
 {
@@ -19,7 +18,7 @@ namespace MELDARIA.LANVEMEX.Data
 		};
 		private static readonly string sInsertRecordFormat = GetInsertTable( aryCreateTableFormat );
 
-		public DBStatusCompRD( DbConnection cnn, string sTableName, Device.UnitIDType nUnitID )
+		public DBStatusCompRD( DbConnection cnn, string sTableName, UnitIDType nUnitID )
 		: base( cnn, sTableName, nUnitID )
 		{
 			// テーブル作成

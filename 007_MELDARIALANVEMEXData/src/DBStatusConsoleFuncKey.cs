@@ -3,9 +3,7 @@ using System.Data.Common;
 using System.Collections.Generic;
 
 using MELDARIA.WPFHelper;
-using MELDARIA.CommonHelper;
 using System.Data.SQLite;
-using MELDARIA.SSPlayerWPF;
 
 
 namespace MELDARIA.LANVEMEX.Data

@@ -56,7 +56,7 @@ namespace MELDARIA.LANVEMEX.Data
             foreach (var nLevelArea in enumArray)
             {
                 // NONE is not a real meter area and gets no rows.
-                if ((LEVELAREA)nLevelArea == LEVELAREA.NONE) { continue; }
+                if ((LEVELAREA)nLevelArea == LEVELAREA.None) { continue; }
                 addProc((LEVELAREA)nLevelArea);
             }
         }
@@ -132,7 +132,7 @@ namespace MELDARIA.LANVEMEX.Data
 
             foreach (var nLevelArea in enumArray)
             {
-                if ((LEVELAREA)nLevelArea == LEVELAREA.NONE) { continue; }
+                if ((LEVELAREA)nLevelArea == LEVELAREA.None) { continue; }
                 resetProc((LEVELAREA)nLevelArea);
             }
 

@@ -6,8 +6,6 @@ using System.Data.SQLite;
 
 using WPF = MELDARIA.WPFHelper;
 
-using MELDARIA.CommonUtil;
-using MELDARIA.Resources;
 
 namespace MELDARIA.LANVEMEX.Data
 {
@@ -103,9 +101,9 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get { return m_dicDBParam[m_dicTableName[typeof(DBStereo)]] as DBStereo; }
         }
-        private DBFilterConfig DBFilterConfig
+        private DBFilterNum DBFilterConfig
         {
-            get { return m_dicDBParam[m_dicTableName[typeof(DBFilterConfig)]] as DBFilterConfig; }
+            get { return m_dicDBParam[m_dicTableName[typeof(DBFilterNum)]] as DBFilterNum; }
         }
         private DBAudioBus DBAudioBus
         {
@@ -503,12 +501,12 @@ namespace MELDARIA.LANVEMEX.Data
 
         public void SetFilterNumInfo(Dictionary<ChannelAreaInfo, int> dicFilterNum)
         {
-            DBFilterConfig.SetFilterConfig(dicFilterNum);
+            DBFilterConfig.SetFilterNum(dicFilterNum);
         }
 
         public int GetFilterNum(ChannelAreaInfo cai)
         {
-            return DBFilterConfig.GetFilterNum(cai);
+            return DBFilterConfig.GetFilterNum(new ChannelAreaInfo[] { cai })[cai];
         }
 
         public void SetBusChNum(int nBusNum)
@@ -865,7 +863,7 @@ namespace MELDARIA.LANVEMEX.Data
             yield return new KeyValuePair<Type, string>(typeof(DBInputMonitorCfg), "DBInputMonitorCfg");
             yield return new KeyValuePair<Type, string>(typeof(DBOutputMonitorCfg), "DBOutputMonitorCfg");
             yield return new KeyValuePair<Type, string>(typeof(DBStereo), "DBStereo");
-            yield return new KeyValuePair<Type, string>(typeof(DBFilterConfig), "DBFilterConfig");
+            yield return new KeyValuePair<Type, string>(typeof(DBFilterNum), "DBFilterConfig");
             yield return new KeyValuePair<Type, string>(typeof(DBAudioBus), "DBAudioBus");
             yield break;
         }
@@ -877,7 +875,7 @@ namespace MELDARIA.LANVEMEX.Data
             yield return new KeyValuePair<Type, string>(typeof(DBChannel), "DBChannel");
             yield return new KeyValuePair<Type, string>(typeof(DBMonitorCfg), "DBMonitorCfg");
             yield return new KeyValuePair<Type, string>(typeof(DBStereo), "DBStereo");
-            yield return new KeyValuePair<Type, string>(typeof(DBFilterConfig), "DBFilterConfig");
+            yield return new KeyValuePair<Type, string>(typeof(DBFilterNum), "DBFilterConfig");
             yield return new KeyValuePair<Type, string>(typeof(DBAudioBus), "DBAudioBus");
             yield break;
         }

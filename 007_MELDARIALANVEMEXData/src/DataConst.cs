@@ -76,6 +76,10 @@ namespace MELDARIA.LANVEMEX.Data
         /// </summary>
         public const int M_MAXMEMORY = 32;
         /// <summary>
+        /// 作業領域に書くメモリ番号(初期化時)
+        /// </summary>
+        public const int MEMORYNO_DEFAULT = 1;
+        /// <summary>
         /// DSP0のフィルタ数
         /// </summary>
         public const int M_DSP0FILTERNUM = 216;
@@ -683,10 +687,10 @@ namespace MELDARIA.LANVEMEX.Data
         /// <returns>チェンジセーフグループ</returns>
         public static IEnumerable<ChangeSafeGroup> ChangeSafeGroupEnumeration()
         {
-            yield return ChangeSafeGroup.a;
-            yield return ChangeSafeGroup.b;
-            yield return ChangeSafeGroup.c;
-            yield return ChangeSafeGroup.d;
+            yield return ChangeSafeGroup.セーフI;
+            yield return ChangeSafeGroup.セーフII;
+            yield return ChangeSafeGroup.録音;
+            yield return ChangeSafeGroup.ベーシック;
         }
 
         /// <summary>

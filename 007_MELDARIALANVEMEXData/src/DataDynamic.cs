@@ -16,7 +16,6 @@ using System.Windows.Threading;
 namespace MELDARIA.LANVEMEX.Data
 {
     using MELDARIA.WPFHelper;
-    using MELDARIA.N12.Shared.IODevice;
 
     public class DataDynamic : DataBase
     {
@@ -1548,7 +1547,7 @@ namespace MELDARIA.LANVEMEX.Data
                 //       Setter에서 IsUpdatedState호출로 인해 FaderControl의 색이 바뀐다.
                 if (ccInfo != null)
                 {
-                    if (ccInfo.CCA.ChAreaInfo.ChArea != CHAREA.NONE)
+                    if (ccInfo.CCA.ChAreaInfo.ChArea != CHAREA.None)
                     {
                         ConsoleFaderStatusObj objFader = GetConsoleFaderStatusObj(nConsoleID, nFaderPos);
                         if (objFader != null)

@@ -2744,7 +2744,7 @@ namespace MELDARIA.LANVEMEX.Data
                     ConsoleChAssign cca1 = dbcca.GetConsoleChAssign(nConsoleID, nCh);
                     if (cca1 != null)
                     {
-                        if (cca1.ChAreaInfo.ChArea != CHAREA.NONE)
+                        if (cca1.ChAreaInfo.ChArea != CHAREA.None)
                         {
                             return true;
                         }

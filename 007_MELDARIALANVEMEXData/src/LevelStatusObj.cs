@@ -171,7 +171,7 @@ namespace MELDARIA.LANVEMEX.Data
 			dicSortkey["LEVELAREA"] = 0;
 			dicSortkey["CH"] = 0;
 
-			DataTable dtbl = dbDynamic.GetSelectedValues(LevelStatusObj.TableName, dicSortkey);
+			DataTable dtbl = dbDynamic.GetSelectedValues(LevelStatusObj.TableName, dicSortkey, null);
 			if (dtbl == null)
 				return;
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Net;
+using MELDARIA.WPFHelper;
 
 namespace MELDARIA.LANVEMEX.Data
 {
@@ -131,7 +132,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                return MODELNAME.D_2008SP.GetLabel();
+                return LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP);
             }
         }
 
@@ -331,7 +332,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                return MODELNAME.D_2012C.GetLabel();
+                return LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C);
             }
         }
 

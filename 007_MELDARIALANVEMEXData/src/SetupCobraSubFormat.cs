@@ -120,7 +120,7 @@ namespace MELDARIA.LANVEMEX.Data
             value[sParamName] = 0;
 
             // Only the first row's value is returned; an empty table yields 0.
-            DataTable dt = this.GetSelectedValues(value);
+            DataTable dt = this.GetSelectedValues(value, null);
             if (dt != null)
             {
                 foreach (DataRow dr in dt.Rows)
@@ -134,7 +134,7 @@ namespace MELDARIA.LANVEMEX.Data
         private void SetCobraValue(string sParamName, int nParam)
         {
             // The value is written to every row, and each row is flagged for sending on all units.
-            int[] anRID = GetInt32Value("RID");
+            int[] anRID = GetInt32Value("RID", null);
             foreach (int nRID in anRID)
             {
                 this.SetInt32Value(sParamName, nParam, nRID);
@@ -175,8 +175,8 @@ namespace MELDARIA.LANVEMEX.Data
 
             DBTableBase dbRef = DataStatic.GetDB(nRefUnitID).GetDBTable(this.TableName);
 
-            dicRef = dbRef.GetData();
-            dicMine = this.GetData();
+            dicRef = dbRef.GetData(null);
+            dicMine = this.GetData(null);
 
             // 送信対象であるパラメータ
             Dictionary<string, object> dicNeedSend = new Dictionary<string, object>();
@@ -200,7 +200,7 @@ namespace MELDARIA.LANVEMEX.Data
 
             // Only the differences are passed to SetData; when nothing differs, an empty
             // dictionary is passed.
-            this.SetData(dicNeedSend);
+            this.SetData(dicNeedSend, null);
         }
 
         /// <summary>
@@ -215,8 +215,8 @@ namespace MELDARIA.LANVEMEX.Data
 
             DBTableBase dbRef = DataStatic.GetDB(nRefUnitID).GetDBTable(this.TableName);
 
-            dicRef = dbRef.GetData();
-            dicMine = this.GetData();
+            dicRef = dbRef.GetData(null);
+            dicMine = this.GetData(null);
 
             // Keys missing on this unit do not count as a difference, so a mismatch is reported
             // only when a shared key has different values.

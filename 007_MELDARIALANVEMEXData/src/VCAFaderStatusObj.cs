@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using MELDARIA.WPFHelper;
-using MELDARIA.WPFHelper.Commander;
 
 namespace MELDARIA.LANVEMEX.Data
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using MELDARIA.WPFHelper;
-using MELDARIA.CommonDefined;
 
 namespace MELDARIA.LANVEMEX.Data
 {
@@ -91,7 +90,7 @@ namespace MELDARIA.LANVEMEX.Data
 		/// silently.
 		/// </summary>
 		public DBMuteEnt(
-			Device.UnitIDType nUnitID,			// ユニットID
+			UnitIDType nUnitID,			// ユニットID
 			CHAREA nChArea,
 			int nChannel,
 			DBMuteParam param
@@ -107,7 +106,7 @@ namespace MELDARIA.LANVEMEX.Data
 
 		// DataRow＝＞バッファ
 		public DBMuteEnt(
-			Device.UnitIDType nUnitID,			// ユニットID
+			UnitIDType nUnitID,			// ユニットID
 			DataRow  dtRow,						// 対象行
 			uint nFileVersion					// ファイル用(未使用)
 			)
@@ -148,7 +147,7 @@ namespace MELDARIA.LANVEMEX.Data
 		public override void Import(
 			Stream ms,							// 対象 object
 			uint nFileVersion,					// ファイル用(未使用)
-			Device.UnitIDType nDstUnitID		// 格納ユニットID
+			UnitIDType nDstUnitID		// 格納ユニットID
 			)
 		{
 			Read( ms, nFileVersion );

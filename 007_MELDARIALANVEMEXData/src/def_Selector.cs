@@ -6,7 +6,6 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using MELDARIA.WPFHelper;
-using MELDARIA.CommonDefined;
 
 
 namespace MELDARIA.LANVEMEX.Data
@@ -39,7 +38,7 @@ namespace MELDARIA.LANVEMEX.Data
 		public DBSelector(
 			DbConnection cnn,								// コネクション
 			string sTableName,								// テーブル名
-			Device.UnitIDType nUnitID						// ユニットID
+			UnitIDType nUnitID						// ユニットID
 			) : base( cnn, sTableName, nUnitID )
 		{
 			// テーブル作成
@@ -308,7 +307,7 @@ namespace MELDARIA.LANVEMEX.Data
 		public DBSelectorEnt(
 			) { }
 		public DBSelectorEnt(
-			Device.UnitIDType nUnitID,			// ユニットID
+			UnitIDType nUnitID,			// ユニットID
 			int nDstChannel,
 			DBSelectorParam param
 			)
@@ -323,7 +322,7 @@ namespace MELDARIA.LANVEMEX.Data
 		}
 		// DataRow＝＞バッファ
 		public DBSelectorEnt(
-			Device.UnitIDType nUnitID,			// ユニットID
+			UnitIDType nUnitID,			// ユニットID
 			DataRow  dtRow,						// 対象行
 			uint nFileVersion					// ファイル用(未使用)
 			)
@@ -358,7 +357,7 @@ namespace MELDARIA.LANVEMEX.Data
 		public override void Import(
 			Stream ms,							// 対象 object
 			uint nFileVersion,					// ファイル用(未使用)
-			Device.UnitIDType nDstUnitID		// 格納ユニットID
+			UnitIDType nDstUnitID		// 格納ユニットID
 			)
 		{
 			Read( ms, nFileVersion );

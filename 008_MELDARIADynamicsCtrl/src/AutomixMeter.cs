@@ -37,7 +37,7 @@ namespace MELDARIA.DynamicsCtrl
       try{
         // InOutMode is read inside the constructor, so only its value at construction time decides
         // whether the lines exist; on outputs m_line1 and m_line2 stay null.
-        if(InOutMode == INOUTMODE.INPUT){
+        if(InOutMode == INOUTMODE.IN){
           //add threshold lines
           m_line1 = new Line();
           m_line1.Stroke = Brushes.White;
@@ -115,7 +115,7 @@ namespace MELDARIA.DynamicsCtrl
 
     private void OnAutomixValueChanged()
     {
-      if(InOutMode == INOUTMODE.INPUT){
+      if(InOutMode == INOUTMODE.IN){
         //threshold line
         Point ptThreshold = GetGraphPoint(0, ActiveObject.GateThresh - ActiveObject.GateHysteresis);
         m_line1.X1 = 0;
@@ -137,7 +137,7 @@ namespace MELDARIA.DynamicsCtrl
     }
     private void OnGateStatusChanged()
     {
-      if(InOutMode == INOUTMODE.INPUT){
+      if(InOutMode == INOUTMODE.IN){
         //power level
         DrawLevelMeter(GetLevelMeterHeight(ActiveStatusObject.PreRMSLevel));
       }

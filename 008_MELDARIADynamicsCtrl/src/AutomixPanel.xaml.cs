@@ -79,7 +79,7 @@ namespace MELDARIA.DynamicsCtrl
                     objAutomix.UnitID
                     , objAutomix.ChArea
                     , objAutomix.Channel
-                    , Convert.ToInt32(InputBoxOrder.AUTOMIX)));
+                    , Convert.ToInt32(InputBoxOrder.IN_AUTOMIX)));
 
                 // [視覺顯示區] - 設定繫結
                 // 1.Group
@@ -138,7 +138,7 @@ namespace MELDARIA.DynamicsCtrl
         {
             // An inactive frame gets a transparent stroke rather than none, so its 2-pixel
             // thickness and the layout stay the same.
-            Brush brAttr = (bActive) ? ColorAttribute.GetAttribute(BoxButtonParts.ACTIVATED) : Brushes.Transparent;
+            Brush brAttr = (bActive) ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
             m_rectFrame.Stroke = brAttr;
         }
 

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEXCtrl;
 using MELDARIA.DynamicsCtrl.Logic;
-using MELDARIA.EQCtrlLogic;
+using MELDARIA.EQCtrl.Logic;
 using MELDARIA.LegacyControls;
 using MELDARIA.WPFHelper;
 
@@ -174,8 +174,8 @@ namespace MELDARIA.DynamicsCtrl
                          {
                              // Any number other than the COMP value maps to LEVELER.
                              CompLevelerObj.CompLevelerTypeNo typeNo =
-                                 ((nTypeNo == Convert.ToInt32(CompLevelerObj.CompLevelerTypeNo.COMP)) ?
-                                 CompLevelerObj.CompLevelerTypeNo.COMP : CompLevelerObj.CompLevelerTypeNo.LEVELER);
+                                 ((nTypeNo == Convert.ToInt32(CompLevelerObj.CompLevelerTypeNo.Comp)) ?
+                                 CompLevelerObj.CompLevelerTypeNo.Comp : CompLevelerObj.CompLevelerTypeNo.Leveler);
 
                                  // Set only if the differenct. 
                              if (clObject.TypeNo != typeNo)
@@ -882,7 +882,7 @@ namespace MELDARIA.DynamicsCtrl
         public void BindObject(CompLevelerObj objCompLeveler)
         {
             // Output-channel boxes hide the type selector in every display mode.
-            if (objCompLeveler.ChArea == CHAREA.OUT)
+            if (objCompLeveler.ChArea == CHAREA.Output)
                 m_grdType.Visibility = Visibility.Collapsed;
 
             // Outside SWITCH mode nothing below runs. ActiveObject, the protection binding and all
@@ -896,13 +896,13 @@ namespace MELDARIA.DynamicsCtrl
                 // and ProtectionLevel keeps its default.
                 switch (objCompLeveler.ChArea)
                 {
-                    case CHAREA.IN:
+                    case CHAREA.Input:
                         SetBinding(ProtectionLevelProperty,
-                            BoxProtectionManager.CreateBinding(objCompLeveler.UnitID, objCompLeveler.ChArea, objCompLeveler.Channel, Convert.ToInt32(InputBoxOrder.COMPLEVELER)));
+                            BoxProtectionManager.CreateBinding(objCompLeveler.UnitID, objCompLeveler.ChArea, objCompLeveler.Channel, Convert.ToInt32(InputBoxOrder.IN_COMP)));
                         break;
-                    case CHAREA.OUT:
+                    case CHAREA.Output:
                         SetBinding(ProtectionLevelProperty,
-                            BoxProtectionManager.CreateBinding(objCompLeveler.UnitID, objCompLeveler.ChArea, objCompLeveler.Channel, Convert.ToInt32(OutBoxOrder.COMPLEVELER)));
+                            BoxProtectionManager.CreateBinding(objCompLeveler.UnitID, objCompLeveler.ChArea, objCompLeveler.Channel, Convert.ToInt32(OutBoxOrder.OUT_COMP)));
                         break;
                 }
 
@@ -954,7 +954,7 @@ namespace MELDARIA.DynamicsCtrl
             CompLevelerObj clObject = ActiveObject;
             if (clObject != null)
             {
-                if (clObject.TypeNo == CompLevelerObj.CompLevelerTypeNo.COMP)
+                if (clObject.TypeNo == CompLevelerObj.CompLevelerTypeNo.Comp)
                 {
                     // In ONLYLEVELER mode a compressor-type box shows neither grid, and in
                     // ONLYCOMP mode a leveler-type box shows neither.
@@ -984,7 +984,7 @@ namespace MELDARIA.DynamicsCtrl
         public void SetActiveExpression(bool bActive)
         {
             var clrBrush = bActive
-                ? ColorAttribute.GetAttribute(BoxButtonParts.CHECKED)
+                ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder)
                 : Brushes.Transparent;
 
             m_rectFrame.Fill = clrBrush;

@@ -162,10 +162,10 @@ namespace MELDARIA.DynamicsCtrl
         private void OnCompValueChanged()
         {
             double dValue;
-            if (ActiveObject.TypeNo == Logic.CompLevelerObj.CompLevelerTypeNo.Compressor)
+            if (ActiveObject.TypeNo == Logic.CompLevelerObj.CompLevelerTypeNo.Comp)
             {
                 dValue = ActiveObject.CompThresh;
-                if (InOutMode == TP_INOUT.IN)
+                if (InOutMode == INOUTMODE.IN)
                 {
                     m_line.Visibility = System.Windows.Visibility.Visible;
                 }
@@ -177,7 +177,7 @@ namespace MELDARIA.DynamicsCtrl
             else
             {
                 dValue = ActiveObject.LevelerTargetLevel;
-                if (InOutMode == TP_INOUT.IN)
+                if (InOutMode == INOUTMODE.IN)
                 {
                     m_line.Visibility = System.Windows.Visibility.Hidden;
                 }
@@ -205,9 +205,9 @@ namespace MELDARIA.DynamicsCtrl
         {
             try
             {
-                if (ActiveObject.TypeNo == Logic.CompLevelerObj.CompLevelerTypeNo.Compressor)
+                if (ActiveObject.TypeNo == Logic.CompLevelerObj.CompLevelerTypeNo.Comp)
                 {
-                    if (InOutMode == TP_INOUT.IN)
+                    if (InOutMode == INOUTMODE.IN)
                     {
                         LevelMeterGYRHeight lmLevelMeterHeight = GetLevelMeterHeight(ActiveStatusObject.PrePeakLevel + ActiveStatusObject.Reduction);
                         double dReductionMeter = GetReductionMeterHeight(ActiveStatusObject.Reduction);
@@ -224,7 +224,7 @@ namespace MELDARIA.DynamicsCtrl
                 }
                 else
                 {
-                    if (InOutMode == TP_INOUT.IN)
+                    if (InOutMode == INOUTMODE.IN)
                     {
                         LevelMeterGYRHeight lmLevelMeterHeight = GetLevelMeterHeight(ActiveStatusObject.PreRMSLevel + ActiveStatusObject.Reduction);
                         double dReductionMeter = GetReductionMeterHeight(ActiveStatusObject.Reduction);

@@ -224,11 +224,11 @@ namespace MELDARIA.DynamicsCtrl
                 {
 					// Each arrow click steps the value by one. Any other click source leaves it
 					// unchanged.
-					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UpArrow ) == true )
+					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UP ) == true )
 					{
 						objAutomix.DuckerPriority = objAutomix.DuckerPriority + 1;
 					}
-					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DownArrow ) == true )
+					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DOWN ) == true )
 					{
 						objAutomix.DuckerPriority = objAutomix.DuckerPriority - 1;
                     }
@@ -246,11 +246,11 @@ namespace MELDARIA.DynamicsCtrl
                 AutomixObj objAutomix = this.ActiveObject;
                 if ( objAutomix != null && objAutomix.IsEnabled == true )
                 {
-					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UpArrow ) == true )
+					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UP ) == true )
 					{
 						objAutomix.DuckerDepth = objAutomix.DuckerDepth + 1;
 					}
-					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DownArrow ) == true )
+					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DOWN ) == true )
 					{
 						objAutomix.DuckerDepth = objAutomix.DuckerDepth - 1;
                     }
@@ -268,11 +268,11 @@ namespace MELDARIA.DynamicsCtrl
                 AutomixObj objAutomix = this.ActiveObject;
                 if ( objAutomix != null && objAutomix.IsEnabled == true )
                 {
-					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UpArrow ) == true )
+					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UP ) == true )
 					{
 						objAutomix.DuckerAttack = objAutomix.DuckerAttack + 1;
 					}
-					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DownArrow ) == true )
+					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DOWN ) == true )
 					{
 						objAutomix.DuckerAttack = objAutomix.DuckerAttack - 1;
                     }
@@ -290,11 +290,11 @@ namespace MELDARIA.DynamicsCtrl
                 AutomixObj objAutomix = this.ActiveObject;
                 if ( objAutomix != null && objAutomix.IsEnabled == true )
                 {
-					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UpArrow ) == true )
+					if ( object.Equals( e.OriginalSource, SpinButton.CLICK.UP ) == true )
 					{
 						objAutomix.DuckerRelease = objAutomix.DuckerRelease + 1;
 					}
-					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DownArrow ) == true )
+					else if ( object.Equals( e.OriginalSource, SpinButton.CLICK.DOWN ) == true )
 					{
 						objAutomix.DuckerRelease = objAutomix.DuckerRelease - 1;
                     }
@@ -363,7 +363,7 @@ namespace MELDARIA.DynamicsCtrl
 				// The protection level is bound per unit, area, channel and ducker box. The
 				// callback runs only on a change, so if the bound value equals the default, the
 				// controls keep their initial enabled state.
-				this.SetBinding( DuckerPanel.ProtectionLevelProperty, BoxProtectionManager.CreateBinding( objAutomix.UnitID, objAutomix.ChArea, objAutomix.Channel, (int)InputBoxOrder.DynamicsDucker ) );
+				this.SetBinding( DuckerPanel.ProtectionLevelProperty, BoxProtectionManager.CreateBinding( objAutomix.UnitID, objAutomix.ChArea, objAutomix.Channel, (int)InputBoxOrder.IN_AUTOMIX ) );
 
 				Binding binding = new System.Windows.Data.Binding("GroupText");
                 binding.Source = this.ActiveObject;
@@ -392,7 +392,7 @@ namespace MELDARIA.DynamicsCtrl
         {
             // The frame's stroke thickness stays the same, so switching to transparent hides the
             // highlight without shifting the layout.
-            Brush brush = bActive == true ? ColorAttribute.GetAttribute( BoxButtonParts.BandButton ) : Brushes.Transparent;
+            Brush brush = bActive == true ? ColorAttribute.GetAttribute( BoxButtonParts.ActiveBorder ) : Brushes.Transparent;
             m_rectFrame.Stroke = brush;
         }
 

@@ -129,7 +129,7 @@ namespace MELDARIA.DynamicsCtrl
             {
                     // In horizontal mode the labels spread over the height. Otherwise they spread
                     // over the width, with the range reversed from ActualWidth down to 0.
-                    if( this.ArrowMode == ARROWMODE.HorizonMode )
+                    if( this.ArrowMode == ARROWMODE.HORIZONTAL )
                     {
                         text.RecalcHorz( new Range(0.0,this.ActualHeight), this.GetGraphPoint );
                     }

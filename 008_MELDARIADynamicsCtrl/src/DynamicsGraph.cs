@@ -79,7 +79,7 @@ namespace MELDARIA.DynamicsCtrl
                 // separate queues so each can be laid out on its own axis.
                 CompLineInd horzLine = new CompLineInd(num);
                 //横のライン
-                Path path = horzLine.Shape;
+                Line path = horzLine.Shape;
                 this.Children.Add(path);
                 this.m_horzLine.Enqueue(horzLine);
                 //縦のライン

@@ -22,7 +22,7 @@ namespace MELDARIA.DynamicsCtrl
 			Shape.Width = 10;
 			Shape.Height = 10;
 			Shape.Stroke = Brushes.White;
-			Shape.Fill = ColorAttribute.GetAttribute(BoxButtonParts.SelectedOff);
+			Shape.Fill = ColorAttribute.GetAttribute(BoxButtonParts.NormalBorder);
 			Shape.StrokeThickness = 1;
 		}
 

@@ -203,13 +203,13 @@ namespace MELDARIA.DynamicsCtrl
 			if(amObject != null)
 			{
 				// NOM Attn 값 변경
-				if(click == SpinButton.CLICK.PLUS)
+				if(click == SpinButton.CLICK.UP)
 				{
-					// Each click steps by 1. Any CLICK value other than PLUS or MINUS changes
+					// Each click steps by 1. Any CLICK value other than UP or DOWN changes
 					// nothing.
 					amObject.Attn += 1;
 				}
-				else if(click == SpinButton.CLICK.MINUS)
+				else if(click == SpinButton.CLICK.DOWN)
 				{
 					amObject.Attn -= 1;
 				}

@@ -145,7 +145,7 @@ namespace MELDARIA.DynamicsCtrl
 
 				// 프로텍션 바인딩
 				this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(
-					objAutomix.UnitID, objAutomix.ChArea, objAutomix.Channel, Convert.ToInt32(InputBoxOrder.Automix)));
+					objAutomix.UnitID, objAutomix.ChArea, objAutomix.Channel, Convert.ToInt32(InputBoxOrder.IN_AUTOMIX)));
 
 				// One binding from GroupText drives both the text and the group content of the
 				// button.
@@ -170,7 +170,7 @@ namespace MELDARIA.DynamicsCtrl
 		public void SetActiveExpression(bool bActive)
 		{
 			// When inactive the frame is transparent, not removed, so the layout does not shift.
-			Brush br = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.SelectedOff) : Brushes.Transparent;
+			Brush br = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
 			m_rectFrame.Stroke = br;
 		}
 

@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.DataManager;
 
 namespace MELDARIA.DynamicsCtrl.Logic
 {
     /// <summary>
-    /// Automix settings for one output channel: group, gate, number-of-open-mics switch and ducker.
+    /// Automix settings for one input channel: group, gate, number-of-open-mics switch and ducker.
     /// Each value is kept in the channel's row of the Automix table.
     /// </summary>
     public class AutomixObj : ParamBaseObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.Automix;
+        private const DataParam.TableName TableType = DataParam.TableName.DBAutomix;
 
         /// <summary>
         /// Hold, attack and release store an index into this table, not the displayed number. Valid
@@ -53,7 +52,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
         protected override CHAREA GetChArea()
         {
-            return CHAREA.OUTPUT;
+            return CHAREA.Input;
         }
 
         /// <summary>
@@ -520,7 +519,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.AUTOMIXER;
+            return BOXTYPE.IN_AUTOMIX;
         }
 
         #region Methods

@@ -9,7 +9,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
     /// </summary>
     public class CompLevelerObj : ParamBaseObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.COMPLEVEL;
+        private const DataParam.TableName TableType = DataParam.TableName.DBCompLeveler;
         public static readonly string TableName = TableType.ToString();
         /// <summary>
         /// These are the inclusive ranges the setters of the plain integer properties clamp to.
@@ -114,7 +114,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
             get
             {
                 // Only 0 counts as disabled; any other stored value reads as enabled.
-                if (this.GetInt32Value("ENABLED") == 0)
+                if (this.GetInt32Value("ENABLED", 0) == 0)
                 {
                     return false;
                 }
@@ -162,7 +162,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_THRESH");
+                return this.GetInt32Value("C_THRESH", 0);
             }
             set
             {
@@ -194,7 +194,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_RATIO");
+                return this.GetInt32Value("C_RATIO", 0);
             }
             set
             {
@@ -240,7 +240,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_KNEETYPE");
+                return this.GetInt32Value("C_KNEETYPE", 0);
             }
             set
             {
@@ -274,7 +274,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_ATTACK");
+                return this.GetInt32Value("C_ATTACK", 0);
             }
             set
             {
@@ -310,7 +310,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_RELEASE");
+                return this.GetInt32Value("C_RELEASE", 0);
             }
             set
             {
@@ -344,7 +344,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("C_GAIN");
+                return this.GetInt32Value("C_GAIN", 0);
             }
             set
             {
@@ -386,7 +386,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("L_TGTLEVEL");
+                return this.GetInt32Value("L_TGTLEVEL", 0);
             }
             set
             {
@@ -418,7 +418,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("L_MAXGAIN");
+                return this.GetInt32Value("L_MAXGAIN", 0);
             }
             set
             {
@@ -449,7 +449,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("L_ATTACK");
+                return this.GetInt32Value("L_ATTACK", 0);
             }
             set
             {
@@ -485,7 +485,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("L_RELEASE");
+                return this.GetInt32Value("L_RELEASE", 0);
             }
             set
             {
@@ -521,7 +521,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
             get
             {
                 // Only the Off value reads as off; any other stored value counts as on.
-                if (GetInt32Value("BOXON") == (int)BoxOn.Off)
+                if (GetInt32Value("BOXON", 0) == (int)BoxOn.Off)
                 {
                     return false;
                 }
@@ -554,21 +554,21 @@ namespace MELDARIA.DynamicsCtrl.Logic
         /// Overridable method. CHAREAでBOXTYPEの識別をしようにしてるが、
         /// 今後の拡張性から、BOXTYPEから識別するほうがスッキリするかもしれない
         /// </summary>
-        /// <returns>COMPLEVEL_INPUTならAiroys_Comp、
-        /// COMPLEVEL_OUTPUTならAiroys_CompOutput、それ以外はNone</returns>
+        /// <returns>InputならIN_COMP、
+        /// OutputならOUT_COMP、それ以外はNONE</returns>
         protected override BOXTYPE GetBoxType()
         {
             // The box type follows the channel area; any area other than the two
-            // compressor/leveler areas gives BOXTYPE.None.
-            if (ChArea == CHAREA.COMPLEVEL_INPUT)
+            // compressor/leveler areas gives BOXTYPE.NONE.
+            if (ChArea == CHAREA.Input)
             {
-                return BOXTYPE.Airoys_Comp;
+                return BOXTYPE.IN_COMP;
             }
-            else if (ChArea == CHAREA.COMPLEVEL_OUTPUT)
+            else if (ChArea == CHAREA.Output)
             {
-                return BOXTYPE.Airoys_CompOutput;
+                return BOXTYPE.OUT_COMP;
             }
-            return BOXTYPE.None;
+            return BOXTYPE.NONE;
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             // The stored integer is cast without checking; 0 is Comp and 1 is Leveler, following
             // the enum order.
-            return (CompLevelerTypeNo)GetInt32Value("TYPENO");
+            return (CompLevelerTypeNo)GetInt32Value("TYPENO", 0);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
     /// </summary>
     public class NOMAttnObj : ParamBaseObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.PARAM_NOMATT;
+        private const DataParam.TableName TableType = DataParam.TableName.DBNOMAttn;
         public static readonly string TableName = TableType.ToString();
 
         #region Constructors
@@ -48,7 +48,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
             {
                 // The stored integer is cast without range checking. A-D map to 0-3, and any other
                 // number gives an undefined AutomixGroup whose ToString returns the digits.
-                return (AutomixGroup)this.GetInt32Value("AUTOMIXGROUP");
+                return (AutomixGroup)this.GetInt32Value("AUTOMIXGROUP", 0);
             }
             set
             {
@@ -74,7 +74,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         {
             get
             {
-                return this.GetInt32Value("ATTN");
+                return this.GetInt32Value("ATTN", 0);
             }
             set
             {
@@ -107,7 +107,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         /// <returns>CHAREA。</returns>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.CHAREA_IO;
+            return CHAREA.None;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
         /// <returns>BOXTYPE。</returns>
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.Airoys_AMAtt;
+            return BOXTYPE.IN_AUTOMIX;
         }
 
         /// <summary>

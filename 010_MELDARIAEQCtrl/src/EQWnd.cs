@@ -94,25 +94,25 @@ namespace MELDARIA.EQCtrl
                     {
                         // Only INPUT and OUTPUT areas get a binding, each with its own box order.
                         // Any other area keeps the default ProtectionLevel.
-                        case CHAREA.INPUT:
+                        case CHAREA.Input:
                             SetBinding(
                                 ProtectionLevelProperty,
                                 BoxProtectionManager.CreateBinding(
                                     eqChnlData.UnitID,
                                     eqChnlData.ChArea,
                                     eqChnlData.Channel,
-                                    Convert.ToInt32(InputBoxOrder.EQ)
+                                    Convert.ToInt32(InputBoxOrder.IN_FILTER)
                                 )
                             );
                             break;
-                        case CHAREA.OUTPUT:
+                        case CHAREA.Output:
                             SetBinding(
                                 ProtectionLevelProperty,
                                 BoxProtectionManager.CreateBinding(
                                     eqChnlData.UnitID,
                                     eqChnlData.ChArea,
                                     eqChnlData.Channel,
-                                    Convert.ToInt32(OutBoxOrder.EQ)
+                                    Convert.ToInt32(OutBoxOrder.NCM_FILTER)
                                 )
                             );
                             break;

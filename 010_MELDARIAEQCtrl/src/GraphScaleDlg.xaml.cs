@@ -74,13 +74,13 @@ namespace MELDARIA.EQCtrl
                 switch (m_grpMinMax.GraphType)
                 {
                     case GraphTypeMode.Amplitude:
-                        m_grpY.Header = string.Format("{0} (dB)", Properties.Resources.IDS_AMPLITUDE);
+                        m_grpY.Header = string.Format("{0} (dB)", LANVEMEX.Data.Properties.Resources.IDS_AMPLITUDE);
                         break;
                     case GraphTypeMode.Phase:
-                        m_grpY.Header = string.Format("{0} (deg.)", Properties.Resources.IDS_PHASE);
+                        m_grpY.Header = string.Format("{0} (deg.)", LANVEMEX.Data.Properties.Resources.IDS_PHASE);
                         break;
                     case GraphTypeMode.GroupDelay:
-                        m_grpY.Header = string.Format("{0} (ms)", Properties.Resources.IDS_GROUPDELAY);
+                        m_grpY.Header = string.Format("{0} (ms)", LANVEMEX.Data.Properties.Resources.IDS_GROUPDELAY);
                         break;
                 }
 
@@ -157,14 +157,14 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.INC))
+                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.UP))
                 {
                     m_grpMinMax.FuncXRange(XRangeCommand.INC_FREQ_MIN);
                     // The label is reread after every step so it follows the value the range
                     // command produced.
                     m_btnFreqMin.Content = Logic.EQPointObj.GetFreqText(m_grpMinMax.Horz.dMin);
                 }
-                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DEC))
+                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DOWN))
                 {
                     m_grpMinMax.FuncXRange(XRangeCommand.DEC_FREQ_MIN);
                     m_btnFreqMin.Content = Logic.EQPointObj.GetFreqText(m_grpMinMax.Horz.dMin);
@@ -182,7 +182,7 @@ namespace MELDARIA.EQCtrl
             {
                 double dValue = m_grpMinMax.Horz.dMax;
                 // The captions come from resources here, unlike the minimum-frequency dialog.
-                SingleValueDlg dlg = new SingleValueDlg(Properties.Resources.IDS_FREQUENCY, Properties.Resources.IDS_FREQUENCY_HZ, dValue);
+                SingleValueDlg dlg = new SingleValueDlg(LANVEMEX.Data.Properties.Resources.IDS_FREQUENCY, LANVEMEX.Data.Properties.Resources.IDS_FREQUENCY_HZ, dValue);
                 dlg.Owner = Window.GetWindow(this);
                 if (dlg.ShowDialog() == true)
                 {
@@ -200,12 +200,12 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.INC))
+                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.UP))
                 {
                     m_grpMinMax.FuncXRange(XRangeCommand.INC_FREQ_MAX);
                     m_btnFreqMax.Content = Logic.EQPointObj.GetFreqText(m_grpMinMax.Horz.dMax);
                 }
-                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DEC))
+                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DOWN))
                 {
                     m_grpMinMax.FuncXRange(XRangeCommand.DEC_FREQ_MAX);
                     m_btnFreqMax.Content = Logic.EQPointObj.GetFreqText(m_grpMinMax.Horz.dMax);
@@ -231,15 +231,15 @@ namespace MELDARIA.EQCtrl
                 switch (m_grpMinMax.GraphType)
                 {
                     case GraphTypeMode.Amplitude:
-                        sTitle = Properties.Resources.IDS_AMPLITUDE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_AMPLITUDE;
                         sContent = string.Format("{0} (dB)", m_lblYTop.Content);
                         break;
                     case GraphTypeMode.Phase:
-                        sTitle = Properties.Resources.IDS_PHASE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_PHASE;
                         sContent = string.Format("{0} (deg.)", m_lblYTop.Content);
                         break;
                     case GraphTypeMode.GroupDelay:
-                        sTitle = Properties.Resources.IDS_GROUPDELAY;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_GROUPDELAY;
                         sContent = string.Format("{0} (ms)", m_lblYTop.Content);
                         break;
                 }
@@ -265,12 +265,12 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.INC))
+                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.UP))
                 {
                     m_grpMinMax.FuncYRange(YRangeCommand.INC_TOP);
                     m_btnYTop.Content = string.Format("{0:F1}", m_grpMinMax.Vert.dMax);
                 }
-                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DEC))
+                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DOWN))
                 {
                     m_grpMinMax.FuncYRange(YRangeCommand.DEC_TOP);
                     m_btnYTop.Content = string.Format("{0:F1}", m_grpMinMax.Vert.dMax);
@@ -294,15 +294,15 @@ namespace MELDARIA.EQCtrl
                 switch (m_grpMinMax.GraphType)
                 {
                     case GraphTypeMode.Amplitude:
-                        sTitle = Properties.Resources.IDS_AMPLITUDE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_AMPLITUDE;
                         sContent = string.Format("{0} (dB)", m_lblYBottom.Content);
                         break;
                     case GraphTypeMode.Phase:
-                        sTitle = Properties.Resources.IDS_PHASE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_PHASE;
                         sContent = string.Format("{0} (deg.)", m_lblYBottom.Content);
                         break;
                     case GraphTypeMode.GroupDelay:
-                        sTitle = Properties.Resources.IDS_GROUPDELAY;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_GROUPDELAY;
                         sContent = string.Format("{0} (ms)", m_lblYBottom.Content);
                         break;
                 }
@@ -326,12 +326,12 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.INC))
+                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.UP))
                 {
                     m_grpMinMax.FuncYRange(YRangeCommand.INC_BOTTOM);
                     m_btnYBottom.Content = string.Format("{0:F1}", m_grpMinMax.Vert.dMin);
                 }
-                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DEC))
+                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DOWN))
                 {
                     m_grpMinMax.FuncYRange(YRangeCommand.DEC_BOTTOM);
                     m_btnYBottom.Content = string.Format("{0:F1}", m_grpMinMax.Vert.dMin);
@@ -355,15 +355,15 @@ namespace MELDARIA.EQCtrl
                 switch (m_grpMinMax.GraphType)
                 {
                     case GraphTypeMode.Amplitude:
-                        sTitle = Properties.Resources.IDS_AMPLITUDE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_AMPLITUDE;
                         sContent = string.Format("{0} (dB)", m_lblYStep.Content);
                         break;
                     case GraphTypeMode.Phase:
-                        sTitle = Properties.Resources.IDS_PHASE;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_PHASE;
                         sContent = string.Format("{0} (deg.)", m_lblYStep.Content);
                         break;
                     case GraphTypeMode.GroupDelay:
-                        sTitle = Properties.Resources.IDS_GROUPDELAY;
+                        sTitle = LANVEMEX.Data.Properties.Resources.IDS_GROUPDELAY;
                         sContent = string.Format("{0} (ms)", m_lblYStep.Content);
                         break;
                 }
@@ -392,12 +392,12 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.INC))
+                if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.UP))
                 {
                     m_grpMinMax.FuncYStep(YRangeCommand.INC_YSTEP);
                     m_btnYStep.Content = string.Format("{0:F1}", m_grpMinMax.StepY);
                 }
-                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DEC))
+                else if (Object.Equals(e.OriginalSource, LegacyControls.SpinButton.CLICK.DOWN))
                 {
                     m_grpMinMax.FuncYStep(YRangeCommand.DEC_YSTEP);
                     m_btnYStep.Content = string.Format("{0:F1}", m_grpMinMax.StepY);

@@ -248,10 +248,10 @@ namespace MELDARIA.EQCtrl
 			return EQFunc.GetGraphPoint(
 				dX: dX,
 				dY: dY,
-				dXMin: HorzMinMax.dMin,
-				dXMax: HorzMinMax.dMax,
-				dYMin: VertMinMax.dMin,
-				dYMax: VertMinMax.dMax,
+				dMinX: HorzMinMax.dMin,
+				dMaxX: HorzMinMax.dMax,
+				dMinY: VertMinMax.dMin,
+				dMaxY: VertMinMax.dMax,
 				rcGraph: m_rcGraph);
 		}
 

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.ComponentModel;
-using MELDARIA.DB.EQModel;
-using MELDARIA.DB.EQClass;
 using System.Windows.Data;
-using MELDARIA.DB.AMDModel;
 using MELDARIA.WPFHelper;
-using MELDARIA.DataManager;
 
 namespace MELDARIA.EQCtrl.Logic
 {

@@ -1,6 +1,4 @@
 using System;
-using MELDARIA.DataManager;
-using MELDARIA.DSP.Model;
 
 namespace MELDARIA.EQCtrl.Logic
 {

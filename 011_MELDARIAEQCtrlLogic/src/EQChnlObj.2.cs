@@ -7,12 +7,6 @@ using MELDARIA.WPFHelper;
 
 namespace MELDARIA.EQCtrl.Logic
 {
-    public enum QDispMode
-    {
-        EQGRAPH = 0,
-        EQTABLE = 1,
-    }
-
     /// <summary>
     /// Keeps the EQ points of each channel in step with row updates from the database table
     /// TableName for this unit.
@@ -57,7 +51,7 @@ namespace MELDARIA.EQCtrl.Logic
                     po = chnl.QueryEQPointObj(rid);
                     if (po != null) break;
                 }
-                if ((po != null) && (po.BoxType != BOXTYPE.NOTUSE))
+                if ((po != null) && (po.BoxType != BOXTYPE.NONE))
                 {
                     po.OnNotifyDataChanged(e);
                     DataParam.GetDB(UnitID).OnDataChanged();

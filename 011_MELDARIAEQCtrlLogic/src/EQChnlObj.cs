@@ -42,7 +42,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// </summary>
         public static EQChnlObj CreateEQChnlObj(UnitIDType nUnitID, CHAREA nChArea, int nChannel, BOXTYPE nBoxType)
         {
-            int[] arrEqPointRID = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.POINT, nChArea, nChannel, nBoxType);
+            int[] arrEqPointRID = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, nChArea, nChannel, nBoxType);
 
             if (arrEqPointRID == null || arrEqPointRID.Length == 0)
             {
@@ -199,7 +199,7 @@ namespace MELDARIA.EQCtrl.Logic
 
             // For tables other than POINT the RIDs come back as the database returns them, without
             // the EORDER sort.
-            if (nTableType != DataParam.TableName.POINT)
+            if (nTableType != DataParam.TableName.DBEQ)
             {
                 return (DataParam.GetDB(nUnitID) as DataBase).GetInt32Value(nTableType.ToString(), "RID", dicEqualValue);
             }
@@ -263,7 +263,7 @@ namespace MELDARIA.EQCtrl.Logic
 
             Action<BOXTYPE> dlgCreateEQPoint = (nBoxType) =>
             {
-                int[] arrEqPointRID = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.POINT, this.Channel, nBoxType);
+                int[] arrEqPointRID = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, this.Channel, nBoxType);
 
                 if (arrEqPointRID != null && arrEqPointRID.Length > 0)
                 {
@@ -277,8 +277,8 @@ namespace MELDARIA.EQCtrl.Logic
                 }
             };
 
-            dlgCreateEQPoint.Invoke(BOXTYPE.MAIN); 
-            dlgCreateEQPoint.Invoke(BOXTYPE.MEM); // DBFlex防止によりMainのEQ定義
+            dlgCreateEQPoint.Invoke(BOXTYPE.IN_FILTER); 
+            dlgCreateEQPoint.Invoke(BOXTYPE.NCM_FILTER); // DBFlex防止によりMainのEQ定義
         }
 
 

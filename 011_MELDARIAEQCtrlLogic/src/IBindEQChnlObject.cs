@@ -1,4 +1,3 @@
-using MELDARIA.DB.EQModel;
 
 namespace MELDARIA.EQCtrl.Logic
 {

@@ -195,7 +195,7 @@ namespace MELDARIA.AudioModuleCtrl
             //Protection Level binding
             this.SetBinding(LineSelectCtrl.ProtectionLevelProperty,
                             BoxProtectionManager.CreateBinding(objAudioModule.UnitID, objAudioModule.ChArea, objAudioModule.Channel,
-                                                                Convert.ToInt32(InputBoxOrder.First)));
+                                                                Convert.ToInt32(InputBoxOrder.IN_CONNECTOR)));
             //Set Binding
             Binding b = new Binding("LineSel");
             b.Mode = BindingMode.TwoWay;
@@ -276,7 +276,7 @@ namespace MELDARIA.AudioModuleCtrl
             Boolean bStereoVal = (IsLineSelectItemOn(nChannel)) ? false : true;
             Int32 nPosition = 1 << (nChannel - 1);
 
-            if (IsD936R && (ActiveObject.ModeSel == Sel936Mode.Mix))
+            if (IsD936R && (ActiveObject.ModeSel == Sel936Mode.MIXALL))
             {     
                 // Mix mode keeps the other lines. For example, LineSel 5 with channel 2 gives 5|2
                 // = 7, and LineSel 5 with channel 3 gives 5&~4 = 1.

@@ -8,7 +8,6 @@ using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.AudioModuleCtrl.Logic;
 using MELDARIA.LANVEMEXCtrl;
-using MELDARIA.LANVEMEX.Converters;
 
 namespace MELDARIA.AudioModuleCtrl
 {
@@ -91,7 +90,7 @@ namespace MELDARIA.AudioModuleCtrl
             //Protection Level binding
             this.SetBinding(MicLineCtrl.ProtectionLevelProperty,
                             BoxProtectionManager.CreateBinding(objAudioModule.UnitID, objAudioModule.ChArea, objAudioModule.Channel + ConnectorOffset,
-                                                                Convert.ToInt32(InputBoxOrder.First)));
+                                                                Convert.ToInt32(InputBoxOrder.IN_CONNECTOR)));
 
             //Pad
             PadComboBox pad = this.FindName("m_cmbPad") as PadComboBox;

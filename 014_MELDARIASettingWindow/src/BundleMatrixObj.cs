@@ -92,7 +92,7 @@ namespace MELDARIA.SettingWindow
                 int nRow = ((int)TxBundleNoObj.UnitID - 1) * 2;
 
                 int nOffset = 0;
-                if (TxBundleNoObj.CobraPhysicalNo == PhysicalNo.NW2_Rx)
+                if (TxBundleNoObj.CobraPhysicalNo == PhysicalNo.CobraRxB)
                 {
                     nOffset = 1;
                 }
@@ -108,7 +108,7 @@ namespace MELDARIA.SettingWindow
                 int nCol = ((int)RxBundleNoObj.UnitID - 1) * 2;
 
                 int nOffset = 0;
-                if (RxBundleNoObj.CobraPhysicalNo == PhysicalNo.NW2_Tx)
+                if (RxBundleNoObj.CobraPhysicalNo == PhysicalNo.CobraTxB)
                 {
                     nOffset = 1;
                 }

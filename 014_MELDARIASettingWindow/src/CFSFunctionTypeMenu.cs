@@ -39,7 +39,7 @@ namespace MELDARIA.SettingWindow
                     // Functions not listed in this switch stay enabled.
                     switch ((CFSFunction)eData.m_nIndex)
                     {
-                        case CFSFunction.ff_Module:
+                        case CFSFunction.ModuleCtrl:
                             // The Module entry is enabled only while some stereo input module is
                             // in use in the configuration.
                             bEnable = DataConfig.IsAnyUsingStereoInputModule();

@@ -31,19 +31,19 @@ namespace MELDARIA.SettingWindow
                 {
                     // Memory items are added with AddMenuItem. Module and Layer items use
                     // AddSameLevelMenuItem instead.
-                    case CFSFunction.ff_Memory:
+                    case CFSFunction.MemoryChange:
                         foreach (MenuElement eData in MenuElementConst.m_aryMemoryMenu)
                         {
                             AddMenuItem(eData,true,typeof(CFSParameterMenu));
                         }
                         break;
-                    case CFSFunction.ff_Module:
+                    case CFSFunction.ModuleCtrl:
                         foreach (MenuElement eData in MenuElementConst.m_aryModuleMenu)
                         {
                             AddSameLevelMenuItem(eData,true,typeof(CFSParameterMenu));
                         }
                         break;
-                    case CFSFunction.ff_Layer:
+                    case CFSFunction.FaderLayer:
                         foreach (MenuElement eData in MenuElementConst.m_aryLayerMenu)
                         {
                             AddSameLevelMenuItem(eData,true, typeof(CFSParameterMenu));

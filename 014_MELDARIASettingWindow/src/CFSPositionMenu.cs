@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Ctrl;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.SettingWindow

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.WPFHelper;
 using System.Windows.Shapes;
-using MELDARIA.LANVEMEX.Share;
 using ColumnDefinition = System.Windows.Controls.ColumnDefinition;
 using RowDefinition = System.Windows.Controls.RowDefinition;
 using Path = System.Windows.Shapes.Path;

@@ -273,7 +273,7 @@ namespace MELDARIA.SettingWindow
                 lblTempInput.FontSize = 9;
                 Grid.SetColumn(lblTempInput, (int)nUnitID * 2 + 1);
                 Grid.SetRow(lblTempInput, 2);
-                m_dicBundleNoLabel[nUnitID][PhysicalNo.NW1_Tx] = lblTempInput;
+                m_dicBundleNoLabel[nUnitID][PhysicalNo.CobraTxA] = lblTempInput;
                 this.m_gridBundleMatrix.Children.Add(lblTempInput);
 
                 //Input Bundle number, Unit No:2
@@ -281,7 +281,7 @@ namespace MELDARIA.SettingWindow
                 lblTempInput.FontSize = 9;
                 Grid.SetColumn(lblTempInput, (int)nUnitID * 2 + 2);
                 Grid.SetRow(lblTempInput, 2);
-                m_dicBundleNoLabel[nUnitID][PhysicalNo.NW2_Tx] = lblTempInput;
+                m_dicBundleNoLabel[nUnitID][PhysicalNo.CobraTxB] = lblTempInput;
                 this.m_gridBundleMatrix.Children.Add(lblTempInput);
 
                 //Output Bundle number, Unit No:1
@@ -291,7 +291,7 @@ namespace MELDARIA.SettingWindow
                 lblTempOutput.LayoutTransform = rotateTransform1;
                 Grid.SetColumn(lblTempOutput, 2);
                 Grid.SetRow(lblTempOutput, (int)nUnitID * 2 + 1);
-                m_dicBundleNoLabel[nUnitID][PhysicalNo.NW1_Rx] = lblTempOutput;
+                m_dicBundleNoLabel[nUnitID][PhysicalNo.CobraRxA] = lblTempOutput;
                 this.m_gridBundleMatrix.Children.Add(lblTempOutput);
 
                 //Output Bundle number, Unit No:2
@@ -301,7 +301,7 @@ namespace MELDARIA.SettingWindow
                 lblTempOutput.LayoutTransform = rotateTransform2;
                 Grid.SetColumn(lblTempOutput, 2);
                 Grid.SetRow(lblTempOutput, (int)nUnitID * 2 + 2);
-                m_dicBundleNoLabel[nUnitID][PhysicalNo.NW2_Rx] = lblTempOutput;
+                m_dicBundleNoLabel[nUnitID][PhysicalNo.CobraRxB] = lblTempOutput;
                 this.m_gridBundleMatrix.Children.Add(lblTempOutput);
             }
         }
@@ -372,14 +372,14 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         private static IEnumerable<KeyValuePair<UnitIDType, PhysicalNo>> BundleTxEnumeration()
         {
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW1_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW2_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW1_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW2_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW1_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW2_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW1_Rx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW2_Rx);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraRxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraRxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraRxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraRxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraRxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraRxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraRxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraRxB);
         }
 
         /// <summary>
@@ -388,14 +388,14 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         private static IEnumerable<KeyValuePair<UnitIDType, PhysicalNo>> BundleRxEnumeration()
         {
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW1_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW2_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW1_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW2_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW1_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW2_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW1_Tx);
-            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW2_Tx);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraTxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraTxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraTxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraTxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraTxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraTxB);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraTxA);
+            yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraTxB);
         }
 
         /// <summary>
@@ -404,25 +404,25 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         private static IEnumerable<KeyValuePair<UnitIDType, PhysicalNo>> BundleTxEnumerationWithoutMyself(UnitIDType nUnitID)
         {
-            if (nUnitID != UnitIDType.No1)
+            if (nUnitID != UnitIDType.ID1)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW1_Rx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW2_Rx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraRxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraRxB);
             }
-            if (nUnitID != UnitIDType.No2)
+            if (nUnitID != UnitIDType.ID2)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW1_Rx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW2_Rx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraRxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraRxB);
             }
-            if (nUnitID != UnitIDType.No3)
+            if (nUnitID != UnitIDType.ID3)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW1_Rx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW2_Rx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraRxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraRxB);
             }
-            if (nUnitID != UnitIDType.No4)
+            if (nUnitID != UnitIDType.ID4)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW1_Rx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW2_Rx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraRxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraRxB);
             }
         }
 
@@ -432,25 +432,25 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         private static IEnumerable<KeyValuePair<UnitIDType, PhysicalNo>> BundleRxEnumerationWithoutMyself(UnitIDType nUnitID)
         {
-            if (nUnitID != UnitIDType.No1)
+            if (nUnitID != UnitIDType.ID1)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW1_Tx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No1, PhysicalNo.NW2_Tx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraTxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID1, PhysicalNo.CobraTxB);
             }
-            if (nUnitID != UnitIDType.No2)
+            if (nUnitID != UnitIDType.ID2)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW1_Tx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No2, PhysicalNo.NW2_Tx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraTxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID2, PhysicalNo.CobraTxB);
             }
-            if (nUnitID != UnitIDType.No3)
+            if (nUnitID != UnitIDType.ID3)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW1_Tx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No3, PhysicalNo.NW2_Tx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraTxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID3, PhysicalNo.CobraTxB);
             }
-            if (nUnitID != UnitIDType.No4)
+            if (nUnitID != UnitIDType.ID4)
             {
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW1_Tx);
-                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.No4, PhysicalNo.NW2_Tx);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraTxA);
+                yield return new KeyValuePair<UnitIDType, PhysicalNo>(UnitIDType.ID4, PhysicalNo.CobraTxB);
             }
         }
     }

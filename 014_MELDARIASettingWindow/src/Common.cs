@@ -295,22 +295,22 @@ namespace MELDARIA.SettingWindow
                                                    new MenuElement(Properties.Resources.C_Latch_A, 1, true)  };
 
             //チャンネルエリアメニュー
-            m_aryCHAREAMenu = new MenuElement[]{ new MenuElement(DataConst.GetChannelTypeString(CHAREA.INPUT) + "(_I)", (int)CHAREA.INPUT, true),
+            m_aryCHAREAMenu = new MenuElement[]{ new MenuElement(DataConst.GetChannelTypeString(CHAREA.Input) + "(_I)", (int)CHAREA.Input, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.MONITOR) + "(_C)", (int)CHAREA.MONITOR, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.BUS) + "(_B)", (int)CHAREA.BUS, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.EXTIN) + "(_E)", (int)CHAREA.EXTIN, true),
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.AudioBus) + "(_B)", (int)CHAREA.AudioBus, true),
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.ExtInBus) + "(_E)", (int)CHAREA.ExtInBus, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.SURROUND) + "(_S)", (int)CHAREA.SURROUND, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.OUTPUT) + "(_O)", (int)CHAREA.OUTPUT, true),
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.Output) + "(_O)", (int)CHAREA.Output, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.THROUGH) + "(_T)", (int)CHAREA.THROUGH, true) };
 
             //チャンネルエリアメニュー
             m_aryCHAREAMenu_withNone = new MenuElement[]{ new MenuElement(Properties.Resources.None_A, 0, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.INPUT) + "(_I)", (int)CHAREA.INPUT, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.Input) + "(_I)", (int)CHAREA.Input, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.MONITOR) + "(_C)", (int)CHAREA.MONITOR, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.BUS) + "(_B)", (int)CHAREA.BUS, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.EXTIN) + "(_E)", (int)CHAREA.EXTIN, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.AudioBus) + "(_B)", (int)CHAREA.AudioBus, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.ExtInBus) + "(_E)", (int)CHAREA.ExtInBus, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.SURROUND) + "(_S)", (int)CHAREA.SURROUND, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.OUTPUT) + "(_O)", (int)CHAREA.OUTPUT, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.Output) + "(_O)", (int)CHAREA.Output, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.THROUGH) + "(_T)", (int)CHAREA.THROUGH, true) };
 
             //スロットメニュー
@@ -324,10 +324,10 @@ namespace MELDARIA.SettingWindow
             }
 
             //ユニットメニュー
-            m_aryUnitMenu = new MenuElement[4] { new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID_0x01], (int)UnitIDType.ID_0x01, true),
-                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID_0x02], (int)UnitIDType.ID_0x02, true),
-                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID_0x03], (int)UnitIDType.ID_0x03, true),
-                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID_0x04], (int)UnitIDType.ID_0x04, true) };
+            m_aryUnitMenu = new MenuElement[4] { new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID1], (int)UnitIDType.ID1, true),
+                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID2], (int)UnitIDType.ID2, true),
+                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID3], (int)UnitIDType.ID3, true),
+                                                   new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID4], (int)UnitIDType.ID4, true) };
 
             //コンソールメニュー
             m_aryConsoleMenu = new MenuElement[(int)ConsoleIDType.ID_0x08];
@@ -362,9 +362,9 @@ namespace MELDARIA.SettingWindow
 
             //COBRA拡張メニュー
             m_aryCOBRASELAREAMenu = new MenuElement[] { new MenuElement(Properties.Resources.None_A, 0, true),
-                                                       new MenuElement(COBRASELAREA.INPUT.ToString() + "(_I)", 1, true),
+                                                       new MenuElement(COBRASELAREA.SlotInput.ToString() + "(_I)", 1, true),
                                                        new MenuElement(COBRASELAREA.BREAKOUT.ToString() + "(_R)", 3, true), 
-                                                       new MenuElement(COBRASELAREA.OUTPUT.ToString() + "(_P)", 4, true), 
+                                                       new MenuElement(COBRASELAREA.SlotOutput.ToString() + "(_P)", 4, true), 
                                                        new MenuElement(COBRASELAREA.INTERNAL.ToString() + "(_O)", 2, true), 
                                                        new MenuElement(COBRASELAREA.CONTROL.ToString() + "(_T)", 5, true)};
         }

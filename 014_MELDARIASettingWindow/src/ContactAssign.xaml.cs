@@ -534,7 +534,7 @@ namespace MELDARIA.SettingWindow
             // THROUGH_OUT and DISABLE, 0 for the rest listed. A function not listed keeps its old
             // Parameter.
             switch (ContactInfo.Function) {
-                case CCFunction.NONE:
+                case CCFunction.None:
                 case CCFunction.CHANNEL_ON:
                 case CCFunction.CHANNEL_OFF:
                 case CCFunction.CHANNEL_ON_OFF:

@@ -123,8 +123,8 @@ namespace MELDARIA.SettingWindow
                 // force-stop role.
                 if( m_lstContactInfoBackUp[ index - 1 ].Function == CCFunction.BGM )
                 {
-                    m_lstContactAssign[ index].ContactInfo.Function = CCFunction.NoFunction;
-                    m_lstContactInfoBackUp[ index ].Function = CCFunction.NoFunction;
+                    m_lstContactAssign[ index].ContactInfo.Function = CCFunction.None;
+                    m_lstContactInfoBackUp[ index ].Function = CCFunction.None;
                 }
 
                 // Choosing BGM turns the next pin into BGMForceStop automatically.
@@ -252,7 +252,7 @@ namespace MELDARIA.SettingWindow
         private ContactClosureInfo CheckAndGetContactClosureInfo( int nContactNo )
         {
             ContactClosureInfo info = DataStatic.GetDB( UnitID ).GetContactClosureInfo( PhysicalNo, bOutput, nContactNo );
-            if( info.Function != CCFunction.NoFunction )
+            if( info.Function != CCFunction.None )
             {
                 bool bCleared = false;
                 switch( info.Function )
@@ -291,7 +291,7 @@ namespace MELDARIA.SettingWindow
                 {
                     // Function, parameter, control, position and selection are all zeroed, so
                     // nothing left over from the cleared target carries across.
-                    info = new ContactClosureInfo( CCFunction.NoFunction, 0, 0, 0, 0 );
+                    info = new ContactClosureInfo( CCFunction.None, 0, 0, 0, 0 );
                     DataStatic.GetDB( UnitID ).SetContactClosureInfo( PhysicalNo, bOutput, nContactNo, info );
                     DataParam.GetDB( UnitID ).OnDataChanged();              
                 }

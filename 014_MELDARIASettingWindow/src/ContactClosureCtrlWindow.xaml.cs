@@ -61,8 +61,8 @@ namespace MELDARIA.SettingWindow
                 m_btnOk.Content = SettingWindow.Properties.Resources.OK;
                 m_btnCancel.Content = SettingWindow.Properties.Resources.Cancel;
 
-                m_ctrlContactSlot7 = dlgCreateCtrl(PhysicalNo.PhysicalNo_7);
-                m_ctrlContactSlot8 = dlgCreateCtrl(PhysicalNo.PhysicalNo_8);
+                m_ctrlContactSlot7 = dlgCreateCtrl(PhysicalNo.Slot7);
+                m_ctrlContactSlot8 = dlgCreateCtrl(PhysicalNo.Slot8);
 
                 // The initial console-switch sync uses both slot controls, so it runs on Loaded,
                 // after both exist.
@@ -86,13 +86,13 @@ namespace MELDARIA.SettingWindow
                     ContactAssign ca = GetContactAssign(i);
                     if (ca != null && ca.ContactInfo.Function == CCFunction.CCFunction_Console_Switch)
                     {
-                        InitOriginContactInfoForConsoleSwitch(ca, PhysicalNo.PhysicalNo_7);
+                        InitOriginContactInfoForConsoleSwitch(ca, PhysicalNo.Slot7);
                     }
 
                     ContactAssign ca2 = GetContactAssign(i + 24);
                     if (ca2 != null && ca2.ContactInfo.Function == CCFunction.CCFunction_Console_Switch)
                     {
-                        InitOriginContactInfoForConsoleSwitch(ca2, PhysicalNo.PhysicalNo_8);
+                        InitOriginContactInfoForConsoleSwitch(ca2, PhysicalNo.Slot8);
                     }
                 }
 
@@ -178,7 +178,7 @@ namespace MELDARIA.SettingWindow
 
             if (m_ctrlContactSlot7 != null)
             {
-                nSlot7MasterPhysicalPinNo = m_ctrlContactSlot7.GetFirstSlavePhysicalPinNo(infoOrigin, pnOrigin == PhysicalNo.PhysicalNo_7, dlgIsTheSameContactInfo, bOld);
+                nSlot7MasterPhysicalPinNo = m_ctrlContactSlot7.GetFirstSlavePhysicalPinNo(infoOrigin, pnOrigin == PhysicalNo.Slot7, dlgIsTheSameContactInfo, bOld);
                 if (nSlot7MasterPhysicalPinNo != 0)
                 {
                     return nSlot7MasterPhysicalPinNo;
@@ -187,7 +187,7 @@ namespace MELDARIA.SettingWindow
 
             if (m_ctrlContactSlot8 != null)
             {
-                nSlot8MasterPhysicalPinNo = m_ctrlContactSlot8.GetFirstSlavePhysicalPinNo(infoOrigin, pnOrigin == PhysicalNo.PhysicalNo_8, dlgIsTheSameContactInfo, bOld);
+                nSlot8MasterPhysicalPinNo = m_ctrlContactSlot8.GetFirstSlavePhysicalPinNo(infoOrigin, pnOrigin == PhysicalNo.Slot8, dlgIsTheSameContactInfo, bOld);
                 if (nSlot8MasterPhysicalPinNo != 0)
                 {
                     return nSlot8MasterPhysicalPinNo;
@@ -233,12 +233,12 @@ namespace MELDARIA.SettingWindow
 
             if (m_ctrlContactSlot7 != null)
             {
-                caSlot7 = m_ctrlContactSlot7.GetSlaveContactAssign(caOrigin.ContactInfo, pnOrigin == PhysicalNo.PhysicalNo_7, dlgIsTheSameContactInfo);
+                caSlot7 = m_ctrlContactSlot7.GetSlaveContactAssign(caOrigin.ContactInfo, pnOrigin == PhysicalNo.Slot7, dlgIsTheSameContactInfo);
             }
 
             if (m_ctrlContactSlot8 != null)
             {
-                caSlot8 = m_ctrlContactSlot8.GetSlaveContactAssign(caOrigin.ContactInfo, pnOrigin == PhysicalNo.PhysicalNo_8, dlgIsTheSameContactInfo);
+                caSlot8 = m_ctrlContactSlot8.GetSlaveContactAssign(caOrigin.ContactInfo, pnOrigin == PhysicalNo.Slot8, dlgIsTheSameContactInfo);
             }
 
             for (int i = 0; i < 24; i++)
@@ -313,7 +313,7 @@ namespace MELDARIA.SettingWindow
             int nMasterPhysicalPinNo = GetMasterPhysicalPinNo(caOrigin.ContactInfo, pnOrigin, dlgIsTheSameContactInfo, false);
             ContactAssign caMaster = GetContactAssign(nMasterPhysicalPinNo);
             // Converts to the 1–48 numbering, so slot 8 pin 5 becomes 29.
-            int nOriginPhysicalPinNo = caOrigin.ContactInfo.No + (pnOrigin == PhysicalNo.PhysicalNo_8 ? 24 : 0);
+            int nOriginPhysicalPinNo = caOrigin.ContactInfo.No + (pnOrigin == PhysicalNo.Slot8 ? 24 : 0);
             // A pin numbered after the current master is a slave. It only copies the master's
             // Control, and nothing else in the group changes.
             if (nOriginPhysicalPinNo > nMasterPhysicalPinNo)

@@ -81,10 +81,10 @@ namespace MELDARIA.SettingWindow
         private ChannelAreaInfo CheckAndGetFaderModuleAssignChannelAreaInfo(int nModuleNo)
         {
             ChannelAreaInfo info = DataStatic.GetDB(UnitID).GetFaderModuleAssignChannelAreaInfo(PhysicalNo, nModuleNo);
-            if (info.ChArea != CHAREA.CHAREA_Unknown &&
+            if (info.ChArea != CHAREA.None &&
                 !(DataConfig.GetDB(UnitID).IsEnableChannelAreaInfo(info)))
             {
-                info = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.CHAREA_Unknown, 0);
+                info = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.None, 0);
                 DataStatic.GetDB(UnitID).SetFaderModuleAssignChannelAreaInfo(PhysicalNo, nModuleNo, info);
                 DataParam.GetDB(UnitID).OnDataChanged();
             }
@@ -137,7 +137,7 @@ namespace MELDARIA.SettingWindow
         {
             foreach (FaderModuleAssignInfo fmai in m_lstFaderModuleAssignInfo)
             {
-                if ((nPos != (int)CHAREA.CHAREA_Unknown) && (fmai.Position == nPos) && (fmai.Selection == nSel))
+                if ((nPos != (int)CHAREA.None) && (fmai.Position == nPos) && (fmai.Selection == nSel))
                 {
                     return true;
                 }

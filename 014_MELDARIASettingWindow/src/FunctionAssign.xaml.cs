@@ -205,7 +205,7 @@ namespace MELDARIA.SettingWindow
             {
                 // Only RECALL and FADE carry the parameter in their name, so other functions keep
                 // their name when the parameter changes.
-                if (c.FunctionInfo.Function == CFSFunction.RECALL || c.FunctionInfo.Function == CFSFunction.FADE)
+                if (c.FunctionInfo.Function == CFSFunction.MemoryChange || c.FunctionInfo.Function == CFSFunction.FADE)
                 {
                     if (!c.m_bDefault)
                     {
@@ -362,7 +362,7 @@ namespace MELDARIA.SettingWindow
             // RECALL and FADE take a number starting at 1; every other function takes parameter 0.
             switch (this.FunctionInfo.Function)
             {
-                case CFSFunction.RECALL:
+                case CFSFunction.MemoryChange:
                     this.FunctionInfo.Parameter = 1;
                     break;
                 case CFSFunction.FADE:
@@ -426,7 +426,7 @@ namespace MELDARIA.SettingWindow
         {
             switch (this.FunctionInfo.Function)
             {
-                case CFSFunction.RECALL:
+                case CFSFunction.MemoryChange:
                 case CFSFunction.FADE:
                     // The parameter is appended to the function text, so parameter 3 gives that
                     // text followed by "3".

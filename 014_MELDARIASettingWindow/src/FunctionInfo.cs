@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Ctrl;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.SettingWindow

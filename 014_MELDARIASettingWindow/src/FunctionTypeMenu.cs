@@ -18,7 +18,7 @@ namespace MELDARIA.SettingWindow
         //*** コマンドアイテムの順番は、enumCCFunction列挙体の順序にする ***
         static private RoutedCommand[] aryCommand =
 	    {
-            new RoutedCommand(CCFunction.NONE.ToString(), typeof(FunctionTypeMenu)),                 // 未接続
+            new RoutedCommand(CCFunction.None.ToString(), typeof(FunctionTypeMenu)),                 // 未接続
 		    new RoutedCommand(CCFunction.MEMORY_RECALL.ToString(), typeof(FunctionTypeMenu)),        // メモリーリコール
 		    new RoutedCommand(CCFunction.CHANNEL_ON.ToString(), typeof(FunctionTypeMenu)),           // チャンネルオン
 		    new RoutedCommand(CCFunction.CHANNEL_ON_OFF.ToString(), typeof(FunctionTypeMenu)),       // チャンネルオンオフ
@@ -108,7 +108,7 @@ namespace MELDARIA.SettingWindow
                 // 入力
                 if (!bOutput) {
                     // 未接続
-                    AddItem(Properties.Resources.None_A,             CCFunction.NONE, false);
+                    AddItem(Properties.Resources.None_A,             CCFunction.None, false);
 
                     // メモリー
                     AddItem(Properties.Resources.Memory_A,           CCFunction.MEMORY_RECALL, false);

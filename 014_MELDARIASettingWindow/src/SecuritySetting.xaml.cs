@@ -162,7 +162,7 @@ namespace MELDARIA.SettingWindow
 				m_chkEnable.Checked += m_chkEnable_Checked;
 
 				//有无登入
-				if (DataDynamic.UserLogonLevel < UserLevel.Administrator)
+				if (DataDynamic.UserLogonLevel < ProtectionLevel.High)
 				{
 					m_chkEnable.IsEnabled = false;
 					m_btnPassword.IsEnabled = false;
@@ -306,7 +306,7 @@ namespace MELDARIA.SettingWindow
 			//已经是管理员等级 -> 直接加入
 			//不是管理员 or 原本不是管理员设定 -> 不加入 -> 锁操作
 
-		if ((DataDynamic.UserLogonLevel >= UserLevel.Administrator) ||
+		if ((DataDynamic.UserLogonLevel >= ProtectionLevel.High) ||
 			((int)nSelectedLevel >= 2))
 		{
 			observableCollection.Add(
@@ -321,7 +321,7 @@ namespace MELDARIA.SettingWindow
 					Name = "High",
 					Detail = Properties.Resources.ProtectHigh
 				});//用第二顺位
-			if ((DataDynamic.UserLogonLevel < UserLevel.Administrator) &&
+			if ((DataDynamic.UserLogonLevel < ProtectionLevel.High) &&
 				(int)nSelectedLevel >= 2)
 			{
 				cmbTarget.IsEnabled = false;

@@ -30,7 +30,7 @@ namespace MELDARIA.RoutingMonitor
             {
                 // Layout here is driven by IsTargetInput; the base InitializeControls is never
                 // called.
-                RMArea = RMAREA.CENTER;
+                RMArea = RMAREA.Bus;
                 UnitID = nUnitID;
                 IsTargetInput = bIsTargetInput;
 
@@ -206,13 +206,13 @@ namespace MELDARIA.RoutingMonitor
                 grdLayoutContainer.Children.Add(objRChModule);
 
                 // 지정 위치 RoutingChannelPanel
-                RoutingChannelPanel objRChPanel = new RoutingChannelPanel(UnitID, listRelated, RMAREA.RIGHT);
+                RoutingChannelPanel objRChPanel = new RoutingChannelPanel(UnitID, listRelated, RMAREA.Output);
                 Grid.SetColumn(objRChPanel, 1);
                 grdLayoutContainer.Children.Add(objRChPanel);
             }
             else
             {
-                RoutingChannelPanel objRChPanel = new RoutingChannelPanel(UnitID, listRelated, RMAREA.LEFT);
+                RoutingChannelPanel objRChPanel = new RoutingChannelPanel(UnitID, listRelated, RMAREA.Input);
                 grdLayoutContainer.Children.Add(objRChPanel);
 
                 Grid.SetColumn(objRChModule, 1);

@@ -166,7 +166,7 @@ namespace MELDARIA.RoutingMonitor
                 LEVELAREA nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChArea, bPost);
 
                 // BackPlane불러와서 객체 설정하고 binding시켜줌.
-                if (nLevelArea != LEVELAREA.LA_NONE)
+                if (nLevelArea != LEVELAREA.None)
                 {
                     LevelAreaInfo nLevelChannelArea = LevelAreaInfo.GetLevelAreaInfo(nLevelArea, ActiveObject.Channel);
                     LevelStatusObj objLevel = DataDynamic.GetDB(ActiveObject.UnitID).GetLevelStatusObj(nLevelChannelArea);

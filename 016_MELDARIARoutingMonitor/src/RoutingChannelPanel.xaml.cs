@@ -69,8 +69,8 @@ namespace MELDARIA.RoutingMonitor
         {
             // RIGHT panels put the plus grid in column 0 and every other area puts it in column 2.
             // The 10 margin always faces the channel stack.
-            Grid.SetColumn(m_gridPlus, RMArea == RMAREA.RIGHT ? 0 : 2);
-            m_gridPlus.Margin = GetGridPlusThickness(RMArea == RMAREA.RIGHT);
+            Grid.SetColumn(m_gridPlus, RMArea == RMAREA.Output ? 0 : 2);
+            m_gridPlus.Margin = GetGridPlusThickness(RMArea == RMAREA.Output);
 
             BindAfterVisibility(m_btnPlus);
 
@@ -104,7 +104,7 @@ namespace MELDARIA.RoutingMonitor
                 }
             }
 
-            bool bLeft = (RMArea == RMAREA.LEFT);
+            bool bLeft = (RMArea == RMAREA.Input);
             int nAfterCount = m_stkAfter.Children.Count;
 
             // There is no after channels of 1st channel.
@@ -225,7 +225,7 @@ namespace MELDARIA.RoutingMonitor
         protected void DrawOtherLines(int nAfterCount)
         {
             double dStartX = -10;
-            if (RMArea == RMAREA.RIGHT)
+            if (RMArea == RMAREA.Output)
             {
                 dStartX = 10;
             }

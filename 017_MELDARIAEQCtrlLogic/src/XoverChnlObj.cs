@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Serialize;
 
 namespace MELDARIA.EQCtrl.Logic
 {
@@ -22,7 +21,7 @@ namespace MELDARIA.EQCtrl.Logic
         {
             // Returns null when the channel has no crossover filter rows for this box type, so
             // callers must check for null.
-            int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.ODDTBXFILTER, CHAREA.INPUT, nChannel, nBoxType);
+            int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, CHAREA.Input, nChannel, nBoxType);
             if (tbXoverData != null && tbXoverData.Length > 0)
             {
                 return new XoverChnlObj(nUnitID, nChannel, nBoxType, tbXoverData);
@@ -42,7 +41,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <param name="nBoxType"></param>
         /// <param name="aryEQRID"></param>
         public XoverChnlObj(UnitIDType nUnitID, int nChannel, BOXTYPE nBoxType, int[] aryEQRID)
-            : base(nUnitID, CHAREA.INPUT, nChannel, nBoxType)
+            : base(nUnitID, CHAREA.Input, nChannel, nBoxType)
         {
             // The slot arrays must exist before CreateEQPoint runs, because it stores each point
             // into them by EORDER.
@@ -58,7 +57,7 @@ namespace MELDARIA.EQCtrl.Logic
                 List<EQPointObj> tbXoverGainDelay = new List<EQPointObj>();
                 m_dicMixedPointObj[XoverGainObj.TableName] = tbXoverGainDelay;
                 {
-                    int[] tbXoverGainDelayData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.ODDTBMATRIX, nChannel, nBoxType);
+                    int[] tbXoverGainDelayData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBXoverGainDelay, nChannel, nBoxType);
                     if (tbXoverGainDelayData != null && tbXoverGainDelayData.Length > 0)
                     {
                         foreach (int nRID in tbXoverGainDelayData)
@@ -122,7 +121,7 @@ namespace MELDARIA.EQCtrl.Logic
             m_bClosed = false;
             foreach (BOXTYPE nBoxType in EQBoxEnumeration())
             {
-                int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.ODDTBXFILTER, Channel, nBoxType);
+                int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, Channel, nBoxType);
                 if (tbXoverData != null && tbXoverData.Length > 0)
                 {
                     BoxType = nBoxType;
@@ -133,7 +132,7 @@ namespace MELDARIA.EQCtrl.Logic
                         tbXoverFilter.Add(CreateEQPoint(nUnitID, nRID));
                     }
 
-                    tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.ODDTBMATRIX, Channel, nBoxType);
+                    tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBXoverGainDelay, Channel, nBoxType);
                     if (tbXoverData != null && tbXoverData.Length > 0)
                     {
                         List<EQPointObj> tbXoverGainDelay = m_dicMixedPointObj[XoverGainObj.TableName];
@@ -150,7 +149,7 @@ namespace MELDARIA.EQCtrl.Logic
 
         protected override EQPointObj CreateEQPoint(UnitIDType nUnitID, int nRID)
         {
-            string sTableName = DataParam.TableName.ODDTBXFILTER.ToString();
+            string sTableName = DataParam.TableName.DBEQ.ToString();
             int nEOrder = DataParam.GetDB(nUnitID).GetInt32Value(sTableName, TableEQInParam.EORDER, -1, nRID);
             EQPointObj objRet = null;
             // Slot is EORDER modulo 4; a negative EORDER, such as the -1 default, gives a negative
@@ -315,38 +314,38 @@ namespace MELDARIA.EQCtrl.Logic
 
         private static IEnumerable<BOXTYPE> EQBoxEnumeration()
         {
-            yield return BOXTYPE.XFRT;
-            yield return BOXTYPE.XFRT_R;
-            yield return BOXTYPE.XFRTC;
-            yield return BOXTYPE.XFRTC_R;
-            yield return BOXTYPE.XFRTCSRND;
-            yield return BOXTYPE.XFRTCSRND_R;
-            yield return BOXTYPE.XFRTCSW;
-            yield return BOXTYPE.XFRTCSW_R;
-            yield return BOXTYPE.XFRTCSWSRND;
-            yield return BOXTYPE.XFRTCSWSRND_R;
-            yield return BOXTYPE.XFRTSRND;
-            yield return BOXTYPE.XFRTSRND_R;
-            yield return BOXTYPE.XFRTSW;
-            yield return BOXTYPE.XFRTSW_R;
-            yield return BOXTYPE.XFRTSWSRND;
-            yield return BOXTYPE.XFRTSWSRND_R;
-            yield return BOXTYPE.XREAR;
-            yield return BOXTYPE.XREAR_R;
-            yield return BOXTYPE.XREARC;
-            yield return BOXTYPE.XREARC_R;
-            yield return BOXTYPE.XREARCSRND;
-            yield return BOXTYPE.XREARCSRND_R;
-            yield return BOXTYPE.XREARCSW;
-            yield return BOXTYPE.XREARCSW_R;
-            yield return BOXTYPE.XREARCSWSRND;
-            yield return BOXTYPE.XREARCSWSRND_R;
-            yield return BOXTYPE.XREARSRND;
-            yield return BOXTYPE.XREARSRND_R;
-            yield return BOXTYPE.XREARSW;
-            yield return BOXTYPE.XREARSW_R;
-            yield return BOXTYPE.XREARSWSRND;
-            yield return BOXTYPE.XREARSWSRND_R;
+            yield return BOXTYPE.CMB_XOVER1;
+            yield return BOXTYPE.CMB_XOVER2;
+            yield return BOXTYPE.CMB_XOVER3;
+            yield return BOXTYPE.CMB_XOVER4;
+            yield return BOXTYPE.CMB_XOVER5;
+            yield return BOXTYPE.CMB_XOVER6;
+            yield return BOXTYPE.CMB_XOVER7;
+            yield return BOXTYPE.CMB_XOVER8;
+            yield return BOXTYPE.CMB_XOVER9;
+            yield return BOXTYPE.CMB_XOVER10;
+            yield return BOXTYPE.CMB_XOVER11;
+            yield return BOXTYPE.CMB_XOVER12;
+            yield return BOXTYPE.CMB_XOVER13;
+            yield return BOXTYPE.CMB_XOVER14;
+            yield return BOXTYPE.CMB_XOVER15;
+            yield return BOXTYPE.CMB_XOVER16;
+            yield return BOXTYPE.CMB_XOVER17;
+            yield return BOXTYPE.CMB_XOVER18;
+            yield return BOXTYPE.CMB_XOVER19;
+            yield return BOXTYPE.CMB_XOVER20;
+            yield return BOXTYPE.CMB_XOVER21;
+            yield return BOXTYPE.CMB_XOVER22;
+            yield return BOXTYPE.CMB_XOVER23;
+            yield return BOXTYPE.CMB_XOVER24;
+            yield return BOXTYPE.CMB_XOVER25;
+            yield return BOXTYPE.CMB_XOVER26;
+            yield return BOXTYPE.CMB_XOVER27;
+            yield return BOXTYPE.CMB_XOVER28;
+            yield return BOXTYPE.CMB_XOVER29;
+            yield return BOXTYPE.CMB_XOVER30;
+            yield return BOXTYPE.CMB_XOVER31;
+            yield return BOXTYPE.CMB_XOVER32;
         }
     }
 }

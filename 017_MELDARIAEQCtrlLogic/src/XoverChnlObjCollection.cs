@@ -59,7 +59,7 @@ namespace MELDARIA.EQCtrl.Logic
                             {
                                 // Points of box type EOB are skipped and do not count toward the
                                 // store-wide refresh.
-                                if (point.BoxType != BOXTYPE.EOB)
+                                if (point.BoxType != BOXTYPE.NONE)
                                 {
                                     point.OnNotifyDataChanged(e);
                                     bNotReadyNeedAllUpdate = true;

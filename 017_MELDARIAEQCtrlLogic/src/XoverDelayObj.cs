@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Entity;
 using MELDARIA.DelayCtrl.Logic;
 
 namespace MELDARIA.EQCtrl.Logic
@@ -11,8 +10,8 @@ namespace MELDARIA.EQCtrl.Logic
     /// </summary>
     public class XoverDelayObj : EQPointObj,IDelayObj
     {
-        public static readonly string TableName = DataParam.TableName.ODDTBMATRIX.ToString();
-        private const DataParam.TableName TableType = DataParam.TableName.ODDTBMATRIX;
+        public static readonly string TableName = DataParam.TableName.DBXoverGainDelay.ToString();
+        private const DataParam.TableName TableType = DataParam.TableName.DBXoverGainDelay;
         protected DelayCoef m_coefDelay;
         /// <summary>
         /// constructor
@@ -58,7 +57,7 @@ namespace MELDARIA.EQCtrl.Logic
             {
                 // The same stored tap count is shown in milliseconds here and in the user-selected
                 // unit for the distance text.
-                return DelayHelper.GetDelayString(Delay, DELAYUNIT.MSEC);
+                return DelayHelper.GetDelayString(Delay, DELAYUNIT.ms);
             }
         }
         /// <summary>
@@ -153,7 +152,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.INPUT;
+            return CHAREA.Input;
         }
         /// <summary>
         /// GetEOrder
@@ -170,7 +169,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         protected override FILTERKIND GetFilterKind()
         {
-            return FILTERKIND.XOVERCHDELAY;
+            return FILTERKIND.Delay;
         }
 
         /// <summary>

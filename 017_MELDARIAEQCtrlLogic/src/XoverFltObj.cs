@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Entity;
-using MELDARIA.LANVEMEX.Data.Serialize;
 
 namespace MELDARIA.EQCtrl.Logic
 {
@@ -34,15 +32,15 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         public bool SetDataType(int nType, int nQIndex, int nAlphaIndex)
         {
-            // Any type below the high-pass range, and also any type above it, falls back to
-            // XOVERHIGH12D48 rather than clamping to the nearest end.
-            if (System.Convert.ToInt32(nType) < System.Convert.ToInt32(FILTERKIND.XOVERHIGH12D48))
+            // Any type below the crossover kinds (Thru to LPF12), and also any type above them,
+            // falls back to Thru rather than clamping to the nearest end.
+            if (System.Convert.ToInt32(nType) < System.Convert.ToInt32(FILTERKIND.Thru))
             {
-                nType = System.Convert.ToInt32(FILTERKIND.XOVERHIGH12D48);
+                nType = System.Convert.ToInt32(FILTERKIND.Thru);
             }
-            else if (System.Convert.ToInt32(nType) > System.Convert.ToInt32(FILTERKIND.XOVERHIGH24D480))
+            else if (System.Convert.ToInt32(nType) > System.Convert.ToInt32(FILTERKIND.LPF12))
             {
-                nType = System.Convert.ToInt32(FILTERKIND.XOVERHIGH12D48);
+                nType = System.Convert.ToInt32(FILTERKIND.Thru);
             }
 
             // Type, Q index and alpha index go in one batch write so the coefficients are
@@ -346,7 +344,7 @@ namespace MELDARIA.EQCtrl.Logic
 
         public override double RoundFreq(double dFreq, bool bFineStep)
         {
-            return EQFunc.RoundFreq(dFreq, (bFineStep ? EQFunc.FREQRESOLUTION.FINE : EQFunc.FREQRESOLUTION.NORMAL));
+            return EQFunc.RoundFreq(dFreq, (bFineStep ? EQFunc.FREQRESOLUTION.FR_OCT : EQFunc.FREQRESOLUTION.FR_3CL));
         }
 
         /// <summary>

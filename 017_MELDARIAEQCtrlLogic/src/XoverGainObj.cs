@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Entity;
 using MELDARIA.EQCtrl.Logic.Properties;
 using MELDARIA.WPFHelper;
 
@@ -12,8 +11,8 @@ namespace MELDARIA.EQCtrl.Logic
     /// </summary>
     public class XoverGainObj : EQPointObj
     {
-        public static readonly string TableName = DataParam.TableName.ODDTBMATRIX.ToString();
-        private const DataParam.TableName TableType = DataParam.TableName.ODDTBMATRIX;
+        public static readonly string TableName = DataParam.TableName.DBXoverGainDelay.ToString();
+        private const DataParam.TableName TableType = DataParam.TableName.DBXoverGainDelay;
         protected AttnCoef m_coefAttn;
         /// <summary>
         /// constructor
@@ -102,7 +101,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.INPUT;
+            return CHAREA.Input;
         }
         /// <summary>
         /// GetEOrder
@@ -118,7 +117,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         protected override FILTERKIND GetFilterKind()
         {
-            return FILTERKIND.XOVERCHDIV;
+            return FILTERKIND.Gain;
         }
         /// <summary>
         /// GetFilterType

@@ -115,7 +115,7 @@ namespace MELDARIA.DataGridSetting
             ConsoleChInfo consoInfo = new ConsoleChInfo(ccas, KnobColor);
             // An empty channel area means the fader is unassigned, so the unit ID is reset to its
             // default before saving; a leftover unit would otherwise be stored with no channel.
-            if (consoInfo.CCA.ChAreaInfo.ChArea == CHAREA.CHAREA_NONE)
+            if (consoInfo.CCA.ChAreaInfo.ChArea == CHAREA.None)
             {
                 consoInfo.CCA.TargetUnitID = default(UnitIDType);
             }
@@ -215,7 +215,7 @@ namespace MELDARIA.DataGridSetting
             int channel = nChannel;
 
             // An unassigned fader cannot clash with another, so it always passes.
-            if (chArea == CHAREA.CHAREA_NONE)
+            if (chArea == CHAREA.None)
             {
                 return true;
             }
@@ -241,7 +241,7 @@ namespace MELDARIA.DataGridSetting
             LMPOS lmPos = nLMPos;
 
             //LM無効の組合せは除外
-            if (chArea == CHAREA.CHAREA_NONE)
+            if (chArea == CHAREA.None)
             {
                 return true;
             }

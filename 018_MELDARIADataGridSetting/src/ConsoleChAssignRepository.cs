@@ -90,7 +90,7 @@ namespace MELDARIA.DataGridSetting
             {
 
                 // 存在しないセルの場合は重複に当たらない
-                if (cai.ChArea == CHAREA.NONE)
+                if (cai.ChArea == CHAREA.None)
                 {
                     return false;
                 }
@@ -224,7 +224,7 @@ namespace MELDARIA.DataGridSetting
         /// <returns></returns>
         private int GetNonAssignedMinimumChannelInThisLayer(AbsoluteModulePosition nModulePosition, UnitIDType nTargetUnitID, CHAREA nChArea)
         {
-            if (nChArea == CHAREA.NONE)
+            if (nChArea == CHAREA.None)
             {
                 return 0;
             }

@@ -3,7 +3,6 @@ using System.Text;
 using System.ComponentModel;
 using System.Collections.Generic;
 
-using D2QPackage.D2QFlowLogic;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
 
@@ -225,18 +224,18 @@ namespace MELDARIA.DataGridSetting
                     // PFL, output areas use AFL. NONE and unlisted areas keep the current LMPos.
                     switch (this.ChannelArea)
                     {
-                        case CHAREA.AudioIn:
-                        case CHAREA.CobraNetIn:
+                        case CHAREA.Input:
+                        case CHAREA.COBRAInput:
                         case CHAREA.AudioBus:
-                        case CHAREA.ExtIn:
-                        case CHAREA.CobraNetBus:
+                        case CHAREA.ExtInBus:
+                        case CHAREA.CobraBus:
                             {
                                 this.LMPos = LMPOS.PFL;
                             }
                             break;
 
-                        case CHAREA.AudioOut:
-                        case CHAREA.CobraNetOut:
+                        case CHAREA.Output:
+                        case CHAREA.COBRAOutput:
                             {
                                 this.LMPos = LMPOS.AFL;
                             }
@@ -256,7 +255,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                if (this.ChannelArea == CHAREA.NONE) return false;
+                if (this.ChannelArea == CHAREA.None) return false;
                 return true;
             }
         }
@@ -270,14 +269,14 @@ namespace MELDARIA.DataGridSetting
             {
                 switch (ChannelArea)
                 {
-                    case CHAREA.NONE: return "None";
-                    case CHAREA.AudioIn: return "AudioIn";
-                    case CHAREA.AudioOut: return "AudioOut";
-                    case CHAREA.CobraNetIn: return "CobraNetIn";
-                    case CHAREA.CobraNetOut: return "CobraNetOut";
+                    case CHAREA.None: return "None";
+                    case CHAREA.Input: return "AudioIn";
+                    case CHAREA.Output: return "AudioOut";
+                    case CHAREA.COBRAInput: return "CobraNetIn";
+                    case CHAREA.COBRAOutput: return "CobraNetOut";
                     case CHAREA.AudioBus: return "AudioBus";
-                    case CHAREA.ExtIn: return "ExtIn";
-                    case CHAREA.CobraNetBus: return "CobraNetBus";
+                    case CHAREA.ExtInBus: return "ExtIn";
+                    case CHAREA.CobraBus: return "CobraNetBus";
                     // Unlisted enum values fall back to the enum name rather than an empty string.
                     default: return ChannelArea.ToString();
                 }
@@ -290,7 +289,7 @@ namespace MELDARIA.DataGridSetting
             {
                 // Availability comes from the data model delegate; these flags are not
                 // re-announced when the area changes elsewhere.
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.AudioIn);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.Input);
             }
         }
 
@@ -298,7 +297,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.CobraNetIn);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.COBRAInput);
             }
         }
 
@@ -314,7 +313,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.CobraNetBus);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.CobraBus);
             }
         }
 
@@ -322,7 +321,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.ExtIn);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.ExtInBus);
             }
         }
 
@@ -330,7 +329,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.AudioOut);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.Output);
             }
         }
 
@@ -338,7 +337,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.CobraNetOut);
+                return this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(CHAREA.COBRAOutput);
             }
         }
 
@@ -437,17 +436,17 @@ namespace MELDARIA.DataGridSetting
             {
                 switch (ChannelArea)
                 {
-                    case CHAREA.AudioIn:
-                    case CHAREA.CobraNetIn:
+                    case CHAREA.Input:
+                    case CHAREA.COBRAInput:
                     case CHAREA.AudioBus:
-                    case CHAREA.ExtIn:
-                    case CHAREA.CobraNetBus:
+                    case CHAREA.ExtInBus:
+                    case CHAREA.CobraBus:
                         {
                             return true;
                         }
 
-                    case CHAREA.AudioOut:
-                    case CHAREA.CobraNetOut:
+                    case CHAREA.Output:
+                    case CHAREA.COBRAOutput:
                         {
                             return false;
                         }
@@ -466,17 +465,17 @@ namespace MELDARIA.DataGridSetting
             {
                 switch (ChannelArea)
                 {
-                    case CHAREA.AudioIn:
-                    case CHAREA.CobraNetIn:
+                    case CHAREA.Input:
+                    case CHAREA.COBRAInput:
                         {
                             return false;
                         }
 
-                    case CHAREA.AudioOut:
-                    case CHAREA.CobraNetOut:
+                    case CHAREA.Output:
+                    case CHAREA.COBRAOutput:
                     case CHAREA.AudioBus:
-                    case CHAREA.ExtIn:
-                    case CHAREA.CobraNetBus:
+                    case CHAREA.ExtInBus:
+                    case CHAREA.CobraBus:
                         {
                             return true;
                         }
@@ -495,21 +494,21 @@ namespace MELDARIA.DataGridSetting
             {
                 switch (ChannelArea)
                 {
-                    case CHAREA.AudioIn:
-                    case CHAREA.CobraNetIn:
+                    case CHAREA.Input:
+                    case CHAREA.COBRAInput:
                     case CHAREA.AudioBus:
-                    case CHAREA.ExtIn:
-                    case CHAREA.CobraNetBus:
+                    case CHAREA.ExtInBus:
+                    case CHAREA.CobraBus:
                         {
                             return false;
                         }
 
-                    case CHAREA.AudioOut:
+                    case CHAREA.Output:
                         {
                             return true;
                         }
 
-                    case CHAREA.CobraNetOut:
+                    case CHAREA.COBRAOutput:
                         {
                             return false;
                         }

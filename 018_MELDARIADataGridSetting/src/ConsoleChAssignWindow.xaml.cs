@@ -44,32 +44,32 @@ namespace MELDARIA.DataGridSetting
                 // ラジオボタンへ設定
                 switch (nActiveID)
                 {
-                    case ConsoleIDType.ConsoleID1:
+                    case ConsoleIDType.ID1:
                         m_rbtnID1.IsChecked = true;
                         break;
-                    case ConsoleIDType.ConsoleID2:
+                    case ConsoleIDType.ID2:
                         m_rbtnID2.IsChecked = true;
                         break;
-                    case ConsoleIDType.ConsoleID3:
+                    case ConsoleIDType.ID3:
                         m_rbtnID3.IsChecked = true;
                         break;
-                    case ConsoleIDType.ConsoleID4:
+                    case ConsoleIDType.ID4:
                         m_rbtnID4.IsChecked = true;
                         break;
                 }
 
                 switch (nActiveLayer)
                 {
-                    case FaderLayer.FaderLayer1:
+                    case FaderLayer.Layer1:
                         m_rbtnLayer1.IsChecked = true;
                         break;
-                    case FaderLayer.FaderLayer2:
+                    case FaderLayer.Layer2:
                         m_rbtnLayer2.IsChecked = true;
                         break;
-                    case FaderLayer.FaderLayer3:
+                    case FaderLayer.Layer3:
                         m_rbtnLayer3.IsChecked = true;
                         break;
-                    case FaderLayer.FaderLayer4:
+                    case FaderLayer.Layer4:
                         m_rbtnLayer4.IsChecked = true;
                         break;
                 }
@@ -202,6 +202,13 @@ namespace MELDARIA.DataGridSetting
         /// <returns></returns>
         private bool Apply()
         {
+            // OK stores every console and layer through the view model's Apply command, which is
+            // refused while any row has a validation error.
+            if (!this._accaViewModel.Apply.CanExecute(null))
+            {
+                return false;
+            }
+            this._accaViewModel.Apply.Execute(null);
             return true;
         }
 

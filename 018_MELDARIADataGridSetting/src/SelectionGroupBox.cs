@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using D2QPackage.FlowView;
 using MELDARIA.WPFHelper;
 using System;
 

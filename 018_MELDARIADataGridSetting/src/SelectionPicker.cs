@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using MELDARIA.LANVEMEX.Converters;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.FlowView;
 using MELDARIA.WPFHelper;
@@ -657,10 +656,10 @@ namespace MELDARIA.DataGridSetting
 
             ConsoleChAssignViewModel ccavm = this.DataContext as ConsoleChAssignViewModel;
 
-            if (ccavm != null && ccavm.ChannelArea != CHAREA.CHAREA_NONE)
+            if (ccavm != null && ccavm.ChannelArea != CHAREA.None)
             {
-                ConsoleModulePosition position = DataConst.GetConsoleModulePosition(ccavm.PosNo);//the column index
-                List<int> chList = DataConfig.GetDB(ccavm.UnitID).ChannelEnumeration(ccavm.ChannelArea);
+                int position = DataConst.GetConsoleModulePosition(ccavm.PosNo);//the column index
+                IEnumerable<int> chList = DataConfig.GetDB(ccavm.UnitID).ChannelEnumeration(ccavm.ChannelArea);
 
                 foreach (var item in chList)
                 {

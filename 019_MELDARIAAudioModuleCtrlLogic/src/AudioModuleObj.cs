@@ -11,10 +11,10 @@ namespace MELDARIA.AudioModuleCtrl.Logic
     public class AudioModuleObj : ParamBaseObj
     {
         #region ==============================    For NetWork setting : AUDIOMODULESETTING    ==============================
-        private const DataParam.TableName TableType = DataParam.TableName.AUDIOMODULESETTING; 
+        private const DataParam.TableName TableType = DataParam.TableName.DBAudioModule; 
         private static readonly string[] tbSel936Mode = new string[] { "MIX ALL", "SELECT" };
         private static readonly string[] tbPadType = new string[] { "LINE +4dB", "LINE -10dB", "MIC -36dB", "MIC -50dB" };
-        public static readonly string TableName = DataParam.TableName.AUDIOMODULESETTING.ToString();
+        public static readonly string TableName = DataParam.TableName.DBAudioModule.ToString();
         /// <summary>
         /// Maps each phantom or pad column to its pair partner, so that a write to a stereo channel
         /// also sets the other side. The map is symmetric: 1 pairs with 2, and 3 pairs with 4.
@@ -495,7 +495,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
                         {
                             // SetSelMode is called directly, so no mode change event is raised.
                             // Only LineSel notifies.
-                            SetSelMode(Sel936Mode.SelectCH1_Only);
+                            SetSelMode(Sel936Mode.SELECT);
                             LineSel = 1;
                         }
                         break;
@@ -503,7 +503,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
                 case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM940_Type2:
                     {
                         {
-                            SetSelMode(Sel936Mode.MixALL_Master);
+                            SetSelMode(Sel936Mode.MIXALL);
                             LineSel = 15;
                         }
                         break;

@@ -5,7 +5,6 @@ using MELDARIA.LANVEMEX;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEXCtrl;
 using MELDARIA.WPFHelper;
-using MELDARIA.WPFHelper.MsgBox;
 using MELDARIA.FaderCtrl.Logic;
 
 namespace MELDARIA.FaderCtrl

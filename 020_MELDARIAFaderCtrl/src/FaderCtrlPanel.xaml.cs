@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEXCtrl;
-using MELDARIA.LANVEMEXConverters;
+using MELDARIA.LANVEMEX.Converters;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.WPFHelper;
 

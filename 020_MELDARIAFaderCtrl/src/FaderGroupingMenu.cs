@@ -43,7 +43,7 @@ namespace MELDARIA.FaderCtrl
             {
                 // Asks the database of the fader's unit for an unused number within its channel
                 // area.
-                int nGroupingNo = DataParam.GetDB(m_objFader.UnitID).GetNewGroupingNo(m_objFader.ChArea,DataParam.TableName.Fader);
+                int nGroupingNo = DataParam.GetDB(m_objFader.UnitID).GetNewGroupingNo(m_objFader.ChArea,DataParam.TableName.DBFader);
                 m_objFader.GroupingNo = nGroupingNo;
             }
             catch (Exception ex)
@@ -145,7 +145,7 @@ namespace MELDARIA.FaderCtrl
 
             // Lists the groups that already exist in this channel area. Each one becomes a join
             // item under the same submenu as New.
-            List<int> lstGroupingNo = DataParam.GetDB(m_objFader.UnitID).GetGroupingNoList(m_objFader.ChArea,DataParam.TableName.Fader);
+            List<int> lstGroupingNo = DataParam.GetDB(m_objFader.UnitID).GetGroupingNoList(m_objFader.ChArea,DataParam.TableName.DBFader);
             if (lstGroupingNo.Count > 0)
             {
                 mGRNew = new MenuItem();

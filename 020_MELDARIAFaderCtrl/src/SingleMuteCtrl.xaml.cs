@@ -137,7 +137,7 @@ namespace MELDARIA.FaderCtrl
 		{
 			ActiveObject = objMute;
 			// Mute protection always uses the output-mute box slot, whatever the channel area.
-			this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objMute.UnitID, objMute.ChArea, objMute.Channel, Convert.ToInt32(OutBoxOrder.Box_OutMute)));
+			this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objMute.UnitID, objMute.ChArea, objMute.Channel, Convert.ToInt32(OutBoxOrder.OUT_MUTE)));
 
 			//Name
 			m_lblName.SetBinding( TextBlock.TextProperty, "Name");
@@ -162,7 +162,7 @@ namespace MELDARIA.FaderCtrl
 		
         public void SetActiveExpression(bool bActive)
 		{
-            Brush b = bActive ?  ColorAttribute.GetAttribute(BoxButtonParts.Selected) : Brushes.Transparent;
+            Brush b = bActive ?  ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
 			m_rectFrame.Stroke = b;
 		}
         

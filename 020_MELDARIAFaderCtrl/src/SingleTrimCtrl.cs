@@ -194,7 +194,7 @@ namespace MELDARIA.FaderCtrl
             this.SetBinding(ProtectionLevelProperty,
                             BoxProtectionManager.CreateBinding(objTrim.UnitID, objTrim.ChArea,
                                                                objTrim.Channel,
-                                                               Convert.ToInt32(InputBoxOrder.TrimOrder)));
+                                                               Convert.ToInt32(InputBoxOrder.IN_TRIM)));
 
             // DataContexts are set per part, not on the whole control; the name label gets NameObj
             // instead.
@@ -210,7 +210,7 @@ namespace MELDARIA.FaderCtrl
 
         public void SetActiveExpression(bool bActive)
         {
-            System.Windows.Media.Brush brush = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.CONTROL_FRAME) : System.Windows.Media.Brushes.Transparent;
+            System.Windows.Media.Brush brush = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : System.Windows.Media.Brushes.Transparent;
             this.m_rectFrame.Stroke = brush;
         }
 

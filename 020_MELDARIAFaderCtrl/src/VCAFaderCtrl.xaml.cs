@@ -5,7 +5,6 @@ using System.Windows.Data;
 using System.Windows.Controls.Primitives;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.WPFHelper;
-using MELDARIA.WPFHelper.Resource;
 
 
 namespace MELDARIA.FaderCtrl

@@ -250,17 +250,17 @@ namespace MELDARIA.FaderCtrl
 			switch(objFader.ChArea)
 			{
 				case CHAREA.Input:
-				case CHAREA.RecAmp:
-					this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(InputBoxOrder.Box_Level)));
+				case CHAREA.COBRAInput:
+					this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(InputBoxOrder.IN_FADER)));
 					break;
-				case CHAREA.Bus:
-				case CHAREA.Aux:
-				case CHAREA.MatrixOut:
-                    this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(BusBoxOrder.Box_Level)));
+				case CHAREA.AudioBus:
+				case CHAREA.ExtInBus:
+				case CHAREA.CobraBus:
+                    this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(BusBoxOrder.BUS_FADER)));
 					break;
-				case CHAREA.Mix:
-				case CHAREA.CueMix:
-                    this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(OutBoxOrder.Box_Level)));
+				case CHAREA.Output:
+				case CHAREA.COBRAOutput:
+                    this.SetBinding(ProtectionLevelProperty, BoxProtectionManager.CreateBinding(objFader.UnitID, objFader.ChArea, objFader.Channel, Convert.ToInt32(OutBoxOrder.OUT_FADER)));
 					break;
 			}
 
@@ -299,12 +299,12 @@ namespace MELDARIA.FaderCtrl
 
 			//Level
 			bool bPost = false;
-			// Mix, CueMix and Bus show the post meter; every other area shows the pre meter.
+			// Output, Cobra output and audio bus show the post meter; every other area shows the pre meter.
 			switch (ActiveObject.ChArea)
 			{
-				case CHAREA.Mix:
-				case CHAREA.CueMix:
-				case CHAREA.Bus:
+				case CHAREA.Output:
+				case CHAREA.COBRAOutput:
+				case CHAREA.AudioBus:
 					bPost = true;
 					break;
 			}
@@ -412,7 +412,7 @@ namespace MELDARIA.FaderCtrl
 		// Expression
 		public void SetActiveExpression(bool bActive)
 		{
-			Brush b = bActive ?  ColorAttribute.GetAttribute(BoxButtonParts.Selected) : Brushes.Transparent;
+			Brush b = bActive ?  ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
 			m_rectFrame.Stroke = b;
 		}
 

@@ -79,7 +79,7 @@ namespace MELDARIA.MonitorView
                 {
                     return MonitorIDType.ID4;
                 }
-                return MonitorIDType.Unknown;
+                return MonitorIDType.NONE;
             }
         }
 
@@ -201,7 +201,7 @@ namespace MELDARIA.MonitorView
 
         private void InitializeMonitorRadioButton()
         {
-            MonitorIDType idMonitorBtnChecked = MonitorIDType.Unknown;
+            MonitorIDType idMonitorBtnChecked = MonitorIDType.NONE;
 
             // Set monitor radio button
             foreach (MonitorIDType monitorID in DataConst.MonitorIDEnumeration())
@@ -213,10 +213,10 @@ namespace MELDARIA.MonitorView
                     // A destination is enabled when it matches the active unit, or, for a
                     // processor, when the unit uses that monitor output.
                     if ((int)monitorID == (int)ActiveUnitID) bEnabled = true;
-                    if (IsProcessor && (DataConfig.GetDB(ActiveUnitID).IsUsingMonitorOutput(monitorID) == true)) bEnabled = true;
+                    if (IsProcessor && (DataConfig.GetDB(ActiveUnitID).IsUsingMonitorOutput((UnitIDType)monitorID) == true)) bEnabled = true;
                     // The first enabled destination in enumeration order is the fallback
                     // selection.
-                    if ((bEnabled == true) && (idMonitorBtnChecked == MonitorIDType.Unknown)) idMonitorBtnChecked = monitorID;
+                    if ((bEnabled == true) && (idMonitorBtnChecked == MonitorIDType.NONE)) idMonitorBtnChecked = monitorID;
                     monitorBtn.IsEnabled = bEnabled;
                 }
             }

@@ -35,6 +35,13 @@ namespace MELDARIA.LANVEMEX.Wnd
             }
         }
 
+        /// <summary>
+        /// Releases what the manager holds; subclasses that hold objects override it.
+        /// </summary>
+        public virtual void Detach()
+        {
+        }
+
         public virtual UserControl CreateAnotherView()
         {
             // The base class builds nothing itself; a subclass must implement IWindowManager,

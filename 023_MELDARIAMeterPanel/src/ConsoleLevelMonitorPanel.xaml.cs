@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.Utility;
 
 namespace MELDARIA.MeterPanel
 {

@@ -44,7 +44,7 @@ namespace MELDARIA.MeterPanel
             m_txtInfo.DataContext = objContact.NameObj;
 
             ToolTip toolTip = new ToolTip();
-            toolTip.SetBinding(ToolTip.ContentProperty, "Name");
+            toolTip.SetBinding(System.Windows.Controls.ToolTip.ContentProperty, "Name");
             m_txtInfo.ToolTip = toolTip;
 
             Binding binding = new Binding("ContactStatus");

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.Utility;
 
 namespace MELDARIA.MeterPanel
 {
@@ -52,7 +51,7 @@ namespace MELDARIA.MeterPanel
         {
             // Selection draws two frames: an inner one in the ViewBar colour and an outer white
             // one. Transparent hides both.
-            Brush colorStroke = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.ViewBar) : Brushes.Transparent;
+            Brush colorStroke = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
             Brush colorStrokeOuter = bActive ? Brushes.White : Brushes.Transparent;
 
             m_rectFrame.Stroke = colorStroke;

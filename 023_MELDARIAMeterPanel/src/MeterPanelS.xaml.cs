@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.Utility;
 
 namespace MELDARIA.MeterPanel
 {

@@ -49,13 +49,13 @@ namespace MELDARIA.DelayCtrl
 				// DelayUnit beforehand is not shown.
 				switch (DelaySettings.GetInstance().DelayUnit)
 				{
-					case DELAYUNIT.DU_METER:
+					case DELAYUNIT.meters:
 						m_rdbMeter.IsChecked = true;
 						break;
-					case DELAYUNIT.DU_INCH:
+					case DELAYUNIT.inches:
 						m_rdbInch.IsChecked = true;
 						break;
-					case DELAYUNIT.DU_FEET:
+					case DELAYUNIT.feet:
 						m_rdbFeet.IsChecked = true;
 						break;
 				}
@@ -65,10 +65,10 @@ namespace MELDARIA.DelayCtrl
 				// the dialog.
 				switch (this.TemperatureScale)
 				{
-					case TEMPERATURESCALE.TS_CENTIGRADE:
+					case TEMPERATURESCALE.Centigrade:
 						m_rdbCG.IsChecked = true;
 						break;
-					case TEMPERATURESCALE.TS_FAHRENHEIT:
+					case TEMPERATURESCALE.Fahrenheit:
 						m_rdbFH.IsChecked = true;
 						break;
 				}
@@ -85,11 +85,11 @@ namespace MELDARIA.DelayCtrl
 			{
 				// Meter is the fallback, so the result is always one of the three distance units.
 				if (this.m_rdbInch.IsChecked == true)
-					this.DelayUnit = DELAYUNIT.DU_INCH;
+					this.DelayUnit = DELAYUNIT.inches;
 				else if (this.m_rdbFeet.IsChecked == true)
-					this.DelayUnit = DELAYUNIT.DU_FEET;
+					this.DelayUnit = DELAYUNIT.feet;
 				else
-					this.DelayUnit = DELAYUNIT.DU_METER;
+					this.DelayUnit = DELAYUNIT.meters;
 
 				// Setting DialogResult on a modal window already closes it, and ShowDialog then
 				// returns true.
@@ -109,7 +109,7 @@ namespace MELDARIA.DelayCtrl
 		{
 			try
 			{
-				TemperatureScale = TEMPERATURESCALE.TS_CENTIGRADE;
+				TemperatureScale = TEMPERATURESCALE.Centigrade;
 				m_tbValue.Text = String.Format("{0:F3}", Temperature);
 			}
 			catch (Exception err)
@@ -122,7 +122,7 @@ namespace MELDARIA.DelayCtrl
 		{
 			try
 			{
-				TemperatureScale = TEMPERATURESCALE.TS_FAHRENHEIT;
+				TemperatureScale = TEMPERATURESCALE.Fahrenheit;
 				// Temperature is always held in Celsius and only the text box shows Fahrenheit; 25
 				// °C displays as 77.000. Setting the text raises TextChanged, which converts it
 				// back to Celsius.
@@ -439,53 +439,53 @@ namespace MELDARIA.DelayCtrl
 			// and the buttons keep their default enabled state.
 			switch(objDelay.BoxType)
 			{
-				case BOXTYPE.BT_BUS:
+				case BOXTYPE.BUS_DELAY:
 					this.SetBinding(DelayPanel.ProtectionLevelProperty,
 						MELDARIA.LANVEMEXCtrl.BoxProtectionManager.CreateBinding(objDelay.UnitID,
-						CHAREA.CA_BUSOUTPUT, objDelay.Channel, Convert.ToInt32(BusBoxOrder.BBO_DELAY)));
+						CHAREA.AudioBus, objDelay.Channel, Convert.ToInt32(BusBoxOrder.BUS_DELAY)));
 					break;
 
-				case BOXTYPE.BT_OUT_DELAY:
+				case BOXTYPE.NCM_DELAY:
 					this.SetBinding(DelayPanel.ProtectionLevelProperty,
 						MELDARIA.LANVEMEXCtrl.BoxProtectionManager.CreateBinding(objDelay.UnitID,
-						CHAREA.CA_OUT1, objDelay.Channel, Convert.ToInt32(OutBoxOrder.OBO_DELAY)));
+						CHAREA.Output, objDelay.Channel, Convert.ToInt32(OutBoxOrder.NCM_DELAY)));
 					break;
 
-				case BOXTYPE.BT_OUT_FILTER_DELAY:
-                case BOXTYPE.BT_OUT_FILTER_FIR:
-                case BOXTYPE.BT_OUT_FILTER_SPX:
-                case BOXTYPE.BT_OUT_FILTER_SPXG:
-                case BOXTYPE.BT_OUT_FILTER_HC:
-                case BOXTYPE.BT_OUT_FILTER_EQ:
-                case BOXTYPE.BT_OUT_FILTER_PEQ:
-                case BOXTYPE.BT_OUT_FILTER_PEQ4:
-                case BOXTYPE.BT_OUT_FILTER_FPM:
-                case BOXTYPE.BT_OUT_FILTER_FPM4:
-                case BOXTYPE.BT_OUT_FILTER_TC:
-                case BOXTYPE.BT_OUT_FILTER_SE:
-                case BOXTYPE.BT_OUT_FILTER_LIM:
-                case BOXTYPE.BT_OUT_FILTER_GATE:
-                case BOXTYPE.BT_OUT_FILTER_CP:
-                case BOXTYPE.BT_OUT_FILTER_DUCK:
-                case BOXTYPE.BT_OUT_FILTER_COMP:
-                case BOXTYPE.BT_OUT_FILTER_CRO:
-                case BOXTYPE.BT_OUT_FILTER_DUCK_IN:
-                case BOXTYPE.BT_OUT_FILTER_DUCK_OUT:
-                case BOXTYPE.BT_OUT_FILTER_AMBIE:
-                case BOXTYPE.BT_OUT_FILTER_IPEQ:
-                case BOXTYPE.BT_OUT_FILTER_XOVER:
-                case BOXTYPE.BT_OUT_FILTER_IPEQ4:
-                case BOXTYPE.BT_OUT_FILTER_IPEQ4_PLUS:
-                case BOXTYPE.BT_OUT_FILTER_AINPUT_DELAY:
-                case BOXTYPE.BT_OUT_FILTER_VOLUME:
-                case BOXTYPE.BT_OUT_FILTER_GEQ:
-                case BOXTYPE.BT_OUT_FILTER_NOTCH:
-                case BOXTYPE.BT_OUT_FILTER_ANC:
-                case BOXTYPE.BT_OUT_FILTER_AGC:
-                case BOXTYPE.BT_OUT_FILTER_MIX:
+				case BOXTYPE.CMB_XOVER1:
+                case BOXTYPE.CMB_XOVER2:
+                case BOXTYPE.CMB_XOVER3:
+                case BOXTYPE.CMB_XOVER4:
+                case BOXTYPE.CMB_XOVER5:
+                case BOXTYPE.CMB_XOVER6:
+                case BOXTYPE.CMB_XOVER7:
+                case BOXTYPE.CMB_XOVER8:
+                case BOXTYPE.CMB_XOVER9:
+                case BOXTYPE.CMB_XOVER10:
+                case BOXTYPE.CMB_XOVER11:
+                case BOXTYPE.CMB_XOVER12:
+                case BOXTYPE.CMB_XOVER13:
+                case BOXTYPE.CMB_XOVER14:
+                case BOXTYPE.CMB_XOVER15:
+                case BOXTYPE.CMB_XOVER16:
+                case BOXTYPE.CMB_XOVER17:
+                case BOXTYPE.CMB_XOVER18:
+                case BOXTYPE.CMB_XOVER19:
+                case BOXTYPE.CMB_XOVER20:
+                case BOXTYPE.CMB_XOVER21:
+                case BOXTYPE.CMB_XOVER22:
+                case BOXTYPE.CMB_XOVER23:
+                case BOXTYPE.CMB_XOVER24:
+                case BOXTYPE.CMB_XOVER25:
+                case BOXTYPE.CMB_XOVER26:
+                case BOXTYPE.CMB_XOVER27:
+                case BOXTYPE.CMB_XOVER28:
+                case BOXTYPE.CMB_XOVER29:
+                case BOXTYPE.CMB_XOVER30:
+                case BOXTYPE.CMB_XOVER31:
+                case BOXTYPE.CMB_XOVER32:
                     this.SetBinding(DelayPanel.ProtectionLevelProperty,
 						MELDARIA.LANVEMEXCtrl.BoxProtectionManager.CreateBinding(objDelay.UnitID,
-						CHAREA.CA_OUT1, objDelay.Channel, Convert.ToInt32(OutBoxOrder.OBO_FILTER)));
+						CHAREA.Output, objDelay.Channel, Convert.ToInt32(OutBoxOrder.CMB_XOVER1)));
 					break;
 			}
 
@@ -516,7 +516,7 @@ namespace MELDARIA.DelayCtrl
 		#region ISetActiveExpression
 		public void SetActiveExpression(bool bActive)
 		{
-			Brush brush = (bActive == true) ? LANVEMEX.Data.ColorAttribute.GetAttribute(BoxButtonParts.BBP_FRAME) : Brushes.Transparent;
+			Brush brush = (bActive == true) ? LANVEMEX.Data.ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
 
 			m_rectFrame.Stroke = brush;
 		}
@@ -556,11 +556,11 @@ namespace MELDARIA.DelayCtrl
 				// protection lock.
 				if (obj != null && obj.IsEnabled)
 				{
-					if (e.OriginalSource.Equals(SpinButton.CLICK.SC_UP))
+					if (e.OriginalSource.Equals(SpinButton.CLICK.UP))
 					{
 						obj.IncDelay(m_dlgGetIncrementDelta());
 					}
-					else if (e.OriginalSource.Equals(SpinButton.CLICK.SC_DOWN))
+					else if (e.OriginalSource.Equals(SpinButton.CLICK.DOWN))
 					{
 						obj.DecDelay(m_dlgGetIncrementDelta());
 					}
@@ -576,7 +576,7 @@ namespace MELDARIA.DelayCtrl
         {
 			try
 			{
-                ModifyDelay(DELAYUNIT.DU_MS, "Time (ms)");
+                ModifyDelay(DELAYUNIT.ms, "Time (ms)");
 			}
 			catch (Exception err)
 			{

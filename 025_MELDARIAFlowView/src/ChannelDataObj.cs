@@ -49,7 +49,7 @@ namespace MELDARIA.FlowView {
 
 		public string PhysicalNoText {
 			get {
-				if (PhysicalNo == PhysicalNo.None) { return ""; }
+				if (PhysicalNo == PhysicalNo.NoAssign) { return ""; }
 				// Two positions per offset, odd channel first: OffsetNo 1 with Channel 3 gives
 				// 1*2+1 = 3, with Channel 4 gives 1*2+2 = 4.
 				return string.Format("{0}:{1}", PhysicalNo.ToString(), OffsetNo * 2 + (Channel % 2 == 1 ? 1 : 2));
@@ -64,7 +64,7 @@ namespace MELDARIA.FlowView {
 				var dic = DataConfig.GetDB(UnitID).GetPhysicalInfo();
 				// Checked before the lookup so only a real slot indexes the dictionary; a slot
 				// absent from it throws.
-				if (PhysicalNo == PhysicalNo.None) { return LANVEMEXCard.None; }
+				if (PhysicalNo == PhysicalNo.NoAssign) { return LANVEMEXCard.Blank; }
 				var card = dic[PhysicalNo];
 				return card;
 			}
@@ -72,7 +72,7 @@ namespace MELDARIA.FlowView {
 
 		public string LANVEMEXCardText {
 			get {
-				if (LANVEMEXCard == LANVEMEXCard.None) { return ""; }
+				if (LANVEMEXCard == LANVEMEXCard.Blank) { return ""; }
 				return CardAttribute.GetAttribute(LANVEMEXCard).Name;
 			}
 		}
@@ -87,8 +87,8 @@ namespace MELDARIA.FlowView {
 
 		private StereoLink Stereo {
 			get {
-				if (IsStereo == false) { return StereoLink.Off; }
-				return StereoLink.On;
+				if (IsStereo == false) { return StereoLink.MONO; }
+				return StereoLink.STEREO;
 			}
 		}
 

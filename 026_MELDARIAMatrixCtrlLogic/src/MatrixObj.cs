@@ -164,13 +164,13 @@ namespace MELDARIA.MatrixCtrl.Logic
         {
             get
             {
-                // In the combined grid, stereo rows follow the input rows and split rows follow
-                // the output rows.
+                // In the combined grid, CobraNet input rows follow the input rows and CobraNet
+                // output rows follow the output rows.
                 int nAddVal = 0;
-                if (ChArea == CHAREA.STEREO)
-                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.INPUT);
-                else if (ChArea == CHAREA.SPLIT)
-                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.OUTPUT);
+                if (ChArea == CHAREA.COBRAInput)
+                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.Input);
+                else if (ChArea == CHAREA.COBRAOutput)
+                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.Output);
                 return nAddVal + LocalRow;
             }
         }
@@ -180,13 +180,13 @@ namespace MELDARIA.MatrixCtrl.Logic
             get
             {
                 int nAddVal = 0;
-                // Bus columns are laid out as mix, then control source, then mono. With 8 mix and
-                // 4 control source buses, mono LocalCol 2 becomes Col 14.
-                if (BusArea == CHAREA.CONTROL_SOURCE || BusArea == CHAREA.MONO)
+                // Bus columns are laid out as audio bus, then Ext.In bus, then CobraNet bus. With 8
+                // audio and 4 Ext.In buses, CobraNet bus LocalCol 2 becomes Col 14.
+                if (BusArea == CHAREA.ExtInBus || BusArea == CHAREA.CobraBus)
                 {
-                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.MIX);
-                    if (BusArea == CHAREA.MONO)
-                        nAddVal += DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.CONTROL_SOURCE);
+                    nAddVal = DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.AudioBus);
+                    if (BusArea == CHAREA.CobraBus)
+                        nAddVal += DataConfig.GetDB(UnitID).GetChannelNum(CHAREA.ExtInBus);
                 }
                 return nAddVal + LocalCol;
             }
@@ -210,10 +210,10 @@ namespace MELDARIA.MatrixCtrl.Logic
         {
             get
             {
-                // Input and stereo rows name the channel first; other rows name the bus first. The
-                // bus number is shown one-based.
+                // Input and CobraNet input rows name the channel first; other rows name the bus
+                // first. The bus number is shown one-based.
                 string sFormat = "{2} {3} , {0} {1}";
-                if (ChArea == CHAREA.INPUT || ChArea == CHAREA.STEREO)
+                if (ChArea == CHAREA.Input || ChArea == CHAREA.COBRAInput)
                     sFormat = "{0} {1} , {2} {3}";
 
                 return
@@ -353,7 +353,7 @@ namespace MELDARIA.MatrixCtrl.Logic
     /// </summary>
     public class MatrixObj : ParamBaseObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.MATRIX;
+        private const DataParam.TableName TableType = DataParam.TableName.DBMatrix;
         public static readonly string TableName = TableType.ToString();
         private MatrixSubObj[] m_arySub;
 
@@ -407,33 +407,34 @@ namespace MELDARIA.MatrixCtrl.Logic
         {
             switch (ChArea)
             {
-                case CHAREA.INPUT:
-                    return BOXTYPE.INPUT;
-                case CHAREA.STEREO:
-                    return BOXTYPE.STEREO;
-                case CHAREA.OUTPUT:
+                case CHAREA.Input:
+                    return BOXTYPE.IMTX_INPUT_AUDIOBUS;
+                case CHAREA.COBRAInput:
+                    return BOXTYPE.IMTX_COBRAINPUT_AUDIOBUS;
+                case CHAREA.Output:
                     switch (BusArea)
                     {
-                        case CHAREA.MIX:
-                            return BOXTYPE.OUTPUT;
-                        case CHAREA.CONTROL_SOURCE:
-                            return BOXTYPE.OUTPUT_CP;
-                        case CHAREA.MONO:
-                            return BOXTYPE.OUTPUT_MONO;
+                        case CHAREA.AudioBus:
+                            return BOXTYPE.OMTX_OUTPUT_AUDIOBUS;
+                        case CHAREA.ExtInBus:
+                            return BOXTYPE.OMTX_OUTPUT_EXTINBUS;
+                        case CHAREA.CobraBus:
+                            return BOXTYPE.OMTX_OUTPUT_COBRABUS;
                     }
                     break;
-                case CHAREA.SPLIT:
+                case CHAREA.COBRAOutput:
                     switch (BusArea)
                     {
-                        case CHAREA.MIX:
-                            return BOXTYPE.SPLIT;
-                        case CHAREA.CONTROL_SOURCE:
-                            return BOXTYPE.SPLIT_CP;
+                        case CHAREA.AudioBus:
+                            return BOXTYPE.OMTX_COBRAOUTPUT_AUDIOBUS;
+                        case CHAREA.ExtInBus:
+                            return BOXTYPE.OMTX_COBRAOUTPUT_EXTINBUS;
                     }
                     break;
             }
-            // Area and bus combinations not listed here, such as split with mono, get a blank box.
-            return BOXTYPE.BLANK;
+            // Area and bus combinations not listed here, such as CobraNet output with CobraNet
+            // bus, get no box type.
+            return BOXTYPE.NONE;
         }
         protected override string GetTableName()
         {

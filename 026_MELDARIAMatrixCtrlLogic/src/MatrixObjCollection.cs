@@ -219,31 +219,31 @@ namespace MELDARIA.MatrixCtrl.Logic
         {
             List<MatrixObj> queryObjects = new List<MatrixObj>();
 
-            if (nMatrixType == MATRIXTYPE.AUDIO)
+            if (nMatrixType == MATRIXTYPE.Input)
             {
                 foreach (var objValue in this.Values)
                 {
                     if (objValue.IsEnabled)
                     {
-                        if (objValue.ChArea == CHAREA.RCH1 && objValue.BusArea == CHAREA.RMIXMTX
-                        || objValue.ChArea == CHAREA.SCH1 && objValue.BusArea == CHAREA.RMIXMTX)
+                        if (objValue.ChArea == CHAREA.Input && objValue.BusArea == CHAREA.AudioBus
+                        || objValue.ChArea == CHAREA.COBRAInput && objValue.BusArea == CHAREA.AudioBus)
                         {
                             queryObjects.Add(objValue);
                         }
                     }
                 }
             }
-            else if (nMatrixType == MATRIXTYPE.ROUTING)
+            else if (nMatrixType == MATRIXTYPE.Output)
             {
                 foreach (var objValue in this.Values)
                 {
                     if (objValue.IsEnabled)
                     {
-                        if (objValue.ChArea == CHAREA.XCH2 && objValue.BusArea == CHAREA.RMIXMTX
-                        || objValue.ChArea == CHAREA.XCH2 && objValue.BusArea == CHAREA.CONFMTX
-                        || objValue.ChArea == CHAREA.XCH2 && objValue.BusArea == CHAREA.VCHMTX
-                        || objValue.ChArea == CHAREA.VCHMTX && objValue.BusArea == CHAREA.RMIXMTX
-                        || objValue.ChArea == CHAREA.VCHMTX && objValue.BusArea == CHAREA.CONFMTX)
+                        if (objValue.ChArea == CHAREA.Output && objValue.BusArea == CHAREA.AudioBus
+                        || objValue.ChArea == CHAREA.Output && objValue.BusArea == CHAREA.ExtInBus
+                        || objValue.ChArea == CHAREA.Output && objValue.BusArea == CHAREA.CobraBus
+                        || objValue.ChArea == CHAREA.COBRAOutput && objValue.BusArea == CHAREA.AudioBus
+                        || objValue.ChArea == CHAREA.COBRAOutput && objValue.BusArea == CHAREA.ExtInBus)
                         {
                             queryObjects.Add(objValue);
                         }
@@ -256,39 +256,40 @@ namespace MELDARIA.MatrixCtrl.Logic
 
         /// <summary>
         /// Lists the channel areas that can feed a bus area in the given RM area. An unlisted
-        /// combination yields nothing. The pairs should stay consistent with the AUDIO and ROUTING
+        /// combination yields nothing. The pairs should stay consistent with the Input and Output
         /// filters in QueryMatrixObj.
         /// </summary>
         public static IEnumerable<CHAREA> GetRoutingRelatedChAreaEnumeration(CHAREA nBusArea, RMAREA nRMArea)
         {
             switch (nBusArea)
             {
-                case CHAREA.RMIXMTX:
-                    // RMIXMTX is fed by RCH1 and SCH1 in RM1, and by XCH2 and VCHMTX in RM2.
-                    if (nRMArea == RMAREA.RM1)
+                case CHAREA.AudioBus:
+                    // The audio bus is fed by the input channels on the input side, and feeds the
+                    // output channels on the output side.
+                    if (nRMArea == RMAREA.Input)
                     {
-                        yield return CHAREA.RCH1;
-                        yield return CHAREA.SCH1;
+                        yield return CHAREA.Input;
+                        yield return CHAREA.COBRAInput;
                     }
-                    else if (nRMArea == RMAREA.RM2)
+                    else if (nRMArea == RMAREA.Output)
                     {
-                        yield return CHAREA.XCH2;
-                        yield return CHAREA.VCHMTX;
-                    }
-                    break;
-
-                case CHAREA.CONFMTX:
-                    if (nRMArea == RMAREA.RM2)
-                    {
-                        yield return CHAREA.XCH2;
-                        yield return CHAREA.VCHMTX;
+                        yield return CHAREA.Output;
+                        yield return CHAREA.COBRAOutput;
                     }
                     break;
 
-                case CHAREA.EXTMTX:
-                    if (nRMArea == RMAREA.RM2)
+                case CHAREA.ExtInBus:
+                    if (nRMArea == RMAREA.Output)
                     {
-                        yield return CHAREA.XCH2;
+                        yield return CHAREA.Output;
+                        yield return CHAREA.COBRAOutput;
+                    }
+                    break;
+
+                case CHAREA.CobraBus:
+                    if (nRMArea == RMAREA.Output)
+                    {
+                        yield return CHAREA.Output;
                     }
                     break;
             }
@@ -301,22 +302,20 @@ namespace MELDARIA.MatrixCtrl.Logic
         {
             switch (nChArea)
             {
-                // This lists EXTMTX, but the ROUTING filter in QueryMatrixObj has no
-                // XCH2-to-EXTMTX pair.
-                case CHAREA.XCH2:
-                    yield return CHAREA.RMIXMTX;
-                    yield return CHAREA.CONFMTX;
-                    yield return CHAREA.EXTMTX;
+                case CHAREA.Output:
+                    yield return CHAREA.AudioBus;
+                    yield return CHAREA.ExtInBus;
+                    yield return CHAREA.CobraBus;
                     break;
 
-                case CHAREA.RCH1:
-                case CHAREA.SCH1:
-                    yield return CHAREA.RMIXMTX;
+                case CHAREA.Input:
+                case CHAREA.COBRAInput:
+                    yield return CHAREA.AudioBus;
                     break;
 
-                case CHAREA.VCHMTX:
-                    yield return CHAREA.RMIXMTX;
-                    yield return CHAREA.CONFMTX;
+                case CHAREA.COBRAOutput:
+                    yield return CHAREA.AudioBus;
+                    yield return CHAREA.ExtInBus;
                     break;
             }
         }

@@ -13,7 +13,7 @@ namespace MELDARIA.MatrixCtrl.Logic
         public SelectorObjCollection(UnitIDType nUnitID)
         {
             int[] aryRID = ((DataBase)DataParam.GetDB(nUnitID))
-                .GetInt32Value(DataParam.TableName.SELECTOR.ToString(), "RID", (Dictionary<string, object>)null);
+                .GetInt32Value(DataParam.TableName.DBSelector.ToString(), "RID", (Dictionary<string, object>)null);
             foreach (int nRID in aryRID)
             {
                 base.Add(new SelectorObj(nUnitID, nRID));
@@ -76,7 +76,7 @@ namespace MELDARIA.MatrixCtrl.Logic
     /// </summary>
     public class SelectorObj : ParamBaseObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.SELECTOR;
+        private const DataParam.TableName TableType = DataParam.TableName.DBSelector;
         private static readonly string TableName = TableType.ToString();
         public SelectorObj(UnitIDType nUnitID, int nRID)
             : base(nUnitID, nRID)
@@ -130,7 +130,7 @@ namespace MELDARIA.MatrixCtrl.Logic
 
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.SELECTOR;
+            return BOXTYPE.OUT_COBRASELECTOR;
         }
 
         protected override string GetTableName()
@@ -140,7 +140,7 @@ namespace MELDARIA.MatrixCtrl.Logic
 
         protected override CHAREA GetChArea()
         {
-            return CHAREA.SPLIT;
+            return CHAREA.COBRAOutput;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace MELDARIA.FaderCtrl.Logic
         
         #endregion
 
-        public static readonly string TableName = DataParam.TableName.tbMuteObj.ToString();
+        public static readonly string TableName = DataParam.TableName.DBMute.ToString();
 
         #region overrides
         protected override string GetTableName()
@@ -111,7 +111,7 @@ namespace MELDARIA.FaderCtrl.Logic
 
         protected override MELDARIA.LANVEMEX.Data.BOXTYPE GetBoxType()
         {
-            return MELDARIA.LANVEMEX.Data.BOXTYPE.BOXTYPE_MUTE;
+            return MELDARIA.LANVEMEX.Data.BOXTYPE.OUT_MUTE;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace MELDARIA.FaderCtrl.Logic
         {
         }
 
-        static readonly public string TableName = DataParam.TableName.TRIMCOMMON.ToString();
+        static readonly public string TableName = DataParam.TableName.DBTrim.ToString();
 
         public bool IsEnabled
         {
@@ -89,11 +89,11 @@ namespace MELDARIA.FaderCtrl.Logic
         }
         protected override CHAREA GetChArea()
         {
-            return CHAREA.IN_CH;
+            return CHAREA.Input;
         }
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.FaderProc;
+            return BOXTYPE.IN_TRIM;
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace MELDARIA.FaderCtrl.Logic
         {
         }
 
-        static readonly public string TableName = DataParam.TableName.FADERCOMMON.ToString();
+        static readonly public string TableName = DataParam.TableName.DBFader.ToString();
         public bool IsEnabled
         {
             get
@@ -227,7 +227,7 @@ namespace MELDARIA.FaderCtrl.Logic
                     // group's reference level. The group reference is read before anything is
                     // written.
                     Dictionary< string , object > objRef
-                        = DataParam.GetDB( base.UnitID ).GetGroupingReference( this.ChArea, value, DataParam.TableName.FADERCOMMON );
+                        = DataParam.GetDB( base.UnitID ).GetGroupingReference( this.ChArea, value, DataParam.TableName.DBFader );
                     if ( null != objRef && 0 < objRef.Count )
                     {
                         int nFader = Convert.ToInt32( objRef[ "FADER" ] );
@@ -248,7 +248,7 @@ namespace MELDARIA.FaderCtrl.Logic
                                 this.ChArea
                                 , value
                                 , objList
-                                , DataParam.TableName.FADERCOMMON
+                                , DataParam.TableName.DBFader
                                 );
                         }
                         else if ( nGain < nFader )
@@ -407,27 +407,27 @@ namespace MELDARIA.FaderCtrl.Logic
         }
 
         /// <summary>
-        /// Areas not listed give BOXTYPE.NULL.
+        /// Areas not listed give BOXTYPE.NONE.
         /// </summary>
         protected override BOXTYPE GetBoxType()
         {
             switch ( this.ChArea )
             {
-                case CHAREA.IN_CH:
-                case CHAREA.MIC_CH:
-                    return BOXTYPE.IDCInputMdl;
+                case CHAREA.Input:
+                case CHAREA.COBRAInput:
+                    return BOXTYPE.IN_FADER;
 
-                case CHAREA.DELAY_SP:
-                case CHAREA.DELAY_EQ:
-                case CHAREA.OUT_EQ:
-                    return BOXTYPE.SpeakerOutMdl;
+                case CHAREA.AudioBus:
+                case CHAREA.ExtInBus:
+                case CHAREA.CobraBus:
+                    return BOXTYPE.BUS_FADER;
 
-                case CHAREA.OUT_CH:
-                case CHAREA.DELAY_CH:
-                    return BOXTYPE.LineOutMdl;
+                case CHAREA.Output:
+                case CHAREA.COBRAOutput:
+                    return BOXTYPE.OUT_FADER;
             }
 
-            return BOXTYPE.NULL;
+            return BOXTYPE.NONE;
         }
 
         /// <summary>
@@ -563,17 +563,17 @@ namespace MELDARIA.FaderCtrl.Logic
         }
 
         /// <summary>
-        /// Input, mic, delay EQ and output EQ faders reset to "-∞". All other areas reset to 0 dB.
+        /// Input, Cobra input, Ext.In bus and Cobra bus faders reset to "-∞". All other areas reset to 0 dB.
         /// Going through the properties means bound controls are refreshed as well.
         /// </summary>
         public void ClearData( CHAREA nChArea )
         {
             switch ( nChArea )
             {
-                case CHAREA.IN_CH:
-                case CHAREA.MIC_CH:
-                case CHAREA.DELAY_EQ:
-                case CHAREA.OUT_EQ:
+                case CHAREA.Input:
+                case CHAREA.COBRAInput:
+                case CHAREA.ExtInBus:
+                case CHAREA.CobraBus:
                     this.FaderGain = -2048;
                     break;
 
@@ -879,7 +879,7 @@ namespace MELDARIA.FaderCtrl.Logic
         {
         }
 
-        static new readonly public string TableName = DataParam.TableName.SUBINFADER.ToString();
+        static new readonly public string TableName = DataParam.TableName.DBSubInFader.ToString();
 
         protected override string GetTableName()
         {
@@ -900,11 +900,11 @@ namespace MELDARIA.FaderCtrl.Logic
 
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.SubInMdl;
+            return BOXTYPE.BUS_SUBINMIX;
         }
         protected override CHAREA GetChArea()
         {
-            return CHAREA.DELAY_SP;
+            return CHAREA.AudioBus;
         }
 
         /// <summary>

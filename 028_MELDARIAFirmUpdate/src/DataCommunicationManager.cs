@@ -121,7 +121,7 @@ namespace MELDARIA.FirmUpdate
     /// ファーム更新の通信制御
     /// </summary>
     public class FirmUpdateManagerFor2012C
-        : MELDARIA.FirmUpdate.DataCommManager
+        : MELDARIA.LANVEMEX.Manager.DataCommManager
     {
         /// <summary>
         /// 転送するファームのファイル名
@@ -191,6 +191,17 @@ namespace MELDARIA.FirmUpdate
                 LoggingHelper.ErrorLog(ex);
                 throw ex;
             }
+        }
+        /// <summary>
+        /// 転送するファームのファイル名と内容
+        /// </summary>
+        protected virtual string FirmFileName
+        {
+            get { return m_s2012FirmData; }
+        }
+        protected virtual byte[] FirmData
+        {
+            get { return Properties.Resources._2012CFirm; }
         }
         /// <summary>
         /// リソースを解放する
@@ -749,7 +760,7 @@ namespace MELDARIA.FirmUpdate
             {
                 // While FTP runs, the 15 s REQUEST timer sends keep-alive QueryAlive frames.
                 m_thTimeout.Start(TIMEOUT.REQUEST, 15000);
-                SendData(m_s2012FirmData, Properties.Resources._2012CFirm);
+                SendData(FirmFileName, FirmData);
             }
         }
         /// <summary>

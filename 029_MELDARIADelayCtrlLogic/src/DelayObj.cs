@@ -12,8 +12,8 @@ namespace MELDARIA.DelayCtrl.Logic
   public class DelayObj : ParamBaseObj, IDelayObj
   {
     #region Const Fields ...
-    public static readonly string TableName = DataParam.TableName.DELAY.ToString();
-    private const DataParam.TableName TableType = DataParam.TableName.DELAY;
+    public static readonly string TableName = DataParam.TableName.DBDelay.ToString();
+    private const DataParam.TableName TableType = DataParam.TableName.DBDelay;
     #endregion
 
     #region Constructor ...
@@ -110,10 +110,10 @@ namespace MELDARIA.DelayCtrl.Logic
     protected override BOXTYPE GetBoxType()
     {
       CHAREA nChArea = this.GetChArea();
-      if (nChArea == CHAREA.sub)
-        return BOXTYPE.SUB_OUT;
+      if (nChArea == CHAREA.AudioBus)
+        return BOXTYPE.BUS_DELAY;
       else
-        return BOXTYPE.NORMAL;
+        return BOXTYPE.NCM_DELAY;
     }
 
     protected override string GetTableName()
@@ -189,7 +189,7 @@ namespace MELDARIA.DelayCtrl.Logic
     /// </summary>
     public int GetMaxDelayTap()
     {
-      if (this.ChArea == CHAREA.sub)
+      if (this.ChArea == CHAREA.AudioBus)
         return 32495;
       else
         return 65279;

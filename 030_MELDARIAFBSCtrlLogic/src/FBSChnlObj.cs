@@ -16,7 +16,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         public static FBSChnlObj CreateFBSChnlObj(UnitIDType nUnitID, int nChannel)
         {
-            int[] arrRID = QueryFBSData(nUnitID, DataParam.TableName.Fbs, nChannel);
+            int[] arrRID = QueryFBSData(nUnitID, DataParam.TableName.DBFBS, nChannel);
             // A channel with no FBS point rows yields null rather than an empty channel, so
             // callers must check for null.
             if (arrRID == null || arrRID.Length == 0) return null;
@@ -32,7 +32,7 @@ namespace MELDARIA.FBSCtrl.Logic
         #region Private Constructor
 
         protected FBSChnlObj(UnitIDType nUnitID, int nChannel)
-            : base(nUnitID, CHAREA.FBS, nChannel, BOXTYPE.FBSPOINT)
+            : base(nUnitID, CHAREA.AudioBus, nChannel, BOXTYPE.BUS_FBS)
         {
         }
 
@@ -44,7 +44,7 @@ namespace MELDARIA.FBSCtrl.Logic
             Dictionary<string, object> objDbParamWhere = new Dictionary<string, object>();
             objDbParamWhere["CH"] = nChannel;
             // Only rows of this channel that sit in the FBSPOINT box are selected.
-            objDbParamWhere["BOXNO"] = BOXTYPE.FBSPOINT;
+            objDbParamWhere["BOXNO"] = BOXTYPE.BUS_FBS;
             string sTableName = nTableType.ToString();
             return DataParam.GetDB(nUnitID).GetInt32Value(sTableName, "RID", objDbParamWhere);
         }
@@ -53,7 +53,7 @@ namespace MELDARIA.FBSCtrl.Logic
         {
             // m_bClosed is cleared even when no rows are found and nothing is added.
             m_bClosed = false;
-            int[] arrRID = QueryFBSData(nUnitID, DataParam.TableName.Fbs, this.Channel);
+            int[] arrRID = QueryFBSData(nUnitID, DataParam.TableName.DBFBS, this.Channel);
             if (arrRID == null || arrRID.Length == 0) return;
 
 

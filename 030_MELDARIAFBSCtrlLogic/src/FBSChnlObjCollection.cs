@@ -46,7 +46,7 @@ namespace MELDARIA.FBSCtrl.Logic
 
 				// Points with no box type are ignored, so neither the point nor the unit is told
 				// of the change.
-				if ( objEQPoint != null && objEQPoint.BoxType != BOXTYPE.None ) {
+				if ( objEQPoint != null && objEQPoint.BoxType != BOXTYPE.NONE ) {
 					objEQPoint.OnNotifyDataChanged( e );
 					DataParam.GetDB( UnitID ).OnDataChanged();
 				}

@@ -18,7 +18,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// Each object is one row of the dynamic FBS control table, addressed by RID. Reads and
         /// writes go straight to the unit's dynamic database; only Ratio is held in memory.
         /// </summary>
-        public static readonly string TableName = DataDynamic.TableName.DynFBSControl.ToString();
+        public static readonly string TableName = DataDynamic.TableName.DBFBSControl.ToString();
 
         #endregion
 
@@ -56,7 +56,7 @@ namespace MELDARIA.FBSCtrl.Logic
 
         public int RID { get; private set; }
 
-        public CHAREA ChArea { get { return CHAREA.FBS; } }
+        public CHAREA ChArea { get { return CHAREA.AudioBus; } }
 
         public int Channel
         {
@@ -123,7 +123,7 @@ namespace MELDARIA.FBSCtrl.Logic
             {
                 // Start stays usable for COMMAND 0, 1 and 2. COMMAND 3 or 4, a Ratio of 0 or less,
                 // or any state other than Connected disables it.
-                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Connected ||
+                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Online ||
                     Command > 2 || Ratio <= 0)
                 {
                     return false;
@@ -138,7 +138,7 @@ namespace MELDARIA.FBSCtrl.Logic
             get
             {
                 // Clearing is allowed only while the unit is connected and COMMAND is 0.
-                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Connected ||
+                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Online ||
                     Command != 0)
                 {
                     return false;
@@ -152,7 +152,7 @@ namespace MELDARIA.FBSCtrl.Logic
         {
             get
             {
-                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Connected ||
+                if (DataDynamic.GetDB(UnitID).GetConnectState() != ConnectState.Online ||
                     Command != 0)
                 {
                     return false;
@@ -206,7 +206,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// <param name="csNew">접속 결과</param>
         public void OnChangedConenctState(ConnectState csNew)
         {
-            if (csNew == ConnectState.Disconnected)
+            if (csNew == ConnectState.Offline)
             {
                 // On disconnect COMMAND and SENDCH go back to 0, so a 3 or 4 left over from before
                 // the disconnect does not keep Start and Clear disabled.

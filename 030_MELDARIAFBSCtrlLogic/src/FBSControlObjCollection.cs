@@ -21,7 +21,7 @@ namespace MELDARIA.FBSCtrl.Logic
                 UnitID = nUnitID;
                 // Null arguments fetch the whole table. A null result leaves the collection empty,
                 // but Attach still runs.
-                DataTable dtResult = DataDynamic.GetDB(UnitID).GetSelectedValues(DataDynamic.TableName.DynFBSControl.ToString(), null, null);
+                DataTable dtResult = DataDynamic.GetDB(UnitID).GetSelectedValues(DataDynamic.TableName.DBFBSControl.ToString(), null, null);
                 if (dtResult != null)
                 {
                     foreach (object item in dtResult.Rows)

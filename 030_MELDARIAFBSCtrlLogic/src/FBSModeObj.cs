@@ -12,7 +12,7 @@ namespace MELDARIA.FBSCtrl.Logic
     {
         #region Public constant
 
-        public static readonly string TableName = DataParam.TableName.FbsMode.ToString();
+        public static readonly string TableName = DataParam.TableName.DBFBSMode.ToString();
         /// <summary>
         /// Labels indexed by RATIO 0 to 9; each pair sums to 12, so RATIO 7 shows "7 : 5".
         /// </summary>
@@ -121,7 +121,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.FBS;
+            return CHAREA.AudioBus;
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.FBSPOINT;
+            return BOXTYPE.BUS_FBS;
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace MELDARIA.FBSCtrl.Logic
             try
             {
                 UnitID = nUnitID;
-                int[] arrRID = DataParam.GetDB(nUnitID).GetInt32Value(DataParam.TableName.FbsMode.ToString(), "RID", null);
+                int[] arrRID = DataParam.GetDB(nUnitID).GetInt32Value(DataParam.TableName.DBFBSMode.ToString(), "RID", null);
                 // A null RID array makes the foreach throw; the catch logs it, detaches and
                 // rethrows.
                 foreach (int nRID in arrRID)

@@ -11,11 +11,11 @@ namespace MELDARIA.FBSCtrl.Logic
     /// </summary>
     public class FBSPointObj : EQPointObj
     {
-        private const DataParam.TableName TableType = DataParam.TableName.Fbs;
+        private const DataParam.TableName TableType = DataParam.TableName.DBFBS;
         
         #region Public constant
 
-        public static readonly string TableName = DataParam.TableName.Fbs.ToString();
+        public static readonly string TableName = DataParam.TableName.DBFBS.ToString();
 
         #endregion
 
@@ -80,7 +80,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.FBS;
+            return CHAREA.AudioBus;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace MELDARIA.FBSCtrl.Logic
         protected override int GetFilterTypeData()
         {
             // FBS points always report LPF as their filter kind.
-            return Convert.ToInt32(FILTERKIND.LPF);
+            return Convert.ToInt32(FILTERKIND.PEQ);
         }
 
         /// <summary>
@@ -217,10 +217,10 @@ namespace MELDARIA.FBSCtrl.Logic
 
             EQParam eqParam = new EQParam();
             // The filter kind is fixed to LPF, matching GetFilterTypeData.
-            eqParam.fkFilter = FILTERKIND.LPF;
+            eqParam.fkFilter = FILTERKIND.PEQ;
             eqParam.dFreq = GetFreq(arrParams[0]);
             eqParam.dGain = GetGain(arrParams[1]);
-            eqParam.dQValue = GetQValue(FILTERKIND.LPF, arrParams[2]);
+            eqParam.dQValue = GetQValue(FILTERKIND.PEQ, arrParams[2]);
             eqParam.nFilterMode = arrParams[3];
             return eqParam;
         }

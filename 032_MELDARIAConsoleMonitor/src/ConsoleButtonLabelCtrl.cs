@@ -391,7 +391,7 @@ namespace MELDARIA.ConsoleMonitor
         {
             // Empty area or a null object clears the tooltip; the tooltip shows the unit ID above
             // the channel label.
-            if (objChData != null && objChData.ChArea != LANVEMEX.Data.CHAREA.EmptyArea)
+            if (objChData != null && objChData.ChArea != LANVEMEX.Data.CHAREA.None)
             {
                 FlowView.ChannelLabel lblChannel = new FlowView.ChannelLabel(objChData);
                 Label lblUnitID = new Label();

@@ -51,22 +51,22 @@ namespace MELDARIA.ConsoleMonitor
                 {
                     switch (v.Key)
                     {
-                        case UnitIDType.eID_1:
+                        case UnitIDType.ID1:
                             m_rdID1.IsEnabled = true;
                             break;
-                        case UnitIDType.eID_2:
+                        case UnitIDType.ID2:
                             m_rdID2.IsEnabled = true;
                             break;
-                        case UnitIDType.eID_3:
+                        case UnitIDType.ID3:
                             m_rdID3.IsEnabled = true;
                             break;
-                        case UnitIDType.eID_4:
+                        case UnitIDType.ID4:
                             m_rdID4.IsEnabled = true;
                             break;
                     }
                 }
 
-                if (nTargetUnitID != UnitIDType.eUnitNone)
+                if (nTargetUnitID != UnitIDType.NONE)
                 {
                     //コンソールで選択されているとき
                     TargetUnitID = nTargetUnitID;
@@ -171,16 +171,16 @@ namespace MELDARIA.ConsoleMonitor
                 this.m_tabItem.Header = string.Format(" Layer {0}  " + (IsEncoder? "Encoder " : "Fader ") + "{1} ", LayerNo, DataConst.GetConsoleModuleNo(ModulePosition));
                 switch (TargetUnitID)
                 {
-                    case UnitIDType.eID_1:
+                    case UnitIDType.ID1:
                         m_rdID1.IsChecked = true;
                         break;
-                    case UnitIDType.eID_2:
+                    case UnitIDType.ID2:
                         m_rdID2.IsChecked = true;
                         break;
-                    case UnitIDType.eID_3:
+                    case UnitIDType.ID3:
                         m_rdID3.IsChecked = true;
                         break;
-                    case UnitIDType.eID_4:
+                    case UnitIDType.ID4:
                         m_rdID4.IsChecked = true;
                         break;
                 }
@@ -314,19 +314,19 @@ namespace MELDARIA.ConsoleMonitor
         private void InitializeChannelAreaCtrl()
         {
             //Audio In
-            m_rdAudioIn.IsEnabled = IsAvailableChannelArea(CHAREA.AUDIO_IN);
+            m_rdAudioIn.IsEnabled = IsAvailableChannelArea(CHAREA.Input);
             //CobraNet In
-            m_rdCobraNetIn.IsEnabled = IsAvailableChannelArea(CHAREA.COBRANET_IN);
+            m_rdCobraNetIn.IsEnabled = IsAvailableChannelArea(CHAREA.COBRAInput);
             //Audio Bus
-            m_rdAudioBus.IsEnabled = IsAvailableChannelArea(CHAREA.AUDIO_BUS);
+            m_rdAudioBus.IsEnabled = IsAvailableChannelArea(CHAREA.AudioBus);
             //CobraNet Bus
-            m_rdCobraNetBus.IsEnabled = IsAvailableChannelArea(CHAREA.COBRANET_BUS);
+            m_rdCobraNetBus.IsEnabled = IsAvailableChannelArea(CHAREA.CobraBus);
             //Ext In
-            m_rdExtIn.IsEnabled = IsAvailableChannelArea(CHAREA.EXT_IN);
+            m_rdExtIn.IsEnabled = IsAvailableChannelArea(CHAREA.ExtInBus);
             //Audio Out
-            m_rdAudioOut.IsEnabled = IsAvailableChannelArea(CHAREA.AUDIO_OUT);
+            m_rdAudioOut.IsEnabled = IsAvailableChannelArea(CHAREA.Output);
             //CobraNet Out
-            m_rdCobraNetOut.IsEnabled = IsAvailableChannelArea(CHAREA.COBRANET_OUT);
+            m_rdCobraNetOut.IsEnabled = IsAvailableChannelArea(CHAREA.COBRAOutput);
             //None
             m_rdNone.IsEnabled = true;
         }
@@ -334,7 +334,7 @@ namespace MELDARIA.ConsoleMonitor
         private void InitializeCtrl(CHAREA nChArea)
         {
             IList<ChannelItemObj> list = new ObservableCollection<ChannelItemObj>();
-            if (nChArea != CHAREA.NONE)
+            if (nChArea != CHAREA.None)
             {
                 foreach (int nChannel in DataConfig.GetDB(TargetUnitID).ChannelEnumeration(nChArea))
                 {
@@ -361,7 +361,7 @@ namespace MELDARIA.ConsoleMonitor
 
             //ひとまとめにもできるけど、enumにバグを仕込む可能性がないわけではないから先に書いたコードを信じて改修版は高さを取ってでも
             //個別のisEnabled設定処理にしています
-            if (nChArea != CHAREA.NONE)
+            if (nChArea != CHAREA.None)
             {
                 // The list is indexed from 0 while channels are numbered from 1, so channel 3
                 // becomes index 2. When this returns 0 the index is -1, which leaves no item
@@ -376,8 +376,8 @@ namespace MELDARIA.ConsoleMonitor
             {
                 //Audio In
                 //Cobranet In
-                case CHAREA.AUDIO_IN:
-                case CHAREA.COBRANET_IN:
+                case CHAREA.Input:
+                case CHAREA.COBRAInput:
                     m_rdPFL.IsEnabled = true;
                     m_rdAFL.IsEnabled = false;
                     m_rdTGL.IsEnabled = false;
@@ -387,9 +387,9 @@ namespace MELDARIA.ConsoleMonitor
                 //Audio Bus
                 //External In
                 //Cobranet Bus
-                case CHAREA.AUDIO_BUS:
-                case CHAREA.EXT_IN:
-                case CHAREA.COBRANET_BUS:
+                case CHAREA.AudioBus:
+                case CHAREA.ExtInBus:
+                case CHAREA.CobraBus:
                     m_rdPFL.IsEnabled = true;
                     m_rdAFL.IsEnabled = true;
                     m_rdTGL.IsEnabled = false;
@@ -397,7 +397,7 @@ namespace MELDARIA.ConsoleMonitor
                     break;
 
                 //Audio Out
-                case CHAREA.AUDIO_OUT:
+                case CHAREA.Output:
                     m_rdPFL.IsEnabled = false;
                     m_rdAFL.IsEnabled = true;
                     m_rdTGL.IsEnabled = true;
@@ -405,7 +405,7 @@ namespace MELDARIA.ConsoleMonitor
                     break;
 
                 //Cobranetout
-                case CHAREA.COBRANET_OUT:
+                case CHAREA.COBRAOutput:
                     m_rdPFL.IsEnabled = false;
                     m_rdAFL.IsEnabled = true;
                     m_rdTGL.IsEnabled = false;
@@ -413,7 +413,7 @@ namespace MELDARIA.ConsoleMonitor
                     break;
 
                 //None
-                case CHAREA.NONE:
+                case CHAREA.None:
                 default:
                     break;
             }
@@ -431,88 +431,88 @@ namespace MELDARIA.ConsoleMonitor
         {
             if (m_rdAudioIn.IsChecked.Value)        //Audio Input
             {
-                return CHAREA.AUDIO_IN;
+                return CHAREA.Input;
             }
 
             if (m_rdCobraNetIn.IsChecked.Value)     //Cabra Net Input
             {
-                return CHAREA.COBRANET_IN;
+                return CHAREA.COBRAInput;
             }
 
             if (m_rdAudioBus.IsChecked.Value)       //Audio Bus
             {
-                return CHAREA.AUDIO_BUS;
+                return CHAREA.AudioBus;
             }
 
             if (m_rdCobraNetBus.IsChecked.Value)    //Cabra Net Bus
             {
-                return CHAREA.COBRANET_BUS;
+                return CHAREA.CobraBus;
             }
 
             if (m_rdExtIn.IsChecked.Value)          //External Input
             {
-                return CHAREA.EXT_IN;
+                return CHAREA.ExtInBus;
             }
 
             if (m_rdAudioOut.IsChecked.Value)       //Audio Output
             {
-                return CHAREA.AUDIO_OUT;
+                return CHAREA.Output;
             }
 
             if (m_rdCobraNetOut.IsChecked.Value)    //Cobra Net Output
             {
-                return CHAREA.COBRANET_OUT;
+                return CHAREA.COBRAOutput;
             }
 
-            return CHAREA.NONE;     //None
+            return CHAREA.None;     //None
         }
 
         private void SetSelectedCHAREA(CHAREA nChArea)
         {
             switch (nChArea)
             {
-                case CHAREA.NONE:
+                case CHAREA.None:
                     //None
                     m_rdNone.IsChecked = true;
                     break;
 
-                case CHAREA.AUDIO_IN:
+                case CHAREA.Input:
                     //Audio Input
                     m_rdAudioIn.IsEnabled = true;                //元々選択されているチャンネルは、Disableでも選ばれていることを表示する
                     m_rdAudioIn.IsChecked = true;
                     break;
 
-                case CHAREA.AUDIO_OUT:
+                case CHAREA.Output:
                     //Audio Output
                     m_rdAudioOut.IsEnabled = true;
                     m_rdAudioOut.IsChecked = true;
                     break;
 
-                case CHAREA.COBRANET_IN:
+                case CHAREA.COBRAInput:
                     //Cobra Net Input
                     m_rdCobraNetIn.IsEnabled = true;
                     m_rdCobraNetIn.IsChecked = true;
                     break;
 
-                case CHAREA.COBRANET_OUT:
+                case CHAREA.COBRAOutput:
                     //Cobra Net Output
                     m_rdCobraNetOut.IsEnabled = true;
                     m_rdCobraNetOut.IsChecked = true;
                     break;
 
-                case CHAREA.AUDIO_BUS:
+                case CHAREA.AudioBus:
                     //Audio Bus
                     m_rdAudioBus.IsEnabled = true;
                     m_rdAudioBus.IsChecked = true;
                     break;
 
-                case CHAREA.EXT_IN:
+                case CHAREA.ExtInBus:
                     //External Input
                     m_rdExtIn.IsEnabled = true;
                     m_rdExtIn.IsChecked = true;
                     break;
 
-                case CHAREA.COBRANET_BUS:
+                case CHAREA.CobraBus:
                     //Cobra Net Bus
                     m_rdCobraNetBus.IsEnabled = true;
                     m_rdCobraNetBus.IsChecked = true;
@@ -538,74 +538,74 @@ namespace MELDARIA.ConsoleMonitor
 
             switch (nChArea)
             {
-                case CHAREA.AUDIO_IN:
+                case CHAREA.Input:
                     //Audio Input
-                    return LEVELAREA.AUDIO_IN;
+                    return LEVELAREA.AudioInput;
 
-                case CHAREA.COBRANET_IN:
-                    return LEVELAREA.COBRANET_IN;
+                case CHAREA.COBRAInput:
+                    return LEVELAREA.COBRAInput;
 
-                case CHAREA.AUDIO_BUS:
-                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.AUDIO_BUS_PFL;
-                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.AUDIO_BUS_AFL;
+                case CHAREA.AudioBus:
+                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.AudioBusPreFader;
+                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.AudioBusPostFader;
                     break;
 
-                case CHAREA.EXT_IN:
-                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.EXT_IN_PFL;
-                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.EXT_IN_AFL;
+                case CHAREA.ExtInBus:
+                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.ExtInBusPreFader;
+                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.ExtInBusPostFader;
                     break;
 
-                case CHAREA.COBRANET_BUS:
-                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.COBRANET_BUS_PFL;
-                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.COBRANET_BUS_AFL;
+                case CHAREA.CobraBus:
+                    if (m_rdPFL.IsChecked.Value) return LEVELAREA.CobraNetBusPreFader;
+                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.CobraNetBusPostFader;
                     break;
 
-                case CHAREA.AUDIO_OUT:
+                case CHAREA.Output:
                     //Audio Output
-                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.AUDIO_OUT_AFL;
-                    if (m_rdTGL.IsChecked.Value) return LEVELAREA.AUDIO_OUT_AFL_TGL;
+                    if (m_rdAFL.IsChecked.Value) return LEVELAREA.AudioOutput;
+                    if (m_rdTGL.IsChecked.Value) return LEVELAREA.TotalGain;
                     break;
 
-                case CHAREA.COBRANET_OUT:
+                case CHAREA.COBRAOutput:
                     //Cobra Net Output
-                    return LEVELAREA.COBRA_NET_OUT_AFL_TGL;
+                    return LEVELAREA.COBRAOutput;
 
-                case CHAREA.NONE:
+                case CHAREA.None:
                     //None
                     break;
             }
 
-            return LEVELAREA.NONE;
+            return LEVELAREA.None;
         }
 
         private void SetSelectedLEVELAREA(LEVELAREA nLevelArea)
         {
             switch (nLevelArea)
             {
-                case LEVELAREA.AUDIO_IN:            //Audio Input
-                case LEVELAREA.COBRANET_IN:         //Cobranet Input
+                case LEVELAREA.AudioInput:            //Audio Input
+                case LEVELAREA.COBRAInput:         //Cobranet Input
                     m_rdPFL.IsChecked = true;
                     break;
 
-                case LEVELAREA.AUDIO_BUS_PFL:       //Audio Bus
-                case LEVELAREA.COBRANET_BUS_PFL:    //Cobranet Bus
-                case LEVELAREA.EXT_IN_PFL:          //External Input
+                case LEVELAREA.AudioBusPreFader:       //Audio Bus
+                case LEVELAREA.CobraNetBusPreFader:    //Cobranet Bus
+                case LEVELAREA.ExtInBusPreFader:          //External Input
                     m_rdPFL.IsChecked = true;
                     break;
 
-                case LEVELAREA.AUDIO_BUS_AFL:       //Audio Bus
-                case LEVELAREA.COBRANET_BUS_AFL:    //Cobranet Bus
-                case LEVELAREA.EXT_IN_AFL:          //External Input
-                case LEVELAREA.AUDIO_OUT_AFL:       //Audio Output
-                case LEVELAREA.COBRA_NET_OUT_AFL_TGL:  //Cobranet Output
+                case LEVELAREA.AudioBusPostFader:       //Audio Bus
+                case LEVELAREA.CobraNetBusPostFader:    //Cobranet Bus
+                case LEVELAREA.ExtInBusPostFader:          //External Input
+                case LEVELAREA.AudioOutput:       //Audio Output
+                case LEVELAREA.COBRAOutput:  //Cobranet Output
                     m_rdAFL.IsChecked = true;
                     break;
 
-                case LEVELAREA.AUDIO_OUT_AFL_TGL:   //Audio Output	
+                case LEVELAREA.TotalGain:   //Audio Output	
                     m_rdTGL.IsChecked = true;
                     break;
 
-                case LEVELAREA.NONE:
+                case LEVELAREA.None:
                 default:
                     break;
             }
@@ -613,27 +613,27 @@ namespace MELDARIA.ConsoleMonitor
 
         private KnobColor GetSelectedKnobColor()
         {
-            if (m_rdGray.IsChecked.Value) return KnobColor.GRAY;
-            if (m_rdYellow.IsChecked.Value) return KnobColor.YELLOW;
-            if (m_rdRed.IsChecked.Value) return KnobColor.RED;
+            if (m_rdGray.IsChecked.Value) return KnobColor.Gray;
+            if (m_rdYellow.IsChecked.Value) return KnobColor.Yellow;
+            if (m_rdRed.IsChecked.Value) return KnobColor.Red;
 
             // If no colour is checked, GRAY is used as the default.
-            return KnobColor.GRAY;
+            return KnobColor.Gray;
         }
 
         private void SetSelectedKnobColor(KnobColor nColor)
         {
             switch (nColor)
             {
-                case KnobColor.GRAY:
+                case KnobColor.Gray:
                     m_rdGray.IsChecked = true;
                     break;
 
-                case KnobColor.YELLOW:
+                case KnobColor.Yellow:
                     m_rdYellow.IsChecked = true;
                     break;
 
-                case KnobColor.RED:
+                case KnobColor.Red:
                     m_rdRed.IsChecked = true;
                     break;
             }
@@ -654,9 +654,9 @@ namespace MELDARIA.ConsoleMonitor
             ConsoleChInfo cci = new ConsoleChInfo(cca, nColor);
 
             //削除ならTargetUnitIDをnoneにする   ※ToolTip表示用データ切替のため
-            if (cci.CCA.ChAreaInfo.ChArea == CHAREA.NONE)
+            if (cci.CCA.ChAreaInfo.ChArea == CHAREA.None)
             {
-                cci.CCA.TargetUnitID = UnitIDType.eUnitNone;
+                cci.CCA.TargetUnitID = UnitIDType.NONE;
             }
 
             //チャンネル設定の初期表示から変更があれば再設定

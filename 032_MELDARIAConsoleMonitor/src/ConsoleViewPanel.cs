@@ -150,9 +150,9 @@ namespace MELDARIA.ConsoleMonitor
                 // Placeholder assignment with an empty unit, area and priority, so every module
                 // position has an entry before real data arrives.
                 LANVEMEX.Data.ConsoleChAssign cca = new LANVEMEX.Data.ConsoleChAssign(
-                    targetUnitID: LANVEMEX.Data.UnitIDType.EmptyType,
-                    chInfo: LANVEMEX.Data.ChannelAreaInfo.GetChannelAreaInfo(LANVEMEX.Data.CHAREA.EmptyArea, 0),
-                    defListenPriority: LANVEMEX.Data.LEVELAREA.EmptyArea);
+                    nTargetUnitID: LANVEMEX.Data.UnitIDType.NONE,
+                    cai: LANVEMEX.Data.ChannelAreaInfo.GetChannelAreaInfo(LANVEMEX.Data.CHAREA.None, 0),
+                    nMeterPos: LANVEMEX.Data.LEVELAREA.None);
                 foreach (int nModulePos in LANVEMEX.Data.DataConst.ConsoleModuleEnumeration())
                 {
                     this.m_dicConsoleChInfo[nModulePos] = 
@@ -404,7 +404,7 @@ namespace MELDARIA.ConsoleMonitor
                     this.ConsoleID,
                     nConsolePos);
 
-            LANVEMEX.Data.UnitIDType nCurrentUnitID = LANVEMEX.Data.UnitIDType.EmptyType;
+            LANVEMEX.Data.UnitIDType nCurrentUnitID = LANVEMEX.Data.UnitIDType.NONE;
             if (cci != null)
                 nCurrentUnitID = cci.CCA.TargetUnitID;
 

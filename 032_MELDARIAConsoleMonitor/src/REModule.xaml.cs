@@ -215,7 +215,7 @@ namespace MELDARIA.ConsoleMonitor
 			else
 			{
 				ActiveConsoleChInfo = null;
-				co = new ChannelDataObj(UnitIDType.IOBOX, ChannelAreaInfo.GetChannelAreaInfo(CHAREA.NONE, 0));
+				co = new ChannelDataObj(UnitIDType.IOBOX, ChannelAreaInfo.GetChannelAreaInfo(CHAREA.None, 0));
 				ActiveChannelDataObject = null;
 				ActiveStatusObject = null;
 			}
@@ -251,7 +251,7 @@ namespace MELDARIA.ConsoleMonitor
 		private void ModuleStateExpression()
 		{
 			Boolean isOff = false;
-			if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.NONE)
+			if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.None)
 			{
 				isOff = true;
 			}
@@ -286,7 +286,7 @@ namespace MELDARIA.ConsoleMonitor
 			Boolean isDisabled = false;
 			// Unlike DisableEncoders, setting mode always disables the knob here. This locks
 			// editing while the strip is in setting mode.
-			if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.NONE)
+			if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.None)
 			{
 				isDisabled = true;
 			}
@@ -598,7 +598,7 @@ namespace MELDARIA.ConsoleMonitor
 
 			if (IsSettingMode == false)
 			{
-				if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.NONE)
+				if (ActiveConsoleChInfo == null || ActiveConsoleChInfo.CCA.ChAreaInfo.ChArea == CHAREA.None)
 				{
 					isDisabled = true;
 				}

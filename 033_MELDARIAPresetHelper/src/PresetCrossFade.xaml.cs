@@ -49,7 +49,7 @@ namespace MELDARIA.PresetHelper
                 pcfp.ValueChanged += new RoutedEventHandler(pcfp_ValueChanged);
                 m_dicPanels[-1] = pcfp;
 
-                Dictionary<int, int> dicTimes = DataStatic.GetDB().GetCrossFadeTimes();
+                Dictionary<int, int> dicTimes = DataStatic.GetCrossFadeTimes();
                 foreach (int nMem in DataConst.MemoryEnumeration())
                 {
                     // dicTimes must hold every enumerated memory number, or the indexer throws
@@ -132,7 +132,7 @@ namespace MELDARIA.PresetHelper
         {
             // Values are read again from the database, and only times that differ are put in
             // dicNew. If nothing changed, an empty dictionary is passed.
-            Dictionary<int, int> dicOld = DataStatic.GetDB().GetCrossFadeTimes();
+            Dictionary<int, int> dicOld = DataStatic.GetCrossFadeTimes();
             Dictionary<int, int> dicNew = new Dictionary<int, int>();
             foreach (int nMem in DataConst.MemoryEnumeration())
             {
@@ -144,7 +144,7 @@ namespace MELDARIA.PresetHelper
                     }
                 }
             }
-            DataStatic.GetDB().SetCrossFadeTimes(dicNew);
+            DataStatic.SetCrossFadeTimes(dicNew);
             this.DialogResult = true;
             this.Close();
         }

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.Data.Specifier;
 using MELDARIA.LANVEMEX.Data.Properties;
 
 namespace MELDARIA.PresetHelper

@@ -27,7 +27,7 @@ namespace MELDARIA.FlowView
         /// <param name="nUnitID">Input Unit Type.</param>
         /// <param name="cai">ChannelArea Type.</param>
         public AutomixBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.DYNAMICS_AUTOMIX, cai, nOrder)
+            : base(nUnitID, BOXTYPE.IN_AUTOMIX, cai, nOrder)
         {
             try
             {

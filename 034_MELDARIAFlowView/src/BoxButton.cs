@@ -214,6 +214,10 @@ namespace MELDARIA.FlowView
             {
                 return ButtonEntity.BoxType;
             }
+            set
+            {
+                ButtonEntity.BoxType = value;
+            }
         }
 
 
@@ -263,10 +267,10 @@ namespace MELDARIA.FlowView
             }
             set
             {
-                // For EMPTY boxes and meter boxes the setter does nothing at all.
+                // For NONE (empty) boxes and meter boxes the setter does nothing at all.
                 // ButtonEntity.IsCover keeps its old value and the cover rectangle keeps its XAML
                 // default of Collapsed.
-                if (BoxType != BOXTYPE.EMPTY && !IsMeterBox)
+                if (BoxType != BOXTYPE.NONE && !IsMeterBox)
                 {
                     ButtonEntity.IsCover = value;
 
@@ -601,10 +605,10 @@ namespace MELDARIA.FlowView
                     // The parent item has no command. It only groups the four protection-level
                     // items.
                     MenuItem menuprotectlevel = AddItemPop(contextmenu.Items, null, null, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BOXPROTECT);
-                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.OFF, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Off);
-                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.LOW, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Low);
-                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.MID, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Mid);
-                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.HIGH, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_High);
+                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.None, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Off);
+                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.Low, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Low);
+                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.Mid, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_Mid);
+                    AddItemPop(menuprotectlevel.Items, LANVEMEXAppCommands.BoxProtection, ProtectionLevel.High, global::MELDARIA.LANVEMEX.Data.Properties.Resources.M_BP_High);
 
                     this.ContextMenu = contextmenu;
                 }
@@ -750,7 +754,7 @@ namespace MELDARIA.FlowView
             // The brush is cloned so that the rotation below applies only to this border and not
             // to the brush that ColorAttribute hands out. A frozen brush could not take a
             // transform at all.
-            var brush_StereoEven = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkNone).Clone();
+            var brush_StereoEven = ColorAttribute.GetAttribute(BoxButtonParts.NormalBackground).Clone();
             even.Background = brush_StereoEven;
 
             // グラディエーションブラシを回転させる
@@ -765,7 +769,7 @@ namespace MELDARIA.FlowView
 
             even.CornerRadius = new CornerRadius(2);
             even.BorderThickness = new Thickness(1, 0, 1, 1);
-            even.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.TextBorder);
+            even.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.NormalBorder);
             even.Width = 55;
             even.Height = 72;
 
@@ -805,16 +809,16 @@ namespace MELDARIA.FlowView
                 {
                     if (!IsMeterBox)
                     {
-                        m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkActive);
+                        m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.ActiveBackground);
                     }
                     else
                     {
-                        m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkActiveMeter);
+                        m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.ActiveMeterBackground);
                     }
                 }
                 else
                 {
-                    m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkNone);
+                    m_BoxButton.Background = ColorAttribute.GetAttribute(BoxButtonParts.NormalBackground);
                 }
             }
             else
@@ -829,18 +833,18 @@ namespace MELDARIA.FlowView
                     {
                         if (!IsMeterBox)
                         {
-                            stereoeven.Background = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkActive);
+                            stereoeven.Background = ColorAttribute.GetAttribute(BoxButtonParts.ActiveBackground);
                         }
                         else
                         {
-                            stereoeven.Background = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkActiveMeter);
+                            stereoeven.Background = ColorAttribute.GetAttribute(BoxButtonParts.ActiveMeterBackground);
                         }
                     }
                     else
                     {
                         // This repeats the rotated clone from CreateStereoEvenBox so that an even
                         // box returning to inactive looks the same as when it was first created.
-                        var brush_StereoEven = ColorAttribute.GetAttribute(BoxButtonParts.BoxMarkNone).Clone();
+                        var brush_StereoEven = ColorAttribute.GetAttribute(BoxButtonParts.NormalBackground).Clone();
                         stereoeven.Background = brush_StereoEven;
 
 
@@ -864,11 +868,11 @@ namespace MELDARIA.FlowView
             {
                 if (bActive)
                 {
-                    m_BoxButton.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.TextBorderActive);
+                    m_BoxButton.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder);
                 }
                 else
                 {
-                    m_BoxButton.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.TextBorder);
+                    m_BoxButton.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.NormalBorder);
                 }
             }
             else
@@ -879,11 +883,11 @@ namespace MELDARIA.FlowView
                 {
                     if (bActive)
                     {
-                        stereoeven.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.TextBorderActive);
+                        stereoeven.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder);
                     }
                     else
                     {
-                        stereoeven.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.TextBorder);
+                        stereoeven.BorderBrush = ColorAttribute.GetAttribute(BoxButtonParts.NormalBorder);
                     }
                 }
             }
@@ -1030,7 +1034,7 @@ namespace MELDARIA.FlowView
 
             switch (BoxType)
             {
-                case BOXTYPE.EMPTY:
+                case BOXTYPE.NONE:
                     // 何も対応してはいけない
                     break;
 

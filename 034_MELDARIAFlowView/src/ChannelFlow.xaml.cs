@@ -174,7 +174,7 @@ namespace MELDARIA.FlowView
 				// Some orders are swapped for a MeterBox. The swap replaces the list entry, and
 				// the created button is never placed on the canvas.
 				BOXTYPE nBT = GetMeterBoxType(FlowPanelType, ActiveObject.ChArea, nOrder);
-				if (nBT != BOXTYPE.BT_NONE)
+				if (nBT != BOXTYPE.NONE)
 				{
 					m_BBList[nOrder] = new MeterBox(ActiveObject.UnitID, nBT, ActiveObject.ChAreaInfo, nOrder);
 				}
@@ -280,7 +280,7 @@ namespace MELDARIA.FlowView
 					if (nOrder == 7 && nChArea != CHAREA.CHAREA_MONO) return BOXTYPE.BT_MTXMETERBOX;
 					break;
 			}
-			return BOXTYPE.BT_NONE;
+			return BOXTYPE.NONE;
 		}
 
 		/// <summary>
@@ -332,8 +332,8 @@ namespace MELDARIA.FlowView
 			LEVELAREA nLevelArea = LEVELAREA.LEVELAREA_ERROR;
 			switch (ActiveObject.ChAreaInfo.ChArea)
 			{
-				case CHAREA.CHAREA_INPUT:
-				case CHAREA.CHAREA_MIXBUS:
+				case CHAREA.Input:
+				case CHAREA.AudioBus:
 				case CHAREA.CHAREA_MONO:
 					nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, false);
 					break;

@@ -75,7 +75,7 @@ namespace MELDARIA.FlowView
 			{
                 // The menu is allowed when user levels are off, or when the logged-on level is at
                 // least the level protecting safe groups.
-                if ( !DataStatic.IsUserLevelOn() || ( DataStatic.GetProtectedLevel( SecurityTarget.SecurityTarget_Safegroup ) <= DataDynamic.UserLogonLevel ) )
+                if ( !DataStatic.IsUserLevelOn() || ( DataStatic.GetProtectedLevel( SecurityTarget.ChangeSafe ) <= DataDynamic.UserLogonLevel ) )
                 {
 					// The menu stays closed until a connecting-check delegate has been set and it
 					// reports no connection in progress.

@@ -108,10 +108,10 @@ namespace MELDARIA.FlowView
 
             if (objData.GetDataPresent(DataConst.GetBoxButtonDataFormats(BoxType)))
             {
-                // Only a COMPLEVELER box inspects the entity: TYPENO 1 is refused and any other
+                // Only an OUT_COMP box inspects the entity: TYPENO 1 is refused and any other
                 // TYPENO is accepted. If the data is not a DBCompLevelerEnt, or the box has
                 // another type, the format alone decides.
-                if (this.BoxType == BOXTYPE.COMPLEVELER)
+                if (this.BoxType == BOXTYPE.OUT_COMP)
                 {
                     object obj = objData.GetData(DataConst.GetBoxButtonDataFormats(BoxType));
                     DBCompLevelerEnt dBEnt = obj as DBCompLevelerEnt;

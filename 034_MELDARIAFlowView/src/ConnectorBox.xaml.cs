@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.WPFHelper;
-using MELDARIA.LANVEMEX.Converters;
 using MELDARIA.AudioModuleCtrl.Logic;
 using MELDARIA.LANVEMEXCtrl;
 
@@ -33,7 +32,7 @@ namespace MELDARIA.FlowView
         /// construction fails rather than leaving a box without a template.
         /// </summary>
         public ConnectorBox(UnitIDType nUnitID, LANVEMEXCard card, ChannelAreaInfo cai, int nOrder)
-            :base(nUnitID, BOXTYPE.AUDIOMODULE, cai, nOrder)
+            :base(nUnitID, BOXTYPE.IN_CONNECTOR, cai, nOrder)
         {
             try
             {

@@ -12,7 +12,7 @@ using MELDARIA.LANVEMEXCtrl;
 namespace MELDARIA.FlowView
 {
 	/// <summary>
-	/// EQ box. The same class serves more than one box type, and an EQLINK box adds a stricter
+	/// EQ box. The same class serves more than one box type, and an IN_FILTER box adds a stricter
 	/// paste check.
 	/// </summary>
 	public class EQBox: BoxButton, IBindEQChnlObject
@@ -146,12 +146,12 @@ namespace MELDARIA.FlowView
                     DBEntity[] dbEntAry = obj as DBEntity[];
                     if(dbEntAry != null)
                     {
-                        // Only the first entry's type and BOXNO are examined. For an EQLINK
+                        // Only the first entry's type and BOXNO are examined. For an IN_FILTER
                         // target, that entry must have BOXNO 3.
                         DBEQEnt dbEQEnt = dbEntAry[0] as DBEQEnt;
                         if(dbEQEnt != null)
                         {
-                            if (BoxType == BOXTYPE.EQLINK && dbEQEnt.BOXNO != 3)
+                            if (BoxType == BOXTYPE.IN_FILTER && dbEQEnt.BOXNO != 3)
                             {
                                 return false;
                             }

@@ -24,7 +24,7 @@ namespace MELDARIA.FlowView
 
         #region Constructor
         public FBSEQBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.FBS, cai, nOrder)
+            : base(nUnitID, BOXTYPE.BUS_FBS, cai, nOrder)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace MELDARIA.FlowView
         {
             Func<int, FBSPointObj> FindMatchedEQPoint = (nOrderNo =>
             {
-                foreach (var point in this.ActiveObject.EQPointList)
+                foreach (FBSPointObj point in this.ActiveObject.EQPointList)
                 {
                     if (nOrderNo == point.GetEOrder())
                     {
@@ -200,7 +200,7 @@ namespace MELDARIA.FlowView
         {
             if (this.ActiveModeObject != null)
             {
-                if (DataDynamic.GetDB(ActiveModeObject.UnitID).GetConnectState() == ConnectState.Yes)
+                if (DataDynamic.GetDB(ActiveModeObject.UnitID).GetConnectState() == ConnectState.Online)
                 {
                     return true;
                 }

@@ -22,7 +22,7 @@ namespace MELDARIA.FlowView
 
         #region Constructor
         public TrimBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.TRIM, cai, nOrder)
+            : base(nUnitID, BOXTYPE.IN_TRIM, cai, nOrder)
         {
             try
             {

@@ -51,22 +51,22 @@ namespace MELDARIA.FlowView
 			{
 				if ( m_tab.SelectedItem == m_tabBus )
 				{
-					return FlowPanelType.FPTYPE_BUS;
+					return FlowPanelType.Bus;
 				}
 				else if ( m_tab.SelectedItem == m_tabOutput )
 				{
-					return FlowPanelType.FPTYPE_OUTPUT;
+					return FlowPanelType.Output;
 				}
 				else if ( m_tab.SelectedItem == m_tabInputmatrix )
 				{
-					return FlowPanelType.FPTYPE_INPUTMATRIX;
+					return FlowPanelType.InputMatrix;
 				}
 				else if ( m_tab.SelectedItem == m_tabOutputmatrix )
 				{
-					return FlowPanelType.FPTYPE_OUTPUTMATRIX;
+					return FlowPanelType.OutputMatrix;
 				}
 
-				return FlowPanelType.FPTYPE_INPUT;
+				return FlowPanelType.Input;
 			}
 		}
 		#endregion
@@ -133,12 +133,12 @@ namespace MELDARIA.FlowView
 				{
 					// Only the two matrix keys are closed here; any other key in this dictionary
 					// is cleared without a Close call.
-					if ( ucPair.Key == FlowPanelType.FPTYPE_INPUTMATRIX )
+					if ( ucPair.Key == FlowPanelType.InputMatrix )
 					{
 						InputMatrixPanel imp = ucPair.Value as InputMatrixPanel;
 						imp.Close();	// 다른 로직에 의존성이 매여 있기 때문에 닫아줘야 한다
 					}
-					else if ( ucPair.Key == FlowPanelType.FPTYPE_OUTPUTMATRIX )
+					else if ( ucPair.Key == FlowPanelType.OutputMatrix )
 					{
 						OutputMatrixPanel omp = ucPair.Value as OutputMatrixPanel;
 						omp.Close();	// 다른 로직에 의존성이 매여 있기 때문에 닫아줘야 한다
@@ -182,7 +182,7 @@ namespace MELDARIA.FlowView
                 {
                     // Both matrix tabs are shown or hidden by the unit's input channel count, not
                     // by anything in the matrix panel itself.
-                    if ( DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CHAREA_INPUT ) != 0 )
+                    if ( DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Input ) != 0 )
                     {
                         item.Content = ucPair.Value;
                     }
@@ -250,15 +250,15 @@ namespace MELDARIA.FlowView
         {
             switch ( nTypeFlow )
             {
-                case FlowPanelType.FPTYPE_INPUT:
+                case FlowPanelType.Input:
                     return m_tabInput;
-                case FlowPanelType.FPTYPE_BUS:
+                case FlowPanelType.Bus:
                     return m_tabBus;
-                case FlowPanelType.FPTYPE_OUTPUT:
+                case FlowPanelType.Output:
                     return m_tabOutput;
-                case FlowPanelType.FPTYPE_INPUTMATRIX:
+                case FlowPanelType.InputMatrix:
                     return m_tabInputmatrix;
-                case FlowPanelType.FPTYPE_OUTPUTMATRIX:
+                case FlowPanelType.OutputMatrix:
                     return m_tabOutputmatrix;
             }
 
@@ -316,13 +316,13 @@ namespace MELDARIA.FlowView
 				case BOXTYPE.INPUT_8_4_AEC_TAP:
 				case BOXTYPE.INPUT_8_4_USB:
 				case BOXTYPE.INPUT_8_4_USB_MIX:
-					return FlowPanelType.FPTYPE_INPUT;
+					return FlowPanelType.Input;
 
 				case BOXTYPE.INPUTMATRIX_8_4:
 				case BOXTYPE.INPUTMATRIX_8_4_MIX:
 				case BOXTYPE.INPUTMATRIX_8_4_AEC:
 				case BOXTYPE.INPUTMATRIX_8_4_USB:
-					return FlowPanelType.FPTYPE_INPUTMATRIX;
+					return FlowPanelType.InputMatrix;
 
 				case BOXTYPE.DANTE_INPUT:
 				case BOXTYPE.DANTE_INPUT_PHANTOM:
@@ -331,7 +331,7 @@ namespace MELDARIA.FlowView
 				case BOXTYPE.DA_16_IN:
 				case BOXTYPE.DX_OPT_IN:
 				case BOXTYPE.DX_COA_IN:
-					return FlowPanelType.FPTYPE_BUS;
+					return FlowPanelType.Bus;
 
 				case BOXTYPE.OUTPUTMATRIX_8_4:
 				case BOXTYPE.OUTPUTMATRIX_8_4_MIX:
@@ -339,7 +339,7 @@ namespace MELDARIA.FlowView
 				case BOXTYPE.OUTPUTMATRIX_8_8:
 				case BOXTYPE.OUTPUTMATRIX_12_4:
 				case BOXTYPE.OUTPUTMATRIX_16_2:
-					return FlowPanelType.FPTYPE_OUTPUTMATRIX;
+					return FlowPanelType.OutputMatrix;
 
 				case BOXTYPE.OUTPUT_8_4:
 				case BOXTYPE.OUTPUT_8_4_MIX:
@@ -388,20 +388,20 @@ namespace MELDARIA.FlowView
 				case BOXTYPE.SA4_OUTPUT_AEC_TAP_USB:
 				case BOXTYPE.DX_OPT_OUT:
 				case BOXTYPE.DX_COA_OUT:
-					return FlowPanelType.FPTYPE_OUTPUT;
+					return FlowPanelType.Output;
 			}
 
 			// Unlisted box types fall back to the input panel.
-			return FlowPanelType.FPTYPE_INPUT;
+			return FlowPanelType.Input;
 		}
 
 		public static BOXTYPE GetFaderBoxType( FlowPanelType typePanel )
 		{
 			switch ( typePanel )
 			{
-				case FlowPanelType.FPTYPE_BUS:
+				case FlowPanelType.Bus:
 					return BOXTYPE.DM_IN;
-				case FlowPanelType.FPTYPE_OUTPUT:
+				case FlowPanelType.Output:
 					return BOXTYPE.OUTPUT_8_4;
 			}
 
@@ -416,9 +416,9 @@ namespace MELDARIA.FlowView
 		{
 			switch ( typePanel )
 			{
-				case FlowPanelType.FPTYPE_BUS:
+				case FlowPanelType.Bus:
 					return 4;
-				case FlowPanelType.FPTYPE_OUTPUT:
+				case FlowPanelType.Output:
 					return 0;
 			}
 
@@ -433,9 +433,9 @@ namespace MELDARIA.FlowView
 		{
 			switch ( typePanel )
 			{
-				case FlowPanelType.FPTYPE_BUS:
+				case FlowPanelType.Bus:
 					return 3;
-				case FlowPanelType.FPTYPE_OUTPUT:
+				case FlowPanelType.Output:
 					return 1;
 			}
 

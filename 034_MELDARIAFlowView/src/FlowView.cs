@@ -6,8 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.Drawing;
-using MELDARIA.Command;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.FlowView

@@ -23,7 +23,7 @@ namespace MELDARIA.FlowView
             {
                 // BX_NONE has no label of its own, so its slot in the direct-out order shows the
                 // BX_MATRIX_OUT label instead and the row count stays at eight.
-                if (box == BOXTYPE.BX_NONE)
+                if (box == BOXTYPE.NONE)
                 {
                     m_nameStack.Children.Add(CreateNameLabel(BOXTYPE.BX_MATRIX_OUT));
                 }
@@ -83,7 +83,7 @@ namespace MELDARIA.FlowView
                 case FlowPanelType.FW_DIRECTOUT:
                     yield return BOXTYPE.BX_BSW;
                     yield return BOXTYPE.BX_EX;
-                    yield return BOXTYPE.BX_NONE;
+                    yield return BOXTYPE.NONE;
                     yield return BOXTYPE.BX_MATRIXSEND;
                     yield return BOXTYPE.BX_LINK;
                     yield return BOXTYPE.BX_STREAMING;

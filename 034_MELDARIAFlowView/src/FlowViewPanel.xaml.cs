@@ -157,15 +157,15 @@ namespace MELDARIA.FlowView
         {
             m_matrixInput = panelInput as InputMatrixPanel;
             // Both matrix panels must be of the expected types: the "as" casts give null otherwise
-            // and the Count check then throws, which the constructor logs and rethrows.
-            if (m_matrixInput.m_dicMatrixCtrl.Values.Count == 0){
+            // and the matrix check then throws, which the constructor logs and rethrows.
+            if (m_matrixInput.m_ctrlMatrix == null){
                 m_tabInputmatrix.Visibility = Visibility.Hidden;
             }
             else{
                 m_tabInputmatrix.Content = m_matrixInput;
             }
             m_matrixOutput = panelOutput as OutputMatrixPanel;
-            if (m_matrixOutput.m_dicMatrixCtrl.Values.Count == 0){
+            if (m_matrixOutput.m_ctrlMatrix == null){
                 m_tabOutputmatrix.Visibility = Visibility.Hidden;
             }
             else{
@@ -275,11 +275,11 @@ namespace MELDARIA.FlowView
             FlowPanelType nType = GetFlowPanelType(button.BoxType);
             FlowView fv = GetTargetFlowView(nType);
             if (fv != null){
-                // The partner is the neighbouring list row: a box not flagged bEven pairs with the
+                // The partner is the neighbouring list row: a box not flagged IsEven pairs with the
                 // next row, an even one with the previous row. If the box was not found, the index
                 // of -1 becomes 0 or -2, so an odd box then pairs with the first row.
                 int nIndex = SearchChannelFlowIndex(button);
-                if (!button.bEven){
+                if (!button.IsEven){
                     nIndex++;
                 }else{
                     nIndex--;

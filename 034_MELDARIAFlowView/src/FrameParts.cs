@@ -15,7 +15,6 @@ using System.Windows.Controls.Primitives;
 using MELDARIA.MeterPanel;
 
 using MELDARIA.WPFHelper;
-using MELDARIA.FlowLogic;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.MatrixCtrl.Logic;
 using MELDARIA.EQCtrl.Logic;
@@ -423,7 +422,7 @@ namespace MELDARIA.FlowView
     public class SubInFaderBox : BoxButton, MELDARIA.FaderCtrl.Logic.IBindSubInFaderObject
     {
         public SubInFaderBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.HINLET_SUBINPUTFADER, cai, nOrder)
+            : base(nUnitID, BOXTYPE.BUS_SUBINMIX, cai, nOrder)
         {
             try
             {
@@ -559,7 +558,7 @@ namespace MELDARIA.FlowView
     public class SelectorBox : BoxButton, MELDARIA.MatrixCtrl.Logic.IBindSelectorObject
     {
         public SelectorBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.RACEVE_PSWITCH, cai, nOrder)
+            : base(nUnitID, BOXTYPE.OUT_COBRASELECTOR, cai, nOrder)
         {
             try
             {
@@ -594,7 +593,7 @@ namespace MELDARIA.FlowView
     public class MuteBox : BoxButton, MELDARIA.FaderCtrl.Logic.IBindMuteObject
     {
         public MuteBox(UnitIDType nUnitID, ChannelAreaInfo cai, int nOrder)
-            : base(nUnitID, BOXTYPE.HINLET_MUTE, cai, nOrder)
+            : base(nUnitID, BOXTYPE.OUT_MUTE, cai, nOrder)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace MELDARIA.FlowView
         /// </summary>
         /// <param name="nType">Input Unit Type.</param>
         /// <param name="cai">ChannelArea.</param>
-        public MonitorBox(UnitIDType nUnitID,  ChannelAreaInfo cai, int nOrder) : base(nUnitID, BOXTYPE.MIX_MONITOR, cai, nOrder)
+        public MonitorBox(UnitIDType nUnitID,  ChannelAreaInfo cai, int nOrder) : base(nUnitID, BOXTYPE.BUS_MONITOR, cai, nOrder)
         {
             try
             {

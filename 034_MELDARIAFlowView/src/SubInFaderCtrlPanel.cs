@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Data;
 using MELDARIA.FaderCtrl.Logic;
-using MELDARIA.Command;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.FlowView

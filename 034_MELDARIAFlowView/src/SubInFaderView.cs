@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using MELDARIA.FaderCtrl.Logic;
-using MELDARIA.Command;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.FlowView

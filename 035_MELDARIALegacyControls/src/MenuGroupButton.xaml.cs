@@ -45,22 +45,22 @@ namespace MELDARIA.LegacyControls
             // gives yellow with black text.
             if (GroupContent == "A")
             {
-                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP._A);
+                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP.A);
                 m_lblText.Foreground = Brushes.White;
             }
             else if (GroupContent == "B")
             {
-                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP._B);
+                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP.B);
                 m_lblText.Foreground = Brushes.White;
             }
             else if (GroupContent == "C")
             {
-                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP._C);
+                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP.C);
                 m_lblText.Foreground = Brushes.White;
             }
             else if (GroupContent == "D")
             {
-                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP._D);
+                this.Background = ColorAttribute.GetAttribute(AUTOMIXGROUP.D);
                 m_lblText.Foreground = Brushes.White;
             }
             else

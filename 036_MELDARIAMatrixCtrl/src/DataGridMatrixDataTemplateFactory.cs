@@ -40,9 +40,9 @@ namespace MELDARIA.MatrixCtrl
             // resources and must be resolvable where the template is used.
             string strTemplate = @"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"" 
     xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""
-    xmlns:LANVEMEXConverters=""clr-namespace:MELDARIA.LANVEMEX.Converters;assembly=LANVEMEXConverters""
-    xmlns:MELDARIA_MatrixCtrl=""clr-namespace:MELDARIA.MatrixCtrl;assembly=MatrixCtrl""
-  	xmlns:MELDARIA_MatrixCtrl_Logic=""clr-namespace:MELDARIA.MatrixCtrl.Logic;assembly=MatrixCtrlLogic"" >
+    xmlns:LANVEMEXConverters=""clr-namespace:MELDARIA.LANVEMEX.Converters;assembly=D2000GUI""
+    xmlns:MELDARIA_MatrixCtrl=""clr-namespace:MELDARIA.MatrixCtrl;assembly=D2000GUI""
+  	xmlns:MELDARIA_MatrixCtrl_Logic=""clr-namespace:MELDARIA.MatrixCtrl.Logic;assembly=D2000GUI"" >
         <DataTemplate.Resources>
             <BooleanToVisibilityConverter x:Key=""BooleanToVisibilityConverter""/>
             <LANVEMEXConverters:EnumRadioConverter x:Key=""EnumRadioConverter"" />

@@ -20,7 +20,7 @@ namespace MELDARIA.MatrixCtrl
     /// </summary>
     public partial class InputMatrixPanel : UserControl
     {
-        private MatrixCtrl m_ctrlMatrix = null;
+        internal MatrixCtrl m_ctrlMatrix = null;
         private MatrixFaderCtrl m_faderMatrix = new MatrixFaderCtrl();
 
         private IList<Label> m_listBusNo = new ObservableCollection<Label>();
@@ -98,9 +98,9 @@ namespace MELDARIA.MatrixCtrl
                 // The bus list is filled first, then audio inputs, then CobraNet. Rows of the
                 // channel lists follow that order, so the input channels come before the CobraNet
                 // channels.
-                this.SetUpChAreaPanel(nUnitID, CHAREA.AUDIO_BUS);
-                this.SetUpChAreaPanel(nUnitID, CHAREA.AUDIO_INPUT);
-                this.SetUpChAreaPanel(nUnitID, CHAREA.COBRANET);
+                this.SetUpChAreaPanel(nUnitID, CHAREA.AudioBus);
+                this.SetUpChAreaPanel(nUnitID, CHAREA.Input);
+                this.SetUpChAreaPanel(nUnitID, CHAREA.COBRAInput);
                 this.m_lbBusNo.GotFocus += m_lbBusNo_GotFocus;
                 this.m_lbBusNo.DataContext = m_listBusNo;
                 this.m_lbBusName.DataContext = m_listBusName;
@@ -470,7 +470,7 @@ namespace MELDARIA.MatrixCtrl
                         MenuItem objSafeMenu = null;
                         if (DataStatic.IsChangeSafeEnabled() && DataConfig.IsMatrixSafeGroupVisible())
                         {
-                            if (!DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel(SecurityTarget.CMB_SET_SAFE) <= DataDynamic.UserLogonLevel)
+                            if (!DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel(SecurityTarget.ChangeSafe) <= DataDynamic.UserLogonLevel)
                             {
                                 ChangeSafeGroupMenuFactory objFactory = new ChangeSafeGroupMenuFactory();
                                 objSafeMenu = objFactory.GetMenuItem(m_ctrlMatrix.SetSafeGroupForAllTarget, nIndex, bIsHoriz);
@@ -608,7 +608,7 @@ namespace MELDARIA.MatrixCtrl
             #endregion
             if (nNum != 0)
             {
-                if (nChArea == CHAREA.AUDIO_BUS)
+                if (nChArea == CHAREA.AudioBus)
                 {
                     // Bus labels are only created when the count is nonzero. SetUpChLabel still
                     // runs for a zero count, so it can collapse the header.
@@ -669,16 +669,16 @@ namespace MELDARIA.MatrixCtrl
             bool bFlag = true;
             switch (nChArea)
             {
-                case CHAREA.AUDIO_BUS:
+                case CHAREA.AudioBus:
                     bdLabel = this.m_bdAudioBus;
                     txtBlockLabel = this.m_txtAudioBus;
                     break;
-                case CHAREA.AUDIO_INPUT:
+                case CHAREA.Input:
                     bdLabel = this.m_bdAudioInput;
                     txtBlockLabel = this.m_txtAudioInput;
                     bFlag = false;
                     break;
-                case CHAREA.COBRANET:
+                case CHAREA.COBRAInput:
                     bdLabel = this.m_bdCobraInput;
                     txtBlockLabel = this.m_txtCobraInput;
                     bFlag = false;
@@ -708,7 +708,7 @@ namespace MELDARIA.MatrixCtrl
                 }
                 txtBlockLabel.Text = DataConst.GetChannelTypeString(nChArea);
                 //CobraNetで2チャンネルの場合、特別扱い
-                if (nNum == 2 && nChArea == CHAREA.COBRANET)
+                if (nNum == 2 && nChArea == CHAREA.COBRAInput)
                 {
                     txtBlockLabel.Text = "CobraNet";
                 }

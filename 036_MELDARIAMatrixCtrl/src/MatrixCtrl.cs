@@ -75,8 +75,9 @@ namespace MELDARIA.MatrixCtrl
         public MATRIXTYPE MatrixType { get; private set; }
 
         /// <summary>
-        /// The column count is worked out on every read. Y_MIX has only the AEC columns. XY_MIX
-        /// adds INPUT, AEC and MIX; for example, 8 + 4 + 4 gives 16. Any other matrix type gives 0.
+        /// The column count is worked out on every read. Input has only the audio bus columns.
+        /// Output adds Ext.In bus, audio bus and Cobra bus; for example, 8 + 4 + 4 gives 16. Any
+        /// other matrix type gives 0.
         /// </summary>
         public int ColTotalNum
         {
@@ -84,16 +85,16 @@ namespace MELDARIA.MatrixCtrl
             {
                 int nColNum = 0;
 
-                if ( MatrixType == MATRIXTYPE.Y_MIX )
+                if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AEC );
+                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
                     nColNum = nAecNum;
                 }
-                else if ( MatrixType == MATRIXTYPE.XY_MIX )
+                else if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.INPUT );
-                    int nAocNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AEC );
-                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.MIX );
+                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nAocNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
                     nColNum = nInNum + nAocNum + nMixNum;
                 }
 
@@ -106,16 +107,16 @@ namespace MELDARIA.MatrixCtrl
             get
             {
                 int nRowNum = 0;
-                if ( MatrixType == MATRIXTYPE.Y_MIX )
+                if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    int nGCNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.GC );
-                    int nAop = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AOP );
+                    int nGCNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Input );
+                    int nAop = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAInput );
                     nRowNum = nGCNum + nAop;
                 }
-                else if ( MatrixType == MATRIXTYPE.XY_MIX )
+                else if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nAiNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AI );
-                    int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.DC );
+                    int nAiNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
+                    int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAOutput );
                     nRowNum = nAiNum + nDcNum;
                 }
                 return nRowNum;
@@ -123,17 +124,17 @@ namespace MELDARIA.MatrixCtrl
         }
 
         /// <summary>
-        /// Index of the first MIX column in XY_MIX, which equals INPUT plus AEC, for example 8 + 4
+        /// Index of the first Cobra bus column in Output, which equals Ext.In plus audio bus, for example 8 + 4
         /// = 12. It is 0 for every other type.
         /// </summary>
         public int CobraColIndexOffset
         {
             get
             {
-                if ( MatrixType == MATRIXTYPE.XY_MIX )
+                if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.INPUT );
-                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AEC );
+                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
 
                     return nInNum + nAecNum;
                 }
@@ -145,20 +146,20 @@ namespace MELDARIA.MatrixCtrl
         }
 
         /// <summary>
-        /// Index of the first row after the first row group: the GC count for Y_MIX and the AI
-        /// count for XY_MIX.
+        /// Index of the first row after the first row group: the Input count for Input and the
+        /// Output count for Output.
         /// </summary>
         public int CobraRowIndexOffset
         {
             get
             {
-                if ( MatrixType == MATRIXTYPE.Y_MIX )
+                if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    return DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.GC );
+                    return DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Input );
                 }
-                else if ( MatrixType == MATRIXTYPE.XY_MIX )
+                else if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    return DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AI );
+                    return DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
                 }
                 return 0;
             }
@@ -380,11 +381,11 @@ namespace MELDARIA.MatrixCtrl
         {
             bool bSizeChangedEventRemoved = false;
             //Mix to Mix
-            if ( MatrixType == MATRIXTYPE.XY_MIX )
+            if ( MatrixType == MATRIXTYPE.Output )
             {
-                int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.INPUT );
-                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AEC );
-                int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AI );
+                int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
 
                 //close Cobra row channel
                 for ( int i = nDcNum; i < RowTotalNum; i++ )
@@ -449,22 +450,22 @@ namespace MELDARIA.MatrixCtrl
             // items, so columns and rows are never added twice.
             if ( objList.Count > 0 && m_listMatrixSubItem.Count == 0 )
             {
-                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AEC );
+                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
                 //Mix to Mix
-                if ( MatrixType == MATRIXTYPE.XY_MIX )
+                if ( MatrixType == MATRIXTYPE.Output )
                 {
                     // The order of these calls fixes the order of m_listMatrixSubItem, and
                     // QueryMatrixSubObj later builds each row from that order.
-                    SetMatrixSubObjToMatrixItemList( CHAREA.AI, CHAREA.AEC, objects );
-                    SetMatrixSubObjToMatrixItemList( CHAREA.AI, CHAREA.INPUT, objects );
-                    SetMatrixSubObjToMatrixItemList( CHAREA.AI, CHAREA.MIX, objects );
-                    SetMatrixSubObjToMatrixItemList( CHAREA.DC, CHAREA.AEC, objects );
-                    SetMatrixSubObjToMatrixItemList( CHAREA.DC, CHAREA.INPUT, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.Output, CHAREA.AudioBus, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.Output, CHAREA.ExtInBus, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.Output, CHAREA.CobraBus, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.COBRAOutput, CHAREA.AudioBus, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.COBRAOutput, CHAREA.ExtInBus, objects );
 
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.INPUT );
-                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.MIX );
+                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
 
-                    // Column templates are laid out in the order AEC, then INPUT, then MIX. Each
+                    // Column templates are laid out in the order audio bus, then Ext.In bus, then Cobra bus. Each
                     // call's offset is the total of the groups before it, so the template indexes
                     // run 0 to ColTotalNum - 1 without gaps.
                     AddMatrixColumn( nAecNum, 0 );
@@ -472,10 +473,10 @@ namespace MELDARIA.MatrixCtrl
                     AddMatrixColumn( nMixNum, nAecNum + nInNum );
 
                 }
-                else if ( MatrixType == MATRIXTYPE.Y_MIX )
+                else if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    SetMatrixSubObjToMatrixItemList( CHAREA.GC, CHAREA.AEC, objects );
-                    SetMatrixSubObjToMatrixItemList( CHAREA.AOP, CHAREA.AEC, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.Input, CHAREA.AudioBus, objects );
+                    SetMatrixSubObjToMatrixItemList( CHAREA.COBRAInput, CHAREA.AudioBus, objects );
                     AddMatrixColumn( nAecNum, 0 );
                 }
 
@@ -898,7 +899,7 @@ namespace MELDARIA.MatrixCtrl
                 if ( DataStatic.IsChangeSafeEnabled() && DataConfig.IsMatrixSafeGroupVisible() && !m_dlgIsDocConnecting() )
                 {
 
-                    if ( !DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel( SecurityTarget.Matrix ) <= DataDynamic.UserLogonLevel )
+                    if ( !DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel( SecurityTarget.ChangeSafe ) <= DataDynamic.UserLogonLevel )
                     {
                         ChangeSafeGroupMenuFactory safeGroupmenuFactory = new ChangeSafeGroupMenuFactory();
                         SafeGroupmenu = safeGroupmenuFactory.GetMenuItem( currentObj.SafeGroupObj.SafeGroup, SetSafeGroupAllSelectedItems );

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using MELDARIA.MatrixCtrl.Data;
 using MELDARIA.MatrixCtrl.Logic;
-using MELDARIA.MatrixCtrl.Views.SettingWindow;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.WPFHelper;
 

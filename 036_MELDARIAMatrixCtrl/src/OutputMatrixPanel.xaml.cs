@@ -12,7 +12,6 @@ using MELDARIA.LANVEMEXCtrl;
 using MELDARIA.MatrixCtrl.Logic;
 using MELDARIA.WPFHelper;
 using MessageBox = System.Windows.MessageBox;
-using MELDARIA.DataManager;
 using System.Windows.Data;
 #endregion
 
@@ -34,7 +33,7 @@ namespace MELDARIA.MatrixCtrl
     public partial class OutputMatrixPanel : UserControl
     {
         #region Member Variable
-        private MatrixCtrl m_ctrlMatrix = null;
+        internal MatrixCtrl m_ctrlMatrix = null;
         private MatrixFaderCtrl m_faderMatrix = new MatrixFaderCtrl();
         private IList<Label> m_listBusNo = new ObservableCollection<Label>();
         private IList<Label> m_listBusName = new ObservableCollection<Label>();
@@ -85,11 +84,11 @@ namespace MELDARIA.MatrixCtrl
                 // Bus areas are appended in this order, so indexes in the bus lists run AUDIOBUS,
                 // then EXTINBUS, then COBRABUS. Output areas follow the same rule for the channel
                 // lists. Reordering these calls shifts every header index.
-                SetUpChAreaPanel( nUnitID, CHAREA.AUDIOBUS );
-                SetUpChAreaPanel( nUnitID, CHAREA.EXTINBUS );
-                SetUpChAreaPanel( nUnitID, CHAREA.COBRABUS );
-                SetUpChAreaPanel( nUnitID, CHAREA.AUDIOOUT );
-                SetUpChAreaPanel( nUnitID, CHAREA.COBRAOUT );
+                SetUpChAreaPanel( nUnitID, CHAREA.AudioBus );
+                SetUpChAreaPanel( nUnitID, CHAREA.ExtInBus );
+                SetUpChAreaPanel( nUnitID, CHAREA.CobraBus );
+                SetUpChAreaPanel( nUnitID, CHAREA.Output );
+                SetUpChAreaPanel( nUnitID, CHAREA.COBRAOutput );
 
                 m_lbBusNo.GotFocus += new RoutedEventHandler( m_lbBusNo_GotFocus );
 
@@ -452,7 +451,7 @@ namespace MELDARIA.MatrixCtrl
                         // also reach the protected level for MATRIX_SAFE_GROUP.
                         if (DataStatic.IsChangeSafeEnabled() && DataConfig.IsMatrixSafeGroupVisible())
                         {
-                            if (!DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel(SecurityTarget.MATRIX_SAFE_GROUP) <= DataDynamic.UserLogonLevel)
+                            if (!DataStatic.IsUserLevelOn() || DataStatic.GetProtectedLevel(SecurityTarget.ChangeSafe) <= DataDynamic.UserLogonLevel)
                             {
                                 ChangeSafeGroupMenuFactory menuFactroy = new ChangeSafeGroupMenuFactory();
                                 menuSafeGroup = menuFactroy.GetMenuItem(m_ctrlMatrix.SetSafeGroupForAllTarget, nColRow, isCol);
@@ -562,7 +561,7 @@ namespace MELDARIA.MatrixCtrl
 
             if ( nNum != 0 )
             {
-                if ( nChArea == CHAREA.AUDIOBUS || nChArea == CHAREA.EXTINBUS || nChArea == CHAREA.COBRABUS )
+                if ( nChArea == CHAREA.AudioBus || nChArea == CHAREA.ExtInBus || nChArea == CHAREA.CobraBus )
                 {
                     IList<Label> listNo = MatrixListItemFactory.SetUpNoItemList( nNum );
                     foreach ( Label No in listNo )
@@ -614,11 +613,11 @@ namespace MELDARIA.MatrixCtrl
             bool isStack  = true;
             switch ( nChArea )
             {
-                case CHAREA.AUDIOBUS:  bd = m_bdAudioBus;        txt = m_txtAudioBus;                   break;
-                case CHAREA.EXTINBUS:  bd = m_bdExtInBus;        txt = m_txtExtInBus;                   break;
-                case CHAREA.COBRABUS:  bd = m_bdCobraBus;        txt = m_txtCobraBus;                   break;
-                case CHAREA.AUDIOOUT:  bd = m_bdAudioOutput;     txt = m_txtAudioOutput;  isStack = false;    break;
-                case CHAREA.COBRAOUT:  bd = m_bdCobraOutput;     txt = m_txtCobraOutput;  isStack = false;    break;
+                case CHAREA.AudioBus:  bd = m_bdAudioBus;        txt = m_txtAudioBus;                   break;
+                case CHAREA.ExtInBus:  bd = m_bdExtInBus;        txt = m_txtExtInBus;                   break;
+                case CHAREA.CobraBus:  bd = m_bdCobraBus;        txt = m_txtCobraBus;                   break;
+                case CHAREA.Output:  bd = m_bdAudioOutput;     txt = m_txtAudioOutput;  isStack = false;    break;
+                case CHAREA.COBRAOutput:  bd = m_bdCobraOutput;     txt = m_txtCobraOutput;  isStack = false;    break;
             }
 
             if ( nNum != 0 )
@@ -639,7 +638,7 @@ namespace MELDARIA.MatrixCtrl
                 txt.Text   = DataConst.GetChannelTypeString( nChArea );
                 // With exactly two COBRABUS channels, the fixed text "CobraNet" replaces the type
                 // string.
-                if ( nNum == 2 && nChArea == CHAREA.COBRABUS )
+                if ( nNum == 2 && nChArea == CHAREA.CobraBus )
                 {
                     txt.Text = "CobraNet";
                 }

@@ -193,29 +193,29 @@ namespace MELDARIA.MatrixCtrl
             }
         }
         /// <summary>
-        /// Several areas share one channel area: SYSCALL uses TELBOOSTER, and MIXPORT and PROGRAM
-        /// both use MIXPORT. Any area not listed gives NONE.
+        /// Several areas share one channel area: the pre-fader and post-fader bus areas both use
+        /// the audio bus. Any area not listed gives None.
         /// </summary>
         private CHAREA GetAttachedCHAREA(COBRASELAREA nCobraArea)
         {
             switch (nCobraArea)
             {
-                case COBRASELAREA.RELAYPORT:
-                    return CHAREA.RELAYPORT;
+                case COBRASELAREA.SlotInput:
+                    return CHAREA.Input;
 
-                case COBRASELAREA.RCPPORT:
-                    return CHAREA.RCPPORT;
+                case COBRASELAREA.SlotOutput:
+                    return CHAREA.Output;
 
-                case COBRASELAREA.SYSCALL:
-                    return CHAREA.TELBOOSTER;
+                case COBRASELAREA.CobraOutput:
+                    return CHAREA.COBRAOutput;
 
-                case COBRASELAREA.MIXPORT:
-                case COBRASELAREA.PROGRAM:
-                    return CHAREA.MIXPORT;
+                case COBRASELAREA.BusPreFader:
+                case COBRASELAREA.BusPostFader:
+                    return CHAREA.AudioBus;
 
-                case COBRASELAREA.NONE:
+                case COBRASELAREA.None:
                 default:
-                    return CHAREA.NONE;
+                    return CHAREA.None;
             }
         }
         private static void ShowUIElement(FrameworkElement element, object objParent)
@@ -251,7 +251,7 @@ namespace MELDARIA.MatrixCtrl
             // The button is hidden first and shown again only when an object is bound and an area
             // other than NONE is chosen.
             HideUIElement(m_btnSelection);
-            if (ActiveObject != null && PositionType != (int)COBRASELAREA.NONE)
+            if (ActiveObject != null && PositionType != (int)COBRASELAREA.None)
             {                
                 ShowUIElement(m_btnSelection, Content);         
             }

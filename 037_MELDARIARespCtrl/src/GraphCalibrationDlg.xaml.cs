@@ -42,7 +42,7 @@ namespace MELDARIA.RespCtrl
             try
             {
                 m_btnAmplitude.Content = String.Format("{0:F1}", m_gc.CalibrationGain);
-                m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.TIME));
+                m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.ms));
             }
             catch (Exception ex)
             {
@@ -127,13 +127,13 @@ namespace MELDARIA.RespCtrl
         {
             string strTitle = "Receive Delay Setting";
             string strCaption = String.Format("{0} (ms)", "Time");
-            SingleValueDlg dlg = new SingleValueDlg(strTitle, strCaption, DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.TIME));
+            SingleValueDlg dlg = new SingleValueDlg(strTitle, strCaption, DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.ms));
             dlg.Owner = Window.GetWindow(this);
             if ((bool)dlg.ShowDialog())
             {
                 // The typed time in ms is turned into a delay step position, and the stored step
                 // is shown back, so the display can differ from what was typed.
-                int iPos = DelayHelper.GetDelayPos(dlg.Value, DELAYUNIT.TIME, 32767);
+                int iPos = DelayHelper.GetDelayPos(dlg.Value, DELAYUNIT.ms, 32767);
                 // Clamped to 0..32767 before the cast, because Convert.ToUInt16 throws on a
                 // negative value and the spin range tops out at 32767.
                 if (iPos < 0)
@@ -145,7 +145,7 @@ namespace MELDARIA.RespCtrl
                     iPos = 32767;
                 }
                 m_gc.ReceiveDelay = Convert.ToUInt16(iPos);
-                m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.TIME));
+                m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.ms));
             }
         }
 
@@ -160,7 +160,7 @@ namespace MELDARIA.RespCtrl
                     if (m_gc.ReceiveDelay < 32767)
                     {
                         m_gc.ReceiveDelay += 1;
-                        m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.TIME));
+                        m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.ms));
                     }
                 }
                 else if (Object.Equals(e.OriginalSource, SpinButton.CLICK.DOWN))
@@ -168,7 +168,7 @@ namespace MELDARIA.RespCtrl
                     if (m_gc.ReceiveDelay > 0)
                     {
                         m_gc.ReceiveDelay -= 1;
-                        m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.TIME));
+                        m_btnReceiveDelay.Content = String.Format("{0:F3}", DelayHelper.GetDelayValue(m_gc.ReceiveDelay, DELAYUNIT.ms));
                     }
                 }
             }

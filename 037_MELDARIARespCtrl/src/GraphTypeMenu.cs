@@ -16,9 +16,9 @@ namespace MELDARIA.RespCtrl
         /// </summary>
         private static readonly RoutedCommand[] aryCommand = new RoutedCommand[]
         {
-            new RoutedCommand(GraphTypeMode.AMPLITUDE.ToString(), typeof(GraphTypeMenu)),
-            new RoutedCommand(GraphTypeMode.PHASE.ToString(), typeof(GraphTypeMenu)),
-            new RoutedCommand(GraphTypeMode.GROUPDELAY.ToString(), typeof(GraphTypeMenu))
+            new RoutedCommand(GraphTypeMode.Amplitude.ToString(), typeof(GraphTypeMenu)),
+            new RoutedCommand(GraphTypeMode.Phase.ToString(), typeof(GraphTypeMenu)),
+            new RoutedCommand(GraphTypeMode.GroupDelay.ToString(), typeof(GraphTypeMenu))
         };
 
         private GraphTypeMode m_nGraphType;
@@ -34,9 +34,9 @@ namespace MELDARIA.RespCtrl
             {
                 m_nGraphType = nGraphType;
                 m_dlgSetGraphType = dlgSetGraphType;
-                AddItem(Properties.Resources.IDS_AMPLITUDE_DB, GraphTypeMode.AMPLITUDE, false);
-                AddItem(Properties.Resources.IDS_PHASE_DEG, GraphTypeMode.PHASE, false);
-                AddItem(Properties.Resources.IDS_GROUPDELAY_MS, GraphTypeMode.GROUPDELAY, false);
+                AddItem(Properties.Resources.IDS_AMPLITUDE_DB, GraphTypeMode.Amplitude, false);
+                AddItem(Properties.Resources.IDS_PHASE_DEG, GraphTypeMode.Phase, false);
+                AddItem(Properties.Resources.IDS_GROUPDELAY_MS, GraphTypeMode.GroupDelay, false);
             }
             catch (Exception ex)
             {

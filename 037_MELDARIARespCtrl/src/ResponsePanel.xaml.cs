@@ -15,7 +15,6 @@ using Microsoft.Win32;
 
 using MELDARIA.EQCtrl;
 using MELDARIA.EQCtrl.Logic;
-using MELDARIA.Controls;
 using MELDARIA.WPFHelper;
 using System.IO;
 

@@ -19,7 +19,7 @@ namespace MELDARIA.RespCtrl
     /// Graph window that draws one curve per channel plus the combined curve, and shows frequency
     /// and value tips while a curve is dragged.
     /// </summary>
-    public class ResponseWnd : GraphWnd, IActiveEQChnlObject, IGraphCalibration
+    public class ResponseWnd : GraphWnd, IActiveEQChnlObject, IGraphCalibration, IGraphLineInfo
     {
         /// <summary>
         /// Graph-space position of the current trace point; both popup placement callbacks read it,
@@ -133,6 +133,25 @@ namespace MELDARIA.RespCtrl
         public void BindActiveEQChnlObject(ActiveEQChnlObject eqChnlObject)
         {
             eqChnlObject.Bind(this);
+        }
+
+        /// <summary>
+        /// Binds a line's hidden and bypass flags to its channel: the combined line for the total
+        /// channel, otherwise the channel of the same number.
+        /// </summary>
+        public void BindGraphLineInfo(GraphLineInfo gli)
+        {
+            if (m_lstEQChnl == null)
+                return;
+            foreach (ResponseChnl respChnl in m_lstEQChnl)
+            {
+                bool bTotal = respChnl.ChnlObject.IsTotalChnl();
+                if ((bTotal && gli.Channel == 0 && respChnl == m_synthChnl) || (!bTotal && respChnl.ChnlObject.Channel == gli.Channel))
+                {
+                    gli.Bind(respChnl);
+                    break;
+                }
+            }
         }
 
         public void BindGraphCalibration(GraphCalibration gci)
@@ -257,7 +276,7 @@ namespace MELDARIA.RespCtrl
                     // Focusing the path raises GotFocus, which moves this channel to index 0 for
                     // MouseMove.
                     selectedRespChnl.GraphPath.Focus();
-                    GetPos(out m_dTraceX, out m_dTraceY, e.GetPosition(this));
+                    GetPos(ref m_dTraceX, ref m_dTraceY, e.GetPosition(this));
                     // Only X follows the mouse; Y is snapped onto the selected curve.
                     m_dTraceY = selectedRespChnl.GetYPos(m_dTraceX, this);
                     ShowTraceLine(m_dTraceX, m_dTraceY, 3);
@@ -293,7 +312,7 @@ namespace MELDARIA.RespCtrl
                     ResponseChnl respChnl = m_lstEQChnl[0];
                     if (respChnl != null)
                     {
-                        GetPos(out m_dTraceX, out m_dTraceY, e.GetPosition(this));
+                        GetPos(ref m_dTraceX, ref m_dTraceY, e.GetPosition(this));
 
                         //check vertical pos
                         m_dTraceY = respChnl.GetYPos(m_dTraceX, this);

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 using MELDARIA.EQCtrl.Logic;
-using MELDARIA.Controls;
 using MELDARIA.WPFHelper;
 using MenuButton = MELDARIA.LegacyControls.MenuButton;
 using MELDARIA.LegacyControls;

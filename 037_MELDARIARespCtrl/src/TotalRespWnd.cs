@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using MELDARIA.EQCtrl;
 using MELDARIA.EQCtrl.Logic;
-using MELDARIA.Controls;
 using MELDARIA.WPFHelper;
 
 namespace MELDARIA.RespCtrl

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using MELDARIA.LANVEMEX.Data;
-using MELDARIA.LANVEMEX.DeviceDM;
 using MELDARIA.EQCtrl.Logic;
 
 namespace MELDARIA.EQCtrl.Logic

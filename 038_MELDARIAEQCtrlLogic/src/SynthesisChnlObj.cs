@@ -13,7 +13,7 @@ namespace MELDARIA.EQCtrl.Logic
     {
         private List<EQChnlObj> m_lstEQChnlData;
 
-        public SynthesisChnlObj(List<EQChnlObj> lstEQChnlData) : base(CHAREA.RespEQ, 0)
+        public SynthesisChnlObj(List<EQChnlObj> lstEQChnlData) : base(CHAREA.None, 0)
         {
             if (FqQuals != null)
             {
@@ -29,6 +29,7 @@ namespace MELDARIA.EQCtrl.Logic
                     // reach this sum.
                     eqPtA.FqQuals.AddFqQuals += FqQuals_AddFqQuals;
                     eqPtA.FqQuals.SubFqQuals += FqQuals_SubFqQuals;
+                    FqQuals.Add(eqPtA.FqQuals);
                 }
             }
         }

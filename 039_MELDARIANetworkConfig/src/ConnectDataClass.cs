@@ -17,7 +17,8 @@ namespace MELDARIA.NetworkConfig
         Restarting = 8,
         Reconfig = 9,
         Done = 10,
-        Disconnected = 11
+        Disconnected = 11,
+        Online = 12
     };
 
     public enum ConnectingCommStatus
@@ -28,6 +29,10 @@ namespace MELDARIA.NetworkConfig
         DiffID = 3,
         UndefIP = 4,
         OlderVersion = 5,
-        NewerVersion = 6
+        NewerVersion = 6,
+        Unknown = 7,
+        Inactive = 8,
+        InvalidInstrumentVersion = 9,
+        ClientVersionNewer = 10
     }
 }

@@ -17,6 +17,8 @@ namespace MELDARIA.NetworkConfig
         NoNeedToSync = 3,
         FinalizingSync = 4,
         CompleteBulkRX = 5,
-        CompleteSync = 6
+        CompleteSync = 6,
+        Connecting = 7,
+        Succeed = 8
     }
 }

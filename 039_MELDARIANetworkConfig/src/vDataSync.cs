@@ -15,6 +15,9 @@ namespace MELDARIA.NetworkConfig
         Connect,
         BulkTx,
         BulkRx,
-        SyncGlobalUnitData
+        SyncGlobalUnitData,
+        CONTROLLING,
+        MD5CHECK,
+        TX_FOR_VER
     }
 }

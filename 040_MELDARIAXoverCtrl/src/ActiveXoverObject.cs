@@ -10,9 +10,6 @@ using System.Windows.Automation;
 using MELDARIA.EQCtrl;
 using MELDARIA.WPFHelper;
 using MELDARIA.EQCtrl.Logic;
-using DelayCtrlLogic;
-using MELDARIA.EQCtrl.SilverlightData;
-using MELDARIA.XoverCtrlLogic;
 
 namespace MELDARIA.XoverCtrl
 {

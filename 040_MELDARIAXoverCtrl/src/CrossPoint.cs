@@ -14,8 +14,8 @@ namespace MELDARIA.XoverCtrl
         /// <summary>
         /// Index 0 is shown while focused, and index 1 otherwise.
         /// </summary>
-        private static readonly EQBitmap[] m_aryEQBmp = { new EQBitmap(MELDARIA.XoverCtrl.Properties.Resources.SmallPoint_Horz, Resources.EQMask), 
-                                                            new EQBitmap(MELDARIA.XoverCtrl.Properties.Resources.HiddenPoint, Resources.EQMask)
+        private static readonly EQBitmap[] m_aryEQBmp = { new EQBitmap(MELDARIA.XoverCtrl.Properties.Resources.SmallPoint_Horz, MELDARIA.XoverCtrl.Properties.Resources.EQMask), 
+                                                            new EQBitmap(MELDARIA.XoverCtrl.Properties.Resources.HiddenPoint, MELDARIA.XoverCtrl.Properties.Resources.EQMask)
                                                         };
         #endregion
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MELDARIA.EQCtrl.XmlData;
 using MELDARIA.EQCtrl.Logic;
 using System.Windows;
 using MELDARIA.WPFHelper;
@@ -19,7 +18,7 @@ namespace MELDARIA.XoverCtrl
         {
             try
             {
-                LinkedList<EQPointObj> lstEQPoint = eqChnlObject.EQPointList;
+                List<EQPointObj> lstEQPoint = eqChnlObject.EQPointList;
             }
             catch (Exception ex)
             {

@@ -6,15 +6,12 @@
 
 using System;
 using MELDARIA.EQCtrl.Logic;
-using DelayCtrlLogic;
 using MELDARIA.EQCtrl;
 using MELDARIA.WPFHelper;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
-using MELDARIA.EQCtrl.SilverlightData;
 using System.Windows.Input;
-using MELDARIA.XoverCtrlLogic;
 
 
 namespace MELDARIA.XoverCtrl
@@ -280,17 +277,17 @@ namespace MELDARIA.XoverCtrl
                 {
                     // A missing second stage is read as an empty one, which selects the 6/12 dB
                     // branch below.
-                    abFilterKinds[1] = FILTERKIND.FkNull;
+                    abFilterKinds[1] = FILTERKIND.Thru;
                     nQParams[1] = 23;
                     nAlphParams[1] = 0;
                 }
 
-                if (abFilterKinds[1] == FILTERKIND.FkNull)
+                if (abFilterKinds[1] == FILTERKIND.Thru)
                 {
                     // Alpha index 1 marks Variable-Q and is tested before the Q index, because 12
                     // dB LinkwitzRiley and 12 dB Variable-Q share Q index 0. Any first-stage Q not
                     // in the table gives 6 dB.
-                    if (abFilterKinds[0] == FILTERKIND.FkNull)
+                    if (abFilterKinds[0] == FILTERKIND.Thru)
                         return XOVERKIND.XkThru;
                     else if (nAlphParams[0] == 1)
                         return XOVERKIND.Xk12SQ;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using MELDARIA.EQCtrl;
 using MELDARIA.EQCtrl.Logic;
-using LegacyControls;
 
 namespace MELDARIA.XoverCtrl
 {

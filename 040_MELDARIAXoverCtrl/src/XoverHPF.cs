@@ -9,10 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using MELDARIA.EQCtrl;
 using MELDARIA.EQCtrl.Logic;
-using DelayCtrlLogic;
-using MELDARIA.EQCtrl.SilverlightData;
 using MELDARIA.WPFHelper;
-using MELDARIA.XoverCtrlLogic;
 
 namespace MELDARIA.XoverCtrl
 {
@@ -34,19 +31,19 @@ namespace MELDARIA.XoverCtrl
         /// <summary>FILTERKIND[Xover Type][Filter 0 / Filter 1]</summary>
         private static readonly FILTERKIND[,] tbRuntimeClass ={
                 {0,0},  //Thru
-                { FILTERKIND.FkHPF6, FILTERKIND.FkNull },   //6
-                { FILTERKIND.FkHPF, FILTERKIND.FkNull },    //12B
-                { FILTERKIND.FkHPF, FILTERKIND.FkNull },    //12W
-                { FILTERKIND.FkHPF, FILTERKIND.FkNull },    //12LR
-                { FILTERKIND.FkHPF, FILTERKIND.FkNull },    //12SQ
+                { FILTERKIND.HPF6, FILTERKIND.Thru },   //6
+                { FILTERKIND.HPF12, FILTERKIND.Thru },    //12B
+                { FILTERKIND.HPF12, FILTERKIND.Thru },    //12W
+                { FILTERKIND.HPF12, FILTERKIND.Thru },    //12LR
+                { FILTERKIND.HPF12, FILTERKIND.Thru },    //12SQ
 
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF6 },    //18B
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF6 },    //18W
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF6 },    //18SQ
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF },     //24B
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF },     //24W
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF },     //24LR
-                { FILTERKIND.FkHPF, FILTERKIND.FkHPF }      //24SQ
+                { FILTERKIND.HPF12, FILTERKIND.HPF6 },    //18B
+                { FILTERKIND.HPF12, FILTERKIND.HPF6 },    //18W
+                { FILTERKIND.HPF12, FILTERKIND.HPF6 },    //18SQ
+                { FILTERKIND.HPF12, FILTERKIND.HPF12 },     //24B
+                { FILTERKIND.HPF12, FILTERKIND.HPF12 },     //24W
+                { FILTERKIND.HPF12, FILTERKIND.HPF12 },     //24LR
+                { FILTERKIND.HPF12, FILTERKIND.HPF12 }      //24SQ
         };
         #endregion
 
@@ -77,7 +74,7 @@ namespace MELDARIA.XoverCtrl
         #region Other Method
         /// <summary>
         /// nXoverType must be 0 to 12, a row of both tables. For example, 9 (24 dB Bessel) sets the
-        /// second stage to FkHPF with Q 20 and alpha 6, and the first stage to FkHPF with Q 5 and
+        /// second stage to HPF12 with Q 20 and alpha 6, and the first stage to HPF12 with Q 5 and
         /// alpha 4. GetXoverKind reads this back as 24 dB Bessel.
         /// </summary>
         public void SetXoverType(int nXoverType)

@@ -83,52 +83,52 @@ namespace MELDARIA.XoverCtrl
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover1,
+                FILTERKIND.LPF6,
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover2,
+                FILTERKIND.LPF12,
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover2,
+                FILTERKIND.LPF12,
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover2,
+                FILTERKIND.LPF12,
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover2,
+                FILTERKIND.LPF12,
                 FILTERKIND.Thru
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover1
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF6
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover1
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF6
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover1
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF6
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover2
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF12
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover2
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF12
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover2
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF12
             },
             {
-                FILTERKIND.Xover2,
-                FILTERKIND.Xover2
+                FILTERKIND.LPF12,
+                FILTERKIND.LPF12
             }
         };
         #endregion

@@ -114,7 +114,7 @@ namespace MELDARIA.XoverCtrl
                     // Each SetBinding on the same property replaces the previous one, so the level
                     // follows the last channel in the list.
                     foreach (XoverChnlObj eqChnlObj in lstEQChnlData)
-                        SetBinding(XoverProtectionLevelProperty, BoxProtectionManager.CreateBinding(eqChnlObj.UnitID, CHAREA.OUT, (uint)(eqChnlObj.Channel), Convert.ToInt32(OutBoxOrder.CROSSOVER)));
+                        SetBinding(XoverProtectionLevelProperty, BoxProtectionManager.CreateBinding(eqChnlObj.UnitID, CHAREA.Output, (uint)(eqChnlObj.Channel), Convert.ToInt32(OutBoxOrder.CMB_XOVER1)));
                 }
             }
             catch (System.Exception exception)

@@ -835,5 +835,149 @@ namespace MELDARIA.SettingWindow.Properties {
                 return ResourceManager.GetString("WordClockSignal", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   查詢類似 Break 的當地語系化字串。
+        /// </summary>
+        public static string Break {
+            get {
+                return ResourceManager.GetString("Break", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Latch 的當地語系化字串。
+        /// </summary>
+        public static string C_Latch {
+            get {
+                return ResourceManager.GetString("C_Latch", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 On 的當地語系化字串。
+        /// </summary>
+        public static string C_Make {
+            get {
+                return ResourceManager.GetString("C_Make", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 ON 的當地語系化字串。
+        /// </summary>
+        public static string C_Momentary {
+            get {
+                return ResourceManager.GetString("C_Momentary", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Pulse 的當地語系化字串。
+        /// </summary>
+        public static string C_Pulse {
+            get {
+                return ResourceManager.GetString("C_Pulse", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Channel On/Off 的當地語系化字串。
+        /// </summary>
+        public static string ChannelOnOff {
+            get {
+                return ResourceManager.GetString("ChannelOnOff", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Console Switch 的當地語系化字串。
+        /// </summary>
+        public static string ConsoleSwitch {
+            get {
+                return ResourceManager.GetString("ConsoleSwitch", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Error Status 的當地語系化字串。
+        /// </summary>
+        public static string ErrorStatus {
+            get {
+                return ResourceManager.GetString("ErrorStatus", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 LED Control 的當地語系化字串。
+        /// </summary>
+        public static string LEDControl {
+            get {
+                return ResourceManager.GetString("LEDControl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Make 的當地語系化字串。
+        /// </summary>
+        public static string Make {
+            get {
+                return ResourceManager.GetString("Make", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Memory 的當地語系化字串。
+        /// </summary>
+        public static string Memory {
+            get {
+                return ResourceManager.GetString("Memory", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Module Switching 的當地語系化字串。
+        /// </summary>
+        public static string ModuleSwitching {
+            get {
+                return ResourceManager.GetString("ModuleSwitching", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 None 的當地語系化字串。
+        /// </summary>
+        public static string None {
+            get {
+                return ResourceManager.GetString("None", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 ThroughOut 的當地語系化字串。
+        /// </summary>
+        public static string ThroughOut {
+            get {
+                return ResourceManager.GetString("ThroughOut", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Volume Down 的當地語系化字串。
+        /// </summary>
+        public static string VolumeDown {
+            get {
+                return ResourceManager.GetString("VolumeDown", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   查詢類似 Volume Up 的當地語系化字串。
+        /// </summary>
+        public static string VolumeUp {
+            get {
+                return ResourceManager.GetString("VolumeUp", resourceCulture);
+            }
+        }
     }
 }

@@ -63,5 +63,32 @@ namespace MELDARIA.EQCtrl.Logic.Properties {
                 return ResourceManager.GetString("IDS_NORMAL", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to -.
+        /// </summary>
+        internal static string IDS_BLANK {
+            get {
+                return ResourceManager.GetString("IDS_BLANK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Off.
+        /// </summary>
+        internal static string IDS_OFF {
+            get {
+                return ResourceManager.GetString("IDS_OFF", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to On.
+        /// </summary>
+        internal static string IDS_ON {
+            get {
+                return ResourceManager.GetString("IDS_ON", resourceCulture);
+            }
+        }
     }
 }

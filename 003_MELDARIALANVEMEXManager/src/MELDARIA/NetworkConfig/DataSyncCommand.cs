@@ -29,6 +29,9 @@ namespace MELDARIA.NetworkConfig
         NotifySendStoreData = 0x42,
         ReadyStoreDataForDeviceSQL = 0x50,
         NotifyReceiveStoreDataForDeviceSQL = 0x51,
+        SearchID = 0x60,
+        GetConsoleID = 0x61,
+        SetConsoleID = 0x62,
         EnableControl = 0xFF,
     }
 }

@@ -1,0 +1,76 @@
+namespace MELDARIA.MatrixCtrl.Properties {
+    /// <summary>
+    ///   ローカライズされた文字列などを検索するための、型指定されたリソース クラスです。
+    /// </summary>
+    // このクラスは StronglyTypedResourceBuilder クラスが ResGen
+    // または Visual Studio のようなツールを使用して自動生成されました。
+    // メンバーを追加または削除するには、.ResX ファイルを編集して、/str オプションと共に
+    // ResGen を実行し直すか、または VS プロジェクトをビルドし直します。
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   このクラスで使用されているキャッシュされた ResourceManager インスタンスを返します。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("MELDARIA.MatrixCtrl.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   厳密に型指定されたこのリソース クラスを使用して、すべての資源に対する現在のスレッドの CurrentUICulture
+        ///   プロパティをオーバーライドします。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        /// <summary>
+        ///   Caption of the matrix view's numerical display button. (resource NUMERICAL).
+        /// </summary>
+        internal static string NUMERICAL {
+            get {
+                return ResourceManager.GetString("NUMERICAL", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Caption of the matrix view's channel name check box. (resource CHANNALNAME).
+        /// </summary>
+        internal static string CHANNALNAME {
+            get {
+                return ResourceManager.GetString("CHANNALNAME", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Caption of the matrix view's safe group button. (resource SAFEGROUP).
+        /// </summary>
+        internal static string SAFEGROUP {
+            get {
+                return ResourceManager.GetString("SAFEGROUP", resourceCulture);
+            }
+        }
+    }
+}

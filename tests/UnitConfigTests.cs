@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MELDARIA.LANVEMEX.Data;
+using MELDARIA.LANVEMEXUnitConfig;
+using MELDARIA.DataGridSetting;
+using MELDARIA.SettingWindow;
+using Xunit;
+
+namespace D2000GUI.Tests
+{
+    /// <summary>
+    /// The unit config and setting dialogs: what OK stores, through the objects the dialogs fill
+    /// and the unit tables they store to (the dialogs themselves are WPF windows), then the rules
+    /// those dialogs rest on. The static tables are shared by every unit, so each unit's
+    /// DataStatic and DataConfig are initialized once.
+    /// </summary>
+    [Collection("Unit config DB")]
+    public class UnitConfigTests
+    {
+        private static readonly object s_lock = new object();
+        private static bool s_bInitialized;
+
+        private static UnitIDType Unit
+        {
+            get { return DataConst.UnitIDEnumeration().First(); }
+        }
+
+        public UnitConfigTests()
+        {
+            lock (s_lock)
+            {
+                if (!s_bInitialized)
+                {
+                    foreach (UnitIDType nUnitID in DataConst.UnitIDEnumeration())
+                    {
+                        DataConfig.GetDB(nUnitID).Initialize(DateTime.Now);
+                        DataStatic.GetDB(nUnitID).Initialize(DateTime.Now);
+                    }
+                    s_bInitialized = true;
+                }
+            }
+        }
+
+        // ---- jobs: what the dialog's OK stores is read back from the unit's tables ----
+
+        [Fact]
+        public void UnitConfigCobraNetChannelUseIsStoredInChannelTable()
+        {
+            // CobraNetConfig page: the area chosen for a channel goes through ModifyCobraNetAssignInfo
+            // and ApplyChannelInfo, so a fresh UnitConfigParam reads it back.
+            UnitConfigParam ucp = new UnitConfigParam(Unit);
+            ChannelAttribute ca = ucp.ChannelInfo.Keys.First();
+            CHAREA nNewArea = ucp.ChannelInfo[ca].ChArea == CHAREA.COBRAInput ? CHAREA.COBRAOutput : CHAREA.COBRAInput;
+
+            Assert.True(ucp.ModifyCobraNetAssignInfo(new Dictionary<ChannelAttribute, CHAREA> { { ca, nNewArea } }));
+            ucp.ApplyChannelInfo();
+
+            Assert.Equal(nNewArea, new UnitConfigParam(Unit).ChannelInfo[ca].ChArea);
+        }
+
+        [Fact]
+        public void UnitConfigCrossoverCombinationIsCopiedIntoUnitParameters()
+        {
+            // XoverComb page: the result collection is copied into the unit's crossover info.
+            UnitConfigParam ucp = new UnitConfigParam();
+            XoverCombinationCollection xcc = ThreeWaySet(5);
+            foreach (int nChannel in xcc.Keys)
+            {
+                ucp.XoverCombInfo[nChannel] = new XoverCombination("Channel " + nChannel, nChannel, BOXTYPE.NONE, 0, 0, 0, 0, false, string.Empty);
+            }
+
+            xcc.CopyTo(ucp.XoverCombInfo);
+
+            Assert.Equal(3, ucp.XoverCombInfo[6].CombinationNum);
+            Assert.Equal(1, ucp.XoverCombInfo[6].ChOffset);
+            Assert.True(ucp.XoverCombInfo.IsCombinationHead(5));
+        }
+
+        [Fact]
+        public void SecurityUserLevelPasscodeAndProtectionAreStored()
+        {
+            byte[] aryPasscode = new byte[] { 1, 2, 3, 4 };
+            DataStatic.SetUserLevelOn(true);
+            DataStatic.SetPasscodeData(aryPasscode);
+            DataStatic.SetProtectedLevel(SecurityTarget.UnitConfig, ProtectionLevel.High);
+
+            Assert.True(DataStatic.IsUserLevelOn());
+            Assert.Equal(aryPasscode, DataStatic.GetPasscodeData());
+            Assert.Equal(ProtectionLevel.High, DataStatic.GetProtectedLevel(SecurityTarget.UnitConfig));
+        }
+
+        [Fact]
+        public void ChangeSafeUsePowerOnMemoryAndPresetsAreStored()
+        {
+            int nMemory = DataConst.MemoryEnumeration().Last();
+            ChangeSafeGroup nGroup = DataConst.ChangeSafeGroupEnumeration().First();
+            Dictionary<int, Dictionary<ChangeSafeGroup, bool>> dicPresets = new Dictionary<int, Dictionary<ChangeSafeGroup, bool>>();
+            foreach (int nMem in DataConst.MemoryEnumeration())
+            {
+                dicPresets[nMem] = DataConst.ChangeSafeGroupEnumeration().ToDictionary(g => g, g => nMem == nMemory && g == nGroup);
+            }
+
+            DataStatic.EnableChangeSafe(true);
+            DataStatic.SetPowerOnMemoryNo(nMemory);
+            DataStatic.SetChangeSafePreset(dicPresets);
+
+            Assert.True(DataStatic.IsChangeSafeEnabled());
+            Assert.Equal(nMemory, DataStatic.GetPowerOnMemoryNo());
+            Assert.True(DataStatic.GetChangeSafePresets(nMemory)[nGroup]);
+            Assert.True(DataStatic.HasChangeSafePresets(nMemory));
+        }
+
+        [Fact]
+        public void ContactClosureAssignmentIsStoredPerPin()
+        {
+            PhysicalNo nSlot = DataConst.ControlSlotEnumeration().First();
+            ContactClosureInfo cci = new ContactClosureInfo((CCFunction)2, 1, 0, 3, 4);
+
+            DataStatic.GetDB(Unit).SetContactClosureInfo(nSlot, true, 2, cci);
+
+            Assert.Equal(cci, DataStatic.GetDB(Unit).GetContactClosureInfo(nSlot, true, 2));
+        }
+
+        [Fact]
+        public void CobraNetBundleNumberIsStoredPerCobraNetSlot()
+        {
+            DataStatic dsc = DataStatic.GetDB(Unit);
+            Dictionary<PhysicalNo, int> dicBundle = dsc.GetCobraBundleNo();
+            PhysicalNo nCobra = dicBundle.Keys.First();
+            BundleNoObj obj = new BundleNoObj(Unit, nCobra, 1234);
+            dicBundle[nCobra] = obj.BundleNo;
+
+            dsc.SetCobraBundleNo(dicBundle);
+
+            Assert.Equal(1234, dsc.GetCobraBundleNo()[nCobra]);
+        }
+
+        [Fact]
+        public void SyncModeIsStored()
+        {
+            DataStatic.GetDB(Unit).SetSyncMode(Convert.ToInt32(WordSyncMode.External));
+
+            Assert.Equal(WordSyncMode.External, (WordSyncMode)DataStatic.GetDB(Unit).GetSyncMode());
+        }
+
+        [Fact]
+        public void AuxCommTcpPortAndFineGainAreStored()
+        {
+            DataStatic dsc = DataStatic.GetDB(Unit);
+            dsc.SetUsingTCPIP(true);
+            dsc.SetTcpPortNo(5011);
+            dsc.SetUsingFineGain(true);
+
+            Assert.True(dsc.IsUsingTCPIP());
+            Assert.Equal(5011, dsc.GetTcpPortNo());
+            Assert.True(dsc.IsUsingFineGain());
+        }
+
+        [Fact]
+        public void ConsoleChannelAssignIsStoredForTheFaderPosition()
+        {
+            ConsoleIDType nConsole = DataConst.ConsoleIDEnumeration().First();
+            ConsoleChAssignRepository repo = new ConsoleChAssignRepository();
+            ConsoleChAssignDataModel model = repo.QueryConsoleChAssignDataModel(nConsole, DataConst.ConsoleFaderLayerEnumeration().First())[0];
+            model.UnitID = Unit;
+            model.ChannelArea = CHAREA.Input;
+            model.Channel = 3;
+
+            Assert.True(repo.Apply());
+
+            ConsoleChInfo cci = DataStatic.GetConsoleChInfo(nConsole, model.PosNo);
+            Assert.Equal(CHAREA.Input, cci.CCA.ChAreaInfo.ChArea);
+            Assert.Equal(3, cci.CCA.ChAreaInfo.Channel);
+        }
+
+        [Fact]
+        public void PresetNameIsStored()
+        {
+            int nMemory = DataConst.MemoryEnumeration().First();
+            DataStatic.SetMemoryNames(new Dictionary<int, string> { { nMemory, "Opening" } });
+
+            Assert.Equal("Opening", DataStatic.GetMemoryNames()[nMemory]);
+        }
+
+        [Fact]
+        public void CrossFadeTimeIsStored()
+        {
+            int nMemory = DataConst.MemoryEnumeration().Last();
+            DataStatic.SetCrossFadeTimes(new Dictionary<int, int> { { nMemory, 25 } });
+
+            Assert.Equal(25, DataStatic.GetCrossFadeTimes()[nMemory]);
+        }
+
+        // ---- rules the dialogs rest on ----
+
+        [Fact]
+        public void CrossoverResetOnAnyMemberClearsTheWholeSet()
+        {
+            // XoverComb.CheckMaxChannel/CheckStereoLinkCfg reset a set from any of its channels.
+            XoverCombinationCollection xcc = ThreeWaySet(5);
+
+            xcc.Reset(7);
+
+            Assert.All(new[] { 5, 6, 7 }, ch => Assert.Equal(0, xcc[ch].CombinationNum));
+            Assert.False(xcc.IsCombinationHead(5));
+        }
+
+        [Fact]
+        public void CrossoverSetNeedsSixFiltersOnEveryMember()
+        {
+            XoverCombinationCollection xcc = ThreeWaySet(5);
+            Dictionary<ChannelAreaInfo, int> dicFilterNums = new Dictionary<ChannelAreaInfo, int>();
+            foreach (int nChannel in new[] { 5, 6, 7 })
+            {
+                dicFilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, nChannel)] = 6;
+            }
+            Assert.True(xcc.CheckFilterNums(5, dicFilterNums));
+
+            dicFilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, 7)] = 4;
+            Assert.False(xcc.CheckFilterNums(5, dicFilterNums));
+        }
+
+        [Fact]
+        public void ContactClosureApplyWritesOnlyPinsThatDiffer()
+        {
+            // ContactClosureCtrl.Apply compares the new assignment with the stored one.
+            ContactClosureInfo cciStored = new ContactClosureInfo((CCFunction)1, 2, 0, 3, 4);
+
+            Assert.Equal(cciStored, new ContactClosureInfo((CCFunction)1, 2, 0, 3, 4));
+            Assert.NotEqual(cciStored, new ContactClosureInfo((CCFunction)1, 2, 0, 3, 5));
+            Assert.NotEqual(cciStored, new ContactClosureInfo((CCFunction)1, 2, 1, 3, 4));
+        }
+
+        [Fact]
+        public void CobraNetBundleZeroMeansUnused()
+        {
+            BundleNoObj obj = new BundleNoObj(Unit, PhysicalNo.CobraRxA, 0);
+            Assert.False(obj.IsEnabled);
+
+            obj.BundleNo = 7;
+            Assert.True(obj.IsEnabled);
+        }
+
+        [Fact]
+        public void ConsoleChannelAssignRefusesTheSameChannelTwiceInALayer()
+        {
+            ConsoleIDType nConsole = DataConst.ConsoleIDEnumeration().First();
+            ConsoleChAssignRepository repo = new ConsoleChAssignRepository();
+            ConsoleChAssignDataModel[] models = repo.QueryConsoleChAssignDataModel(nConsole, DataConst.ConsoleFaderLayerEnumeration().Last());
+            foreach (ConsoleChAssignDataModel m in models.Take(2))
+            {
+                m.UnitID = Unit;
+                m.ChannelArea = CHAREA.Input;
+                m.Channel = 5;
+            }
+
+            Assert.NotNull(models[1]["Channel"]);
+
+            models[1].Channel = 6;
+            Assert.Null(models[1]["Channel"]);
+        }
+
+        /// <summary>
+        /// A three-way set on channels nHead..nHead + 2, built the way the XoverComb page builds
+        /// its result (head 0 HPF / 1 LPF, middle 1 / 1, last 1 / 0).
+        /// </summary>
+        private static XoverCombinationCollection ThreeWaySet(int nHead)
+        {
+            XoverCombinationCollection xcc = new XoverCombinationCollection();
+            int[,] aryFilters = { { 0, 1 }, { 1, 1 }, { 1, 0 } };
+            for (int nOffset = 0; nOffset < 3; nOffset++)
+            {
+                int nChannel = nHead + nOffset;
+                xcc[nChannel] = new XoverCombination("Channel " + nChannel, nChannel, BOXTYPE.NONE, 3, nOffset,
+                    aryFilters[nOffset, 0], aryFilters[nOffset, 1], false, string.Empty);
+            }
+            return xcc;
+        }
+    }
+}
