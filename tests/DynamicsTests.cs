@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
 using MELDARIA.DynamicsCtrl.Logic;
 using MELDARIA.FaderCtrl.Logic;
 using MELDARIA.LANVEMEX.Data;
@@ -12,9 +14,10 @@ namespace D2000GUI.Tests
     /// The editors' logic objects (compressor/leveler, automix, NOM, fader, mute, trim, selector)
     /// against the unit's SQLite tables: a value set on an object is in the table, so a new object
     /// on the same row reads it back; then the objects' range and stereo-link rules.
-    /// Unit ID3's database is used so that other areas' tests on ID1 are not disturbed.
+    /// Unit ID3's database is used so that other areas' tests on ID1 and ID2 are not disturbed; the
+    /// collection is the unit config one, whose tests initialize every unit.
     /// </summary>
-    [Collection("Dynamics DB")]
+    [Collection("Unit config DB")]
     public class DynamicsTests
     {
         private const UnitIDType Unit = UnitIDType.ID3;
@@ -27,8 +30,20 @@ namespace D2000GUI.Tests
             {
                 if (!s_bInitialized)
                 {
-                    DataConfig.GetDB(Unit).Initialize(DateTime.Now);
-                    DataParam.GetDB(Unit).Initialize(DateTime.Now);
+                    // a new unit, as LANVEMEXDocument creates it, with inputs 1-6 and outputs 1-2
+                    // in use (one channel pair a slot position)
+                    DateTime dtNow = DateTime.UtcNow;
+                    DataConfig.GetDB(Unit).Initialize(dtNow);
+                    DataStatic.GetDB(Unit).Initialize(dtNow);
+                    DataParam.GetDB(Unit).Initialize(dtNow);
+                    ChannelAttribute[] keys = DataConfig.GetDB(Unit).GetChannelInfo().Keys.ToArray();
+                    DataConfig.GetDB(Unit).SetChannelInfo(new ChannelInfoCollection {
+                        { keys[0], new ChannelInfo(CHAREA.Input, 1) },
+                        { keys[1], new ChannelInfo(CHAREA.Input, 3) },
+                        { keys[2], new ChannelInfo(CHAREA.Input, 5) },
+                        { keys[3], new ChannelInfo(CHAREA.Output, 1) } });
+                    DataParam.GetDB(Unit).ChannelInfoChanged(dtNow);
+                    DataParam.GetDB(Unit).Load(DataStatic.CurrentMemoryNo, true, false);
                     s_bInitialized = true;
                 }
             }
@@ -54,9 +69,21 @@ namespace D2000GUI.Tests
         {
             var lst = new CompLevelerObjCollection(Unit);
             CompLevelerObj obj = lst.QueryCompLevelerObj(CHAREA.Input, 3);
-            obj.CompThresh = 5;
+            // the row's send flag, which the network side sends when online, is raised too
+            bool bSendFlagged = false;
+            EventHandler<RowUpdatedEventArgs> handler = delegate { bSendFlagged = true; };
+            DataParam.GetDB(Unit).SendFlagUpdated += handler;
+            try
+            {
+                obj.CompThresh = 5;
+            }
+            finally
+            {
+                DataParam.GetDB(Unit).SendFlagUpdated -= handler;
+            }
             Assert.Equal(5, ColumnOf(DataParam.TableName.DBCompLeveler, "C_THRESH", obj.RID));
             Assert.Equal(5, new CompLevelerObj(Unit, obj.RID).CompThresh);
+            Assert.True(bSendFlagged);
             lst.Detach();
         }
 
@@ -101,7 +128,9 @@ namespace D2000GUI.Tests
         [Fact]
         public void TrimGainChangeIsStoredInTrimTable()
         {
-            int nRID = RidOf(DataParam.TableName.DBTrim, CHAREA.Input, 5);
+            // trim rows are keyed by input channel only
+            var where = new Dictionary<string, object> { { "CH", 5 } };
+            int nRID = ((DataBase)DataParam.GetDB(Unit)).GetInt32Value(DataParam.TableName.DBTrim.ToString(), "RID", where)[0];
             new TrimObj(Unit, nRID).TrimGain = 30;
             Assert.Equal(30, new TrimObj(Unit, nRID).TrimGain);
         }

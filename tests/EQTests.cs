@@ -155,15 +155,15 @@ namespace D2000GUI.Tests
         public void ImportedResponseIsCalibratedToItsPeak()
         {
             string sFile = Path.Combine(Path.GetTempPath(), "eqtests_" + Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllLines(sFile, new[] { "20,-10,0", "1000,-10,0", "20000,-10,0" });
+            File.WriteAllLines(sFile, new[] { "20,10,0", "1000,10,0", "20000,10,0" });
             try
             {
                 GraphCalibration gc = new GraphCalibration();
                 ResponseChnlObj resp = new ResponseChnlObj(new TotalRespChnl(CHAREA.Output, 1), gc);
                 Assert.True(resp.ImportFile(sFile));
                 Assert.True(resp.HasImportFile());
-                Assert.Equal(-10.0, resp.FqQuals.GetAmplitude(1000.0), 6);
-                Assert.Equal(10.0, gc.CalibrationGain, 6);
+                Assert.Equal(10.0, resp.FqQuals.GetAmplitude(1000.0), 6);
+                Assert.Equal(-10.0, gc.CalibrationGain, 6);
 
                 resp.UpdateCalibration(gc.CalibrationGain, 0);
                 Assert.Equal(0.0, resp.FqQuals.GetAmplitude(1000.0), 6);

@@ -47,11 +47,11 @@ namespace D2000GUI.Tests
         [Fact]
         public void UnitConfigCobraNetChannelUseIsStoredInChannelTable()
         {
-            // CobraNetConfig page: the area chosen for a channel goes through ModifyCobraNetAssignInfo
-            // and ApplyChannelInfo, so a fresh UnitConfigParam reads it back.
+            // CobraNetConfig page: the area chosen for a CobraNet channel goes through
+            // ModifyCobraNetAssignInfo and ApplyChannelInfo, so a fresh UnitConfigParam reads it back.
+            ChannelAttribute ca = ChannelAttribute.GetAttribute(DataConst.CobraNetEnumeration().First(), 0);
             UnitConfigParam ucp = new UnitConfigParam(Unit);
-            ChannelAttribute ca = ucp.ChannelInfo.Keys.First();
-            CHAREA nNewArea = ucp.ChannelInfo[ca].ChArea == CHAREA.COBRAInput ? CHAREA.COBRAOutput : CHAREA.COBRAInput;
+            CHAREA nNewArea = ucp.ChannelInfo[ca].ChArea == CHAREA.COBRAInput ? CHAREA.AudioBus : CHAREA.COBRAInput;
 
             Assert.True(ucp.ModifyCobraNetAssignInfo(new Dictionary<ChannelAttribute, CHAREA> { { ca, nNewArea } }));
             ucp.ApplyChannelInfo();
@@ -80,7 +80,8 @@ namespace D2000GUI.Tests
         [Fact]
         public void SecurityUserLevelPasscodeAndProtectionAreStored()
         {
-            byte[] aryPasscode = new byte[] { 1, 2, 3, 4 };
+            // PasswordSettingDialog hands on a 16-byte passcode.
+            byte[] aryPasscode = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
             DataStatic.SetUserLevelOn(true);
             DataStatic.SetPasscodeData(aryPasscode);
             DataStatic.SetProtectedLevel(SecurityTarget.UnitConfig, ProtectionLevel.High);
@@ -125,13 +126,15 @@ namespace D2000GUI.Tests
         [Fact]
         public void CobraNetBundleNumberIsStoredPerCobraNetSlot()
         {
-            DataStatic dsc = DataStatic.GetDB(Unit);
-            Dictionary<PhysicalNo, int> dicBundle = dsc.GetCobraBundleNo();
-            PhysicalNo nCobra = dicBundle.Keys.First();
+            // The bundle setting lists only CobraNet ports that the unit config assigns.
+            PhysicalNo nCobra = DataConst.CobraNetEnumeration().First();
+            UnitConfigParam ucp = new UnitConfigParam(Unit);
+            ucp.ModifyCobraNetAssignInfo(new Dictionary<ChannelAttribute, CHAREA> { { ChannelAttribute.GetAttribute(nCobra, 0), CHAREA.COBRAInput } });
+            ucp.ApplyChannelInfo();
             BundleNoObj obj = new BundleNoObj(Unit, nCobra, 1234);
-            dicBundle[nCobra] = obj.BundleNo;
 
-            dsc.SetCobraBundleNo(dicBundle);
+            DataStatic dsc = DataStatic.GetDB(Unit);
+            dsc.SetCobraBundleNo(new Dictionary<PhysicalNo, int> { { obj.CobraPhysicalNo, obj.BundleNo } });
 
             Assert.Equal(1234, dsc.GetCobraBundleNo()[nCobra]);
         }

@@ -17,9 +17,12 @@ namespace D2000GUI.Tests
             Assembly program = typeof(MELDARIA.LANVEMEX.Data.UnitIDType).Assembly;
             List<string> missing = new List<string>();
             int nClasses = 0;
-            foreach (Type t in program.GetTypes())
+            Type[] types;
+            try { types = program.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types; }   // WPF views don't load under Mono
+            foreach (Type t in types)
             {
-                if (t.Name != "Resources" || t.Namespace == null || !t.Namespace.EndsWith(".Properties"))
+                if (t == null || t.Name != "Resources" || t.Namespace == null || !t.Namespace.EndsWith(".Properties"))
                     continue;
                 nClasses++;
                 foreach (PropertyInfo p in t.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

@@ -108,7 +108,7 @@ namespace MELDARIA.LANVEMEXCtrl
             Left = ProfileHelper.GetProfileInt(m_sAppName, m_sViewLocationKeyName, "Left", rectInitParam.Left);
             Top = ProfileHelper.GetProfileInt(m_sAppName, m_sViewLocationKeyName, "Top", rectInitParam.Top);
 
-            // Main, Contents, Unit, Memory, Monitor and AllMute start visible when no stored value
+            // LANVEMEX, Contents, Unit, Memory, Monitor and AllMuteView start visible when no stored value
             // is found, and every other kind starts hidden. Convert.ToBoolean treats any non-zero
             // stored number as true.
             switch (nViewKind)
@@ -128,7 +128,7 @@ namespace MELDARIA.LANVEMEXCtrl
                     break;
             }
 
-            // Docking values are read only for Contents and LevelMonitor. Their defaults are
+            // Docking values are read only for Contents and ConsoleLevelMonitor. Their defaults are
             // docked, DockHeight 320 and ViewBoxState off.
             if (nViewKind == ViewKind.Contents || nViewKind == ViewKind.ConsoleLevelMonitor)
             {
@@ -158,7 +158,7 @@ namespace MELDARIA.LANVEMEXCtrl
             }
             else
             {
-                // For kinds other than LevelMonitor these setters change only the field and write
+                // For kinds other than ConsoleLevelMonitor these setters change only the field and write
                 // nothing.
                 Splitter = false;
                 SplitterLowerHeight = 0;
@@ -308,7 +308,7 @@ namespace MELDARIA.LANVEMEXCtrl
             {
                 m_bSplitter = value;
                 // The field is always updated, but it is persisted and notified only for a
-                // LevelMonitor window.
+                // ConsoleLevelMonitor window.
                 if (ViewKind == ViewKind.ConsoleLevelMonitor)
                 {
                     ProfileHelper.WriteProfileString(m_sAppName, m_sViewKindKeyName, "Splitter", Convert.ToInt32(m_bSplitter).ToString());
@@ -329,7 +329,7 @@ namespace MELDARIA.LANVEMEXCtrl
             set
             {
                 m_nSplitterLowerHeight = value;
-                // Persisted only for LevelMonitor, and never notified.
+                // Persisted only for ConsoleLevelMonitor, and never notified.
                 if (ViewKind == ViewKind.ConsoleLevelMonitor)
                 {
                     ProfileHelper.WriteProfileInt(m_sAppName, m_sViewKindKeyName, "SplitterLowerHeight", m_nSplitterLowerHeight);

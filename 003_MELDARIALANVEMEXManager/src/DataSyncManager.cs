@@ -265,7 +265,8 @@ namespace MELDARIA.LANVEMEX.Manager {
 			if (WaitMode == WAITMODE.Confirm) {
 				DecideDirection();
 				WaitMode = WAITMODE.Prepared;
-				SyncStatus = HasDifferenceStatus() ? SyncStatus.NeedToSync : SyncStatus.NoNeedToSync;
+				// 方向の確認・選択の段階 (差がなくても選べる)
+				SyncStatus = SyncStatus.NeedToSync;
 				Raise(NotifyPreparedEvent);
 			} else if (WaitMode == WAITMODE.Prepared) {
 				BeginSync();

@@ -650,17 +650,10 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         /// <param name="nMemoryNo">メモリ番号</param>
         /// <param name="bSend">メモリ番号を装置に送る</param>
-        /// <param name="bFromRemote">装置側で呼び出されたメモリ(作業領域の編集は装置の内容に置き換わる)</param>
+        /// <param name="bFromRemote">装置側で呼び出されたメモリ(読み込みは同じ。作業領域の編集は破棄される)</param>
         /// <param name="bReloadAll">変更禁止の設定にかかわらず全て読み込む</param>
         public void ChangeMemory(int nMemoryNo, bool bSend, bool bFromRemote, bool bReloadAll)
         {
-            if (bFromRemote)
-            {
-                foreach (D2KSPUnit unit in m_dicProcessor.Values)
-                {
-                    DataParam.GetDB(unit.UnitID).ExitEditMode();
-                }
-            }
             DataParam.LoadAll(nMemoryNo, bReloadAll, DataStatic.IsChangeSafeEnabled());
             DataStatic.SetCurrentMemoryNo(nMemoryNo, bSend);
         }

@@ -38,6 +38,9 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <summary>ルーティングモニタ: ターゲットボックスのチャンネルのルーティングを入れる</summary>
         private readonly UserControl m_ctrlRoutingMonitor = new UserControl();
 
+        /// <summary>メインウィンドウのドックパネル(ReplaceDockPanelChildren で組み直したもの)</summary>
+        private DockPanel m_dockMainView;
+
         /// <summary>表示中の All Mute ビューのウィンドウ</summary>
         private ContentControl m_wndAllMute;
 
@@ -173,6 +176,14 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             if (ActiveUnitManager == manUnit)
             {
+                // 表示中のビューはこのユニットのものなので、いったん全て外す
+                if (m_dockMainView != null)
+                {
+                    m_dockMainView.Children.Clear();
+                }
+                CloseFloatingWindow(m_ctrlContents, ViewKind.Contents);
+                CloseFloatingWindow(m_ctrlLevelMonitor, ViewKind.ConsoleLevelMonitor);
+                CloseFloatingWindow(m_ctrlRoutingMonitor, ViewKind.RoutingMonitorView);
                 DetachViewManagers();
                 ActiveUnitManager = null;
             }
@@ -602,6 +613,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public void ReplaceDockPanelChildren(ref DockPanel dockMainView)
         {
+            m_dockMainView = dockMainView;
             foreach (UIElement elem in dockMainView.Children.Cast<UIElement>().ToList())
             {
                 dockMainView.Children.Remove(elem);

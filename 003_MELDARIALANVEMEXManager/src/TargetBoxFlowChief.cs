@@ -22,7 +22,7 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             catch (Exception ex)
             {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
                 throw ex;
             }
         }

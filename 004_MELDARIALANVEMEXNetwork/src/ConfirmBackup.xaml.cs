@@ -39,9 +39,9 @@ namespace MELDARIA.LANVEMEXNetwork
 
             this.m_tbText.Text = Properties.Resources.BU_TEXT;
 
-            this.m_btnUpdate.Content = Properties.Resources.BU_FIRMWARE_A;
-            this.m_btnBackup.Content = Properties.Resources.BU_BACKUPDATA_A;
-            this.m_btnCancel.Content = Properties.Resources.CANCEL;
+            this.m_btnUpdate.Content = LANVEMEX.Data.Properties.Resources.BU_FIRMWARE_A;
+            this.m_btnBackup.Content = LANVEMEX.Data.Properties.Resources.BU_BACKUPDATA_A;
+            this.m_btnCancel.Content = LANVEMEX.Data.Properties.Resources.CANCEL;
         }
 
         public ResultActionType ResultAction { get; private set; }

@@ -42,7 +42,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 IPAddress IP;
                 foreach (UnitIDType item in lstConnectUnit)
                 {
-                    IP = DataStatic.GetDB().GetProcessorIPAddress(item);
+                    IP = DataStatic.GetProcessorIPAddress(item);
 
                     AddUnitNode(item, IP);
 

@@ -12,7 +12,6 @@ using System.Net;
 
 namespace MELDARIA.LANVEMEXNetwork
 {
-    using Properties = MELDARIA.LANVEMEX.Data.Properties;
 
     /// <summary>
     /// ConsoleIDSetting.xaml の相互作用ロジック
@@ -72,15 +71,15 @@ namespace MELDARIA.LANVEMEXNetwork
                 // The add button has no handler and stays disabled.
                 m_btnAdd.IsEnabled = false;
 
-                m_btnRefresh.Content = Properties.Resources.NW_REFRESH_A;
-                m_tbFoundUnit.Text = Properties.Resources.NW_FOUNDUNIT;
-                m_btnAdd.Content = Properties.Resources.NW_ADD_A;
-                m_btnRemove.Content = Properties.Resources.NW_REMOVE_A;
-                m_btnModify.Content = Properties.Resources.NW_MODIFY_CONSOLEID_A;
-                m_tbControllable.Text = Properties.Resources.NW_CONTROLLABLE_UNIT;
-                m_gvhProductName.Header = Properties.Resources.NW_PRODUCTNAME;
-                m_tbUncontrollable.Text = Properties.Resources.NW_UNCONTROLLABLE_UNIT;
-                m_gvhProductName2.Header = Properties.Resources.NW_PRODUCTNAME;
+                m_btnRefresh.Content = LANVEMEX.Data.Properties.Resources.NW_REFRESH_A;
+                m_tbFoundUnit.Text = LANVEMEX.Data.Properties.Resources.NW_FOUNDUNIT;
+                m_btnAdd.Content = LANVEMEX.Data.Properties.Resources.NW_ADD_A;
+                m_btnRemove.Content = LANVEMEX.Data.Properties.Resources.NW_REMOVE_A;
+                m_btnModify.Content = LANVEMEX.Data.Properties.Resources.NW_MODIFY_CONSOLEID_A;
+                m_tbControllable.Text = LANVEMEX.Data.Properties.Resources.NW_CONTROLLABLE_UNIT;
+                m_gvhProductName.Header = LANVEMEX.Data.Properties.Resources.NW_PRODUCTNAME;
+                m_tbUncontrollable.Text = LANVEMEX.Data.Properties.Resources.NW_UNCONTROLLABLE_UNIT;
+                m_gvhProductName2.Header = LANVEMEX.Data.Properties.Resources.NW_PRODUCTNAME;
             }
             catch (Exception ex)
             {
@@ -95,7 +94,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
         public string SheetTitle
         {
-            get { return Properties.Resources.ID_CONSOLEIDSETTING; }
+            get { return LANVEMEX.Data.Properties.Resources.ID_CONSOLEIDSETTING; }
         }
 
         public PropertySheet ParentSheet { get; set; }
@@ -365,8 +364,8 @@ namespace MELDARIA.LANVEMEXNetwork
 
                 // ダイアログを表示する
 
-                m_lblMessage.Text = Properties.Resources.ID_MES_GETTINGID;
-                m_dlgWaitForFinish = new WaitForFinish(Properties.Resources.MES_GETTINGINFO);
+                m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.ID_MES_GETTINGID;
+                m_dlgWaitForFinish = new WaitForFinish(LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO);
                 m_dlgWaitForFinish.Owner = this.ParentSheet;
                 // ShowDialog blocks here until the last DoResultIDConfig call closes the dialog,
                 // so all queries must be issued before it is shown.
@@ -382,10 +381,10 @@ namespace MELDARIA.LANVEMEXNetwork
         {
             // 対象のコンソールIDを取得して、定義済みの引数を生成する
             IDSettingDlg dlg = new IDSettingDlg(tsiActive.UnitID);
-            dlg.Title = Properties.Resources.ID_CONSOLEID_SETTING;
+            dlg.Title = LANVEMEX.Data.Properties.Resources.ID_CONSOLEID_SETTING;
             dlg.Owner = this.ParentSheet;
 
-            dlg.m_txtLabel.Text = Properties.Resources.ID_CONSOLEID;
+            dlg.m_txtLabel.Text = LANVEMEX.Data.Properties.Resources.ID_CONSOLEID;
             // With an ID already set, only that ID is passed in; an unassigned console is given
             // every ID already in use among the consoles.
             if (tsiActive.UnitID != 0)
@@ -481,17 +480,17 @@ namespace MELDARIA.LANVEMEXNetwork
                 }
                 if (hasInvalid)
                 {
-                    this.m_lblMessage.Text = Properties.Resources.ID_MES_UNESTABLISHED_CONSOLEID;
+                    this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.ID_MES_UNESTABLISHED_CONSOLEID;
                 }
                 else
                 {
-                    this.m_lblMessage.Text = Properties.Resources.ID_MES_REDUNDANT_CONSOLEID;
+                    this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.ID_MES_REDUNDANT_CONSOLEID;
                 }
                 this.ParentSheet.EnableFinishButton(false);
             }
             else
             {
-                this.m_lblMessage.Text = Properties.Resources.VER_MES_CONTROLLABLE_ALL;
+                this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.VER_MES_CONTROLLABLE_ALL;
                 this.ParentSheet.EnableFinishButton(true);
             }
 

@@ -27,6 +27,17 @@ namespace MELDARIA.LANVEMEXNetwork
 		/// D2000本体との通信処理管理の配列を指定してオブジェクトを初期化します。
 		/// </summary>
 		/// <param name="lstCommManager">D2000本体との通信処理管理の配列</param>
+		// 再接続時に使う同期方向 (NONEなら毎回選ぶ) と、選んだ方向を呼び出し元に返す先
+		private DIRECTION m_nForceDirection = DIRECTION.NONE;
+		private Action<DIRECTION> m_dlgChangeForceDirection;
+
+		public DataSyncWnd(List<DataSyncManager> lstCommManager, DIRECTION nForceDirection, Action<DIRECTION> dlgChangeForceDirection)
+			: this(lstCommManager)
+		{
+			m_nForceDirection = nForceDirection;
+			m_dlgChangeForceDirection = dlgChangeForceDirection;
+		}
+
 		public DataSyncWnd(List<DataSyncManager> lstCommManager)
 		{
 			try
@@ -371,6 +382,11 @@ namespace MELDARIA.LANVEMEXNetwork
 					foreach (DataSyncManager dm in m_lstCommManager)
 					{
 						dm.CheckAllDirection(nDirection);
+					}
+
+					if (m_dlgChangeForceDirection != null)
+					{
+						m_dlgChangeForceDirection(nDirection);
 					}
 				};
 
@@ -1296,6 +1312,15 @@ namespace MELDARIA.LANVEMEXNetwork
 			SyncStatus[] allsClear = { SyncStatus.NeedToSync, SyncStatus.Connecting, SyncStatus.CompleteSync };
 			if (TrueForAllSyncStatus(allsClear))
 			{
+				if (m_nForceDirection != DIRECTION.NONE)
+				{
+					foreach (DataSyncManager dsm in m_lstCommManager)
+					{
+						dsm.ConfigDirection = m_nForceDirection;
+						dsm.CheckAllDirection(m_nForceDirection);
+					}
+				}
+
 				SyncDirection(SearchMostTopStatusInfo());
 
 				if (m_cmCurrent != null)

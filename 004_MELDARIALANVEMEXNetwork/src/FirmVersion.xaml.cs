@@ -23,7 +23,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 InitializeComponent();
                 //2008SP 정보
                 FirmVersionInfoCollection cItemCollection = new FirmVersionInfoCollection();
-                string strTblName = LANVEMEX.DataDynamic.TableName.DATA_CONSOLESTATIC.ToString();
+                string strTblName = LANVEMEX.DataDynamic.TableName.DBProcessorVersion.ToString();
                 System.Collections.Generic.Dictionary<string, object> dicCondition = new System.Collections.Generic.Dictionary<string, object>();
                 System.Collections.Generic.Dictionary<string, object> dicParams = new System.Collections.Generic.Dictionary<string, object>();
                 // The values here are placeholders. Only the keys name the columns read, and the
@@ -57,7 +57,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 dicParams.Clear();
                 {
                     FirmVersionInfoCollection cItemCollection_2012C = new FirmVersionInfoCollection();
-                    strTblName = LANVEMEX.DataDynamic.TableName.DATA_CONSOLEINFO.ToString();
+                    strTblName = LANVEMEX.DataDynamic.TableName.DBConsoleVersion.ToString();
                     dicParams["MAINAPPVER"] = 0;
                     dicParams["SUBAPPVER"] = 0;
                     foreach (LANVEMEX.ConsoleIDType eConsoleType in LANVEMEX.DataConst.ConsoleIDEnumeration())

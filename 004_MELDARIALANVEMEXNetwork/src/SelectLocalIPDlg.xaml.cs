@@ -35,7 +35,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                 this.m_tbMessage.Text = Properties.Resources.IP_MES_PC_IPCHOICE;
 
-                this.m_btnOK.Content = Properties.Resources.OK;
+                this.m_btnOK.Content = LANVEMEX.Data.Properties.Resources.OK;
             }
             catch (Exception ex)
             {

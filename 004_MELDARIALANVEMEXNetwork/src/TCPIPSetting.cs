@@ -108,17 +108,17 @@ namespace MELDARIA.LANVEMEXNetwork
                 // selection does not start a search.
                 this.m_cmbNICAddress.SelectedIndex = SelectLocalIPDlg.GetLocalIPAddressIndex(Application.Current.MainWindow);
 
-                this.m_tbFoundUnit.Text = Properties.Resources.NW_FOUNDUNIT;
-                this.m_tbPCIPAddress.Text = Properties.Resources.IP_PC_IP;
-                this.m_btnRefresh.Content = Properties.Resources.NW_REFRESH_A;
-                this.m_btnAdd.Content = Properties.Resources.NW_ADD_A;
-                this.m_btnRemove.Content = Properties.Resources.NW_REMOVE_A;
-                this.m_btnModify.Content = Properties.Resources.IP_MODIFY_IPSETTING_A;
-                this.m_btnCommit.Content = Properties.Resources.IP_COMMIT_IPSETTING_A;
-                this.m_tbConnectable.Text = Properties.Resources.IP_CONNECTABLE;
-                this.m_gvhProductName.Header = Properties.Resources.NW_PRODUCTNAME;
-                this.m_tbUnconnectable.Text = Properties.Resources.IP_UNCONNECTABLE;
-                this.m_gvhProductName2.Header = Properties.Resources.NW_PRODUCTNAME;
+                this.m_tbFoundUnit.Text = LANVEMEX.Data.Properties.Resources.NW_FOUNDUNIT;
+                this.m_tbPCIPAddress.Text = LANVEMEX.Data.Properties.Resources.IP_PC_IP;
+                this.m_btnRefresh.Content = LANVEMEX.Data.Properties.Resources.NW_REFRESH_A;
+                this.m_btnAdd.Content = LANVEMEX.Data.Properties.Resources.NW_ADD_A;
+                this.m_btnRemove.Content = LANVEMEX.Data.Properties.Resources.NW_REMOVE_A;
+                this.m_btnModify.Content = LANVEMEX.Data.Properties.Resources.IP_MODIFY_IPSETTING_A;
+                this.m_btnCommit.Content = LANVEMEX.Data.Properties.Resources.IP_COMMIT_IPSETTING_A;
+                this.m_tbConnectable.Text = LANVEMEX.Data.Properties.Resources.IP_CONNECTABLE;
+                this.m_gvhProductName.Header = LANVEMEX.Data.Properties.Resources.NW_PRODUCTNAME;
+                this.m_tbUnconnectable.Text = LANVEMEX.Data.Properties.Resources.IP_UNCONNECTABLE;
+                this.m_gvhProductName2.Header = LANVEMEX.Data.Properties.Resources.NW_PRODUCTNAME;
             }
             catch (Exception e)
             {
@@ -140,7 +140,7 @@ namespace MELDARIA.LANVEMEXNetwork
         /// </summary>
         public string SheetTitle
         {
-            get { return Properties.Resources.IP_UNITIP_SETTING; }
+            get { return LANVEMEX.Data.Properties.Resources.IP_UNITIP_SETTING; }
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace MELDARIA.LANVEMEXNetwork
             try
             {
                 IPSettingDlg ipSettingDlg = new IPSettingDlg(m_tscTarget);
-                ipSettingDlg.Title = Properties.Resources.IP_ADD_TARGETUNIT;
+                ipSettingDlg.Title = LANVEMEX.Data.Properties.Resources.IP_ADD_TARGETUNIT;
                 ipSettingDlg.Owner = this.ParentSheet;
                 if (ipSettingDlg.ShowDialog() == true)
                 {
@@ -169,7 +169,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     // dialog opened just below.
                     new IDConfig(ipSettingDlg.HostAddress, this.DoResultIDConfig);
 
-                    m_dlgWaitForFinish = new WaitForFinish(Properties.Resources.MES_GETTINGINFO);
+                    m_dlgWaitForFinish = new WaitForFinish(LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO);
                     m_dlgWaitForFinish.Owner = this.ParentSheet;
                     m_dlgWaitForFinish.ShowDialog();
                 }
@@ -254,14 +254,14 @@ namespace MELDARIA.LANVEMEXNetwork
 
                     if (!this.m_tscTarget.CheckNetworkArea(this.m_tscValid, this.m_tscInvalid))
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_NOTSAMENETWORK;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_NOTSAMENETWORK;
                         this.ParentSheet.EnableNextButton(false);
 
                     }
 
                     if (!TCPIPSettingCollection.CheckConflict(this.m_tscValid, this.m_tscInvalid))
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_REDUNDANT_IP;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_REDUNDANT_IP;
                         this.ParentSheet.EnableNextButton(false);
                     }
 
@@ -367,7 +367,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 // restart. The 90 s limit is the overall deadline for all units.
                 this.m_thTimeout.Start(TIMEOUT.RESTART, 90000);
 
-                m_dlgWaitForFinish = new WaitForFinish(Properties.Resources.MES_RESTARTING);
+                m_dlgWaitForFinish = new WaitForFinish(LANVEMEX.Data.Properties.Resources.MES_RESTARTING);
                 m_dlgWaitForFinish.Owner = this.ParentSheet;
                 m_dlgWaitForFinish.ShowDialog();
 
@@ -398,7 +398,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     m_dlgWaitForFinish = null;
                 }
 
-                MessageBox.Show(this.ParentSheet, Properties.Resources.IP_MES_FAILDRESTARTUNIT, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Stop);
+                MessageBox.Show(this.ParentSheet, LANVEMEX.Data.Properties.Resources.IP_MES_FAILDRESTARTUNIT, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Stop);
 
                 // Dropping the pending list means a later search no longer waits for these units.
                 m_lstCommit.Clear();
@@ -591,13 +591,13 @@ namespace MELDARIA.LANVEMEXNetwork
 
                     if (!this.m_tscTarget.CheckNetworkArea(this.m_tscValid, this.m_tscInvalid))
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_NOTSAMENETWORK;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_NOTSAMENETWORK;
                         this.ParentSheet.EnableNextButton(false);
                     }
 
                     if (!TCPIPSettingCollection.CheckConflict(this.m_tscValid, this.m_tscInvalid))
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_REDUNDANT_IP;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_REDUNDANT_IP;
                         this.ParentSheet.EnableNextButton(false);
                     }
 
@@ -761,7 +761,7 @@ namespace MELDARIA.LANVEMEXNetwork
             long lNetMaskValue = IPSettingDlg.GetValueOfIPAddress(tsiActive.NICIPv4Mask);
 
             IPSettingDlg ipSettingDlg = new IPSettingDlg(tsiActive, m_tscTarget);
-            ipSettingDlg.Title = Properties.Resources.IP_IPSETTING;
+            ipSettingDlg.Title = LANVEMEX.Data.Properties.Resources.IP_IPSETTING;
             ipSettingDlg.Owner = this.ParentSheet;
             ipSettingDlg.HostAddress = new IPAddress(lNICValue & lNetMaskValue | lHostValue & (~lNetMaskValue));
             // The dialog's subnet mask starts as the card's mask, not the unit's own mask.
@@ -875,13 +875,13 @@ namespace MELDARIA.LANVEMEXNetwork
             {
                 IPConfig.Search(ipNIC, this.DoResultSearch);
 
-                this.m_lblMessage.Text = Properties.Resources.IP_DETECTIONUNIT;
+                this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_DETECTIONUNIT;
 
                 // The wait dialog is opened only if none is showing. This avoids a second modal
                 // dialog while one from the commit is still open.
                 if (m_dlgWaitForFinish == null)
                 {
-                    m_dlgWaitForFinish = new WaitForFinish(Properties.Resources.MES_GETTINGINFO);
+                    m_dlgWaitForFinish = new WaitForFinish(LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO);
                     m_dlgWaitForFinish.Owner = ParentSheet;
                     // ShowDialog blocks here, but search results still arrive through the
                     // dispatcher. The callbacks close this dialog.
@@ -894,7 +894,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 // With no network card chosen, the sheet is closed before the message is shown.
                 this.ParentSheet.Close();
 
-                MessageBox.Show(this.ParentSheet, Properties.Resources.IP_MES_NONIC, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(this.ParentSheet, LANVEMEX.Data.Properties.Resources.IP_MES_NONIC, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 
             }
 
@@ -961,7 +961,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                     if (t_bD2008SPFlg)
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_NOPROBLEM;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_NOPROBLEM;
                         // Next stays disabled while there are edits that have not been written.
                         if (!this.m_btnCommit.IsEnabled)
                         {
@@ -974,13 +974,13 @@ namespace MELDARIA.LANVEMEXNetwork
                     }
                     else
                     {
-                        this.m_lblMessage.Text = Properties.Resources.IP_MES_NOTFOUND_D2008SP;
+                        this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_NOTFOUND_D2008SP;
                         this.ParentSheet.EnableNextButton(false);
                     }
                 }
                 else
                 {
-                    this.m_lblMessage.Text = Properties.Resources.IP_MES_NOTFOUND_UNIT;
+                    this.m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.IP_MES_NOTFOUND_UNIT;
                     this.ParentSheet.EnableNextButton(false);
                 }
             }

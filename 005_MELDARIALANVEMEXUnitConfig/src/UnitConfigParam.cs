@@ -825,7 +825,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         public void CreateXoverCombInfo()
         {
             string empty = string.Empty;
-            empty = Data.DataParam.TableName.TBL_CROSSBOX_COMBINATION.ToString();
+            empty = Data.DataParam.TableName.DBXoverGainDelay.ToString();
             // This depends on ChannelInfo already being loaded, which is why it runs last in the
             // modify constructor.
             Int32 nMaxChannel = this.GetChannelNum(CHAREA.Output);

@@ -234,7 +234,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         private void CheckMaxChannel()
         {
             // Highest analog output channel that actually exists under the current configuration.
-            int nMaxOutputChannel = this.m_ucp.GetChannelNum(CHAREA.AUDIO_OUT_ANALOG);
+            int nMaxOutputChannel = this.m_ucp.GetChannelNum(CHAREA.Output);
 
             foreach (var kvpXoverCombinationInfo in this.m_ucp.XoverCombInfo as Dictionary<int, XoverCombination>)
             {
@@ -269,7 +269,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 // A stereo-linked analog output cannot carry a crossover combination, so its entry
                 // is cleared.
-                if (kvpStereoCfg.Key.ChArea == CHAREA.AUDIO_OUT_ANALOG && kvpStereoCfg.Value == true)
+                if (kvpStereoCfg.Key.ChArea == CHAREA.Output && kvpStereoCfg.Value == true)
                 {
                     m_ucp.XoverCombInfo.Reset(kvpStereoCfg.Key.Channel);
                 }

@@ -25,7 +25,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         private void Attach(UnitConfigParam ucp)
         {
             // 8ch単位でXO処理を行なうので、ucp.XoverCombInfoの要素数ではなく、8ch単位の整数で収めた値を利用する
-            int nChannel = m_ucp.GetChannelNum(CHAREA.XOVER);
+            int nChannel = m_ucp.GetChannelNum(CHAREA.Output);
             foreach (XoverCombination xc in ucp.XoverCombInfo.Values)
             {
                 //無効なチャンネルは無視
@@ -219,9 +219,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     // Looks at this channel and up to three following ones. If channel + nCount
                     // has fewer than 6 filters, buttons above nCount are disabled. For example, if
                     // the next channel is short, buttons 2..4 are disabled on this row.
-                    if (xci.Channel + nCount <= m_ucp.GetChannelNum(CHAREA.XOVER))
+                    if (xci.Channel + nCount <= m_ucp.GetChannelNum(CHAREA.Output))
                     {
-                        ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.XOVER, xci.Channel + nCount);
+                        ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, xci.Channel + nCount);
                         int nMaxFilterNum = m_ucp.FilterNums[cai];
                         //使われていないチャンネルのボタンを無効にする
                         if (nMaxFilterNum < 6)
@@ -241,9 +241,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
             {
                 for (int count = 0; count < 4; count++)
                 {
-                    if (xci.Channel + count <= m_ucp.GetChannelNum(CHAREA.XOVER))
+                    if (xci.Channel + count <= m_ucp.GetChannelNum(CHAREA.Output))
                     {
-                        ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.XOVER, xci.Channel + count);
+                        ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, xci.Channel + count);
                         bool bStereoAssigned = m_ucp.StereoCfg[cai];
                         if (bStereoAssigned)
                         {
@@ -262,10 +262,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 {
                     for (int nsegCount = 0; nsegCount < xci.CombinationNum; nsegCount++)
                     {
-                        if (xci.Channel + nsegCount <= m_ucp.GetChannelNum(CHAREA.XOVER))
+                        if (xci.Channel + nsegCount <= m_ucp.GetChannelNum(CHAREA.Output))
                         {
 
-                            ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.XOVER, xci.Channel + nsegCount);
+                            ChannelAreaInfo cai = ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, xci.Channel + nsegCount);
                             bool bStereoAssigned = m_ucp.StereoCfg[cai];
                             if (bStereoAssigned)
                             {

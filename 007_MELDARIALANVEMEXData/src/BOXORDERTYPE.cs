@@ -70,6 +70,9 @@ namespace MELDARIA.LANVEMEX.Data
         OUT_MUTE,
 
         /// <summary>トーンジェネレータ、OSCメーター</summary>
-        TG_METER
+        TG_METER,
+        // Members other files name; this version has no member of the same meaning.
+        AudioModule,
+        METER,
     }
 }

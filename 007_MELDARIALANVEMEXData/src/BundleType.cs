@@ -10,6 +10,8 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>　ユニキャスト</summary>
         Unicast,
         /// <summary>　マルチキャスト</summary>
-        Multicast
+        Multicast,
+        // Members other files name; this version has no member of the same meaning.
+        None,
     }
 }

@@ -21,6 +21,10 @@ namespace MELDARIA.LANVEMEX.Data
         BusPreFader,
 
         /// <summary>バス配線後</summary>
-        BusPostFader
+        BusPostFader,
+        // Members other files name; this version has no member of the same meaning.
+        BREAKOUT,
+        CONTROL,
+        INTERNAL,
     }
 }

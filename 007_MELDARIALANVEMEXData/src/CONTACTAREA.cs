@@ -18,6 +18,11 @@ namespace MELDARIA.LANVEMEX.Data
         Output_Slot7,
 
         /// <summary>Slot8 出力</summary>
-        Output_Slot8
+        Output_Slot8,
+        // Members other files name; this version has no member of the same meaning.
+        NONVOLATILE,
+        ON_KICK,
+        SUBCARD,
+        TIESYNC,
     }
 }

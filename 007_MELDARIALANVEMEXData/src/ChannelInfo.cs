@@ -4,7 +4,8 @@ using System.Collections.Generic;
 namespace MELDARIA.LANVEMEX.Data
 {
     /// <summary>
-    /// The channel area and channel assigned to one fader key (a DBChannel row).
+    /// The channel area and first channel assigned to one fader key (a DBChannel row). A key holds
+    /// one channel pair, so an assigned key counts 2 channels and an unassigned one none.
     /// </summary>
     public class ChannelInfo
     {
@@ -12,11 +13,42 @@ namespace MELDARIA.LANVEMEX.Data
         {
             this.ChArea = nChArea;
             this.Channel = nChannel;
+            this.ChannelNum = (nChArea == CHAREA.None) ? 0 : 2;
         }
 
         public CHAREA ChArea { get; set; }
 
         public int Channel { get; set; }
+
+        public int ChannelNum { get; set; }
+
+        /// <summary>
+        /// The area's channel type and the first channel, e.g. "IN 3"; empty when unassigned.
+        /// </summary>
+        public string Name
+        {
+            get { return (ChArea == CHAREA.None) ? string.Empty : string.Format("{0} {1}", DataConst.GetChannelTypeString(ChArea), Channel); }
+        }
+
+        public void SetChArea(CHAREA nChArea)
+        {
+            this.ChArea = nChArea;
+        }
+
+        public void SetChannel(int nChannel)
+        {
+            this.Channel = nChannel;
+        }
+
+        /// <summary>
+        /// Copies this assignment into ci, so holders of ci see the change.
+        /// </summary>
+        public void CopyTo(ChannelInfo ci)
+        {
+            ci.ChArea = this.ChArea;
+            ci.Channel = this.Channel;
+            ci.ChannelNum = this.ChannelNum;
+        }
 
         public override bool Equals(object obj)
         {

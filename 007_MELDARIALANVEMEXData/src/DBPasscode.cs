@@ -10,12 +10,10 @@ using MELDARIA.WPFHelper;
 namespace MELDARIA.LANVEMEX.Data
 {
     /// <summary>
-    /// パスコードテーブル: ユーザーレベル有効フラグとパスコード16バイトの1行。
+    /// パスコードテーブル: ユーザーレベル有効フラグとパスコード(M_PASSCODESIZE バイト)の1行。
     /// </summary>
     public class DBPasscode : DBStaticBase, IRequireInitialize, IRequireFileIO
     {
-        public const int PASSCODE_LENGTH = 16;
-
         private static readonly string[] aryCreateTableFormat = {
             "USERLEVEL",
             "PASSCODE1", "PASSCODE2", "PASSCODE3", "PASSCODE4", "PASSCODE5", "PASSCODE6", "PASSCODE7", "PASSCODE8",
@@ -72,7 +70,7 @@ namespace MELDARIA.LANVEMEX.Data
             {
                 byte[] aryValues = new byte[aryCreateTableFormat.Length];
                 aryValues[0] = ent.USERLEVEL;
-                Array.Copy(ent.PASSCODE, 0, aryValues, 1, PASSCODE_LENGTH);
+                Array.Copy(ent.PASSCODE, 0, aryValues, 1, DataConst.M_PASSCODESIZE);
                 InsertRecord(aryValues);
             }
         }
@@ -158,11 +156,11 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                byte[] aryData = new byte[PASSCODE_LENGTH];
+                byte[] aryData = new byte[DataConst.M_PASSCODESIZE];
                 DataRow dr = GetRecord();
                 if (dr != null)
                 {
-                    for (int i = 0; i < PASSCODE_LENGTH; i++)
+                    for (int i = 0; i < DataConst.M_PASSCODESIZE; i++)
                     {
                         aryData[i] = Convert.ToByte(dr[aryCreateTableFormat[1 + i]]);
                     }
@@ -172,7 +170,7 @@ namespace MELDARIA.LANVEMEX.Data
             set
             {
                 Dictionary<string, object> dicParam = new Dictionary<string, object>();
-                for (int i = 0; i < PASSCODE_LENGTH; i++)
+                for (int i = 0; i < DataConst.M_PASSCODESIZE; i++)
                 {
                     dicParam[aryCreateTableFormat[1 + i]] = (i < value.Length) ? value[i] : (byte)0;
                 }
@@ -188,7 +186,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
         public byte UNITID;
         public byte USERLEVEL;
-        public byte[] PASSCODE = new byte[DBPasscode.PASSCODE_LENGTH];
+        public byte[] PASSCODE = new byte[DataConst.M_PASSCODESIZE];
 
         public DBPasscodeEnt() { }
 
@@ -215,7 +213,7 @@ namespace MELDARIA.LANVEMEX.Data
             BinaryReader br = new BinaryReader(ms);
             UNITID = br.ReadByte();
             USERLEVEL = br.ReadByte();
-            PASSCODE = br.ReadBytes(DBPasscode.PASSCODE_LENGTH);
+            PASSCODE = br.ReadBytes(DataConst.M_PASSCODESIZE);
         }
 
         public override void Import(Stream ms, uint nFileVersion, UnitIDType nDstUnitID)

@@ -65,7 +65,7 @@ namespace MELDARIA.LANVEMEX.Data
             }
             catch (Exception ex)
             {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
                 throw ex;
             }
         }

@@ -80,6 +80,14 @@ namespace MELDARIA.LANVEMEX.Data
         /// </summary>
         public const int MEMORYNO_DEFAULT = 1;
         /// <summary>
+        /// モニタバスのレベル取得元チャンネル(L)
+        /// </summary>
+        public const int MONITOR_LEVELSRC_L = 1;
+        /// <summary>
+        /// モニタバスのレベル取得元チャンネル(R)
+        /// </summary>
+        public const int MONITOR_LEVELSRC_R = 2;
+        /// <summary>
         /// DSP0のフィルタ数
         /// </summary>
         public const int M_DSP0FILTERNUM = 216;

@@ -19,6 +19,13 @@ namespace MELDARIA.LANVEMEX.Data {
         public static event EventHandler<EditModeChangedEventArgs> EditModeChanged;
         public static event EventHandler Stored;
         public static event EventHandler RoutingChanged;
+        /// <summary>
+        /// データ同期の項目番号: 編集データは 0、名前は 0xFF、メモリはメモリ番号(1..32)そのもの。
+        /// </summary>
+        public enum PROGRAM_ID {
+            EDIT = 0,
+            NAME = 0xFF
+        }
         public enum TableName {
             DBTimeStamp,
             DBFader,
@@ -91,7 +98,7 @@ namespace MELDARIA.LANVEMEX.Data {
                 m_bEditing = false;
 
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
                 // "throw ex" resets the stack trace; the exception escapes the static constructor,
                 // so the type becomes unusable for the rest of the run.
                 throw ex;
@@ -134,7 +141,7 @@ namespace MELDARIA.LANVEMEX.Data {
             try {
                 SendFlagUpdated?.Invoke(sender, e);
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -142,7 +149,7 @@ namespace MELDARIA.LANVEMEX.Data {
             try {
                 QueryFlagUpdated?.Invoke(sender, e);
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -154,7 +161,7 @@ namespace MELDARIA.LANVEMEX.Data {
                     e.DataAdapter.RowUpdated -= new EventHandler<RowUpdatedEventArgs>(adptSendFlag_RowUpdated);
                 }
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -166,7 +173,7 @@ namespace MELDARIA.LANVEMEX.Data {
                     e.DataAdapter.RowUpdated -= new EventHandler<RowUpdatedEventArgs>(adptQueryFlag_RowUpdated);
                 }
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -404,7 +411,7 @@ namespace MELDARIA.LANVEMEX.Data {
                 }
                 DBParamBase.ClearStoredForConvert();
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
             // This second block runs even when loading failed and was logged, so the work area,
             // the flags and the edit state are rebuilt from whatever was read.
@@ -440,7 +447,7 @@ namespace MELDARIA.LANVEMEX.Data {
                     m_bEditing = false;
                 }
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -472,7 +479,7 @@ namespace MELDARIA.LANVEMEX.Data {
                 DBParamBase.ClearStoredForConvert();
 
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
             try {
                 using (new ExitEditMode()) {
@@ -503,7 +510,7 @@ namespace MELDARIA.LANVEMEX.Data {
                     m_bEditing = false;
                 }
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
@@ -546,7 +553,7 @@ namespace MELDARIA.LANVEMEX.Data {
                                             rii.Initialize();
                                         }
                                     } catch (Exception ex) {
-                                        ex.ErrorLog();
+                                        LoggingHelper.ErrorLog(ex);
                                     }
                                 }
                             } else {
@@ -732,7 +739,7 @@ namespace MELDARIA.LANVEMEX.Data {
                 }
 
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
             return bRet;
         }
@@ -750,7 +757,7 @@ namespace MELDARIA.LANVEMEX.Data {
                 }
 
             } catch (Exception ex) {
-                ex.ErrorLog();
+                LoggingHelper.ErrorLog(ex);
             }
         }
 

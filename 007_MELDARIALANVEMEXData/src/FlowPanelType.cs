@@ -19,5 +19,23 @@ namespace MELDARIA.LANVEMEX.Data
 
         /// <summary>出力：オーディオ系出力</summary>
         Output,
+        // Members other files name; this version has no member of the same meaning.
+        BusMeter,
+        FW_DIRECTOUT,
+        FW_DSP,
+        FW_INPUT,
+        FW_OUTPUT,
+        FW_ROUTER,
+        HEAD,
+        INPORT_TRIM_AND_ATTENUATOR,
+        INPUT,
+        InputMeter,
+        MIXBUS,
+        Meter,
+        NWIT_PVW,
+        OTHERS,
+        OUTPORT_ROUTING,
+        SOURCE_SELECT,
+        SUB_IN,
     }
 }

@@ -24,7 +24,14 @@ namespace MELDARIA.LANVEMEX.Data
         CobraNetIn,
 
         /// <summary>CobraNet出力</summary>
-        CobraNetOut
+        CobraNetOut,
+        // Members other files name; this version has no member of the same meaning.
+        EMIF,
+        EMIF_2,
+        EMIF_OPM,
+        EMIF_OPM_2,
+        UPBX,
+        UV507,
     }
 
     /// <summary>
@@ -98,6 +105,50 @@ namespace MELDARIA.LANVEMEX.Data
 
         /// <summary>CobraNet出力ポート</summary>
         [LabeledEnum("CobraNetOut")]
-        CobraNetOut = 16
+        CobraNetOut = 16,
+        // Members other files name; this version has no member of the same meaning.
+        AD_UNIT,
+        AM936,
+        AM940_Type1,
+        AM940_Type2,
+        BAES3IO_Digital4411,
+        BAIO_Stereo11,
+        BDIO_Digital4411,
+        BLineIO_Analog11,
+        BMIC_Analog11,
+        CFL48,
+        CFX96,
+        CONTACT_24INPUT_OUTPUT,
+        CONTACT_INPUT_INTROSSWITCH,
+        CONTACT_OUTPUT_INTROSSWITCH,
+        CONTROL_MODULE,
+        CONTROL_STEREO_MODULE,
+        Console_In,
+        DA_UNIT,
+        DIGITAL,
+        DM_UNIT,
+        LINE,
+        MA_UNIT,
+        MIC,
+        MIX,
+        NW_UNIT,
+        PC_UNIT,
+        TC_ACC4,
+        TC_ACC8,
+        UPBX,
+        USB,
+        UV507,
+        UV707,
+        UX307_0x50,
+        UX307_0x51,
+        UX307_0x52,
+        UX307_0x53,
+        UX307_0x54,
+        UX307_0x55,
+        UY207,
+        UY407,
+        UY608,
+        UY808,
+        WB936_Back,
     }
 }

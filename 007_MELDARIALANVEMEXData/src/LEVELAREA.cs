@@ -42,7 +42,30 @@ namespace MELDARIA.LANVEMEX.Data
         CobraNetBusPostFader,
 
         /// <summary>収録用へモニター信号を割り当てる場合の入力信号となるバス。</summary>
-        ConsoleMonitorBus
+        ConsoleMonitorBus,
+        // Members other files name; this version has no member of the same meaning.
+        LEVELAREA_ERROR,
+        LEVELAREA_INPUT_CTRL,
+        LEVELAREA_INPUT_MTR,
+        LEVELAREA_INPUT_ONETOUCH,
+        LEVELAREA_INPUT_SAMPLER,
+        LEVELAREA_INPUT_TIE,
+        LEVELAREA_MIX,
+        LEVELAREA_MIX_REMOTEPC,
+        LEVELAREA_OUTPUT_MTR,
+        LEVELAREA_OUTPUT_SP,
+        LOCAL_AFTER_FADER,
+        LOCAL_AFTER_MIX,
+        LOCAL_IN,
+        LOCAL_OUT,
+        LOCAL_OUT_MIX,
+        LOCAL_PRE_FADER,
+        REMOTE_AFTER_FADER,
+        REMOTE_AFTER_MIX,
+        REMOTE_IN,
+        REMOTE_OUT,
+        REMOTE_PRE_FADER,
+        SIDE_CHAIN,
     }
     
     /// <summary>

@@ -139,7 +139,7 @@ namespace MELDARIA.SettingWindow
                     // menu.
                     if (btn == m_btnFunction || btn == m_btnParameter)
                     {
-                        if(FunctionInfo.Function == CFSFunction.FADE) // FADEがフェーダー呼び出し
+                        if(FunctionInfo.Function == CFSFunction.FaderLayer) // FaderLayerがフェーダー呼び出し
                         {
                             // フェーダーレイヤを呼び出すか
                             bool isUseFaderLayer = DataStatic.IsUseFaderLayerRecallInMemorySetting(this.ConsoleID, FunctionInfo.Parameter);
@@ -205,7 +205,7 @@ namespace MELDARIA.SettingWindow
             {
                 // Only RECALL and FADE carry the parameter in their name, so other functions keep
                 // their name when the parameter changes.
-                if (c.FunctionInfo.Function == CFSFunction.MemoryChange || c.FunctionInfo.Function == CFSFunction.FADE)
+                if (c.FunctionInfo.Function == CFSFunction.MemoryChange || c.FunctionInfo.Function == CFSFunction.FaderLayer)
                 {
                     if (!c.m_bDefault)
                     {
@@ -365,7 +365,7 @@ namespace MELDARIA.SettingWindow
                 case CFSFunction.MemoryChange:
                     this.FunctionInfo.Parameter = 1;
                     break;
-                case CFSFunction.FADE:
+                case CFSFunction.FaderLayer:
                     this.FunctionInfo.Parameter = 1;
                     break;
                 default:
@@ -427,7 +427,7 @@ namespace MELDARIA.SettingWindow
             switch (this.FunctionInfo.Function)
             {
                 case CFSFunction.MemoryChange:
-                case CFSFunction.FADE:
+                case CFSFunction.FaderLayer:
                     // The parameter is appended to the function text, so parameter 3 gives that
                     // text followed by "3".
                     this.FunctionInfo.Name = DataConst.GetCFSFunctionString(this.FunctionInfo.Function) + this.FunctionInfo.Parameter;

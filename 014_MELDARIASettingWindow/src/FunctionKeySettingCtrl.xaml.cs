@@ -89,7 +89,7 @@ namespace MELDARIA.SettingWindow
         {
             foreach (FunctionInfo fi in m_lstFunctionInfo)
             {
-                if (fi.No != nSwNo && fi.Function == CFSFunction.FADE && fi.Parameter == nLayer)
+                if (fi.No != nSwNo && fi.Function == CFSFunction.FaderLayer && fi.Parameter == nLayer)
                 {
                     return true;
                 }

@@ -164,8 +164,8 @@ namespace MELDARIA.MonitorView
         /// </summary>
         private void BindMonitorObject()
         {
-            LevelAreaInfo levelLInfo = LevelAreaInfo.GetLevelAreaInfo(LEVELAREA.LA_MONITOR, DataConst.MONITOR_LEVELSRC_L);
-            LevelAreaInfo levelRInfo = LevelAreaInfo.GetLevelAreaInfo(LEVELAREA.LA_MONITOR, DataConst.MONITOR_LEVELSRC_R);
+            LevelAreaInfo levelLInfo = LevelAreaInfo.GetLevelAreaInfo(LEVELAREA.ConsoleMonitorBus, DataConst.MONITOR_LEVELSRC_L);
+            LevelAreaInfo levelRInfo = LevelAreaInfo.GetLevelAreaInfo(LEVELAREA.ConsoleMonitorBus, DataConst.MONITOR_LEVELSRC_R);
 
             // Relies on MonitorIDType and UnitIDType sharing numeric values: destination n reads
             // the database of unit n.

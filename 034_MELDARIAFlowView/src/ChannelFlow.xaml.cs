@@ -47,14 +47,14 @@ namespace MELDARIA.FlowView
 				this.DataContext = ActiveObject;
 
 				m_lstWndMan = lstWndMan;
-				if (FlowPanelType == FlowPanelType.INPUT)
-				{// INPUT時,左側にチャンネル名を表示.
+				if (FlowPanelType == FlowPanelType.Input)
+				{// Input時,左側にチャンネル名を表示.
 					DockPanel.SetDock(cl, Dock.Left);
 					m_dpChannelFlow.Children.Add(cl);
 					this.Width = 650;
 				}
-				else if (FlowPanelType == FlowPanelType.MIXBUS)
-				{// MIXBUS時、左右にチャンネル名を表示.
+				else if (FlowPanelType == FlowPanelType.Bus)
+				{// Bus時、左右にチャンネル名を表示.
 					DockPanel.SetDock(cl, Dock.Left);
 					ChannelLabel m_clRight = cl.CloneForBusRight();
 					DockPanel.SetDock(m_clRight, Dock.Right);
@@ -160,9 +160,9 @@ namespace MELDARIA.FlowView
 				bb.WindowManager = wnd as IBoxButtonWindowManager;
 				m_BBList.Add(bb);
 
-				// Only the first INPUT button gets a connector frame. Order 0 never becomes a
+				// Only the first Input button gets a connector frame. Order 0 never becomes a
 				// MeterBox, so the frame is not lost by the replacement below.
-				if (FlowPanelType == FlowPanelType.INPUT && nOrder == 0)
+				if (FlowPanelType == FlowPanelType.Input && nOrder == 0)
 				{
 					ConnectorBox cb = bb as ConnectorBox;
 					if (cb != null)
@@ -191,11 +191,11 @@ namespace MELDARIA.FlowView
 		{
 			switch (nTypeFlow)
 			{
-				case FlowPanelType.INPUT:
+				case FlowPanelType.Input:
 					return 530;
-				case FlowPanelType.MIXBUS:
+				case FlowPanelType.Bus:
 					return 465;
-				case FlowPanelType.NWIT_PVW:
+				case FlowPanelType.Output:
 					return 605;
 				default:
 					return 0;
@@ -237,11 +237,11 @@ namespace MELDARIA.FlowView
 			rectLine.Height = 3;
 			rectLine.Width = 600;
 
-			if (FlowPanelType == FlowPanelType.INPUT)
+			if (FlowPanelType == FlowPanelType.Input)
 			{
 				Canvas.SetLeft(rectLine, 25);
 			}
-			else if (FlowPanelType == FlowPanelType.MIXBUS)
+			else if (FlowPanelType == FlowPanelType.Bus)
 			{
 				rectLine.Width = 450;
 				Canvas.SetLeft(rectLine, 7);
@@ -268,16 +268,16 @@ namespace MELDARIA.FlowView
 			// visibility changes reach a plain BoxButton.
 			switch (typePanel)
 			{
-				case FlowPanelType.INPUT:
-					if (nOrder == 5 && nChArea != CHAREA.CHAREA_M800) return BOXTYPE.BT_INPUTMETERBOX;
+				case FlowPanelType.Input:
+					if (nOrder == 5 && nChArea != CHAREA.COBRAInput) return BOXTYPE.IN_METER;
 					break;
-				case FlowPanelType.MIXBUS:
-					if (nOrder == 3) return BOXTYPE.BT_MIXMETERBOX;
-					if (nOrder == 5) return BOXTYPE.BT_MIX_5_METERBOX;
+				case FlowPanelType.Bus:
+					if (nOrder == 3) return BOXTYPE.BUS_PFMETER;
+					if (nOrder == 5) return BOXTYPE.BUS_AFMETER;
 					break;
-				case FlowPanelType.NWIT_PVW:
-					if (nOrder == 1) return BOXTYPE.BT_MONOMETERBOX;
-					if (nOrder == 7 && nChArea != CHAREA.CHAREA_MONO) return BOXTYPE.BT_MTXMETERBOX;
+				case FlowPanelType.Output:
+					if (nOrder == 1) return BOXTYPE.OUT_METER;
+					if (nOrder == 7 && nChArea != CHAREA.COBRAOutput) return BOXTYPE.TG_METER;
 					break;
 			}
 			return BOXTYPE.NONE;
@@ -329,19 +329,19 @@ namespace MELDARIA.FlowView
 			{
 				return;
 			}
-			LEVELAREA nLevelArea = LEVELAREA.LEVELAREA_ERROR;
+			LEVELAREA nLevelArea = LEVELAREA.None;
 			switch (ActiveObject.ChAreaInfo.ChArea)
 			{
 				case CHAREA.Input:
 				case CHAREA.AudioBus:
-				case CHAREA.CHAREA_MONO:
+				case CHAREA.COBRAOutput:
 					nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, false);
 					break;
-				case CHAREA.CHAREA_CHACK:
-				case CHAREA.CHAREA_MBCK:
-				case CHAREA.CHAREA_M800:
+				case CHAREA.ExtInBus:
+				case CHAREA.CobraBus:
+				case CHAREA.COBRAInput:
 					// In these areas order 3 binds the non-paired level area and order 5 the
-					// paired one. Any other order leaves LEVELAREA_ERROR, so nothing is bound.
+					// paired one. Any other order leaves None, so nothing is bound.
 					if (nButtonOrder == 3)
 					{
 						nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, false);
@@ -351,7 +351,7 @@ namespace MELDARIA.FlowView
 						nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, true);
 					}
 					break;
-				case CHAREA.CHAREA_MTX:
+				case CHAREA.Output:
 					if (nButtonOrder == 1)
 					{
 						nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, false);
@@ -362,7 +362,7 @@ namespace MELDARIA.FlowView
 					}
 					break;
 			}
-			if (nLevelArea != LEVELAREA.LEVELAREA_ERROR)
+			if (nLevelArea != LEVELAREA.None)
 			{
 				var levelinfo = LevelAreaInfo.GetLevelAreaInfo(nLevelArea, ActiveObject.Channel);
 
@@ -381,7 +381,7 @@ namespace MELDARIA.FlowView
 							status2 = DataDynamic.GetDB(ActiveObject.UnitID).GetLevelStatusObj(levelinfo2);
 						}
 						var montype = DataDynamic.GetMonitorIDType();
-						var mon = DataDynamic.GetDB(ActiveObject.UnitID).GetMonitorSelectStatusObj(montype, ActiveObject.ChArea, ActiveObject.Channel);
+						var mon = DataDynamic.GetDB(ActiveObject.UnitID).GetMonitorSelectStatusObj((ConsoleIDType)montype, ActiveObject.ChArea, ActiveObject.Channel);
 						// Without a monitor-select status, the meter stays unbound even when level
 						// data exists.
 						if (mon != null)
@@ -404,14 +404,14 @@ namespace MELDARIA.FlowView
 			this.DataContext = ActiveObject;
 			switch (FlowPanelType)
 			{
-				case FlowPanelType.INPUT:   
+				case FlowPanelType.Input:   
 					SubBindObject(5);	
 					break;
-				case FlowPanelType.MIXBUS:  
+				case FlowPanelType.Bus:  
 					SubBindObject(3);   
 					SubBindObject(5);   
 					break;
-				case FlowPanelType.NWIT_PVW:
+				case FlowPanelType.Output:
 					SubBindObject(1);	
 					SubBindObject(7);	
 					break;
@@ -425,24 +425,24 @@ namespace MELDARIA.FlowView
 		{
 			switch (FlowPanelType)
 			{
-				case FlowPanelType.INPUT:
-					// On M800 inputs, order 5 stays a plain button (see GetMeterBoxType), so its
+				case FlowPanelType.Input:
+					// On CobraNet inputs, order 5 stays a plain button (see GetMeterBoxType), so its
 					// visibility is left alone.
-					if (ActiveObject.ChAreaInfo.ChArea != CHAREA.CHAREA_M800 &&
+					if (ActiveObject.ChAreaInfo.ChArea != CHAREA.COBRAInput &&
 						m_BBList != null && m_BBList.Count > 5) m_BBList[5].Visibility = visible;
 					break;
-				case FlowPanelType.MIXBUS:
+				case FlowPanelType.Bus:
 					if (m_BBList != null)
 					{
 						if (m_BBList.Count > 3) m_BBList[3].Visibility = visible;
 						if (m_BBList.Count > 5) m_BBList[5].Visibility = visible;
 					}
 					break;
-				case FlowPanelType.NWIT_PVW:
+				case FlowPanelType.Output:
 					if (m_BBList != null)
 					{
 						if (m_BBList.Count > 1) m_BBList[1].Visibility = visible;
-						if (ActiveObject.ChAreaInfo.ChArea == CHAREA.CHAREA_MTX &&
+						if (ActiveObject.ChAreaInfo.ChArea == CHAREA.Output &&
 							m_BBList.Count > 7) m_BBList[7].Visibility = visible;
 					}
 					break;
@@ -457,11 +457,11 @@ namespace MELDARIA.FlowView
 		{
 			switch (FlowPanelType)
 			{
-				case FlowPanelType.INPUT:
+				case FlowPanelType.Input:
 					return 5;
-				case FlowPanelType.MIXBUS:
+				case FlowPanelType.Bus:
 					return 5;
-				case FlowPanelType.NWIT_PVW:
+				case FlowPanelType.Output:
 					return 1;
 			}
 			return -1;
@@ -473,7 +473,7 @@ namespace MELDARIA.FlowView
 			if (mb != null)
 			{
 				var montype = DataDynamic.GetMonitorIDType();
-				var mon = DataDynamic.GetDB(ActiveObject.UnitID).GetMonitorSelectStatusObj(montype, ActiveObject.ChArea, ActiveObject.Channel);
+				var mon = DataDynamic.GetDB(ActiveObject.UnitID).GetMonitorSelectStatusObj((ConsoleIDType)montype, ActiveObject.ChArea, ActiveObject.Channel);
 				if (mon != null)
 				{
 					mb.RebindMonitorSelectStatuObject(mon);

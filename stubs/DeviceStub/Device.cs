@@ -100,6 +100,16 @@ namespace DeviceStub
         public int StatusClientCount { get { lock (m_lock) return m_lstStatusClient.Count; } }
         #endregion
 
+        /// <summary>Drops the data the PC sent, as a unit fresh from the factory.</summary>
+        public void Forget()
+        {
+            lock (m_lock)
+            {
+                ConfigFile = null;
+                StoreFiles.Clear();
+            }
+        }
+
         public void Start()
         {
             Listen(PortSync, ServeSync);

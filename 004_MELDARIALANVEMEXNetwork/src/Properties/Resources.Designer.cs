@@ -287,5 +287,30 @@ namespace MELDARIA.LANVEMEXNetwork.Properties {
                 return ResourceManager.GetString("WRITEERROR_2012C", resourceCulture);
             }
         }
+        
+        internal static string BU_CONFIRM {
+            get {
+                return ResourceManager.GetString("BU_CONFIRM", resourceCulture);
+            }
+        }
+        
+        internal static string BU_TEXT {
+            get {
+                return ResourceManager.GetString("BU_TEXT", resourceCulture);
+            }
+        }
+        
+        internal static string IP_PC_IPCHOICE {
+            get {
+                return ResourceManager.GetString("IP_PC_IPCHOICE", resourceCulture);
+            }
+        }
+        
+        internal static string IP_MES_PC_IPCHOICE {
+            get {
+                return ResourceManager.GetString("IP_MES_PC_IPCHOICE", resourceCulture);
+            }
+        }
+
     }
 }

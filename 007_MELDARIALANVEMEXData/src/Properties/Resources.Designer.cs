@@ -363,15 +363,6 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cancel.
-        /// </summary>
-        public static string Cancel {
-            get {
-                return ResourceManager.GetString("Cancel", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Console Switch.
         /// </summary>
         public static string ConsoleSwitch {
@@ -633,6 +624,33 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Console ID.
+        /// </summary>
+        public static string ID_CONSOLEID {
+            get {
+                return ResourceManager.GetString("ID_CONSOLEID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Console ID Setting.
+        /// </summary>
+        public static string ID_CONSOLEIDSETTING {
+            get {
+                return ResourceManager.GetString("ID_CONSOLEIDSETTING", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Console ID Setting.
+        /// </summary>
+        public static string ID_CONSOLEID_SETTING {
+            get {
+                return ResourceManager.GetString("ID_CONSOLEID_SETTING", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Mes Gettingid.
         /// </summary>
         public static string ID_MES_GETTINGID {
@@ -642,11 +660,29 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The same console ID is set on more than one console..
+        /// </summary>
+        public static string ID_MES_REDUNDANT_CONSOLEID {
+            get {
+                return ResourceManager.GetString("ID_MES_REDUNDANT_CONSOLEID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Mes Redundant Id.
         /// </summary>
         public static string ID_MES_REDUNDANT_ID {
             get {
                 return ResourceManager.GetString("ID_MES_REDUNDANT_ID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is a console whose ID is not set..
+        /// </summary>
+        public static string ID_MES_UNESTABLISHED_CONSOLEID {
+            get {
+                return ResourceManager.GetString("ID_MES_UNESTABLISHED_CONSOLEID", resourceCulture);
             }
         }
         
@@ -705,6 +741,24 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Connectable units.
+        /// </summary>
+        public static string IP_CONNECTABLE {
+            get {
+                return ResourceManager.GetString("IP_CONNECTABLE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Detecting units....
+        /// </summary>
+        public static string IP_DETECTIONUNIT {
+            get {
+                return ResourceManager.GetString("IP_DETECTIONUNIT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Enable Defaultgateway.
         /// </summary>
         public static string IP_ENABLE_DEFAULTGATEWAY {
@@ -732,6 +786,24 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to No network adapter was found..
+        /// </summary>
+        public static string IP_MES_NONIC {
+            get {
+                return ResourceManager.GetString("IP_MES_NONIC", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All units can be connected..
+        /// </summary>
+        public static string IP_MES_NOPROBLEM {
+            get {
+                return ResourceManager.GetString("IP_MES_NOPROBLEM", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Mes Notfound D2008sp.
         /// </summary>
         public static string IP_MES_NOTFOUND_D2008SP {
@@ -750,11 +822,56 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to There is a unit that is not on the same network as this PC..
+        /// </summary>
+        public static string IP_MES_NOTSAMENETWORK {
+            get {
+                return ResourceManager.GetString("IP_MES_NOTSAMENETWORK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The same IP address is set on more than one unit..
+        /// </summary>
+        public static string IP_MES_REDUNDANT_IP {
+            get {
+                return ResourceManager.GetString("IP_MES_REDUNDANT_IP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to _Modify.
+        /// </summary>
+        public static string IP_MODIFY_IPSETTING_A {
+            get {
+                return ResourceManager.GetString("IP_MODIFY_IPSETTING_A", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Pc Ip.
         /// </summary>
         public static string IP_PC_IP {
             get {
                 return ResourceManager.GetString("IP_PC_IP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unconnectable units.
+        /// </summary>
+        public static string IP_UNCONNECTABLE {
+            get {
+                return ResourceManager.GetString("IP_UNCONNECTABLE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unit IP Setting.
+        /// </summary>
+        public static string IP_UNITIP_SETTING {
+            get {
+                return ResourceManager.GetString("IP_UNITIP_SETTING", resourceCulture);
             }
         }
         
@@ -1106,6 +1223,15 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         public static string NW_MES_NODEVICE {
             get {
                 return ResourceManager.GetString("NW_MES_NODEVICE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to _Modify Console ID.
+        /// </summary>
+        public static string NW_MODIFY_CONSOLEID_A {
+            get {
+                return ResourceManager.GetString("NW_MODIFY_CONSOLEID_A", resourceCulture);
             }
         }
         
@@ -1637,6 +1763,15 @@ namespace MELDARIA.LANVEMEX.Data.Properties {
         public static string VER_CHECK_FIRMWAREVERSION {
             get {
                 return ResourceManager.GetString("VER_CHECK_FIRMWAREVERSION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Processor Firmware Version.
+        /// </summary>
+        public static string VER_D2008SP {
+            get {
+                return ResourceManager.GetString("VER_D2008SP", resourceCulture);
             }
         }
         
