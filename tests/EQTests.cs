@@ -14,10 +14,14 @@ namespace D2000GUI.Tests
     /// coefficients (EQCoef and its subclasses) applied to a channel's response (FqQuals), read
     /// back as amplitude, phase and group delay at a frequency. Expected values are worked out by
     /// hand from the analogue prototypes (the bilinear transform keeps them exact at the corner
-    /// and centre frequencies).
+    /// and centre frequencies). The band test reads a unit's EQ table: unit ID4's database, shared
+    /// with the document tests, whose collection keeps them apart.
     /// </summary>
+    [Collection("Document DB")]
     public class EQTests
     {
+        private const UnitIDType Unit = UnitIDType.ID4;
+
         private static FqQuals Response(EQParam eqParam)
         {
             EQCoef coef = new EQCoef();
@@ -51,6 +55,33 @@ namespace D2000GUI.Tests
 
             FqQuals cut = Response(Band(FILTERKIND.PEQ, 1000, -6.0, 1.414213562));
             Assert.Equal(-6.0, cut.GetAmplitude(1000.0), 2);
+        }
+
+        // EQ editor: a band stored in the unit's EQ table (a 4-band input filter on channel 1)
+        // makes the channel's curve; a change of the row, announced as from the unit, moves it.
+        [Fact]
+        public void BandInTheUnitsTableDrivesTheChannelCurve()
+        {
+            DataConfig.GetDB(Unit).Initialize(DateTime.Now);
+            DataParam.GetDB(Unit).Initialize(DateTime.Now);
+            DataParam.GetDB(Unit).NewFilter(1, BOXTYPE.IN_FILTER, 4);
+            DataParam.GetDB(Unit).LoadToWorkAreaForEQ();
+
+            EQChnlObj chnl = EQChnlObj.CreateEQChnlObj(Unit, CHAREA.Input, 1, BOXTYPE.IN_FILTER);
+            Assert.Equal(4, chnl.EQPointNum);
+            Assert.Equal(0.0, chnl.FqQuals.GetAmplitude(1000.0), 6);
+
+            // PEQ, 1000 Hz (Hz x 10000), +6.0 dB (x 10), Q index 48 (Q 1.414), on
+            EQPointObj band = chnl.GetEQPoint(0);
+            DataParam.GetDB(Unit).SetInt32Values("DBEQ", new Dictionary<string, object> {
+                { "FILTERTYPE", (int)FILTERKIND.PEQ }, { "FREQ", 10000000 }, { "GAIN", 60 }, { "QINDEX", 48 }, { "EQON", 1 } }, band.RID);
+            band.OnNotifyDataChanged(null);
+            Assert.Equal(FILTERKIND.PEQ, band.FilterKind);
+            Assert.Equal(6.0, chnl.FqQuals.GetAmplitude(1000.0), 2);
+
+            // a channel object built afresh from the table has the same curve
+            EQChnlObj chnlAgain = EQChnlObj.CreateEQChnlObj(Unit, CHAREA.Input, 1, BOXTYPE.IN_FILTER);
+            Assert.Equal(6.0, chnlAgain.FqQuals.GetAmplitude(1000.0), 2);
         }
 
         // Removing a stage (the old coefficients when a point changes) leaves the response flat.

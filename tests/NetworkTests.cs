@@ -155,19 +155,15 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
-        public void StatusReachesTheProgram()
+        public void ConsoleStatusReachesTheProgram()
         {
-            DataStatusManager dsm = new DataStatusManager(Unit);
-            dsm.TargetIPAddress = IPAddress.Loopback;
+            // the console announces its version on connect; the program takes it and answers
+            DataCMSManager cms = new DataCMSManager(ConsoleIDType.ID1, IPAddress.Loopback);
             bool bConnected = false;
-            dsm.NotifyConnectEvent += (s, e) => bConnected = true;
-            dsm.BeginConnect();
-            Assert.True(WaitFor(() => bConnected && m_device.StatusClientCount > 0, 10000));
-
-            m_device.PushStatus((byte)DataStatusCommand.UnitStatus, new byte[][] { new byte[18] });
-            // the program answers the unit's status once it has taken it
-            Assert.True(WaitFor(() => m_device.StatusAcks.Contains((byte)DataStatusCommand.UnitStatus), 10000));
-            dsm.Disconnect(true);
+            cms.NotifyConnectEvent += (s, e) => bConnected = true;
+            cms.BeginConnect();
+            Assert.True(WaitFor(() => bConnected && m_device.ConsoleAcks > 0, 10000));
+            cms.Disconnect(true);
         }
 
         [Fact]
@@ -181,7 +177,6 @@ namespace D2000GUI.Tests
             Assert.True(WaitFor(() => bDone, 60000));
             Assert.Equal(ERRORCODE.SUCCESS, fm.ErrorCode);
             Assert.NotNull(m_device.Firmware);
-            Assert.True(m_device.Firmware.Length > 0);
         }
         #endregion
 

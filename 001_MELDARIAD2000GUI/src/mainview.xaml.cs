@@ -32,7 +32,7 @@ namespace MELDARIA.D2000GUI
         /// <summary>
         /// ConsoleView
         /// </summary>
-        private ConsoleViewPanel m_ConsoleViewPanel;
+        private ConsoleView m_ConsoleViewPanel;
 
         /// <summary>
         /// ContentsView
@@ -103,9 +103,8 @@ namespace MELDARIA.D2000GUI
                 {
                     return false;
                 }
-                // ConnectStatus is stored as a number and compared after a cast. Any value other
-                // than Online counts as not online.
-                ConnectState ConnectState = (ConnectState)m_unitActive.LANVEMEXUnitInfo.ConnectStatus;
+                // Any value other than Online counts as not online.
+                ConnectState ConnectState = m_unitActive.LANVEMEXUnitInfo.ConnectStateObj.ConnectState;
                 if (ConnectState == ConnectState.Online)
                 {
                     return true;
@@ -124,7 +123,7 @@ namespace MELDARIA.D2000GUI
                 InitializeComponent();
                 // The subscription lasts for the life of this control and is never removed here.
                 // The DB keeps this view alive and keeps notifying it.
-                DataDynamic.GetDB().ConsoleConnectStateChanged += MainView_ConsoleConnectStateChanged;
+                DataDynamic.ConsoleConnectStateChanged += MainView_ConsoleConnectStateChanged;
             }
             catch (System.Exception ex)
             {
@@ -195,23 +194,23 @@ namespace MELDARIA.D2000GUI
                         FlowPanelType panelType;
                         if(tabItem.Name == "m_tabInput")
                         {
-                            panelType = FlowPanelType.InputView;
+                            panelType = FlowPanelType.Input;
                         }
                         else if (tabItem.Name == "m_tabInputmatrix")
                         {
-                            panelType = FlowPanelType.InputMatrixView;
+                            panelType = FlowPanelType.InputMatrix;
                         }
                         else if (tabItem.Name == "m_tabBus")
                         {
-                            panelType = FlowPanelType.BusView;
+                            panelType = FlowPanelType.Bus;
                         }
                         else if (tabItem.Name == "m_tabOutputmatrix")
                         {
-                            panelType = FlowPanelType.OutputMatrixView;
+                            panelType = FlowPanelType.OutputMatrix;
                         }
                         else if (tabItem.Name == "m_tabOutput")
                         {
-                            panelType = FlowPanelType.OutputView;
+                            panelType = FlowPanelType.Output;
                         }
                         else
                         {
@@ -229,11 +228,11 @@ namespace MELDARIA.D2000GUI
                                 // Visibility is updated first, because the new panel type can hide
                                 // the contents view. For example, a matrix tab makes
                                 // IsContentsViewHideScene true.
-                                ChangeVisibleState(ViewKind.ContentsView);
+                                ChangeVisibleState(ViewKind.Contents);
 
                                 // With the refresh flag set to true, m_dlgCreateContent takes the
                                 // full rebuild path for the new panel type.
-                                ChangeContentsItemWithoutReflesh(ViewKind.ContentsView, true);
+                                ChangeContentsItemWithoutReflesh(ViewKind.Contents, true);
                             }
                         }
                     }
@@ -261,12 +260,12 @@ namespace MELDARIA.D2000GUI
                     bool isChange = m_manTargetBoxButton.ChangeSelectedBoxButton(boxbtn);
                     if (isChange)
                     {
-                        ViewKind changeVKind = ViewKind.ContentsView;
+                        ViewKind changeVKind = ViewKind.Contents;
                         // A meter box retargets the level-monitor panel. Every other box retargets
                         // the contents panel.
                         if (boxbtn.IsMeterBox)
                         {
-                            changeVKind = ViewKind.LevelMonitor;
+                            changeVKind = ViewKind.ConsoleLevelMonitor;
                         }
 
                         ChangeContentsItemWithoutReflesh(changeVKind, false);
@@ -286,7 +285,7 @@ namespace MELDARIA.D2000GUI
         {
             try
             {
-                ChangeContentsItemWithoutReflesh(ViewKind.LevelMonitor, false);
+                ChangeContentsItemWithoutReflesh(ViewKind.ConsoleLevelMonitor, false);
             }
             catch (System.Exception ex)
             {
@@ -396,7 +395,7 @@ namespace MELDARIA.D2000GUI
                 }
                 // This needs m_manTargetBoxButton, which exists only after LayoutProcessorControls
                 // has run for a ProcessorManager.
-                ChangeContentsItemWithoutReflesh(ViewKind.ContentsView, true);
+                ChangeContentsItemWithoutReflesh(ViewKind.Contents, true);
             }
             else
             {
@@ -406,11 +405,11 @@ namespace MELDARIA.D2000GUI
                     LayoutConsoleControls(manActive);
                 }
             }
-            ChangeVisibleState(ViewKind.ContentsView);
+            ChangeVisibleState(ViewKind.Contents);
             // For a console unit this also reaches m_manTargetBoxButton. That manager is created
             // only on the processor path, so a processor must have been shown since the last
             // DeleteContents.
-            ChangeContentsItemWithoutReflesh(ViewKind.LevelMonitor, true);
+            ChangeContentsItemWithoutReflesh(ViewKind.ConsoleLevelMonitor, true);
 
             // Placement comes last, after the contents have been filled and visibility has been
             // set, so panels are docked or floated in their final state.
@@ -445,7 +444,7 @@ namespace MELDARIA.D2000GUI
 
             if (m_ctrlContents == null)
             {
-                m_ctrlContents = new ContentsControl(ViewKind.ContentsView
+                m_ctrlContents = new ContentsControl(ViewKind.Contents
                                     , dlgGetContentsTargetChannelAreaInfo
                                     , dlgGetLevelMonitorTargetLevelAreaInfo
                                     );
@@ -455,7 +454,7 @@ namespace MELDARIA.D2000GUI
 
             if (m_ctrlLevelMonitor == null)
             {
-                m_ctrlLevelMonitor = new ContentsControl(ViewKind.LevelMonitor
+                m_ctrlLevelMonitor = new ContentsControl(ViewKind.ConsoleLevelMonitor
                                     , dlgGetContentsTargetChannelAreaInfo
                                     , dlgGetLevelMonitorTargetLevelAreaInfo
                                     );
@@ -503,7 +502,7 @@ namespace MELDARIA.D2000GUI
             {
                 // Only the two ContentsControl panels can be docked or floated. Any other ViewKind
                 // passed by the DockingManager is ignored.
-                if(viewkind == ViewKind.ContentsView || viewkind == ViewKind.LevelMonitor)
+                if(viewkind == ViewKind.Contents || viewkind == ViewKind.ConsoleLevelMonitor)
                 {
                     if(bDock)
                     {
@@ -553,10 +552,10 @@ namespace MELDARIA.D2000GUI
         {
             if(m_ConsoleViewPanel == null)
             {
-                m_ConsoleViewPanel = manConsole.CreateView() as ConsoleViewPanel;
+                m_ConsoleViewPanel = manConsole.CreateView() as ConsoleView;
                 // The handler is attached only when the panel is first created, so repeated
                 // rebuilds do not subscribe it twice.
-                m_ConsoleViewPanel.m_ConsoleView.LevelMonitorFaderLayerChanged += ConsoleLevelMonitor_FaderLayerChanged;
+                m_ConsoleViewPanel.AddHandler(ConsoleViewPanel.LevelMonitorFaderLayerChangedEvent, new RoutedEventHandler(ConsoleLevelMonitor_FaderLayerChanged));
                 // This aligns the new console view with the current connection state. Later
                 // changes arrive through ConsoleConnectStateChanged.
                 ChangeConsoleMode();
@@ -571,8 +570,8 @@ namespace MELDARIA.D2000GUI
             // Clearing the children and closing both floating windows leaves every panel without a
             // parent. After this, any placement can add them again.
             m_MainViewArea.Children.Clear();
-            CloseViewPanelWindow(ViewKind.ContentsView);
-            CloseViewPanelWindow(ViewKind.LevelMonitor);
+            CloseViewPanelWindow(ViewKind.Contents);
+            CloseViewPanelWindow(ViewKind.ConsoleLevelMonitor);
         }
 
         /// <summary>
@@ -687,14 +686,14 @@ namespace MELDARIA.D2000GUI
         /// </summary>
         private UserControl GetViewPanel(ViewKind viewkind)
         {
-            if(viewkind == ViewKind.ContentsView)
+            if(viewkind == ViewKind.Contents)
             {
                 if(m_ctrlContents != null)
                 {
                     return m_ctrlContents;
                 }
             }
-            else if(viewkind == ViewKind.LevelMonitor)
+            else if(viewkind == ViewKind.ConsoleLevelMonitor)
             {
                 if (m_ctrlLevelMonitor != null)
                 {
@@ -711,7 +710,7 @@ namespace MELDARIA.D2000GUI
         {
             // Only the contents view can be hidden. The level monitor is always made visible.
             bool bIsVisibile = true;
-            if (viewkind == ViewKind.ContentsView
+            if (viewkind == ViewKind.Contents
                 && IsContentsViewHideScene
                 )
             {
@@ -756,16 +755,16 @@ namespace MELDARIA.D2000GUI
         private void m_dlgCreateContent(ViewKind viewkind, bool bReflesh)
         {
             bool bIsMeter = false;
-            if (viewkind == ViewKind.LevelMonitor)
+            if (viewkind == ViewKind.ConsoleLevelMonitor)
             {
                 bIsMeter = true;
             }
 
             // The target box decides what to show. The second box, fetched as Contents, is
             // compared with it to decide whether the existing items can be kept or reused.
-            BoxButton targetBB = m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Meter
+            BoxButton targetBB = m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Now
                                 , bIsMeter);
-            BoxButton firstBB = m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Contents
+            BoxButton firstBB = m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Pre
                                 , bIsMeter);
 
             ContentsControl ctrl = GetViewPanel(viewkind) as ContentsControl;
@@ -784,7 +783,7 @@ namespace MELDARIA.D2000GUI
             //Processorの処理
             if(IsProcessorView)
             {
-                if (viewkind == ViewKind.ContentsView)
+                if (viewkind == ViewKind.Contents)
                 {
                     // The same box type without a forced refresh lets the items be reused, or just
                     // the first item be swapped, instead of rebuilding the whole panel.
@@ -797,7 +796,7 @@ namespace MELDARIA.D2000GUI
                                 IBoxButtonWindowManager targetWindow = targetBB.WindowManager;
                                 if(targetWindow != null)
                                 {
-                                    ContentsItem newContentsItem = m_unitActive.CreateCanReplaceContentsItem(targetBB.BoxType, targetWindow);
+                                    ContentsItem newContentsItem = ((ProcessorManager)m_unitActive).CreateCanReplaceContentsItem(targetBB.BoxType, targetWindow);
 
                                     // Only the item at index 0 is replaced. The other tabs stay as
                                     // they are.
@@ -809,7 +808,7 @@ namespace MELDARIA.D2000GUI
                                 IBoxButtonWindowManager targetWindow = targetBB.WindowManager;
                                 if (targetWindow != null)
                                 {
-                                    ContentsItem[] contentsItems = m_unitActive.CreateBoxButtonContentsItems(targetBB.BoxType, targetWindow
+                                    ContentsItem[] contentsItems = ((ProcessorManager)m_unitActive).CreateBoxButtonContentsItems(targetBB.BoxType, targetWindow
                                                                         , m_manTargetBoxButton
                                                                         );
 
@@ -827,12 +826,12 @@ namespace MELDARIA.D2000GUI
                                     }
                                     #endregion
                                 }
-                                //Contentsを0(IOカード情報)に移動しておく
+                                //Contentsを0(ボックスの設定画面)に移動しておく
                                 if(!bReflesh)
                                 {
                                     // After a rebuild that was not forced, the panel goes back to
-                                    // card information. A forced refresh keeps the current tab.
-                                    ctrl.ActiveContentsType = ContentsType.CardInformation;
+                                    // the box's own settings. A forced refresh keeps the current tab.
+                                    ctrl.ActiveContentsType = ContentsType.OnlyOneType;
                                 }
                             }                           
                         }
@@ -842,7 +841,7 @@ namespace MELDARIA.D2000GUI
                         IBoxButtonWindowManager targetWindow = targetBB.WindowManager;
                         if (targetWindow != null)
                         {
-                            ContentsItem[] contentsItems = m_unitActive.CreateBoxButtonContentsItems(targetBB.BoxType, targetWindow
+                            ContentsItem[] contentsItems = ((ProcessorManager)m_unitActive).CreateBoxButtonContentsItems(targetBB.BoxType, targetWindow
                                                                 , m_manTargetBoxButton
                                                                 );
 
@@ -857,15 +856,15 @@ namespace MELDARIA.D2000GUI
                             }
                             #endregion
                         }
-                        //Contentsを0(IOカード情報)に移動しておく
-                        ctrl.ActiveContentsType = ContentsType.CardInformation;
+                        //Contentsを0(ボックスの設定画面)に移動しておく
+                        ctrl.ActiveContentsType = ContentsType.OnlyOneType;
                     }
                 }
                 else//LevelMonitor
                 {
                     #region Target ChannelAreaInfoを切り替える箇所
                     List<ContentsItem> colContentsItems = new List<ContentsItem>();
-                    m_unitActive.CreateLevelMonitorContentsItem(ref colContentsItems, m_manTargetBoxButton);
+                    ((ProcessorManager)m_unitActive).CreateLevelMonitorContentsItem(ref colContentsItems, m_manTargetBoxButton);
                     // ToArray never returns null, so the level-monitor tabs are always replaced,
                     // even with an empty set.
                     ContentsItem[] contentsItems = colContentsItems.ToArray();
@@ -911,7 +910,7 @@ namespace MELDARIA.D2000GUI
             }//ProcessorManagerの場合
             else
             {
-                if (viewkind == ViewKind.LevelMonitor)
+                if (viewkind == ViewKind.ConsoleLevelMonitor)
                 {
                     ConsoleManager manConsole = m_unitActive as ConsoleManager;
                     if (manConsole != null)
@@ -944,7 +943,7 @@ namespace MELDARIA.D2000GUI
         {
             // The box stored as the non-meter Meter target is the one used for matrix copy and
             // paste.
-            return m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Meter, false);
+            return m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Now, false);
         }
 
         /// <summary>
@@ -952,10 +951,11 @@ namespace MELDARIA.D2000GUI
         /// </summary>
         private void ChangeConsoleMode()
         {
-            // The state is collapsed to online or offline. Any MAIN state other than Online, such
-            // as connecting, shows the console as offline.
+            // The state is collapsed to online or offline. Any state of the shown console other
+            // than Online, such as connecting, shows the console as offline.
             int nOffline = (int)ConnectState.Offline;
-            if (DataDynamic.GetDB().GetConnectState(ConsoleIDType.MAIN) != ConnectState.Online)
+            ConsoleManager manConsole = m_unitActive as ConsoleManager;
+            if (manConsole == null || DataDynamic.GetConnectState(manConsole.ConsoleID) != ConnectState.Online)
             {
                 nOffline = (int)ConnectState.Offline;
             }

@@ -87,6 +87,33 @@ namespace MELDARIA.LANVEMEX.Manager
             return null;
         }
 
+        private ConsoleViewManager m_manConsoleView;
+
+        /// <summary>
+        /// このコンソールのメインビュー(ConsoleView)を作成する。作成済みならそれを返す。
+        /// </summary>
+        public System.Windows.Controls.ContentControl CreateView()
+        {
+            if (m_manConsoleView == null)
+            {
+                m_manConsoleView = new ConsoleViewManager();
+                m_manConsoleView.Attach(this);
+            }
+            return m_manConsoleView.CreateView();
+        }
+
+        /// <summary>
+        /// レベルモニタの項目: 指定フェーダーレイヤのレベルモニタ。
+        /// </summary>
+        public void CreateLevelMonitorContentsItem(ref List<MELDARIA.LANVEMEXCtrl.ContentsItem> lstItem, FaderLayer nLayer)
+        {
+            ConsoleLevelMonitorManager manLevel = GetConsoleLevelMonitorManager(nLayer);
+            if (manLevel != null)
+            {
+                lstItem.Add(new MELDARIA.LANVEMEXCtrl.ContentsItem(ContentsType.FaderLayer, manLevel.BoxName, manLevel.CreateAnotherView()));
+            }
+        }
+
         /// <summary>
         /// A console has no processor unit, so this is always null.
         /// </summary>

@@ -297,8 +297,8 @@ namespace MELDARIA.LANVEMEX.Manager
             // MainView管理のリスト
             m_lstMainViewManager = new List<IMainViewManager>();
             m_lstMatrixManager = new List<MatrixManager>();
-            m_lstMatrixManager.Add(new MatrixManager(this.UnitID, MATRIXTYPE.MIXMATRIX, m_lstMatrixObj));
-            m_lstMatrixManager.Add(new MatrixManager(this.UnitID, MATRIXTYPE.MONITORMATRIX, m_lstMatrixObj));
+            m_lstMatrixManager.Add(new MatrixManager(this.UnitID, MATRIXTYPE.Input, m_lstMatrixObj));
+            m_lstMatrixManager.Add(new MatrixManager(this.UnitID, MATRIXTYPE.Output, m_lstMatrixObj));
 
             // WindowManager管理のリスト
             m_lstWindowManager = new List<IWindowManager>();

@@ -44,6 +44,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             try
             {
+                m_ipaTarget = ipaTarget;
                 m_thTimeout.RegisterTimer((DataCMOManager.TIMEOUT.WAITACK), OnReceiveTimeout);
                 m_thTimeout.RegisterTimer((DataCMOManager.TIMEOUT.CHECKING), OnQueryTimeout);
                 m_thTimeout.RegisterTimer((DataCMOManager.TIMEOUT.LIVECHECK), OnLiveCheck);

@@ -70,6 +70,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             try
             {
+                m_ipaTarget = ipaTarget;
                 m_pdcmm = null;
                 m_thTimeout.RegisterTimer(TIMERKEY.CONNECT, OnConnectTimeout);
                 m_thTimeout.RegisterTimer(TIMERKEY.LIVECHECK, OnLiveCheck);

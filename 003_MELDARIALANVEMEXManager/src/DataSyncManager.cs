@@ -159,6 +159,11 @@ namespace MELDARIA.LANVEMEX.Manager {
 		public DataEditManager EditManager { get; private set; }
 
 		/// <summary>
+		/// 編集用接続と同時に張るステータス受信用接続 (ポート2010)
+		/// </summary>
+		public DataStatusManager StatusManager { get; private set; }
+
+		/// <summary>
 		/// 編集用接続が確立して作られたユニット
 		/// </summary>
 		public D2KSPUnit CreatedUnit { get; private set; }
@@ -635,6 +640,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 			EditManager.NotifyConnectEvent -= OnEditConnect;
 			EditManager.NotifyCloseEvent -= OnEditClose;
 			WaitMode = WAITMODE.Connect;
+			StatusManager = new DataStatusManager(UnitID);
+			StatusManager.TargetIPAddress = TargetIPAddress;
+			StatusManager.BeginConnect();
 			CreatedUnit = new D2KSPUnit(UnitID);
 			Raise(NotifySuccessionEvent);
 			Raise(NotifyDataEditConnectedEvent);

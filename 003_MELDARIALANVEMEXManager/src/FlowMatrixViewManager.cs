@@ -50,7 +50,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 // source select, and a later one overwrites an earlier one.
                 foreach (MatrixManager man in this.ProcessorManager.Unit.MatrixManagers)
                 {
-                    if (man.MatrixType == MATRIXTYPE.OUTPORT)
+                    if (man.MatrixType == MATRIXTYPE.Output)
                         this.m_dicMatrixManager[FlowPanelType.OUTPORT_ROUTING] = man;
                     else
                         this.m_dicMatrixManager[FlowPanelType.SOURCE_SELECT] = man;

@@ -649,6 +649,95 @@ namespace MELDARIA.LANVEMEX.Manager
         #endregion
 
 
+        #region CreateView - フロー表示パネルを作成する(MainView)
+        private Dictionary<FlowPanelType, FlowManager> m_dicFlowManager;
+        private MELDARIA.FlowView.FlowViewPanel m_FlowViewPanel;
+
+        /// <summary>
+        /// 入力/バス/出力のフローと入出力マトリクスを並べたフロー表示パネルを作成する。作成済みならそれを返す。
+        /// </summary>
+        public UserControl CreateView()
+        {
+            if (m_FlowViewPanel == null)
+            {
+                m_dicFlowManager = new Dictionary<FlowPanelType, FlowManager>();
+                var dicFlowView = new Dictionary<FlowPanelType, MELDARIA.FlowView.FlowView>();
+                foreach (FlowPanelType typeFlow in DataConst.FlowPanelTypeChannelSectionEnumeration())
+                {
+                    m_dicFlowManager[typeFlow] = new FlowManager(this.UnitID, typeFlow, this.GetListWindowManager);
+                    dicFlowView[typeFlow] = m_dicFlowManager[typeFlow].CreateView() as MELDARIA.FlowView.FlowView;
+                }
+                UserControl panelInputMatrix = null;
+                UserControl panelOutputMatrix = null;
+                foreach (MatrixManager man in this.Unit.MatrixManagers)
+                {
+                    if (man.MatrixType == MATRIXTYPE.Input)
+                    {
+                        panelInputMatrix = man.CreateView() as UserControl;
+                    }
+                    else if (man.MatrixType == MATRIXTYPE.Output)
+                    {
+                        panelOutputMatrix = man.CreateView() as UserControl;
+                    }
+                }
+                m_FlowViewPanel = new MELDARIA.FlowView.FlowViewPanel(dicFlowView, panelInputMatrix, panelOutputMatrix, this.UnitID);
+            }
+            return m_FlowViewPanel;
+        }
+
+        /// <summary>
+        /// フロー表示パネルのメーターボックスを表示する。
+        /// </summary>
+        public void ShowMeterBox()
+        {
+            foreach (FlowManager flow in m_dicFlowManager.Values)
+            {
+                flow.ShowMeterBox(true);
+            }
+        }
+        #endregion
+
+        #region コンテンツビューの項目を作成する(MainView)
+        /// <summary>
+        /// ボックスの設定画面の項目(コンテンツビューの先頭のタブ)。
+        /// </summary>
+        public MELDARIA.LANVEMEXCtrl.ContentsItem CreateCanReplaceContentsItem(BOXTYPE nBoxType, MELDARIA.FlowView.IBoxButtonWindowManager manWnd)
+        {
+            return new MELDARIA.LANVEMEXCtrl.ContentsItem(ContentsType.OnlyOneType, manWnd.BoxName, manWnd.CreateAnotherView());
+        }
+
+        /// <summary>
+        /// ボックスのコンテンツビューの項目: ボックスの設定画面と、フェーダー種別のボックスではそのチャンネル領域のフェーダー一覧。
+        /// </summary>
+        public MELDARIA.LANVEMEXCtrl.ContentsItem[] CreateBoxButtonContentsItems(BOXTYPE nBoxType, MELDARIA.FlowView.IBoxButtonWindowManager manWnd, TargetBoxButtonManager manTargetBoxButton)
+        {
+            var lstItem = new List<MELDARIA.LANVEMEXCtrl.ContentsItem>();
+            lstItem.Add(CreateCanReplaceContentsItem(nBoxType, manWnd));
+            ChannelAreaInfo cai = manTargetBoxButton.ActiveTargetContentsChannelAreaInfo;
+            if (TargetBoxButtonManager.IsFaderBox(nBoxType) && cai != null)
+            {
+                FaderAllManager manFaderAll = GetFaderAllManager(cai.ChArea);
+                if (manFaderAll != null)
+                {
+                    lstItem.Add(new MELDARIA.LANVEMEXCtrl.ContentsItem(DataConst.GetFaderContentsType(cai.ChArea), manFaderAll.BoxName, manFaderAll.CreateAnotherView()));
+                }
+            }
+            return lstItem.ToArray();
+        }
+
+        /// <summary>
+        /// レベルモニタの項目: レベルエリアごとのレベルモニタ一覧(コンテンツ種類はレベルエリアと同名)。
+        /// </summary>
+        public void CreateLevelMonitorContentsItem(ref List<MELDARIA.LANVEMEXCtrl.ContentsItem> lstItem, TargetBoxButtonManager manTargetBoxButton)
+        {
+            foreach (LevelMonitorAllManager manager in this.Unit.LevelMonitorAllManagers)
+            {
+                ContentsType nContentsType = (ContentsType)Enum.Parse(typeof(ContentsType), manager.LevelArea.ToString());
+                lstItem.Add(new MELDARIA.LANVEMEXCtrl.ContentsItem(nContentsType, manager.BoxName, manager.CreateAnotherView()));
+            }
+        }
+        #endregion
+
         #region GetD2KSPUnit - D2KSPUnitを取得する
         /// <summary>
         /// Returns null once Dispose has run.

@@ -75,7 +75,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             get
             {
-                var bb = GetTargetBoxButton(TargetBoxType.Setting, false);
+                var bb = GetTargetBoxButton(TargetBoxType.Now, false);
                 if (bb != null)
                 {
                     // The channel area info comes from the Setting button of the flow panel that
@@ -95,7 +95,7 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 // The meter dictionary always holds a Setting key, but the stored button can be
                 // null if the first-channel delegate returned null.
-                var bb = m_dicTargetMeterBoxButton[TargetBoxType.Setting];
+                var bb = m_dicTargetMeterBoxButton[TargetBoxType.Now];
                 if (bb != null)
                 {
                     // Only a MeterBox gives a level area; any other button in this slot yields
@@ -117,11 +117,11 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             get
             {
-                if (ActiveFlowPanelType == FlowPanelType.MixMatrix)
+                if (ActiveFlowPanelType == FlowPanelType.InputMatrix)
                 {
                     return true;
                 }
-                if (ActiveFlowPanelType == FlowPanelType.BasicMatrix)
+                if (ActiveFlowPanelType == FlowPanelType.OutputMatrix)
                 {
                     return true;
                 }
@@ -147,37 +147,37 @@ namespace MELDARIA.LANVEMEX.Manager
         private void SetupTargetBoxButtonDictionary(Func<FlowPanelType, bool, BoxButton> dlgGetFirstChannelBoxButton)
         {
             #region 各 フローパネルTypeに対するターゲットBoxのディクショナリを作成する
-            // Only NetworkConfig, MixFlow and BasicFlow get entries; for any other
+            // Only Input, Bus and Output get entries; for any other
             // ActiveFlowPanelType, such as a matrix type, the getter returns null and the setter
             // does nothing.
             m_dicTargetBoxButton = new Dictionary<FlowPanelType, Dictionary<TargetBoxType, BoxButton>>();
-            m_dicTargetBoxButton[FlowPanelType.NetworkConfig] = new Dictionary<TargetBoxType, BoxButton>();
+            m_dicTargetBoxButton[FlowPanelType.Input] = new Dictionary<TargetBoxType, BoxButton>();
 
             // These placeholder buttons remain in place as Contents until ChangeContentsItem
             // records a real one.
-            m_dicTargetBoxButton[FlowPanelType.NetworkConfig][TargetBoxType.Contents] = new BoxButton();
-            m_dicTargetBoxButton[FlowPanelType.NetworkConfig][TargetBoxType.Setting] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Input][TargetBoxType.Pre] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Input][TargetBoxType.Now] = new BoxButton();
 
-            m_dicTargetBoxButton[FlowPanelType.MixFlow] = new Dictionary<TargetBoxType, BoxButton>();
-            m_dicTargetBoxButton[FlowPanelType.MixFlow][TargetBoxType.Contents] = new BoxButton();
-            m_dicTargetBoxButton[FlowPanelType.MixFlow][TargetBoxType.Setting] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Bus] = new Dictionary<TargetBoxType, BoxButton>();
+            m_dicTargetBoxButton[FlowPanelType.Bus][TargetBoxType.Pre] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Bus][TargetBoxType.Now] = new BoxButton();
 
-            m_dicTargetBoxButton[FlowPanelType.BasicFlow] = new Dictionary<TargetBoxType, BoxButton>();
-            m_dicTargetBoxButton[FlowPanelType.BasicFlow][TargetBoxType.Contents] = new BoxButton();
-            m_dicTargetBoxButton[FlowPanelType.BasicFlow][TargetBoxType.Setting] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Output] = new Dictionary<TargetBoxType, BoxButton>();
+            m_dicTargetBoxButton[FlowPanelType.Output][TargetBoxType.Pre] = new BoxButton();
+            m_dicTargetBoxButton[FlowPanelType.Output][TargetBoxType.Now] = new BoxButton();
 
             m_dicTargetMeterBoxButton = new Dictionary<TargetBoxType, BoxButton>();
-            m_dicTargetMeterBoxButton[TargetBoxType.Contents] = new BoxButton();
-            m_dicTargetMeterBoxButton[TargetBoxType.Setting] = new BoxButton();
+            m_dicTargetMeterBoxButton[TargetBoxType.Pre] = new BoxButton();
+            m_dicTargetMeterBoxButton[TargetBoxType.Now] = new BoxButton();
 
             #endregion
 
-            m_dicTargetBoxButton[FlowPanelType.NetworkConfig][TargetBoxType.Setting] = dlgGetFirstChannelBoxButton(FlowPanelType.NetworkConfig, false);
-            m_dicTargetBoxButton[FlowPanelType.MixFlow][TargetBoxType.Setting] = dlgGetFirstChannelBoxButton(FlowPanelType.MixFlow, false);
-            m_dicTargetBoxButton[FlowPanelType.BasicFlow][TargetBoxType.Setting] = dlgGetFirstChannelBoxButton(FlowPanelType.BasicFlow, false);
-            // The meter Setting slot is filled with the first meter channel from the NetworkConfig
+            m_dicTargetBoxButton[FlowPanelType.Input][TargetBoxType.Now] = dlgGetFirstChannelBoxButton(FlowPanelType.Input, false);
+            m_dicTargetBoxButton[FlowPanelType.Bus][TargetBoxType.Now] = dlgGetFirstChannelBoxButton(FlowPanelType.Bus, false);
+            m_dicTargetBoxButton[FlowPanelType.Output][TargetBoxType.Now] = dlgGetFirstChannelBoxButton(FlowPanelType.Output, false);
+            // The meter Setting slot is filled with the first meter channel from the Input
             // panel.
-            m_dicTargetMeterBoxButton[TargetBoxType.Setting] = dlgGetFirstChannelBoxButton(FlowPanelType.NetworkConfig, true);
+            m_dicTargetMeterBoxButton[TargetBoxType.Now] = dlgGetFirstChannelBoxButton(FlowPanelType.Input, true);
 
         }
 
@@ -242,33 +242,33 @@ namespace MELDARIA.LANVEMEX.Manager
         private void SetTargetBoxActive(bool bMeter)
         {
             // ターゲットBoxコントローラをアクティブ状態にする
-            var bSettingTargetBoxButton = GetTargetBoxButton(TargetBoxType.Setting, bMeter);
+            var bSettingTargetBoxButton = GetTargetBoxButton(TargetBoxType.Now, bMeter);
             // A missing Setting button would throw here; callers reach this only after a Setting
             // button has been stored.
-            bSettingTargetBoxButton.SetBoxButtonActive(true);
-            if (bSettingTargetBoxButton.Stereo)
+            bSettingTargetBoxButton.SetBoxButtonActiveExpression(true);
+            if (bSettingTargetBoxButton.IsStereo)
             {
                 var target = m_dlgGetStereoPairBoxButton(bSettingTargetBoxButton);
-                target.SetBoxButtonActive(true);
+                target.SetBoxButtonActiveExpression(true);
                 // When the even channel of a stereo pair was chosen, the pair partner is stored as
                 // Setting instead, so both halves of a pair always map to one stored button.
-                if (bSettingTargetBoxButton.bEven)
+                if (bSettingTargetBoxButton.IsEven)
                 {
-                    SetTargetBoxButton(TargetBoxType.Setting, (BoxButton)target, bMeter);
+                    SetTargetBoxButton(TargetBoxType.Now, (BoxButton)target, bMeter);
                 }
             }
 
             // 既にアクティブ状態になっているコントローラをオフにする
-            var bContentsTargetBoxButton = GetTargetBoxButton(TargetBoxType.Contents, bMeter);
+            var bContentsTargetBoxButton = GetTargetBoxButton(TargetBoxType.Pre, bMeter);
             // The old Contents button is switched off only if it differs from the new Setting; if
             // they are the same, the button stays lit.
             if (bSettingTargetBoxButton != bContentsTargetBoxButton)
             {
-                bContentsTargetBoxButton.SetBoxButtonActive(false);
-                if (bContentsTargetBoxButton.Stereo)
+                bContentsTargetBoxButton.SetBoxButtonActiveExpression(false);
+                if (bContentsTargetBoxButton.IsStereo)
                 {
                     var target = m_dlgGetStereoPairBoxButton(bContentsTargetBoxButton);
-                    target.SetBoxButtonActive(false);
+                    target.SetBoxButtonActiveExpression(false);
                 }
             }
         }
@@ -283,12 +283,12 @@ namespace MELDARIA.LANVEMEX.Manager
             #region 新しく選択したターゲットBoxを保存する
             // The IsMeterBox flag decides whether the meter slot or the active flow panel slot is
             // updated.
-            SetTargetBoxButton(TargetBoxType.Setting, bbNewTarget, bbNewTarget.IsMeterBox);
+            SetTargetBoxButton(TargetBoxType.Now, bbNewTarget, bbNewTarget.IsMeterBox);
             #endregion
 
             #region 新旧ターゲットBoxのコントローラをアクティブ化
-            var bSettingBoxButton = GetTargetBoxButton(TargetBoxType.Setting, bbNewTarget.IsMeterBox);
-            var bContentsBoxButton = GetTargetBoxButton(TargetBoxType.Contents, bbNewTarget.IsMeterBox);
+            var bSettingBoxButton = GetTargetBoxButton(TargetBoxType.Now, bbNewTarget.IsMeterBox);
+            var bContentsBoxButton = GetTargetBoxButton(TargetBoxType.Pre, bbNewTarget.IsMeterBox);
             if (bSettingBoxButton != bContentsBoxButton)
             {
                 // Moving from one half of a stereo pair to the other counts as no change, so the
@@ -315,8 +315,8 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 bMeter = true;
             }
-            var bSettingTargetBoxButton = GetTargetBoxButton(TargetBoxType.Setting, bMeter);
-            var bContentsTargetBoxButton = GetTargetBoxButton(TargetBoxType.Contents, bMeter);
+            var bSettingTargetBoxButton = GetTargetBoxButton(TargetBoxType.Now, bMeter);
+            var bContentsTargetBoxButton = GetTargetBoxButton(TargetBoxType.Pre, bMeter);
 
             if (bSettingTargetBoxButton != null)
             {
@@ -330,7 +330,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     m_dlgCreateContent(viewkind, bReflesh);
 
                     // スレテオペアの操作箇所がバラバラにならないようクリック箇所を保存しておく
-                    SetTargetBoxButton(TargetBoxType.Contents, bSettingTargetBoxButton, bMeter);
+                    SetTargetBoxButton(TargetBoxType.Pre, bSettingTargetBoxButton, bMeter);
 
                     // コンテンツを表示するターゲットBoxのコントローラをアクティブ化
                     SetTargetBoxActive(bMeter);
@@ -349,11 +349,11 @@ namespace MELDARIA.LANVEMEX.Manager
             // Settings views for these box types are kept when switching between boxes of these
             // types.
             BOXTYPE[] BoxTypeAry = { BOXTYPE.eControlLogic
-                                   , BOXTYPE.eFader
+                                   , BOXTYPE.IN_FADER, BOXTYPE.BUS_FADER, BOXTYPE.OUT_FADER
                                    , BOXTYPE.eFaderSetting
-                                   , BOXTYPE.eMeter
-                                   , BOXTYPE.eXover 
-                                   , BOXTYPE.eDelay
+                                   , BOXTYPE.IN_METER, BOXTYPE.BUS_PFMETER, BOXTYPE.BUS_AFMETER, BOXTYPE.OUT_METER, BOXTYPE.TG_METER
+                                   , BOXTYPE.CMB_XOVER1 
+                                   , BOXTYPE.BUS_DELAY, BOXTYPE.NCM_DELAY
                                    };
             if (BoxTypeAry.Contains(nBoxType))
             {
@@ -395,8 +395,8 @@ namespace MELDARIA.LANVEMEX.Manager
             BOXTYPE[] AryBoxTypeLevelMeter = { BOXTYPE.eInput,
                                                BOXTYPE.eBusOut,    
                                                BOXTYPE.eMasterOut, 
-                                               BOXTYPE.eMeterInput,
-                                               BOXTYPE.eMeterOutput,            
+                                               BOXTYPE.IN_METER,
+                                               BOXTYPE.OUT_METER,            
                                                BOXTYPE.eMeterGR,                
                                                BOXTYPE.eMeterXover,             
                                                BOXTYPE.eMeterXoverIn,
@@ -443,9 +443,9 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public static bool IsFaderBox(BOXTYPE nBoxType)
         {
-            BOXTYPE[] BoxTypeAry = { BOXTYPE.eFader
-                                   , BOXTYPE.eXover
-                                   , BOXTYPE.eDelay
+            BOXTYPE[] BoxTypeAry = { BOXTYPE.IN_FADER, BOXTYPE.BUS_FADER, BOXTYPE.OUT_FADER
+                                   , BOXTYPE.CMB_XOVER1
+                                   , BOXTYPE.BUS_DELAY, BOXTYPE.NCM_DELAY
                                    };
             
             if (BoxTypeAry.Contains(nBoxType))
@@ -464,7 +464,7 @@ namespace MELDARIA.LANVEMEX.Manager
         private bool IsStereoPairBoxButton(BoxButton bb, BoxButton bbPair)
         {
             var bRet = false;
-            if (bb.Stereo && bbPair.Stereo)
+            if (bb.IsStereo && bbPair.IsStereo)
             {
                 // The pair is checked in both directions, because the stereo pair delegate may map
                 // only one way for a pair.

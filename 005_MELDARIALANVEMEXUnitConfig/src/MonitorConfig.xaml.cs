@@ -252,7 +252,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             //存在Output
             foreach (ChannelInfo ci in m_ucp.ChannelInfo.Values)
             {
-                if (ci.ChArea == CHAREA.CH_OUTPUT)
+                if (ci.ChArea == CHAREA.Output)
                 { return true; }
             }
 

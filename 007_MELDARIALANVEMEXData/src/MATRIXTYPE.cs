@@ -9,10 +9,6 @@ namespace MELDARIA.LANVEMEX.Data
 		Input = 0,
 		
 		/// <summary>OutputMatrix</summary>
-		Output = 1,
-		// Members other files name; this version has no member of the same meaning.
-		MIXMATRIX,
-		MONITORMATRIX,
-		OUTPORT,
+		Output = 1
 	}
 }

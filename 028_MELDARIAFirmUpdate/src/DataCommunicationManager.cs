@@ -1119,7 +1119,8 @@ namespace MELDARIA.FirmUpdate
         /// </summary>
         protected void Done()
         {
-            m_thTimeout.Stop(TIMEOUT.RECEIVE);
+            // After a full release (any mode but Reboot and Reconnect) the timers are gone.
+            if (m_thTimeout != null) m_thTimeout.Stop(TIMEOUT.RECEIVE);
             switch (this.WaitMode)
             {
                 // The device dropped as expected, so switch to Reconnect. The first reconnect

@@ -98,6 +98,8 @@ namespace DeviceStub
         /// <summary>Firmware image written by an update (after check and write), null before.</summary>
         public byte[] Firmware { get; private set; }
         public int StatusClientCount { get { lock (m_lock) return m_lstStatusClient.Count; } }
+        /// <summary>Replies the PC sent to the console's notices on 2015.</summary>
+        public int ConsoleAcks { get; private set; }
         #endregion
 
         /// <summary>Drops the data the PC sent, as a unit fresh from the factory.</summary>
@@ -304,6 +306,19 @@ namespace DeviceStub
         }
 
         int m_nCheckPolls, m_nWritePolls;
+        byte[] m_aryImageCheck;
+
+        /// <summary>The uploaded image matches the length and byte sum announced with it.</summary>
+        bool CheckImage(string sImage)
+        {
+            if (m_aryImageCheck == null || m_aryImageCheck.Length != 20 || !File.Exists(sImage)) return false;
+            byte[] image = File.ReadAllBytes(sImage);
+            uint nSum = 0;
+            foreach (byte b in image) nSum += b;
+            uint nLength = ((uint)m_aryImageCheck[10] << 24) | ((uint)m_aryImageCheck[11] << 16) | ((uint)m_aryImageCheck[12] << 8) | m_aryImageCheck[13];
+            uint nSigSum = ((uint)m_aryImageCheck[14] << 24) | ((uint)m_aryImageCheck[15] << 16) | ((uint)m_aryImageCheck[16] << 8) | m_aryImageCheck[17];
+            return nLength == (uint)image.Length && nSigSum == nSum;
+        }
 
         void ServeFirm(Socket s)
         {
@@ -322,13 +337,13 @@ namespace DeviceStub
                         case 0x00: reply = HexReply(nCommand, true, null); break;                     // QueryAlive
                         case 0x10: m_nCheckPolls = m_nWritePolls = 0;                                  // QueryUpdateMode
                             reply = HexReply(nCommand, true, new byte[] { 1 }); break;
-                        case 0x20:                                                                     // NotifySendData
+                        case 0x20:                                                                     // NotifySendData: bytes 10-13 length, 14-17 byte sum (big-endian)
+                            m_aryImageCheck = data;
                             reply = (data.Length == 20 && File.Exists(sImage))
                                 ? HexReply(nCommand, true, null) : HexReply(nCommand, false, new byte[] { 1 });
                             break;
                         case 0x30:                                                                     // QueryCheckStatus: 0 checking, 1 ok, 2 error
-                            byte nCheck = (m_nCheckPolls++ == 0) ? (byte)0
-                                : (File.Exists(sImage) && new FileInfo(sImage).Length > 0) ? (byte)1 : (byte)2;
+                            byte nCheck = (m_nCheckPolls++ == 0) ? (byte)0 : CheckImage(sImage) ? (byte)1 : (byte)2;
                             reply = HexReply(nCommand, true, new byte[] { nCheck }); break;
                         case 0x40:                                                                     // QueryWriteStatus: 0 writing, 1 done
                             byte nWrite = (m_nWritePolls++ == 0) ? (byte)0 : (byte)1;
@@ -514,7 +529,10 @@ namespace DeviceStub
             uint nVersion = (VersionNo >> 24) << 8 | ((VersionNo >> 16) & 0xFF) << 16 | ((VersionNo >> 8) & 0xFF) << 24;
             Send(s, ConsoleFrame(new uint[] { nVersion }));
             byte[] reply = new byte[4];
-            while (ReadExact(s, reply, 4)) { }
+            while (ReadExact(s, reply, 4))
+            {
+                lock (m_lock) ConsoleAcks++;
+            }
         }
 
         void ServeConsoleOperation(Socket s)
@@ -554,6 +572,7 @@ namespace DeviceStub
             Action<string> reply = (t) => Send(s, Encoding.ASCII.GetBytes(t + "\r\n"));
             reply("220 DeviceStub FTP");
             TcpListener pasv = null;
+            IPEndPoint active = null;
             string sCwd = "/";
             string sLine;
             while ((sLine = ReadLine(s)) != null)
@@ -585,6 +604,17 @@ namespace DeviceStub
                         pasv.Start();
                         reply(string.Format("229 Entering Extended Passive Mode (|||{0}|)", ((IPEndPoint)pasv.LocalEndpoint).Port));
                         break;
+                    case "PORT":
+                        string[] aryPort = sArg.Split(',');
+                        active = new IPEndPoint(IPAddress.Parse(string.Join(".", aryPort, 0, 4)),
+                            int.Parse(aryPort[4]) * 256 + int.Parse(aryPort[5]));
+                        reply("200 PORT command successful");
+                        break;
+                    case "EPRT":
+                        string[] aryEprt = sArg.Split(sArg[0]);
+                        active = new IPEndPoint(IPAddress.Parse(aryEprt[2]), int.Parse(aryEprt[3]));
+                        reply("200 EPRT command successful");
+                        break;
                     case "SIZE":
                         string sSize = FtpPath(sCwd, sArg);
                         if (sSize != null && File.Exists(sSize)) reply("213 " + new FileInfo(sSize).Length); else reply("550 No file");
@@ -592,9 +622,19 @@ namespace DeviceStub
                     case "STOR":
                     case "RETR":
                         string sPath = FtpPath(sCwd, sArg);
-                        if (pasv == null || sPath == null || (sCmd == "RETR" && !File.Exists(sPath))) { reply("550 Not available"); break; }
+                        if ((pasv == null && active == null) || sPath == null || (sCmd == "RETR" && !File.Exists(sPath))) { reply("550 Not available"); break; }
                         reply("150 Opening data connection");
-                        using (Socket d = pasv.AcceptSocket())
+                        Socket d;
+                        if (pasv != null)
+                        {
+                            d = pasv.AcceptSocket();
+                        }
+                        else
+                        {
+                            d = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                            d.Connect(active);
+                        }
+                        using (d)
                         {
                             if (sCmd == "STOR")
                             {
@@ -611,8 +651,9 @@ namespace DeviceStub
                                 d.Shutdown(SocketShutdown.Send);
                             }
                         }
-                        pasv.Stop();
+                        if (pasv != null) pasv.Stop();
                         pasv = null;
+                        active = null;
                         reply("226 Transfer complete");
                         break;
                     default: reply("502 Not implemented"); break;
