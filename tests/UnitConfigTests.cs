@@ -264,6 +264,31 @@ namespace D2000GUI.Tests
             Assert.Null(models[1]["Channel"]);
         }
 
+        [Fact]
+        public void MonitorConfigSelectionIsStoredPerTargetUnit()
+        {
+            // MonitorConfig page: each monitor input row names the unit whose monitor it carries;
+            // GetResult goes through ModifyMonitorCfg and ApplyMonitorCfg into the unit's input
+            // monitor table, and a unit that no row selects is stored unassigned.
+            UnitConfigParam ucp = new UnitConfigParam(Unit);
+            ChannelAttribute[] aryCA = ucp.ChannelInfo.Keys.Take(2).ToArray();
+            foreach (ChannelAttribute ca in aryCA)
+            {
+                ucp.ChannelInfo[ca].SetChArea(CHAREA.AREA8_TMCPOUT);
+            }
+            UnitIDType[] aryUnits = DataConst.UnitIDEnumeration().ToArray();
+            MonitorCfgCollection mcc = new MonitorCfgCollection(ucp, false);
+            mcc[0].SelectedID = (int)aryUnits[2];
+            mcc[1].SelectedID = 0;
+
+            ucp.ModifyMonitorCfg(mcc.GetResult(), new MonitorCfgCollection(ucp, true).GetResult());
+            ucp.ApplyMonitorCfg();
+
+            Dictionary<UnitIDType, ChannelAttribute> dicStored = DataConfig.GetDB(Unit).GetMonitorCfg(false);
+            Assert.Same(aryCA[0], dicStored[aryUnits[2]]);
+            Assert.Equal(PhysicalNo.NoAssign, dicStored[aryUnits[0]].PhysicalNo);
+        }
+
         /// <summary>
         /// A three-way set on channels nHead..nHead + 2, built the way the XoverComb page builds
         /// its result (head 0 HPF / 1 LPF, middle 1 / 1, last 1 / 0).

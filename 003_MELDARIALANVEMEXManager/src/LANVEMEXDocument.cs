@@ -37,6 +37,9 @@ namespace MELDARIA.LANVEMEX.Manager
         private List<DataSyncManager> m_lstDataSyncManager = new List<DataSyncManager>();
         /// <summary>接続ダイアログで接続した装置</summary>
         private List<DataConnectManager> m_lstDataConnectManager = new List<DataConnectManager>();
+        /// <summary>接続中のコンソールごとのステータス(ポート2015)と操作(ポート2016)のマネージャ</summary>
+        private readonly Dictionary<ConsoleIDType, DataCMSManager> m_dicDataCMSManager = new Dictionary<ConsoleIDType, DataCMSManager>();
+        private readonly Dictionary<ConsoleIDType, DataCMOManager> m_dicDataCMOManager = new Dictionary<ConsoleIDType, DataCMOManager>();
         /// <summary>同期ウィンドウ表示中</summary>
         private bool m_bInDataSyncWnd;
 
@@ -218,6 +221,11 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             LANVEMEXConsoleUnit unit = new LANVEMEXConsoleUnit(nConsoleID);
             m_dicConsole[nConsoleID] = unit;
+            if (m_lstDataSyncManager.Count > 0)
+            {
+                // 接続中に(一括受信などで)作られたコンソールとも接続する
+                BeginConsoleConnect(nConsoleID);
+            }
             return unit;
         }
 
@@ -232,6 +240,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 unit.Close();
                 m_dicConsole.Remove(nConsoleID);
             }
+            EndConsoleConnect(nConsoleID);
             DataStatic.ClearConsole(nConsoleID);
             DataDynamic.DeleteConsole(nConsoleID);
             IsModified = true;
@@ -318,10 +327,12 @@ namespace MELDARIA.LANVEMEX.Manager
             }
             dialog.Add(new IOConfig(ucp));
             dialog.Add(new ChannelUseConfig(ucp));
+            dialog.Add(new MonitorConfig(ucp));
             dialog.Add(new CobraNetConfig(ucp));
             dialog.Add(new StereoConfig(ucp));
             dialog.Add(new FilterConfig(ucp));
             dialog.Add(new XoverComb(ucp));
+            dialog.Add(new XoverSlope(ucp));
             return dialog.ShowDialog() == true;
         }
 
@@ -709,7 +720,68 @@ namespace MELDARIA.LANVEMEX.Manager
                 dsm.BeginConnect();
             }
             m_lstDataSyncManager = lst;
+            if (lst.Count > 0)
+            {
+                foreach (ConsoleIDType nConsoleID in m_dicConsole.Keys)
+                {
+                    BeginConsoleConnect(nConsoleID);
+                }
+            }
             return lst;
+        }
+
+        /// <summary>
+        /// コンソールとの接続(ステータス受信と操作)を始める。アドレスの無いコンソールとは接続しない。
+        /// コンソールの接続状態はステータス受信の接続で決まる。
+        /// </summary>
+        private void BeginConsoleConnect(ConsoleIDType nConsoleID)
+        {
+            EndConsoleConnect(nConsoleID);
+            IPAddress ipaConsole = DataStatic.GetConsoleIPAddress(nConsoleID);
+            if (ipaConsole == null || ipaConsole.Equals(IPAddress.Any))
+            {
+                return;
+            }
+            // 通信の通知は受信スレッドで来るので、接続状態はGUIスレッドで変える
+            Dispatcher dispGUI = Dispatcher.CurrentDispatcher;
+            DataCMSManager cms = new DataCMSManager(nConsoleID, ipaConsole);
+            EventHandler<NotifyCMSEventArgs> dlgOffline = (s, e) => dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Offline)));
+            cms.NotifyConnectEvent += (s, e) => dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Online)));
+            cms.NotifyDisconnectEvent += dlgOffline;
+            cms.NotifyCloseEvent += dlgOffline;
+            DataCMOManager cmo = new DataCMOManager(nConsoleID, ipaConsole);
+            m_dicDataCMSManager[nConsoleID] = cms;
+            m_dicDataCMOManager[nConsoleID] = cmo;
+            cms.BeginConnect();
+            cmo.BeginConnect();
+        }
+
+        /// <summary>
+        /// コンソールとの接続を切る。以後そのマネージャの通知は接続状態を変えない。
+        /// </summary>
+        private void EndConsoleConnect(ConsoleIDType nConsoleID)
+        {
+            DataCMSManager cms;
+            if (m_dicDataCMSManager.TryGetValue(nConsoleID, out cms))
+            {
+                m_dicDataCMSManager.Remove(nConsoleID);
+                cms.Disconnect(true);
+            }
+            DataCMOManager cmo;
+            if (m_dicDataCMOManager.TryGetValue(nConsoleID, out cmo))
+            {
+                m_dicDataCMOManager.Remove(nConsoleID);
+                cmo.Disconnect(true);
+            }
+        }
+
+        private void SetConsoleConnectState(DataCMSManager cms, ConnectState nConnectState)
+        {
+            DataCMSManager cmsCurrent;
+            if (m_dicDataCMSManager.TryGetValue(cms.ConsoleID, out cmsCurrent) && cmsCurrent == cms)
+            {
+                DataDynamic.SetConnectState(cms.ConsoleID, nConnectState);
+            }
         }
 
         /// <summary>
@@ -769,6 +841,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     dsm.EditManager.Disconnect(true);
                 }
+                if (dsm.StatusManager != null)
+                {
+                    dsm.StatusManager.Disconnect(true);
+                }
                 dsm.Disconnect(true);
             }
             foreach (DataConnectManager dcm in m_lstDataConnectManager)
@@ -776,6 +852,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 dcm.Disconnect(true);
             }
             m_lstDataConnectManager.Clear();
+            foreach (ConsoleIDType nConsoleID in m_dicDataCMSManager.Keys.Union(m_dicDataCMOManager.Keys).ToList())
+            {
+                EndConsoleConnect(nConsoleID);
+            }
 
             foreach (UnitIDType nUnitID in DataConst.UnitIDEnumeration())
             {
