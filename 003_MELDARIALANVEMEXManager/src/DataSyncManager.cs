@@ -643,7 +643,13 @@ namespace MELDARIA.LANVEMEX.Manager {
 			StatusManager = new DataStatusManager(UnitID);
 			StatusManager.TargetIPAddress = TargetIPAddress;
 			StatusManager.BeginConnect();
-			CreatedUnit = new D2KSPUnit(UnitID);
+			if (m_bReceived) {
+				// 一括受信した筐体は、ファイルを開いたときと同じく受信したデータで組み立てる
+				CreatedUnit = new D2KSPUnit(UnitID);
+				DataStatic.GetDB(UnitID).OnCompleteLoading();
+				CreatedUnit.InitializeDataDynamic();
+				CreatedUnit.Initialize();
+			}
 			Raise(NotifySuccessionEvent);
 			Raise(NotifyDataEditConnectedEvent);
 			SyncStatus = SyncStatus.Succeed;

@@ -42,6 +42,8 @@ namespace MELDARIA.LANVEMEX.Manager
         private readonly Dictionary<ConsoleIDType, DataCMOManager> m_dicDataCMOManager = new Dictionary<ConsoleIDType, DataCMOManager>();
         /// <summary>同期ウィンドウ表示中</summary>
         private bool m_bInDataSyncWnd;
+        /// <summary>通信の通知は受信スレッドで来るので、接続状態はこのGUIスレッドで変える</summary>
+        private readonly Dispatcher m_dispGUI = Dispatcher.CurrentDispatcher;
 
         private string m_sFilePath;
         private bool m_bAutoConnect;
@@ -195,6 +197,11 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public void AttachProcessor(D2KSPUnit unit)
         {
+            D2KSPUnit unitOld;
+            if (m_dicProcessor.TryGetValue(unit.UnitID, out unitOld) && unitOld != unit)
+            {
+                unitOld.Close();
+            }
             m_dicProcessor[unit.UnitID] = unit;
         }
 
@@ -717,6 +724,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 m_lstDataConnectManager.Add(kvp.Value);
                 DataSyncManager dsm = new DataSyncManager(kvp.Value, nSyncType, FileVersion);
                 lst.Add(dsm);
+                dsm.NotifyDataEditConnectedEvent += DataSyncManager_DataEditConnected;
                 dsm.BeginConnect();
             }
             m_lstDataSyncManager = lst;
@@ -742,11 +750,9 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 return;
             }
-            // 通信の通知は受信スレッドで来るので、接続状態はGUIスレッドで変える
-            Dispatcher dispGUI = Dispatcher.CurrentDispatcher;
             DataCMSManager cms = new DataCMSManager(nConsoleID, ipaConsole);
-            EventHandler<NotifyCMSEventArgs> dlgOffline = (s, e) => dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Offline)));
-            cms.NotifyConnectEvent += (s, e) => dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Online)));
+            EventHandler<NotifyCMSEventArgs> dlgOffline = (s, e) => m_dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Offline)));
+            cms.NotifyConnectEvent += (s, e) => m_dispGUI.BeginInvoke(new Action(() => SetConsoleConnectState(cms, ConnectState.Online)));
             cms.NotifyDisconnectEvent += dlgOffline;
             cms.NotifyCloseEvent += dlgOffline;
             DataCMOManager cmo = new DataCMOManager(nConsoleID, ipaConsole);
@@ -790,6 +796,25 @@ namespace MELDARIA.LANVEMEX.Manager
         public void PrepareBulkRx(List<DataSyncManager> lstDataSyncManager)
         {
             m_lstDataSyncManager = lstDataSyncManager;
+            foreach (DataSyncManager dsm in lstDataSyncManager)
+            {
+                dsm.NotifyDataEditConnectedEvent += DataSyncManager_DataEditConnected;
+            }
+        }
+
+        /// <summary>
+        /// 同期を終えて編集用接続ができたプロセッサはオンラインになる(その前に切断していなければ)。
+        /// </summary>
+        private void DataSyncManager_DataEditConnected(object sender, NotifyDataSyncEventArgs e)
+        {
+            DataSyncManager dsm = (DataSyncManager)sender;
+            m_dispGUI.BeginInvoke(new Action(() =>
+            {
+                if (m_lstDataSyncManager.Contains(dsm))
+                {
+                    DataDynamic.GetDB(dsm.UnitID).SetConnectState(ConnectState.Online);
+                }
+            }));
         }
 
         public List<DataSyncManager> GetDataSyncList()
@@ -852,7 +877,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 dcm.Disconnect(true);
             }
             m_lstDataConnectManager.Clear();
-            foreach (ConsoleIDType nConsoleID in m_dicDataCMSManager.Keys.Union(m_dicDataCMOManager.Keys).ToList())
+            foreach (ConsoleIDType nConsoleID in m_dicDataCMSManager.Keys.ToList())
             {
                 EndConsoleConnect(nConsoleID);
             }

@@ -23,7 +23,7 @@ namespace MELDARIA.LANVEMEX.Data
         private static readonly CHAREA[] aryChArea = { CHAREA.Input, CHAREA.Output };
 
         /// <summary>
-        /// 空き枠・新しいバンドの初期値(周波数は 0.001Hz 単位で 10000Hz)。
+        /// 空き枠・新しいバンドの初期値(周波数は 0.0001Hz 単位で 1000Hz)。
         /// </summary>
         private const int FREQ_DEFAULT = 10000000;
 
