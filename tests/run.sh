@@ -2,7 +2,7 @@
 # Builds the program and its tests, then runs the tests under Mono.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-dotnet build tests/D2000GUI.Tests.csproj -nologo -v q -clp:NoSummary
+dotnet build tests/D2000GUI.Tests.csproj -nologo -v q -clp:ErrorsOnly
 out=tests/bin/Debug/net48
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 set +e

@@ -13,7 +13,9 @@ namespace MELDARIA.WPFHelper
         public WaitForFinish(string sMessage)
         {
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            WindowStyle = WindowStyle.ToolWindow;
+            WindowStyle = WindowStyle.None;
+            BorderThickness = new Thickness(1);
+            BorderBrush = System.Windows.SystemColors.ActiveBorderBrush;
             ResizeMode = ResizeMode.NoResize;
             SizeToContent = SizeToContent.WidthAndHeight;
             ShowInTaskbar = false;
