@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using System.Windows.Threading;
 
 namespace MELDARIA.WPFHelper
 {
@@ -40,9 +41,9 @@ namespace MELDARIA.WPFHelper
 
         /// <summary>
         /// Uploads the stream (binary, anonymous login) to the ftp:// URL on a worker thread and
-        /// returns at once. Each block written is reported to dlgProcess, the end to dlgResult; the
-        /// stream is closed before dlgResult runs. bUsePassive chooses passive mode for the data
-        /// connection.
+        /// returns at once. Each block written is reported to dlgProcess, the end to dlgResult,
+        /// both posted in order to the dispatcher of the calling thread; the stream is closed
+        /// before dlgResult runs. bUsePassive chooses passive mode for the data connection.
         /// </summary>
         public static void UploadFile(
             string sUrl,
@@ -51,6 +52,7 @@ namespace MELDARIA.WPFHelper
             EventHandler<FTPProcessEventArgs> dlgProcess,
             bool bUsePassive)
         {
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
             Thread thread = new Thread(() =>
             {
                 FtpWebRequest request = null;
@@ -77,13 +79,15 @@ namespace MELDARIA.WPFHelper
                             {
                                 if (dlgProcess != null)
                                 {
-                                    dlgProcess(request, new FTPProcessEventArgs(false, 0));
+                                    FTPProcessEventArgs argsFail = new FTPProcessEventArgs(false, 0);
+                                    dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => dlgProcess(request, argsFail)));
                                 }
                                 throw;
                             }
                             if (dlgProcess != null)
                             {
-                                dlgProcess(request, new FTPProcessEventArgs(true, nRead));
+                                FTPProcessEventArgs args = new FTPProcessEventArgs(true, nRead);
+                                dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => dlgProcess(request, args)));
                             }
                         }
                     }
@@ -99,7 +103,7 @@ namespace MELDARIA.WPFHelper
                 stream.Close();
                 if (dlgResult != null)
                 {
-                    dlgResult(request, result);
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => dlgResult(request, result)));
                 }
             });
             thread.IsBackground = true;

@@ -1,17 +1,21 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Threading;
 
 namespace MELDARIA.WPFHelper
 {
     /// <summary>
-    /// A TCP client driven by callbacks: connect, send and receive run asynchronously and report
-    /// on the socket's worker threads. Receiving goes on until the link ends, whether the other
-    /// side closes it, it fails, or Close is called; then the close callback runs, once.
+    /// A TCP client driven by callbacks: connect, send and receive run asynchronously, and every
+    /// callback is posted, in order, to the dispatcher of the thread that created the client (the
+    /// GUI thread), so the callers may touch their windows and timers there. Receiving goes on
+    /// until the link ends, whether the other side closes it, it fails, or Close is called; then
+    /// the close callback runs, once.
     /// </summary>
     public class TCPAsyncClient
     {
         private readonly Action<TCPAsyncClient> m_dlgClose;
+        private readonly Dispatcher m_dispatcher;
         private readonly object m_objLock = new object();
         private Socket m_socket;
         private bool m_bCloseNotified;
@@ -20,6 +24,7 @@ namespace MELDARIA.WPFHelper
         public TCPAsyncClient(Action<TCPAsyncClient> dlgClose)
         {
             m_dlgClose = dlgClose;
+            m_dispatcher = Dispatcher.CurrentDispatcher;
         }
 
         /// <summary>true while the socket is connected.</summary>
@@ -55,7 +60,7 @@ namespace MELDARIA.WPFHelper
                 }
                 if (dlgConnect != null)
                 {
-                    dlgConnect(this, bSuccess);
+                    Post(() => dlgConnect(this, bSuccess));
                 }
             }, null);
         }
@@ -88,7 +93,7 @@ namespace MELDARIA.WPFHelper
                 }
                 if (dlgSent != null)
                 {
-                    dlgSent(this, bSuccess);
+                    Post(() => dlgSent(this, bSuccess));
                 }
             }, null);
         }
@@ -145,7 +150,7 @@ namespace MELDARIA.WPFHelper
                     Array.Copy(aryBuffer, aryData, nReceived);
                     if (dlgReceive != null)
                     {
-                        dlgReceive(this, aryData);
+                        Post(() => dlgReceive(this, aryData));
                     }
                     ReceiveNext(socket, aryBuffer, dlgReceive);
                 }, null);
@@ -173,8 +178,13 @@ namespace MELDARIA.WPFHelper
             socket.Close();
             if (m_dlgClose != null)
             {
-                m_dlgClose(this);
+                Post(() => m_dlgClose(this));
             }
+        }
+
+        private void Post(Action action)
+        {
+            m_dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
     }
 }
