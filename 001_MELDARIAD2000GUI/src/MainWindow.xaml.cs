@@ -4568,6 +4568,21 @@ namespace MELDARIA.D2000GUI
 
 
 
+            // The memory and fader layer menus hold one item a memory or layer; its
+            // CommandParameter is the number that the command's handler reads.
+            foreach (int nMemoryNo in DataConst.MemoryEnumeration())
+            {
+                m_menuMemoryChange.Items.Add(new MenuItem() { Header = nMemoryNo.ToString(), Command = LANVEMEXAppCommands.MemoryRecall, CommandParameter = nMemoryNo });
+                m_menuMemoryStore.Items.Add(new MenuItem() { Header = nMemoryNo.ToString(), Command = LANVEMEXAppCommands.MemoryStore, CommandParameter = nMemoryNo });
+                m_menuPrimaryMemory.Items.Add(new MenuItem() { Header = nMemoryNo.ToString(), Command = LANVEMEXAppCommands.PrimaryMemory, CommandParameter = nMemoryNo });
+            }
+            foreach (FaderLayer nLayer in DataConst.ConsoleFaderLayerEnumeration())
+            {
+                int nLayerNo = Convert.ToInt32(nLayer);
+                m_menuFaderLayerChange.Items.Add(new MenuItem() { Header = nLayer.ToString(), Command = LANVEMEXAppCommands.ChangeFaderLayer, CommandParameter = nLayerNo });
+                m_menuPrimaryFaderLayer.Items.Add(new MenuItem() { Header = nLayer.ToString(), Command = LANVEMEXAppCommands.PrimaryFaderLayer, CommandParameter = nLayerNo });
+            }
+
             // MEMORY　change
             foreach(Object objItem in m_menuMemoryChange.Items)
             {
