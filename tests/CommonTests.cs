@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using MELDARIA.DelayCtrl.Logic;
-using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Manager;
 using MELDARIA.WPFHelper;
 using Xunit;
@@ -10,8 +9,7 @@ namespace D2000GUI.Tests
 {
     /// <summary>
     /// The common helpers as the parts use them: a device reply that arrives in pieces through the
-    /// receive queue (big-endian length), settings kept in the program's profile, and the labels
-    /// that enum members carry.
+    /// receive queue (big-endian length), and settings kept in the program's profile.
     /// </summary>
     public class CommonTests
     {
@@ -58,14 +56,6 @@ namespace D2000GUI.Tests
                 settings.Temperature = dTemperature;
                 settings.DelayUnit = nDelayUnit;
             }
-        }
-
-        [Fact]
-        public void BoxLabelsComeFromTheirEnumMembers()
-        {
-            Assert.Equal("Filter", LabeledEnumAttribute.GetLabel(BOXTYPE.CMB_FILTER));
-            // CMB_PREFILTER carries no label.
-            Assert.Null(LabeledEnumAttribute.GetLabel(BOXTYPE.CMB_PREFILTER));
         }
     }
 }

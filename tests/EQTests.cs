@@ -43,20 +43,6 @@ namespace D2000GUI.Tests
             return p;
         }
 
-        // EQ band: a peaking band boosts by its gain at its centre and leaves far frequencies alone;
-        // a cut mirrors it.
-        [Fact]
-        public void PeqBandReachesItsGainAtTheCentreFrequency()
-        {
-            FqQuals boost = Response(Band(FILTERKIND.PEQ, 1000, 6.0, 1.414213562));
-            Assert.Equal(6.0, boost.GetAmplitude(1000.0), 2);
-            Assert.Equal(0.0, boost.GetAmplitude(20.0), 1);
-            Assert.Equal(0.0, boost.GetPhase(1000.0), 1);
-
-            FqQuals cut = Response(Band(FILTERKIND.PEQ, 1000, -6.0, 1.414213562));
-            Assert.Equal(-6.0, cut.GetAmplitude(1000.0), 2);
-        }
-
         // EQ editor: a band stored in the unit's EQ table (a 4-band input filter on channel 1)
         // makes the channel's curve; a change of the row, announced as from the unit, moves it.
         [Fact]

@@ -73,7 +73,7 @@ namespace D2000GUI.Tests
 
         #region jobs
         [Fact]
-        public void ConnectReadsVersionAndSlotsThenDisconnects()
+        public void ConnectReadsVersionsThenDisconnects()
         {
             DataConnectManager dcm = new DataConnectManager(Unit, IPAddress.Loopback);
             bool bComplete = false, bDisconnected = false;
@@ -158,11 +158,15 @@ namespace D2000GUI.Tests
         public void ConsoleStatusReachesTheProgram()
         {
             // the console announces its version on connect; the program takes it and answers
+            DataDynamic.GetDB(UnitIDType.NONE).Initialize(ConsoleIDType.ID1);
             DataCMSManager cms = new DataCMSManager(ConsoleIDType.ID1, IPAddress.Loopback);
             bool bConnected = false;
             cms.NotifyConnectEvent += (s, e) => bConnected = true;
             cms.BeginConnect();
             Assert.True(WaitFor(() => bConnected && m_device.ConsoleAcks > 0, 10000));
+            int[] aryMain = DataDynamic.GetDB(UnitIDType.NONE).GetInt32Value(DataDynamic.TableName.DBConsoleVersion.ToString(),
+                "MAINAPPVER", new Dictionary<string, object> { { "CONSOLEUNITID", ConsoleIDType.ID1 } });
+            Assert.Equal(new[] { (int)m_device.VersionNo }, aryMain);
             cms.Disconnect(true);
         }
 

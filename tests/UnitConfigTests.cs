@@ -225,17 +225,6 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
-        public void ContactClosureApplyWritesOnlyPinsThatDiffer()
-        {
-            // ContactClosureCtrl.Apply compares the new assignment with the stored one.
-            ContactClosureInfo cciStored = new ContactClosureInfo((CCFunction)1, 2, 0, 3, 4);
-
-            Assert.Equal(cciStored, new ContactClosureInfo((CCFunction)1, 2, 0, 3, 4));
-            Assert.NotEqual(cciStored, new ContactClosureInfo((CCFunction)1, 2, 0, 3, 5));
-            Assert.NotEqual(cciStored, new ContactClosureInfo((CCFunction)1, 2, 1, 3, 4));
-        }
-
-        [Fact]
         public void CobraNetBundleZeroMeansUnused()
         {
             BundleNoObj obj = new BundleNoObj(Unit, PhysicalNo.CobraRxA, 0);

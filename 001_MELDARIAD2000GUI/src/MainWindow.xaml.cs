@@ -2796,7 +2796,7 @@ namespace MELDARIA.D2000GUI
                 sddInstance.Owner = this;
                 if (sddInstance.ShowDialog() == true)
                 {
-                    List<DataSyncManager> lstDataSyncManager = doc.BeginDataSync(sddInstance.DataConnectList, DataSyncType.CONTROLLING);
+                    List<DataSyncManager> lstDataSyncManager = doc.BeginDataSync(sddInstance.DataConnectList, DataSyncType.BulkTx);
 
                     DataSyncWnd wndInstance = new DataSyncWnd(lstDataSyncManager, doc.ForceDirection, ChangeSetOnReconnectForceDirection);
                     wndInstance.Owner = this;
@@ -2963,7 +2963,7 @@ namespace MELDARIA.D2000GUI
                                 // connect is queued for after the window closes.
                                 doc.EndConnect();
                                 //ウィンドウが閉じられて静的データが更新されてから同期を開始するため。
-                                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.MD5CHECK);
+                                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.SyncGlobalUnitData);
                             }
                         }
                     }
@@ -4141,7 +4141,7 @@ namespace MELDARIA.D2000GUI
                 if (e.Parameter != null)
                 {
                     FaderLayer eFaderLayer = (FaderLayer)Convert.ToInt32(e.Parameter);
-                    // MAIN can always be the initial layer; others only if a function switch can
+                    // Layer 1 can always be the initial layer; others only if a function switch can
                     // call them.
                     if(eFaderLayer == FaderLayer.Layer1)
                     {
@@ -4399,7 +4399,7 @@ namespace MELDARIA.D2000GUI
                         {
                             doc.EndConnect();
                             //ウィンドウが閉じられて静的データが更新されてから同期を開始するため。
-                            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.MD5CHECK);
+                            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<DataSyncType>(BeginConnectAsync), DataSyncType.SyncGlobalUnitData);
                         }
                     }
                     else

@@ -760,7 +760,7 @@ namespace MELDARIA.D2000GUI
                 bIsMeter = true;
             }
 
-            // The target box decides what to show. The second box, fetched as Contents, is
+            // The target box decides what to show. The second box, fetched as Pre, is
             // compared with it to decide whether the existing items can be kept or reused.
             BoxButton targetBB = m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Now
                                 , bIsMeter);
@@ -941,7 +941,7 @@ namespace MELDARIA.D2000GUI
         /// </summary>
         public BoxButton GetActiveBoxButtonForCopyPaste()
         {
-            // The box stored as the non-meter Meter target is the one used for matrix copy and
+            // The box stored as the non-meter Now target is the one used for matrix copy and
             // paste.
             return m_manTargetBoxButton.GetTargetBoxButton(TargetBoxType.Now, false);
         }

@@ -82,7 +82,6 @@ namespace MELDARIA.LANVEMEX.Manager {
 		bool m_bFirewallError;
 		bool m_bReceived;
 		UnitIDType m_nLocalID;
-		uint m_nVersionNo;
 		int m_nRemotePresetNo;
 		long m_nRemoteTimeStamp;
 		Dictionary<PhysicalNo, LANVEMEXCard> m_dicSlotStatus = new Dictionary<PhysicalNo, LANVEMEXCard>();
@@ -167,10 +166,6 @@ namespace MELDARIA.LANVEMEX.Manager {
 		/// 編集用接続が確立して作られたユニット
 		/// </summary>
 		public D2KSPUnit CreatedUnit { get; private set; }
-
-		public uint VersionNo {
-			get { return m_nVersionNo; }
-		}
 		#endregion
 
 		public UnitIDType GetLocalID() {
@@ -183,10 +178,6 @@ namespace MELDARIA.LANVEMEX.Manager {
 
 		public DataSyncStatusInfo GetDataMemoryCommStatus(int nMemory) {
 			return m_dicMemoryStatus[nMemory];
-		}
-
-		public DataSyncStatusInfo GetDSSI(int nMemory) {
-			return GetDataMemoryCommStatus(nMemory);
 		}
 
 		/// <summary>
@@ -410,7 +401,6 @@ namespace MELDARIA.LANVEMEX.Manager {
 				break;
 			case STEP.QueryVersionNo:
 				if (pm.Command != DataSyncCommand.QueryVersionNo || pm.Data.Length != 4) { Fail(); return; }
-				m_nVersionNo = ((uint)pm.Data[0] << 24) | ((uint)pm.Data[1] << 16) | ((uint)pm.Data[2] << 8) | pm.Data[3];
 				Send(STEP.QuerySlotStatus, DataSyncCommand.QuerySlotStatus, null);
 				break;
 			case STEP.QuerySlotStatus:
@@ -522,6 +512,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 
 		void OnQueried() {
 			m_dssiUnit.ConnectStatus = CONNECTSTATUS.OK;
+			foreach (DataSyncStatusInfo dssi in m_dicMemoryStatus.Values) {
+				dssi.ConnectStatus = CONNECTSTATUS.OK;
+			}
 			SyncStatus = SyncStatus.CheckedSlot;
 			WaitMode = WAITMODE.Confirm;
 			if (DSType == DataSyncType.TX_FOR_VER) {

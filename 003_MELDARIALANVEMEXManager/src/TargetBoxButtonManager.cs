@@ -93,7 +93,7 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             get
             {
-                // The meter dictionary always holds a Setting key, but the stored button can be
+                // The meter dictionary always holds a Now key, but the stored button can be
                 // null if the first-channel delegate returned null.
                 var bb = m_dicTargetMeterBoxButton[TargetBoxType.Now];
                 if (bb != null)
@@ -321,7 +321,7 @@ namespace MELDARIA.LANVEMEX.Manager
             if (bSettingTargetBoxButton != null)
             {
                 #region コンテンツのターゲットBoxを更新する
-                // For a null Contents button, IsStereoPairBoxButton would throw on its Stereo
+                // For a null Contents button, IsStereoPairBoxButton would throw on its IsStereo
                 // property; the dictionaries are filled at setup so Contents is normally set.
                 if (bSettingTargetBoxButton != bContentsTargetBoxButton || !IsStereoPairBoxButton(bSettingTargetBoxButton, bContentsTargetBoxButton))
                 {

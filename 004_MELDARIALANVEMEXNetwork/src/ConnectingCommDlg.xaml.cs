@@ -155,8 +155,8 @@ namespace MELDARIA.LANVEMEXNetwork
         }
 
         /// <summary>
-        /// Any unit whose address did not answer is marked Closed so the caller skips it. Units
-        /// that are Inactive or have a version mismatch are left as they are.
+        /// Any unit whose address did not answer is marked Offline so the caller skips it. Units
+        /// whose ID differs or that have a version mismatch are left as they are.
         /// </summary>
         private void m_btnSkip_Click(object sender, RoutedEventArgs e)
         {
@@ -166,7 +166,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 foreach (KeyValuePair<UnitIDType, IPAddress> item in m_dicPair)
                 {
                     cciTemp = GetUnitNode(item.Key);
-                    if (cciTemp.Status == ConnectingCommStatus.Unknown)
+                    if (cciTemp.Status == ConnectingCommStatus.NotFound)
                     {
                         DataDynamic.GetDB(item.Key).SetConnectState(ConnectState.Offline);
                     }
@@ -246,7 +246,7 @@ namespace MELDARIA.LANVEMEXNetwork
                         {
                             ConnectingCommInfo cciInactive = GetUnitNode(nIDChange);
                             cciInactive.RemoteID = idConfig.ResultID;
-                            cciInactive.Status = ConnectingCommStatus.Inactive;
+                            cciInactive.Status = ConnectingCommStatus.DiffID;
 
                             m_lstQueryID.Remove(nIDChange);
                             if (m_lstQueryID.Count == 0)
@@ -258,7 +258,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     else
                     {
                         ConnectingCommInfo cciUnknown = GetUnitNode(nIDChange);
-                        cciUnknown.Status = ConnectingCommStatus.Unknown;
+                        cciUnknown.Status = ConnectingCommStatus.NotFound;
 
                         m_lstQueryID.Remove(nIDChange);
                         if (m_lstQueryID.Count == 0)
@@ -305,7 +305,7 @@ namespace MELDARIA.LANVEMEXNetwork
         /// <summary>
         /// Runs when a connection finishes. The unit is marked OK only when its LCP firmware
         /// version equals VersionOf2008SP exactly. An older version is marked
-        /// InvalidInstrumentVersion, and a newer one is marked ClientVersionNewer.
+        /// OlderVersion, and a newer one is marked NewerVersion.
         /// </summary>
         private void dcMan_NotifyCompleteEvent(object sender, NotifyDataConnectEventArgs e)
         {
@@ -324,12 +324,12 @@ namespace MELDARIA.LANVEMEXNetwork
                         //Prior Version of SoftwareTool2008 detected
                         if (cciOK.Version < DataConst.VersionOf2008SP)
                         {
-                            cciOK.Status = ConnectingCommStatus.InvalidInstrumentVersion;
+                            cciOK.Status = ConnectingCommStatus.OlderVersion;
                         }
                         //Version of SoftwareTool || Client
                         else if (cciOK .Version > DataConst.VersionOf2008SP)
                         {
-                            cciOK.Status = ConnectingCommStatus.ClientVersionNewer;
+                            cciOK.Status = ConnectingCommStatus.NewerVersion;
                         }
 
                         if (cciOK.Status == ConnectingCommStatus.OK)
@@ -352,7 +352,7 @@ namespace MELDARIA.LANVEMEXNetwork
                         {
                             bConnectOK = false;
 
-                            if (item.Status == ConnectingCommStatus.ClientVersionNewer)
+                            if (item.Status == ConnectingCommStatus.NewerVersion)
                             {
                                 bClientVerUp = true;
                             }

@@ -23,10 +23,6 @@ namespace MELDARIA.LANVEMEXNetwork
 
 		private List<DataSyncManager> m_lstWaitEditManConnect = new List<DataSyncManager>();
 
-		/// <summary>
-		/// D2000本体との通信処理管理の配列を指定してオブジェクトを初期化します。
-		/// </summary>
-		/// <param name="lstCommManager">D2000本体との通信処理管理の配列</param>
 		// 再接続時に使う同期方向 (NONEなら毎回選ぶ) と、選んだ方向を呼び出し元に返す先
 		private DIRECTION m_nForceDirection = DIRECTION.NONE;
 		private Action<DIRECTION> m_dlgChangeForceDirection;
@@ -38,6 +34,10 @@ namespace MELDARIA.LANVEMEXNetwork
 			m_dlgChangeForceDirection = dlgChangeForceDirection;
 		}
 
+		/// <summary>
+		/// D2000本体との通信処理管理の配列を指定してオブジェクトを初期化します。
+		/// </summary>
+		/// <param name="lstCommManager">D2000本体との通信処理管理の配列</param>
 		public DataSyncWnd(List<DataSyncManager> lstCommManager)
 		{
 			try
@@ -373,7 +373,7 @@ namespace MELDARIA.LANVEMEXNetwork
 						{
 							dcsi.ConfigDirection = nDirection;
 						}
-						if (dcsi.ConnectStatus == CONNECTSTATUS.Online)
+						if (dcsi.ConnectStatus == CONNECTSTATUS.OK)
 						{
 							dcsi.Direction = nDirection;
 						}
@@ -756,7 +756,7 @@ namespace MELDARIA.LANVEMEXNetwork
 					}
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
-						DataSyncStatusInfo dssi1 = dsm.GetDSSI(0xFF);
+						DataSyncStatusInfo dssi1 = dsm.GetDataMemoryCommStatus(0xFF);
 						if (dssi1.Direction == DIRECTION.SPtoPC)
 						{
 							bSyncDirectionW = true;
@@ -874,12 +874,12 @@ namespace MELDARIA.LANVEMEXNetwork
 							dsm.IsMustSendParam = true;
 
 							// ステータス更新
-							DataSyncStatusInfo dssi = dsm.GetDSSI(0);
+							DataSyncStatusInfo dssi = dsm.GetDataMemoryCommStatus(0);
 							// Units that load their initial preset have entry 0 marked as
 							// PC-to-unit and online, to match the parameters now queued for
 							// sending.
 							dssi.Direction = DIRECTION.PCtoSP;
-							dssi.ConnectStatus = CONNECTSTATUS.Online;
+							dssi.ConnectStatus = CONNECTSTATUS.OK;
 						}
 					}
 				}

@@ -138,21 +138,21 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
         /// <summary>
         /// Each attribute covers a pair of channels: OffsetNo 0 gives "1-2" and OffsetNo 3 gives
-        /// "7-8". For example, XLR2 with OffsetNo 1 is shown as "XLR2:3-4". Physical numbers not
+        /// "7-8". For example, Slot2 with OffsetNo 1 is shown as "Slot2:3-4". Physical numbers not
         /// listed here get an empty title.
         /// </summary>
         public static string GetTitle(ChannelAttribute ca)
         {
             switch (ca.PhysicalNo)
             {
-                case PhysicalNo.XLR1:
-                case PhysicalNo.XLR2:
-                case PhysicalNo.XLR3:
-                case PhysicalNo.XLR4:
-                case PhysicalNo.XLR5:
-                case PhysicalNo.XLR6:
-                case PhysicalNo.XLR7:
-                case PhysicalNo.XLR8:
+                case PhysicalNo.Slot1:
+                case PhysicalNo.Slot2:
+                case PhysicalNo.Slot3:
+                case PhysicalNo.Slot4:
+                case PhysicalNo.Slot5:
+                case PhysicalNo.Slot6:
+                case PhysicalNo.Slot7:
+                case PhysicalNo.Slot8:
                     return string.Format("{0}:{1}-{2}", ca.PhysicalNo.ToString(), ((ca.OffsetNo * 2) + 1), ((ca.OffsetNo * 2) + 2));
                 case PhysicalNo.ConsoleIn:
                     // The format string has no placeholders, so the channel numbers are ignored

@@ -6,7 +6,7 @@ using MELDARIA.LANVEMEX.Data;
 namespace MELDARIA.LANVEMEXUnitConfig
 {
     /// <summary>
-    /// DSP 1個分のフィルタ個数の佈局。チャンネルごとの要求個数を集め、DSPの総数に収めて FilterNums に書き込む。
+    /// DSP 1個分のフィルタ個数の配置。チャンネルごとの要求個数を集め、DSPの総数に収めて FilterNums に書き込む。
     /// </summary>
     public class FilterLayout
     {

@@ -37,21 +37,21 @@ namespace MELDARIA.LANVEMEXUnitConfig
         {
             m_tblBlank.Add(CardAttribute.GetAttribute(LANVEMEXCard.Blank).Name);
 
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x50).Name);
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x51).Name);
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x52).Name);
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x53).Name);
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x54).Name);
-            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UX307_0x55).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_2000_AD1).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_921).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_922).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_923AE).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_936R).Name);
+            m_tblInput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_937SP).Name);
 
-            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UY207).Name);
-            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UY407).Name);
-            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UY608).Name);
-            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.UY808).Name);
+            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_2000_DA1).Name);
+            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_971).Name);
+            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_972AE).Name);
+            m_tblOutput.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_961SP).Name);
 
-            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.UV507).Name);
-            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.UV707).Name);
-            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.UPBX).Name);
+            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_981).Name);
+            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_983).Name);
+            m_tblControl.Add(CardAttribute.GetAttribute(LANVEMEXCard.D_984VC).Name);
         }
 
         /// <summary>
@@ -183,10 +183,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     m_chkOutput.IsChecked   = true;
                     BindCollection(m_tblOutput, cardinfo);
                     break;
-                // UV707 is in the control list but is not a case here, so its card type falls to
-                // the default branch unless its CardType is one of the listed ones.
-                case CardType.UV507:
-                case CardType.UPBX:
+                case CardType.Control:
+                case CardType.Volume:
                     m_chkControl.IsChecked   = true;
                     BindCollection(m_tblControl, cardinfo);
                     break;

@@ -19,8 +19,5 @@ namespace MELDARIA.LANVEMEX.Data
 
         /// <summary>アクティブボタンのメーター部のボックス背景</summary>
         ActiveMeterBackground,
-        // Members other files name; this version has no member of the same meaning.
-        DisplayFrame,
-        TimerActive,
     }
 }

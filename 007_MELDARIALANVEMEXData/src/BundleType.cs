@@ -10,8 +10,6 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>　ユニキャスト</summary>
         Unicast,
         /// <summary>　マルチキャスト</summary>
-        Multicast,
-        // Members other files name; this version has no member of the same meaning.
-        None,
+        Multicast
     }
 }

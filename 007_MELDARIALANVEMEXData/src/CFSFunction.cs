@@ -35,13 +35,10 @@ namespace MELDARIA.LANVEMEX.Data
 		/// <summary>外部制御機器切替</summary>
 		ExternalControlSwitch,
 		// Members other files name; this version has no member of the same meaning.
-		FADE,
 		FUNCTIONCLEAR,
 		LocalPA_LED,
-		NA,
 		Pad,
 		PhantomOn,
-		SelectInputModule,
 		ff_NITE,
 		ff_Pass,
 		ff_Plus,

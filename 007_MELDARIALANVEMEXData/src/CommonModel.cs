@@ -38,11 +38,5 @@ namespace MELDARIA.LANVEMEX.Data
         CobraConductorPriorityID3,
         CobraConductorPriorityID4,
         AuxTcpPortNo,
-        // Members other files name; this version has no member of the same meaning.
-        TASKType_1,
-        TASKType_3,
-        TASKType_4,
-        TASKType_5,
-        VALUETYPE_INT16,
     }
 }

@@ -18,8 +18,6 @@ namespace MELDARIA.LANVEMEX.Data
         ID3 = 3,
 
         /// <summary>ID:4</summary>
-        ID4 = 4,
-        // Members other files name; this version has no member of the same meaning.
-        ID_0x08,
+        ID4 = 4
     }
 }

@@ -30,8 +30,6 @@ namespace MELDARIA.LANVEMEX.Data
         EMIF_2,
         EMIF_OPM,
         EMIF_OPM_2,
-        UPBX,
-        UV507,
     }
 
     /// <summary>
@@ -135,20 +133,7 @@ namespace MELDARIA.LANVEMEX.Data
         PC_UNIT,
         TC_ACC4,
         TC_ACC8,
-        UPBX,
         USB,
-        UV507,
-        UV707,
-        UX307_0x50,
-        UX307_0x51,
-        UX307_0x52,
-        UX307_0x53,
-        UX307_0x54,
-        UX307_0x55,
-        UY207,
-        UY407,
-        UY608,
-        UY808,
         WB936_Back,
     }
 }

@@ -44,7 +44,6 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>収録用へモニター信号を割り当てる場合の入力信号となるバス。</summary>
         ConsoleMonitorBus,
         // Members other files name; this version has no member of the same meaning.
-        LEVELAREA_ERROR,
         LEVELAREA_INPUT_CTRL,
         LEVELAREA_INPUT_MTR,
         LEVELAREA_INPUT_ONETOUCH,

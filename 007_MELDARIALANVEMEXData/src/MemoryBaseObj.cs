@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace MELDARIA.LANVEMEX.Data
 {
     /// <summary>
-    /// A bound object for one memory: its number, and its name and cross-fade time read live from
-    /// the preset table each time they are requested.
+    /// A bound object for one memory: its number, and its name read live from the preset table each
+    /// time it is requested.
     /// </summary>
     public class MemoryBaseObj : INotifyPropertyChanged
     {
@@ -18,11 +18,6 @@ namespace MELDARIA.LANVEMEX.Data
         public string Name
         {
             get { return DataStatic.GetMemoryName(this.No); }
-        }
-
-        public int FadeTime
-        {
-            get { return DataStatic.GetCrossFadeTime(this.No); }
         }
 
         public virtual event PropertyChangedEventHandler PropertyChanged;

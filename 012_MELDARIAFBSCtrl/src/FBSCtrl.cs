@@ -1,30 +1,9 @@
-using System.Windows.Controls;
-using MELDARIA.EQCtrl;
-using MELDARIA.FBSCtrl.Logic;
-
 namespace MELDARIA.FBSCtrl
 {
     /// <summary>
-    /// Graph of the feedback suppressor points of one channel.
+    /// Graph of the feedback suppressor points of one channel: the EQ graph of an FBSChnlObj.
     /// </summary>
-    public class FBSCtrl : UserControl
+    public class FBSCtrl : MELDARIA.EQCtrl.EQCtrl
     {
-        private GraphLayout m_layout;
-
-        public FBSCtrl()
-        {
-            m_layout = new GraphLayout();
-            Content = m_layout;
-        }
-
-        public void Attach(FBSChnlObj eqChnlData)
-        {
-            m_layout.SetGraphWnd(new EQWnd(eqChnlData));
-        }
-
-        public void Detach()
-        {
-            m_layout.Detach();
-        }
     }
 }

@@ -105,7 +105,7 @@ namespace MELDARIA.AudioModuleCtrl
     {
       // A transparent stroke hides the frame while it keeps its layout space, so toggling it never
       // shifts the rows.
-      Brush _BrushFrame = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.TimerActive) : Brushes.Transparent;
+      Brush _BrushFrame = bActive ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder) : Brushes.Transparent;
       m_rectFrame.Stroke = _BrushFrame;
     }
 

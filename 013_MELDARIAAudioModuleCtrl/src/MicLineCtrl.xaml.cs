@@ -8,6 +8,7 @@ using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.AudioModuleCtrl.Logic;
 using MELDARIA.LANVEMEXCtrl;
+using MELDARIA.LANVEMEX.Converters;
 
 namespace MELDARIA.AudioModuleCtrl
 {
@@ -139,7 +140,7 @@ namespace MELDARIA.AudioModuleCtrl
 
         public void SetActiveExpression(Boolean bActive)
         {
-            var brush = (bActive) ? ColorAttribute.GetAttribute(BoxButtonParts.DisplayFrame)
+            var brush = (bActive) ? ColorAttribute.GetAttribute(BoxButtonParts.ActiveBorder)
                                   : System.Windows.Media.Brushes.Transparent;
             this.m_rectFrame.Stroke = brush;
         }

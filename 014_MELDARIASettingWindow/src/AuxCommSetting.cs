@@ -24,7 +24,7 @@ namespace MELDARIA.SettingWindow
                 InitializeComponent();
                 this.m_cmbSpeed.SelectedIndex = nCommSpeed;
 
-                this.m_dmTcpPortNo = new SingleValueData(SingleValueType.VALUETYPE_INT16, nTcpPortNo);
+                this.m_dmTcpPortNo = new SingleValueData(SingleValueType.AuxTcpPortNo, nTcpPortNo);
                 this.m_vmTCPPortNo = new SingleValueDataViewModel(m_dmTcpPortNo);
                 this.m_editTCPPortNo = new SingleValueDataCtrl(m_dmTcpPortNo, m_vmTCPPortNo);
                 this.m_gridTCPIP.Children.Add(this.m_editTCPPortNo);

@@ -61,7 +61,7 @@ namespace MELDARIA.SettingWindow
                     return BundleType.Multicast;
                 }
 
-                return BundleType.None;
+                return BundleType.Each;
             }
         }
 
@@ -70,7 +70,7 @@ namespace MELDARIA.SettingWindow
             get
             {
                 // An unlinked cell gets no tooltip.
-                if (BundleType == BundleType.None) return null;
+                if (BundleType == BundleType.Each) return null;
 
                 return string.Format("{0} Bundle ", BundleType.ToString());
             }

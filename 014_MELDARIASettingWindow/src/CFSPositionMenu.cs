@@ -42,7 +42,7 @@ namespace MELDARIA.SettingWindow
                 switch ((CFSFunction)m_nMasterIndex)
                 {
                     // Only this function builds items; any other function leaves the menu empty.
-                    case CFSFunction.SelectInputModule:
+                    case CFSFunction.ModuleCtrl:
                         // Modular Input
                         foreach (UnitIDType uidType in DataConst.UnitIDEnumeration())
                         {

@@ -28,10 +28,10 @@ namespace MELDARIA.SettingWindow
                 InitializeComponent();
 
                 BundleNoResult = new Dictionary<MELDARIA.LANVEMEX.Data.PhysicalNo, int>();
-                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.HOST4] = m_edtRxA;
-                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.HOST5] = m_edtRxB;
-                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.HOST6] = m_edtTxA;
-                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.HOST7] = m_edtTxB;
+                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.CobraRxA] = m_edtRxA;
+                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.CobraRxB] = m_edtRxB;
+                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.CobraTxA] = m_edtTxA;
+                m_dicBandleNo[MELDARIA.LANVEMEX.Data.PhysicalNo.CobraTxB] = m_edtTxB;
                 // A channel missing from dicBundleNo gets its box disabled and left empty.
                 // CheckEntries then records 0 for that channel.
                 foreach( MELDARIA.LANVEMEX.Data.PhysicalNo cobraNet in MELDARIA.LANVEMEX.Data.DataConst.CobraNetEnumeration() )

@@ -135,7 +135,7 @@ namespace MELDARIA.SettingWindow
                     int nBundleNo = 0;
                     // The dialog is prefilled with the current number only when the pair is
                     // linked. An unlinked pair opens at 0.
-                    if (BundleNoMatrix.BundleType != BundleType.None)
+                    if (BundleNoMatrix.BundleType != BundleType.Each)
                     {
                         nBundleNo = BundleNoMatrix.TxBundleNoObj.BundleNo;
                     }
@@ -336,7 +336,7 @@ namespace MELDARIA.SettingWindow
                     m_dicBundleNoObj[nUnitID][nPhysicalNo].BundleNo = 0;
                 }
 
-                m_dicBundleNoLabel[nUnitID][nPhysicalNo].Background = ColorAttribute.GetAttribute(BundleType.None);
+                m_dicBundleNoLabel[nUnitID][nPhysicalNo].Background = ColorAttribute.GetAttribute(BundleType.Each);
                 return true;
             }
             return false;

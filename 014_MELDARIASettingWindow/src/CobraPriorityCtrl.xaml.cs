@@ -187,20 +187,20 @@ namespace MELDARIA.SettingWindow
         {
             switch (nUnitID)
             {
-                case UnitIDType.ID0_TX:
-                    return SingleValueType.TASKType_1;
+                case UnitIDType.ID1:
+                    return SingleValueType.CobraConductorPriorityID1;
 
-                case UnitIDType.ID2_RF1:
-                    return SingleValueType.TASKType_3;
+                case UnitIDType.ID2:
+                    return SingleValueType.CobraConductorPriorityID2;
 
-                case UnitIDType.ID3_RF2:
-                    return SingleValueType.TASKType_4;
+                case UnitIDType.ID3:
+                    return SingleValueType.CobraConductorPriorityID3;
 
-                case UnitIDType.ID4_RF3:
-                    return SingleValueType.TASKType_5;
+                case UnitIDType.ID4:
+                    return SingleValueType.CobraConductorPriorityID4;
             }
-            // Unit IDs without their own case, ID1 included, fall back to the TX value type.
-            return SingleValueType.TASKType_1;
+            // Unit IDs without their own case fall back to the ID1 value type.
+            return SingleValueType.CobraConductorPriorityID1;
         }
 
         #endregion

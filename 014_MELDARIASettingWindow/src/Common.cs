@@ -330,7 +330,7 @@ namespace MELDARIA.SettingWindow
                                                    new MenuElement("ID" + DataConst.tbNoAccessKeyText[(int)UnitIDType.ID4], (int)UnitIDType.ID4, true) };
 
             //コンソールメニュー
-            m_aryConsoleMenu = new MenuElement[(int)ConsoleIDType.ID_0x08];
+            m_aryConsoleMenu = new MenuElement[(int)ConsoleIDType.ID4];
             int count = 0;
             // The loop variable only drives the iteration. Writing to elements of the array is
             // allowed inside foreach, which only forbids changing the collection itself.

@@ -316,9 +316,9 @@ namespace MELDARIA.SettingWindow
             ContactAssign dlg = d as ContactAssign;
             if (dlg != null)
             {
-                // ControlChanged is raised only under CONSOLE_SWITCH; Control changes under other
+                // ControlChanged is raised only under OF_ConsoleSwitch; Control changes under other
                 // functions do not bubble.
-                if (dlg.ContactInfo.Function == CCFunction.CONSOLE_SWITCH)
+                if (dlg.ContactInfo.Function == CCFunction.OF_ConsoleSwitch)
                 {
                     dlg.RaiseEvent(
                         new RoutedEventArgs()
@@ -337,13 +337,13 @@ namespace MELDARIA.SettingWindow
             try {
                 ContactAssign dlg = d as ContactAssign;
                 if (dlg != null) {
-                    // PositionChanged is raised only for the channel functions and CONSOLE_SWITCH;
+                    // PositionChanged is raised only for the channel functions and OF_ConsoleSwitch;
                     // SelectionChanged below uses a smaller set.
-                    if (dlg.ContactInfo.Function == CCFunction.CHANNEL_ON ||
-                        dlg.ContactInfo.Function == CCFunction.CHANNEL_OFF ||
-                        dlg.ContactInfo.Function == CCFunction.CHANNEL_ON_OFF ||
-                        dlg.ContactInfo.Function == CCFunction.COM_CHANNEL_ON_OFF ||
-                        dlg.ContactInfo.Function == CCFunction.CONSOLE_SWITCH) {
+                    if (dlg.ContactInfo.Function == CCFunction.IF_VolumeUp ||
+                        dlg.ContactInfo.Function == CCFunction.IF_VolumeDown ||
+                        dlg.ContactInfo.Function == CCFunction.IF_ChannelOnOff ||
+                        dlg.ContactInfo.Function == CCFunction.OF_ChannelOnOff ||
+                        dlg.ContactInfo.Function == CCFunction.OF_ConsoleSwitch) {
                         dlg.RaiseEvent(
                             new RoutedEventArgs() {
                                 RoutedEvent = PositionChangedEvent,
@@ -364,11 +364,11 @@ namespace MELDARIA.SettingWindow
             try {
                 ContactAssign dlg = d as ContactAssign;
                 if (dlg != null) {
-                    // Selection changes bubble only for CHANNEL_ON, CHANNEL_OFF and
-                    // CONSOLE_SWITCH.
-                    if (dlg.ContactInfo.Function == CCFunction.CHANNEL_ON ||
-                        dlg.ContactInfo.Function == CCFunction.CHANNEL_OFF ||
-                        dlg.ContactInfo.Function == CCFunction.CONSOLE_SWITCH) {
+                    // Selection changes bubble only for IF_VolumeUp, IF_VolumeDown and
+                    // OF_ConsoleSwitch.
+                    if (dlg.ContactInfo.Function == CCFunction.IF_VolumeUp ||
+                        dlg.ContactInfo.Function == CCFunction.IF_VolumeDown ||
+                        dlg.ContactInfo.Function == CCFunction.OF_ConsoleSwitch) {
                         dlg.RaiseEvent(
                             new RoutedEventArgs() {
                                 RoutedEvent = SelectionChangedEvent,
@@ -530,33 +530,33 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         public void InitContactInfo()
         {
-            // The Parameter default per function: 1 for MEMORY_RECALL, COM_MEMORY_RECALL,
-            // THROUGH_OUT and DISABLE, 0 for the rest listed. A function not listed keeps its old
+            // The Parameter default per function: 1 for IF_Memory, OF_Memory,
+            // OF_ThroughOut and DISABLE, 0 for the rest listed. A function not listed keeps its old
             // Parameter.
             switch (ContactInfo.Function) {
                 case CCFunction.None:
-                case CCFunction.CHANNEL_ON:
-                case CCFunction.CHANNEL_OFF:
-                case CCFunction.CHANNEL_ON_OFF:
+                case CCFunction.IF_VolumeUp:
+                case CCFunction.IF_VolumeDown:
+                case CCFunction.IF_ChannelOnOff:
                     ContactInfo.Parameter = 0;
                     break;
-                case CCFunction.MEMORY_RECALL:
+                case CCFunction.IF_Memory:
                     ContactInfo.Parameter = 1;
                     break;
-                case CCFunction.MODULE_SWITCH:
-                case CCFunction.LED_CONTROL:
+                case CCFunction.IF_ModuleCtrl:
+                case CCFunction.IF_LEDCtrl:
                     ContactInfo.Parameter = 0;
                     break;
-                case CCFunction.BREAK:
-                case CCFunction.MAKE:
-                case CCFunction.COM_CHANNEL_ON_OFF:
-                case CCFunction.COM_MODULE_SWITCH:
-                case CCFunction.COM_LED_CONTROL:
-                case CCFunction.CONSOLE_SWITCH:
+                case CCFunction.OF_Break:
+                case CCFunction.OF_Make:
+                case CCFunction.OF_ChannelOnOff:
+                case CCFunction.OF_ModuleCtrl:
+                case CCFunction.OF_LEDCtrl:
+                case CCFunction.OF_ConsoleSwitch:
                     ContactInfo.Parameter = 0;
                     break;
-                case CCFunction.COM_MEMORY_RECALL:
-                case CCFunction.THROUGH_OUT:
+                case CCFunction.OF_Memory:
+                case CCFunction.OF_ThroughOut:
                 case CCFunction.DISABLE:
                     ContactInfo.Parameter = 1;
                     break;
@@ -565,8 +565,8 @@ namespace MELDARIA.SettingWindow
             ContactInfo.Control = 0;
             // Position
             switch (ContactInfo.Function) {
-                case CCFunction.MODULE_SWITCH:
-                case CCFunction.COM_MODULE_SWITCH:
+                case CCFunction.IF_ModuleCtrl:
+                case CCFunction.OF_ModuleCtrl:
                     {
                         // Position becomes the first slot in SlotEnumeration order that holds a
                         // control module or control stereo module. If there is none, Position
@@ -581,10 +581,10 @@ namespace MELDARIA.SettingWindow
                         }
                     }
                     break;
-                case CCFunction.CHANNEL_ON:
-                case CCFunction.CHANNEL_OFF:
-                case CCFunction.CHANNEL_ON_OFF:
-                case CCFunction.COM_CHANNEL_ON_OFF:
+                case CCFunction.IF_VolumeUp:
+                case CCFunction.IF_VolumeDown:
+                case CCFunction.IF_ChannelOnOff:
+                case CCFunction.OF_ChannelOnOff:
                     // 存在するチャンネルエリアの最後を未保存時の初期値とする
                     foreach (var area in ChannelAreaInfo.ChannelAreaInfoEnumeration()) {
                         if (DataConfig.GetDB(UnitID).GetChannelNum(area.ChArea) != 0) {

@@ -134,7 +134,7 @@ namespace MELDARIA.SettingWindow
                     m_lstContactInfoBackUp[ index ].Function = CCFunction.BGMForceStop;
                 }
 
-                if( contact.ContactInfo.Function == CCFunction.ConsoleSwitch )
+                if( contact.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_dlgInitOriginContactInfoForConsoleSwitch( contact, PhysicalNo );
                 }
@@ -154,7 +154,7 @@ namespace MELDARIA.SettingWindow
                 ContactAssign contact = sender as ContactAssign;
                 int index = contact.ContactInfo.No;
 
-                if( contact.ContactInfo.Function == CCFunction.ConsoleSwitch )
+                if( contact.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_dlgInitOriginContactInfoForConsoleSwitch( contact, PhysicalNo );
                 }
@@ -192,12 +192,12 @@ namespace MELDARIA.SettingWindow
 
                 if ( ca.ContactInfo.Function == CCFunction.KeypadCall ||
                      ca.ContactInfo.Function == CCFunction.LineInRecord ||
-                     ca.ContactInfo.Function == CCFunction.ConsoleSwitch )
+                     ca.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_lstContactAssign[ index - 1 ].ContactInfo.Selection = 1;
                 }
 
-                if( ca.ContactInfo.Function == CCFunction.ConsoleSwitch )
+                if( ca.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_dlgInitOriginContactInfoForConsoleSwitch( ca, PhysicalNo );
                 }
@@ -228,7 +228,7 @@ namespace MELDARIA.SettingWindow
                     m_lstContactAssign[ index - 2 ].ContactInfo.Selection = ca.ContactInfo.Selection;
                 }
 
-                if( ca.ContactInfo.Function == CCFunction.ConsoleSwitch )
+                if( ca.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_dlgInitOriginContactInfoForConsoleSwitch( ca, PhysicalNo );
                 }
@@ -278,7 +278,7 @@ namespace MELDARIA.SettingWindow
                             break;
                         }
                     
-                    case CCFunction.ConsoleSwitch:
+                    case CCFunction.OF_ConsoleSwitch:
                         {
                             if( !DataStatic.IsEnableConsoleID( (ConsoleIDType)info.Position ) )
                             {
@@ -337,7 +337,7 @@ namespace MELDARIA.SettingWindow
 
         /// <summary>
         /// Returns the first pin that matches infoOrigin, as a pin number across the whole unit.
-        /// CP8 pins come after the first 24, so CP8 pin 3 is returned as 27. Returns 0 when nothing
+        /// Slot8 pins come after the first 24, so Slot8 pin 3 is returned as 27. Returns 0 when nothing
         /// matches. When bOld is true, the pre-edit backups are searched instead of the current
         /// rows.
         /// </summary>
@@ -351,7 +351,7 @@ namespace MELDARIA.SettingWindow
                 {
                     if( dlgIsTheSameContactInfo( ca.ContactInfo, infoOrigin ) )
                     {
-                        return ca.ContactInfo.No + (PhysicalNo == PhysicalNo.CP8 ? 24 : 0);  
+                        return ca.ContactInfo.No + (PhysicalNo == PhysicalNo.Slot8 ? 24 : 0);  
                     }
                 }
             }
@@ -361,7 +361,7 @@ namespace MELDARIA.SettingWindow
                 {
                     if( dlgIsTheSameContactInfo( docOld, infoOrigin ) )
                     {
-                        return docOld.No + (PhysicalNo == PhysicalNo.CP8 ? 24 : 0); 
+                        return docOld.No + (PhysicalNo == PhysicalNo.Slot8 ? 24 : 0); 
                     }
                 }
             }
@@ -386,7 +386,7 @@ namespace MELDARIA.SettingWindow
                     {
                         if( dlgIsTheSameContactInfo( ca.ContactInfo, infoOrigin ) )
                         {
-                            return ca.ContactInfo.No + (PhysicalNo == PhysicalNo.CP8 ? 24 : 0);                           
+                            return ca.ContactInfo.No + (PhysicalNo == PhysicalNo.Slot8 ? 24 : 0);                           
                         }
                     }
                 }
@@ -400,7 +400,7 @@ namespace MELDARIA.SettingWindow
                     {
                         if( dlgIsTheSameContactInfo( docOld, infoOrigin ) )
                         {
-                            return docOld.No + (PhysicalNo == PhysicalNo.CP8 ? 24 : 0);
+                            return docOld.No + (PhysicalNo == PhysicalNo.Slot8 ? 24 : 0);
                         }
                     }
                 }
@@ -432,12 +432,12 @@ namespace MELDARIA.SettingWindow
         }
 
         /// <summary>
-        /// Turns a unit-wide pin number back into a backup index, reversing the CP8 offset of 24.
-        /// For example, 27 on CP8 becomes index 2.
+        /// Turns a unit-wide pin number back into a backup index, reversing the Slot8 offset of 24.
+        /// For example, 27 on Slot8 becomes index 2.
         /// </summary>
         public ContactInfo GetOldContactInfo( int nPhysicalPinNo )
         {
-           return m_lstContactInfoBackUp[ nPhysicalPinNo - 1 - (PhysicalNo == PhysicalNo.CP8 ? 24 : 0) ];
+           return m_lstContactInfoBackUp[ nPhysicalPinNo - 1 - (PhysicalNo == PhysicalNo.Slot8 ? 24 : 0) ];
         }
 
         #endregion Public Method

@@ -84,13 +84,13 @@ namespace MELDARIA.SettingWindow
                 for (int i = 1; i <= 24; i++)
                 {
                     ContactAssign ca = GetContactAssign(i);
-                    if (ca != null && ca.ContactInfo.Function == CCFunction.CCFunction_Console_Switch)
+                    if (ca != null && ca.ContactInfo.Function == CCFunction.OF_ConsoleSwitch)
                     {
                         InitOriginContactInfoForConsoleSwitch(ca, PhysicalNo.Slot7);
                     }
 
                     ContactAssign ca2 = GetContactAssign(i + 24);
-                    if (ca2 != null && ca2.ContactInfo.Function == CCFunction.CCFunction_Console_Switch)
+                    if (ca2 != null && ca2.ContactInfo.Function == CCFunction.OF_ConsoleSwitch)
                     {
                         InitOriginContactInfoForConsoleSwitch(ca2, PhysicalNo.Slot8);
                     }

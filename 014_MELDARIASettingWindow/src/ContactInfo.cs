@@ -226,7 +226,7 @@ namespace MELDARIA.SettingWindow
 				return tbCtrlInText[Control];
 
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 			case CCFunction.ErrorLocation:
 
 				return tbCtrlOutText[Control];
@@ -277,7 +277,7 @@ namespace MELDARIA.SettingWindow
 
 
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 
 				// Unit IDs are likewise 1-based, from 1 to 4.
 				return tbUnitIDText[Position - 1];
@@ -331,7 +331,7 @@ namespace MELDARIA.SettingWindow
 			case CCFunction.ModuleSwitching:
 			case CCFunction.MemoryRecallLogic:
 			case CCFunction.ModuleSwitchingLogic:
-			case CCFunction.ThroughOut:
+			case CCFunction.OF_ThroughOut:
 			case CCFunction.ErrorLocation:
 				return true;
 
@@ -352,7 +352,7 @@ namespace MELDARIA.SettingWindow
 			case CCFunction.LEDControl:
 			case CCFunction.LEDControlLogic:
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 			case CCFunction.ErrorLocation:
 				return true;
 
@@ -378,7 +378,7 @@ namespace MELDARIA.SettingWindow
 			case CCFunction.ModuleSwitching:
 			case CCFunction.ModuleSwitchingLogic:
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 				return true;
 
 
@@ -400,7 +400,7 @@ namespace MELDARIA.SettingWindow
 			case CCFunction.ChanOnOff:
 			case CCFunction.ChanOnOffLogic:
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 				return true;
 
 
@@ -435,7 +435,7 @@ namespace MELDARIA.SettingWindow
 			case CCFunction.ChanOnOff:
 			case CCFunction.ChanOnOffLogic:
 
-			case CCFunction.ConsoleSwitch:
+			case CCFunction.OF_ConsoleSwitch:
 
 				// Selection is shown as its plain number, with no table lookup.
 				return Selection.ToString();

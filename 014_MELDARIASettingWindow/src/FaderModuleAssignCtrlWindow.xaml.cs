@@ -51,8 +51,8 @@ namespace MELDARIA.SettingWindow
                 m_btnCancel.Content = Properties.Resources.Cancel;
                 // Only these two slots can get a tab; if neither is a VCA control module, the
                 // dialog shows an empty tab control.
-                AddFaderModuleAssignCtrl(PhysicalNo.InputModule1_7, m_dicInputCtrl, m_dicOutputCtrl);
-                AddFaderModuleAssignCtrl(PhysicalNo.InputModule2_8, m_dicInputCtrl, m_dicOutputCtrl);
+                AddFaderModuleAssignCtrl(PhysicalNo.Slot7, m_dicInputCtrl, m_dicOutputCtrl);
+                AddFaderModuleAssignCtrl(PhysicalNo.Slot8, m_dicInputCtrl, m_dicOutputCtrl);
             }
             catch (Exception e)
             {

@@ -41,7 +41,7 @@ namespace MELDARIA.SettingWindow
         }
 
         /// <summary>
-        /// 割当なし(CHAREA_Unknown)は None、それ以外はチャンネルエリア名
+        /// 割当なし(CHAREA.None)は None、それ以外はチャンネルエリア名
         /// </summary>
         public string PositionText
         {

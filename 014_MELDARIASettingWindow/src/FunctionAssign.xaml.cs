@@ -203,7 +203,7 @@ namespace MELDARIA.SettingWindow
             FunctionAssign c = d as FunctionAssign;
             if (c != null)
             {
-                // Only RECALL and FADE carry the parameter in their name, so other functions keep
+                // Only MemoryChange and FaderLayer carry the parameter in their name, so other functions keep
                 // their name when the parameter changes.
                 if (c.FunctionInfo.Function == CFSFunction.MemoryChange || c.FunctionInfo.Function == CFSFunction.FaderLayer)
                 {
@@ -359,7 +359,7 @@ namespace MELDARIA.SettingWindow
         /// </summary>
         public void InitFunctionInfo()
         {
-            // RECALL and FADE take a number starting at 1; every other function takes parameter 0.
+            // MemoryChange and FaderLayer take a number starting at 1; every other function takes parameter 0.
             switch (this.FunctionInfo.Function)
             {
                 case CFSFunction.MemoryChange:

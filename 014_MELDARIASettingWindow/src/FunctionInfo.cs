@@ -206,7 +206,7 @@ namespace MELDARIA.SettingWindow
         {
             switch (Function)
             {
-                case CFSFunction.SelectInputModule: // 入力モジュールの選択
+                case CFSFunction.ModuleCtrl: // 入力モジュールの選択
                     // Parameter must be 0 to 3 here; other values throw IndexOutOfRangeException.
                     return tbModuleText[Parameter];
 
@@ -236,7 +236,7 @@ namespace MELDARIA.SettingWindow
         {
             switch (Function)
             {
-                case CFSFunction.SelectInputModule: // 入力モジュールの選択
+                case CFSFunction.ModuleCtrl: // 入力モジュールの選択
                     // Position must be 1 to 32 while this function is selected.
                     return tbIDSlotText[Position - 1];
 
@@ -254,7 +254,7 @@ namespace MELDARIA.SettingWindow
             switch (Function)
             {
                 case CFSFunction.PhantomOn: // ファントム電源ON
-                case CFSFunction.SelectInputModule: // 入力モジュールの選択
+                case CFSFunction.ModuleCtrl: // 入力モジュールの選択
                 case CFSFunction.Pad: // PAD
                     return true;
 
@@ -271,7 +271,7 @@ namespace MELDARIA.SettingWindow
         {
             switch (Function)
             {
-                case CFSFunction.SelectInputModule: // 入力モジュールの選択
+                case CFSFunction.ModuleCtrl: // 入力モジュールの選択
                     return true;
 
                 default:

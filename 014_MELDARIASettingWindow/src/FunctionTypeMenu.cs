@@ -19,19 +19,19 @@ namespace MELDARIA.SettingWindow
         static private RoutedCommand[] aryCommand =
 	    {
             new RoutedCommand(CCFunction.None.ToString(), typeof(FunctionTypeMenu)),                 // 未接続
-		    new RoutedCommand(CCFunction.MEMORY_RECALL.ToString(), typeof(FunctionTypeMenu)),        // メモリーリコール
-		    new RoutedCommand(CCFunction.CHANNEL_ON.ToString(), typeof(FunctionTypeMenu)),           // チャンネルオン
-		    new RoutedCommand(CCFunction.CHANNEL_ON_OFF.ToString(), typeof(FunctionTypeMenu)),       // チャンネルオンオフ
-		    new RoutedCommand(CCFunction.MODULE_SWITCH.ToString(), typeof(FunctionTypeMenu)),        // モジュール切り替え
-		    new RoutedCommand(CCFunction.LED_CONTROL.ToString(), typeof(FunctionTypeMenu)),          // ＬＥＤ制御
-		    new RoutedCommand(CCFunction.BREAK.ToString(), typeof(FunctionTypeMenu)),                // （接点出力用）ブレーク
-		    new RoutedCommand(CCFunction.MAKE.ToString(), typeof(FunctionTypeMenu)),                 // （接点出力用）メイク
-		    new RoutedCommand(CCFunction.COM_MEMORY_RECALL.ToString(), typeof(FunctionTypeMenu)),
-		    new RoutedCommand(CCFunction.COM_CHANNEL_ON_OFF.ToString(), typeof(FunctionTypeMenu)),
-		    new RoutedCommand(CCFunction.COM_MODULE_SWITCH.ToString(), typeof(FunctionTypeMenu)),
-		    new RoutedCommand(CCFunction.COM_LED_CONTROL.ToString(), typeof(FunctionTypeMenu)),
-		    new RoutedCommand(CCFunction.THROUGH_OUT.ToString(), typeof(FunctionTypeMenu)),          // スルーアウト
-		    new RoutedCommand(CCFunction.CONSOLE_SWITCH.ToString(), typeof(FunctionTypeMenu)),       // コンソール切替
+		    new RoutedCommand(CCFunction.IF_Memory.ToString(), typeof(FunctionTypeMenu)),        // メモリーリコール
+		    new RoutedCommand(CCFunction.IF_VolumeUp.ToString(), typeof(FunctionTypeMenu)),           // チャンネルオン
+		    new RoutedCommand(CCFunction.IF_ChannelOnOff.ToString(), typeof(FunctionTypeMenu)),       // チャンネルオンオフ
+		    new RoutedCommand(CCFunction.IF_ModuleCtrl.ToString(), typeof(FunctionTypeMenu)),        // モジュール切り替え
+		    new RoutedCommand(CCFunction.IF_LEDCtrl.ToString(), typeof(FunctionTypeMenu)),          // ＬＥＤ制御
+		    new RoutedCommand(CCFunction.OF_Break.ToString(), typeof(FunctionTypeMenu)),                // （接点出力用）ブレーク
+		    new RoutedCommand(CCFunction.OF_Make.ToString(), typeof(FunctionTypeMenu)),                 // （接点出力用）メイク
+		    new RoutedCommand(CCFunction.OF_Memory.ToString(), typeof(FunctionTypeMenu)),
+		    new RoutedCommand(CCFunction.OF_ChannelOnOff.ToString(), typeof(FunctionTypeMenu)),
+		    new RoutedCommand(CCFunction.OF_ModuleCtrl.ToString(), typeof(FunctionTypeMenu)),
+		    new RoutedCommand(CCFunction.OF_LEDCtrl.ToString(), typeof(FunctionTypeMenu)),
+		    new RoutedCommand(CCFunction.OF_ThroughOut.ToString(), typeof(FunctionTypeMenu)),          // スルーアウト
+		    new RoutedCommand(CCFunction.OF_ConsoleSwitch.ToString(), typeof(FunctionTypeMenu)),       // コンソール切替
 		    new RoutedCommand(CCFunction.DISABLE.ToString(), typeof(FunctionTypeMenu)),              // 空き
 		};
 
@@ -111,19 +111,19 @@ namespace MELDARIA.SettingWindow
                     AddItem(Properties.Resources.None_A,             CCFunction.None, false);
 
                     // メモリー
-                    AddItem(Properties.Resources.Memory_A,           CCFunction.MEMORY_RECALL, false);
+                    AddItem(Properties.Resources.Memory_A,           CCFunction.IF_Memory, false);
 
                     // ボリューム
-                    AddItem(Properties.Resources.VolumeUpDown_A,     CCFunction.CHANNEL_ON, false);
+                    AddItem(Properties.Resources.VolumeUpDown_A,     CCFunction.IF_VolumeUp, false);
 
                     // CH-OnOff
-                    AddItem(Properties.Resources.ChannelOnOff_A,     CCFunction.CHANNEL_ON_OFF, false);
+                    AddItem(Properties.Resources.ChannelOnOff_A,     CCFunction.IF_ChannelOnOff, false);
 
-                    AddItem(Properties.Resources.ModuleSwitching_A,  CCFunction.MODULE_SWITCH, false);
-                    AddItem(Properties.Resources.LEDControl_A,       CCFunction.LED_CONTROL, false);
+                    AddItem(Properties.Resources.ModuleSwitching_A,  CCFunction.IF_ModuleCtrl, false);
+                    AddItem(Properties.Resources.LEDControl_A,       CCFunction.IF_LEDCtrl, false);
 
                     // チャンネルオフのときは全項目を無効にする
-                    if (m_nMasterIndex == (int)CCFunction.CHANNEL_OFF) {
+                    if (m_nMasterIndex == (int)CCFunction.IF_VolumeDown) {
                         foreach (MenuItem item in Items) {
                             item.IsEnabled = false;
                         }
@@ -131,7 +131,7 @@ namespace MELDARIA.SettingWindow
 
                     // ラストなら
                     if (bLast) {
-                        // Index 2 is the CHANNEL_ON entry, which holds only if all earlier AddItem
+                        // Index 2 is the IF_VolumeUp entry, which holds only if all earlier AddItem
                         // calls found their commands. It is disabled on the last contact of a
                         // card.
                         MenuItem item = (MenuItem)Items[2];
@@ -140,18 +140,18 @@ namespace MELDARIA.SettingWindow
                 }
                 // 出力
                 else {
-                    AddItem(Properties.Resources.Break_A,            CCFunction.BREAK, false);
-                    AddItem(Properties.Resources.Make_A,             CCFunction.MAKE, false);
-                    AddItem(Properties.Resources.Memory_A,           CCFunction.COM_MEMORY_RECALL, false);
-                    AddItem(Properties.Resources.ChannelOnOff_A,     CCFunction.COM_CHANNEL_ON_OFF, false);
-                    AddItem(Properties.Resources.ModuleSwitching_A,  CCFunction.COM_MODULE_SWITCH, false);
-                    AddItem(Properties.Resources.LEDControl_A,       CCFunction.COM_LED_CONTROL, false);
-                    AddItem(Properties.Resources.ThroughOut_A,       CCFunction.THROUGH_OUT, false);
-                    AddItem(Properties.Resources.ConsoleSwitch_A,    CCFunction.CONSOLE_SWITCH, false);
+                    AddItem(Properties.Resources.Break_A,            CCFunction.OF_Break, false);
+                    AddItem(Properties.Resources.Make_A,             CCFunction.OF_Make, false);
+                    AddItem(Properties.Resources.Memory_A,           CCFunction.OF_Memory, false);
+                    AddItem(Properties.Resources.ChannelOnOff_A,     CCFunction.OF_ChannelOnOff, false);
+                    AddItem(Properties.Resources.ModuleSwitching_A,  CCFunction.OF_ModuleCtrl, false);
+                    AddItem(Properties.Resources.LEDControl_A,       CCFunction.OF_LEDCtrl, false);
+                    AddItem(Properties.Resources.ThroughOut_A,       CCFunction.OF_ThroughOut, false);
+                    AddItem(Properties.Resources.ConsoleSwitch_A,    CCFunction.OF_ConsoleSwitch, false);
 
                     // 今現在のUnit構成の中にコンソールがなければコンソールスイッチは無効にする
                     if (!DataStatic.IsExistSomeConsole()) {
-                        // Index 7 is CONSOLE_SWITCH in the output list of eight.
+                        // Index 7 is OF_ConsoleSwitch in the output list of eight.
                         MenuItem item = (MenuItem)Items[7];
                         item.IsEnabled = false;
                     }
@@ -161,7 +161,7 @@ namespace MELDARIA.SettingWindow
                 #region Invalidate Function
                 // ステレオ入力モジュールを使用していない時にはモジュール切替は無効にする
                 if (!DataConfig.GetDB(nUnitID).IsUsingStereoInputModule()) {
-                    // Index 4 is MODULE_SWITCH for inputs and COM_MODULE_SWITCH for outputs; both
+                    // Index 4 is IF_ModuleCtrl for inputs and OF_ModuleCtrl for outputs; both
                     // lists place module switching fifth.
                     MenuItem item = (MenuItem)Items[4];
                     item.IsEnabled = false;

@@ -28,21 +28,21 @@ namespace MELDARIA.SettingWindow
                 #region AddItem
 
                 switch ((CCFunction)m_nMasterIndex) {
-                    case CCFunction.MEMORY_RECALL:          // メモリリコール
-                    case CCFunction.COM_MEMORY_RECALL:      // コンソールメモリリコール
+                    case CCFunction.IF_Memory:          // メモリリコール
+                    case CCFunction.OF_Memory:      // コンソールメモリリコール
                         // メモリ選択
                         foreach (MenuElement me in MenuElementConst.m_aryMemoryMenu) {
                             AddMenuItem(me, true, typeof(ParameterMenu));
                         }
                         break;
-                    case CCFunction.MODULE_SWITCH:          // モジュール切替系
-                    case CCFunction.COM_MODULE_SWITCH:      // モジュール切替系（出力）
+                    case CCFunction.IF_ModuleCtrl:          // モジュール切替系
+                    case CCFunction.OF_ModuleCtrl:      // モジュール切替系（出力）
                         foreach (MenuElement me in MenuElementConst.m_aryModuleMenu) {
                             AddSameLevelMenuItem(me, true, typeof(ParameterMenu));
                         }
                         break;
-                    case CCFunction.THROUGH_OUT:            // スルーアウト（状態に応じて内容が可変する。）
-                        // The static array is rebuilt on every THROUGH_OUT menu, so it always
+                    case CCFunction.OF_ThroughOut:            // スルーアウト（状態に応じて内容が可変する。）
+                        // The static array is rebuilt on every OF_ThroughOut menu, so it always
                         // matches the card of the menu most recently built.
                         m_aryThroughOutMenu = null;
                         if (card == LANVEMEXCard.CONTACT_24INPUT_OUTPUT) {
@@ -64,9 +64,9 @@ namespace MELDARIA.SettingWindow
                         }
                         break;
                     // These functions add no items, so the menu opens empty.
-                    case CCFunction.COM_CHANNEL_ON_OFF:     // チャンネルオンオフ（出力）
+                    case CCFunction.OF_ChannelOnOff:     // チャンネルオンオフ（出力）
                         break;
-                    case CCFunction.COM_LED_CONTROL:        // LED制御（出力）
+                    case CCFunction.OF_LEDCtrl:        // LED制御（出力）
                         break;
                 }
                 #endregion

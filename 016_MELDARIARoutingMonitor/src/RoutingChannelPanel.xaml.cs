@@ -67,7 +67,7 @@ namespace MELDARIA.RoutingMonitor
         #region Implementation
         private void InitializeControls(UnitIDType nUnitID, ChannelAreaInfo[] listRelated)
         {
-            // RIGHT panels put the plus grid in column 0 and every other area puts it in column 2.
+            // Output panels put the plus grid in column 0 and every other area puts it in column 2.
             // The 10 margin always faces the channel stack.
             Grid.SetColumn(m_gridPlus, RMArea == RMAREA.Output ? 0 : 2);
             m_gridPlus.Margin = GetGridPlusThickness(RMArea == RMAREA.Output);

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using MELDARIA.LANVEMEX.Converters;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.FlowView;
 using MELDARIA.WPFHelper;

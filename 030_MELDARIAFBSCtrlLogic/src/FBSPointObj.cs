@@ -96,7 +96,7 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         protected override int GetFilterTypeData()
         {
-            // FBS points always report LPF as their filter kind.
+            // FBS points always report PEQ as their filter kind.
             return Convert.ToInt32(FILTERKIND.PEQ);
         }
 
@@ -216,7 +216,7 @@ namespace MELDARIA.FBSCtrl.Logic
             int[] arrParams = GetInt32Values(objDbParamWhere);
 
             EQParam eqParam = new EQParam();
-            // The filter kind is fixed to LPF, matching GetFilterTypeData.
+            // The filter kind is fixed to PEQ, matching GetFilterTypeData.
             eqParam.fkFilter = FILTERKIND.PEQ;
             eqParam.dFreq = GetFreq(arrParams[0]);
             eqParam.dGain = GetGain(arrParams[1]);

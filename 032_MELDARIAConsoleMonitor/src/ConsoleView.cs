@@ -10,7 +10,6 @@ namespace MELDARIA.ConsoleMonitor
     public class ConsoleView : UserControl, IDisposable
     {
         private readonly DockPanel m_dockMain = new DockPanel();
-        private FunctionCtrl m_FunctionCtrl;
         private ConsoleViewPanel m_ConsoleViewPanel;
         private ConsoleStatusObj m_objConsoleStatus;
 
@@ -21,7 +20,6 @@ namespace MELDARIA.ConsoleMonitor
 
         public void AttachFunctionCtrl(FunctionCtrl ctrl)
         {
-            m_FunctionCtrl = ctrl;
             DockPanel.SetDock(ctrl, Dock.Top);
             m_dockMain.Children.Insert(0, ctrl);
         }
@@ -85,7 +83,6 @@ namespace MELDARIA.ConsoleMonitor
                 m_objConsoleStatus = null;
             }
             m_dockMain.Children.Clear();
-            m_FunctionCtrl = null;
             m_ConsoleViewPanel = null;
         }
     }

@@ -246,7 +246,7 @@ namespace MELDARIA.ConsoleMonitor
                if (cfsInfo != null)
                {
                   // Unassigned switches and LocalPA_LED switches stay disabled in operation mode.
-                  if ((cfsInfo.CFSA.Function == CFSFunction.NA) || (cfsInfo.CFSA.Function == CFSFunction.LocalPA_LED))
+                  if ((cfsInfo.CFSA.Function == CFSFunction.None) || (cfsInfo.CFSA.Function == CFSFunction.LocalPA_LED))
                   {
                      button.IsEnabled = false;
                   }

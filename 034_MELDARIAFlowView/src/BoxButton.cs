@@ -1060,8 +1060,8 @@ namespace MELDARIA.FlowView
                 case BOXTYPE.INPUT:
                 case BOXTYPE.OUTPUT:
 
-                case BOXTYPE.INPUT_FADER:
-                case BOXTYPE.OUTPUT_FADER:
+                case BOXTYPE.IN_FADER:
+                case BOXTYPE.OUT_FADER:
                 case BOXTYPE.ATMEMODE:
 
                 case BOXTYPE.RESETPARTS:

@@ -21,7 +21,7 @@ namespace MELDARIA.FlowView
             m_nameStack.Margin = new Thickness(7, 0, 0, 0);
             foreach (var box in this.FlowNamePanelBoxTypeOrderEnumeration(nTypeFlow))
             {
-                // BX_NONE has no label of its own, so its slot in the direct-out order shows the
+                // NONE has no label of its own, so its slot in the direct-out order shows the
                 // BX_MATRIX_OUT label instead and the row count stays at eight.
                 if (box == BOXTYPE.NONE)
                 {

@@ -97,7 +97,7 @@ namespace MELDARIA.FlowView
                         }
                         break;
 
-                    case BOXTYPE.INPUT_METER:
+                    case BOXTYPE.IN_METER:
                         {
                             switch (ChArea)
                             {
@@ -112,7 +112,7 @@ namespace MELDARIA.FlowView
                         }
                         break;
 
-                    case BOXTYPE.OUTPUT_METER:
+                    case BOXTYPE.OUT_METER:
                         {
                             switch (ChArea)
                             {

@@ -17,8 +17,7 @@ namespace MELDARIA.NetworkConfig
         Restarting = 8,
         Reconfig = 9,
         Done = 10,
-        Disconnected = 11,
-        Online = 12
+        Disconnected = 11
     };
 
     public enum ConnectingCommStatus
@@ -29,10 +28,6 @@ namespace MELDARIA.NetworkConfig
         DiffID = 3,
         UndefIP = 4,
         OlderVersion = 5,
-        NewerVersion = 6,
-        Unknown = 7,
-        Inactive = 8,
-        InvalidInstrumentVersion = 9,
-        ClientVersionNewer = 10
+        NewerVersion = 6
     }
 }

@@ -16,8 +16,6 @@ namespace MELDARIA.NetworkConfig
         BulkTx,
         BulkRx,
         SyncGlobalUnitData,
-        CONTROLLING,
-        MD5CHECK,
         TX_FOR_VER
     }
 }

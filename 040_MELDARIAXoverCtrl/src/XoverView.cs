@@ -17,14 +17,6 @@ namespace MELDARIA.XoverCtrl
             m_ctrl = new XoverCtrl();
             m_ctrl.Attach(lstEQChnlData);
             Content = m_ctrl;
-            Unloaded += (sender, e) =>
-            {
-                if (m_ctrl != null)
-                {
-                    m_ctrl.Detach();
-                    m_ctrl = null;
-                }
-            };
         }
     }
 }

@@ -18,10 +18,7 @@ namespace MELDARIA.WPFHelper
         public ColorDialog(Color colorOriginal)
         {
             Result = colorOriginal;
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            ResizeMode = ResizeMode.NoResize;
-            SizeToContent = SizeToContent.WidthAndHeight;
-            ShowInTaskbar = false;
+            DialogParts.SetUp(this);
 
             StackPanel spMain = new StackPanel();
             spMain.Margin = new Thickness(16);
@@ -55,22 +52,8 @@ namespace MELDARIA.WPFHelper
             spMain.Children.Add(m_rectSample);
 
             Button btnOK = new Button();
-            btnOK.Content = "OK";
-            btnOK.IsDefault = true;
             btnOK.Click += (s, e) => { Result = GetColor(); DialogResult = true; };
-            Button btnCancel = new Button();
-            btnCancel.Content = "Cancel";
-            btnCancel.IsCancel = true;
-            StackPanel spButtons = new StackPanel();
-            spButtons.Orientation = Orientation.Horizontal;
-            spButtons.HorizontalAlignment = HorizontalAlignment.Right;
-            foreach (Button btn in new Button[] { btnOK, btnCancel })
-            {
-                btn.MinWidth = 80;
-                btn.Margin = new Thickness(4, 0, 0, 0);
-                spButtons.Children.Add(btn);
-            }
-            spMain.Children.Add(spButtons);
+            spMain.Children.Add(DialogParts.CreateOKCancel(btnOK));
             Content = spMain;
 
             UpdateSample();

@@ -53,11 +53,6 @@ namespace MELDARIA.WPFHelper
         }
     }
 
-    /// <summary>The text block that the grid views' cell templates use.</summary>
-    public class ExTextBlock : TextBlock
-    {
-    }
-
     /// <summary>Undo and Redo commands that the list views bind.</summary>
     public static class AbsoluteCommands
     {

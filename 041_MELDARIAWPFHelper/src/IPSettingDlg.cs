@@ -23,10 +23,7 @@ namespace MELDARIA.WPFHelper
             m_bRefuseListed = bRefuseListed;
             m_lstIPAddress = lstIPAddress;
 
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            ResizeMode = ResizeMode.NoResize;
-            SizeToContent = SizeToContent.WidthAndHeight;
-            ShowInTaskbar = false;
+            DialogParts.SetUp(this);
 
             StackPanel spHost = new StackPanel();
             spHost.Orientation = Orientation.Horizontal;
@@ -49,24 +46,10 @@ namespace MELDARIA.WPFHelper
                 spHost.Children.Add(tb);
             }
 
-            m_btnOK.Content = "OK";
-            m_btnOK.IsDefault = true;
             m_btnOK.IsEnabled = false;
             m_btnOK.Click += OnOKClick;
-            Button btnCancel = new Button();
-            btnCancel.Content = "Cancel";
-            btnCancel.IsCancel = true;
-
-            StackPanel spButtons = new StackPanel();
-            spButtons.Orientation = Orientation.Horizontal;
-            spButtons.HorizontalAlignment = HorizontalAlignment.Right;
+            StackPanel spButtons = DialogParts.CreateOKCancel(m_btnOK);
             spButtons.Margin = new Thickness(16, 0, 16, 16);
-            foreach (Button btn in new Button[] { m_btnOK, btnCancel })
-            {
-                btn.MinWidth = 80;
-                btn.Margin = new Thickness(4, 0, 0, 0);
-                spButtons.Children.Add(btn);
-            }
 
             StackPanel spMain = new StackPanel();
             spMain.Children.Add(spHost);

@@ -18,10 +18,7 @@ namespace MELDARIA.WPFHelper
         protected ValueDlgBase(string sTitle, string sCaption, string sValue)
         {
             Title = sTitle;
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            ResizeMode = ResizeMode.NoResize;
-            SizeToContent = SizeToContent.WidthAndHeight;
-            ShowInTaskbar = false;
+            DialogParts.SetUp(this);
 
             Label lblCaption = new Label();
             lblCaption.Content = sCaption;
@@ -36,23 +33,9 @@ namespace MELDARIA.WPFHelper
             spValue.Children.Add(lblCaption);
             spValue.Children.Add(m_tbValue);
 
-            m_btnOK.Content = "OK";
-            m_btnOK.IsDefault = true;
             m_btnOK.Click += OnOKClick;
-            Button btnCancel = new Button();
-            btnCancel.Content = "Cancel";
-            btnCancel.IsCancel = true;
-
-            StackPanel spButtons = new StackPanel();
-            spButtons.Orientation = Orientation.Horizontal;
-            spButtons.HorizontalAlignment = HorizontalAlignment.Right;
+            StackPanel spButtons = DialogParts.CreateOKCancel(m_btnOK);
             spButtons.Margin = new Thickness(16, 0, 16, 16);
-            foreach (Button btn in new Button[] { m_btnOK, btnCancel })
-            {
-                btn.MinWidth = 80;
-                btn.Margin = new Thickness(4, 0, 0, 0);
-                spButtons.Children.Add(btn);
-            }
 
             StackPanel spMain = new StackPanel();
             spMain.Children.Add(spValue);

@@ -12,13 +12,10 @@ namespace MELDARIA.WPFHelper
     {
         public WaitForFinish(string sMessage)
         {
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            DialogParts.SetUp(this);
             WindowStyle = WindowStyle.None;
             BorderThickness = new Thickness(1);
             BorderBrush = System.Windows.SystemColors.ActiveBorderBrush;
-            ResizeMode = ResizeMode.NoResize;
-            SizeToContent = SizeToContent.WidthAndHeight;
-            ShowInTaskbar = false;
 
             TextBlock tb = new TextBlock();
             tb.Text = sMessage;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Media;
 using MELDARIA.LANVEMEX.Manager;
 
 namespace MELDARIA.UnitView

@@ -63,8 +63,6 @@ namespace DeviceStub
             SubnetMask = IPAddress.Parse("255.0.0.0");
             DefaultGW = IPAddress.Any;
             Edits = new List<KeyValuePair<byte, byte[]>>();
-            ConsoleEdits = new List<uint>();
-            StatusAcks = new List<byte>();
             StoreFiles = new Dictionary<int, string>();
         }
 
@@ -91,13 +89,8 @@ namespace DeviceStub
         public Dictionary<int, string> StoreFiles { get; private set; }
         /// <summary>Edit commands received on 2009 with their contents (count byte and data).</summary>
         public List<KeyValuePair<byte, byte[]>> Edits { get; private set; }
-        /// <summary>Blocks received from the console operation port.</summary>
-        public List<uint> ConsoleEdits { get; private set; }
-        /// <summary>Commands of the status replies the PC sent back on 2010.</summary>
-        public List<byte> StatusAcks { get; private set; }
         /// <summary>Firmware image written by an update (after check and write), null before.</summary>
         public byte[] Firmware { get; private set; }
-        public int StatusClientCount { get { lock (m_lock) return m_lstStatusClient.Count; } }
         /// <summary>Replies the PC sent to the console's notices on 2015.</summary>
         public int ConsoleAcks { get; private set; }
         #endregion
@@ -439,18 +432,67 @@ namespace DeviceStub
                     Edits.Add(new KeyValuePair<byte, byte[]>(nCommand, contents));
                     if ((nCommand >= 0x20 && nCommand <= 0x2E) || (nCommand >= 0x40 && nCommand <= 0x46))
                     {
-                        EchoStatus(nCommand >= 0x40 ? (byte)(nCommand - 0x10) : nCommand, data);
+                        EchoStatus(nCommand >= 0x40 ? (byte)(nCommand - 0x10) : nCommand, Records(contents));
                     }
                     return EditReply(nCommand, true, nCount, null);
                 }
                 if ((nCommand >= 0x10 && nCommand <= 0x1E) || (nCommand >= 0x30 && nCommand <= 0x38)
                     || nCommand == 0x06 || nCommand == 0x55 || nCommand == 0x57 || nCommand == 0x58)
                 {
-                    // Queries of values the unit holds none of: no entries.
-                    return EditReply(nCommand, true, 0, null);
+                    // Queries: answered from the records the PC sent with the matching update
+                    // (query code + 0x10; monitor select 0x07, mute all 0x09). For each key asked,
+                    // the latest record that starts with it; a query without keys gets the latest
+                    // record. A value never sent gives no entry.
+                    byte nUpdate = nCommand == 0x06 ? (byte)0x07 : nCommand == 0x58 ? (byte)0x09 : (byte)(nCommand + 0x10);
+                    List<byte[]> lstKey = Records(contents);
+                    if (lstKey.Count == 0) lstKey.Add(new byte[0]);
+                    List<byte[]> lstFound = new List<byte[]>();
+                    foreach (byte[] key in lstKey)
+                    {
+                        byte[] record = LatestRecord(nUpdate, key);
+                        if (record != null) lstFound.Add(record);
+                    }
+                    byte[] blocks = new byte[0];
+                    foreach (byte[] record in lstFound) blocks = blocks.Concat(record);
+                    return EditReply(nCommand, true, lstFound.Count, blocks);
                 }
                 return EditReply(nCommand, false, -1, null);
             }
+        }
+
+        /// <summary>The records of a message's contents: count, then that many records of equal length.</summary>
+        static List<byte[]> Records(byte[] contents)
+        {
+            List<byte[]> lst = new List<byte[]>();
+            int nCount = contents.Length > 0 ? contents[0] : 0;
+            if (nCount == 0) return lst;
+            int nLength = (contents.Length - 1) / nCount;
+            for (int i = 0; i < nCount; i++)
+            {
+                byte[] record = new byte[nLength];
+                Array.Copy(contents, 1 + i * nLength, record, 0, nLength);
+                lst.Add(record);
+            }
+            return lst;
+        }
+
+        /// <summary>The latest record sent with the update command that starts with the key.</summary>
+        byte[] LatestRecord(byte nUpdate, byte[] key)
+        {
+            for (int i = Edits.Count - 1; i >= 0; i--)
+            {
+                if (Edits[i].Key != nUpdate) continue;
+                List<byte[]> lst = Records(Edits[i].Value);
+                for (int j = lst.Count - 1; j >= 0; j--)
+                {
+                    byte[] record = lst[j];
+                    if (record.Length < key.Length) continue;
+                    bool bMatch = true;
+                    for (int k = 0; k < key.Length && bMatch; k++) bMatch = record[k] == key[k];
+                    if (bMatch) return record;
+                }
+            }
+            return null;
         }
         #endregion
 
@@ -461,20 +503,25 @@ namespace DeviceStub
             { 0x2E, 2 }, { 0x30, 2 }, { 0x31, 1 }, { 0x32, 3 }, { 0x33, 2 }, { 0x34, 1 }, { 0x35, 0 }, { 0x36, 0 },
         };
 
-        void EchoStatus(byte nCommand, byte[] data)
+        /// <summary>A Change notice naming each record edited: its leading bytes, as long as the notice's blocks.</summary>
+        void EchoStatus(byte nCommand, List<byte[]> lstRecord)
         {
             int nLength;
-            if (!s_dicStatusLength.TryGetValue(nCommand, out nLength)) return;
-            byte[] block = new byte[nLength];
-            Array.Copy(data, 0, block, 0, Math.Min(nLength, data.Length));
-            PushStatus(nCommand, new byte[][] { block });
+            if (!s_dicStatusLength.TryGetValue(nCommand, out nLength) || lstRecord.Count == 0) return;
+            byte[][] blocks = new byte[lstRecord.Count][];
+            for (int i = 0; i < blocks.Length; i++)
+            {
+                blocks[i] = new byte[nLength];
+                Array.Copy(lstRecord[i], 0, blocks[i], 0, Math.Min(nLength, lstRecord[i].Length));
+            }
+            PushStatus(nCommand, blocks);
         }
 
         /// <summary>
         /// Sends a status message to every status connection: 'U', command, length (2, big-endian),
         /// count, blocks.
         /// </summary>
-        public void PushStatus(byte nCommand, byte[][] blocks)
+        void PushStatus(byte nCommand, byte[][] blocks)
         {
             int nLength = 0;
             foreach (byte[] b in blocks) nLength += b.Length;
@@ -505,7 +552,6 @@ namespace DeviceStub
             {
                 int nLength = head[3] | (head[4] << 8);
                 if (nLength > 0 && !ReadExact(s, new byte[nLength], nLength)) return;
-                lock (m_lock) StatusAcks.Add(head[1]);
             }
         }
         #endregion
@@ -548,7 +594,6 @@ namespace DeviceStub
                     for (int i = 0; i < head[3]; i++)
                     {
                         uint n = BitConverter.ToUInt32(body, 4 * i);
-                        ConsoleEdits.Add(n);
                         // Fader, channel on, monitor and function key changes (1..4) come back as
                         // the console's notices of the same code.
                         byte nCommand = (byte)n;
