@@ -109,5 +109,6 @@ namespace MELDARIA.LANVEMEX.Data
 		Slot,
 		SubBus,
 		THROUGH,
+		MONOAMIX,
 	}
 }

@@ -38,9 +38,9 @@ namespace MELDARIA.DynamicsCtrl
             {
                 InitializeComponent();
 
-                // Output channels have no leveler, so the whole type
-                // selector is hidden but keeps its space in layout.
-                if (nChArea == CHAREA.Output)
+                // Mono automix channels have no compressor or leveler rows, so the whole parameter
+                // area is hidden but keeps its space in layout.
+                if (nChArea == CHAREA.MONOAMIX)
                 {
                     this.m_grdType.Visibility = Visibility.Hidden;
                 }
@@ -120,7 +120,7 @@ namespace MELDARIA.DynamicsCtrl
             SetBinding(TypeNoProperty, typeBinding);
             // A null object is accepted here; the area check is skipped and SWITCH mode then
             // leaves visibility unchanged.
-            if ((objCompLeveler != null) && (objCompLeveler.ChArea == CHAREA.Output))
+            if ((objCompLeveler != null) && (objCompLeveler.ChArea == CHAREA.MONOAMIX))
             {
                 this.m_grdType.Visibility = Visibility.Hidden;
             }
