@@ -10,7 +10,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
     /// </summary>
     public class FilterLayout
     {
-        /// <param name="nDSPNo">0: Input1～Output2 と UserController のDSP, 1: Input3～Output4 のDSP(CalcDSP0FilterNum/CalcDSP1FilterNum と同じ分け方)</param>
+        /// <param name="nDSPNo">0: Slot1～Slot4 と ConsoleIn のDSP, 1: Slot5～Slot8 のDSP(CalcDSP0FilterNum/CalcDSP1FilterNum と同じ分け方)</param>
         /// <param name="nMaxFilterNum">DSPのフィルタ総数</param>
         public FilterLayout(int nDSPNo, int nMaxFilterNum)
         {
@@ -71,10 +71,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
         {
             if (m_nDSPNo == 0)
             {
-                return (nPhysicalNo >= PhysicalNo.Input1 && nPhysicalNo <= PhysicalNo.Output2)
-                    || nPhysicalNo == PhysicalNo.UserController;
+                return (nPhysicalNo >= PhysicalNo.Slot1 && nPhysicalNo <= PhysicalNo.Slot4)
+                    || nPhysicalNo == PhysicalNo.ConsoleIn;
             }
-            return nPhysicalNo >= PhysicalNo.Input3 && nPhysicalNo <= PhysicalNo.Output4;
+            return nPhysicalNo >= PhysicalNo.Slot5 && nPhysicalNo <= PhysicalNo.Slot8;
         }
 
         private int m_nDSPNo;

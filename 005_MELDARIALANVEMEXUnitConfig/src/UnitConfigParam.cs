@@ -918,11 +918,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 {
                     if (pair.Value.ChArea == CHAREA.Input || pair.Value.ChArea == CHAREA.Output)
                     {
-                        // DSP0 covers slots Input1 through Output2 plus UserController, and DSP1
-                        // covers Input3 through Output4. This range test relies on the PhysicalNo
-                        // enum order.
-                        if ((pair.Key.PhysicalNo >= PhysicalNo.Input1 && pair.Key.PhysicalNo <= PhysicalNo.Output2)
-                            || pair.Key.PhysicalNo == PhysicalNo.UserController)
+                        // DSP0 covers Slot1 through Slot4 plus ConsoleIn, and DSP1 covers Slot5
+                        // through Slot8. This range test relies on the PhysicalNo enum order.
+                        if ((pair.Key.PhysicalNo >= PhysicalNo.Slot1 && pair.Key.PhysicalNo <= PhysicalNo.Slot4)
+                            || pair.Key.PhysicalNo == PhysicalNo.ConsoleIn)
                         {
                             info = ChannelAreaInfo.GetChannelAreaInfo(pair.Value.ChArea, pair.Value.Channel);
                             info2 = ChannelAreaInfo.GetChannelAreaInfo(pair.Value.ChArea, pair.Value.Channel + 1);
@@ -955,7 +954,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 {
                     if (pair.Value.ChArea == CHAREA.Input || pair.Value.ChArea == CHAREA.Output)
                     {
-                        if (pair.Key.PhysicalNo >= PhysicalNo.Input3 && pair.Key.PhysicalNo <= PhysicalNo.Output4)
+                        if (pair.Key.PhysicalNo >= PhysicalNo.Slot5 && pair.Key.PhysicalNo <= PhysicalNo.Slot8)
                         {
                             info = ChannelAreaInfo.GetChannelAreaInfo(pair.Value.ChArea, pair.Value.Channel);
                             info2 = ChannelAreaInfo.GetChannelAreaInfo(pair.Value.ChArea, pair.Value.Channel + 1);
@@ -1004,13 +1003,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
         public static IEnumerable<CHAREA> ChAreaEnumeration()
         {
             yield return CHAREA.Input;
-            yield return CHAREA.LANVEMEX_DB_DTMF_INPUT;
             yield return CHAREA.COBRAInput;
-            yield return CHAREA.LANVEMEX_DB_USER_CONTROL;
             yield return CHAREA.Output;
             yield return CHAREA.COBRAOutput;
             yield return CHAREA.AudioBus;
-            yield return CHAREA.LANVEMEX_DB_DTMF_OUTPUT;
             yield return CHAREA.MonitorOutput;
         }
         #endregion
