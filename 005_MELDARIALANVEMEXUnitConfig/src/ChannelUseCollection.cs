@@ -42,91 +42,28 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     Visibility nVisibilityExtIn = Visibility.Visible;
                     Visibility nVisibilityMonitor = Visibility.Visible;
 
-                    // Inputs are included for analog audio, analog external, digital external and
-                    // other inputs. The monitor choice is hidden where the hardware has no monitor
-                    // path.
+                    // Inputs are listed as audio, external input or monitor input by their area.
                     if (bOutput == false)
                     {
                         bool bGet = false;
                         switch (kvpChannelInfo.Value.ChArea)
                         {
-                            case CHAREA.AUDIO_IN_ANALOG:
+                            case CHAREA.Input:
                                 #region "CHAREA_AUDIO_IN_ANALOG"
                                 bGet = true;
                                 nChUse = 1;
-                                //DSP-1
-                                if (kvpChannelInfo.Key.PhysicalNo >= PhysicalNo.ANALOG_IN_1101 && kvpChannelInfo.Key.PhysicalNo <= PhysicalNo.ANALOG_IN_1501)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
-                                //Audio Record
-                                else if (kvpChannelInfo.Key.PhysicalNo == PhysicalNo.D409)
-                                {
-                                    bGet = true;
-                                }
-
-                                //TC-ACC has no monitor port
-                                if (ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC4 ||
-                                    ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC8)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
                                 #endregion
                                 break;
-                            case CHAREA.EXT_IN_ANALOG:
+                            case CHAREA.ExtInBus:
                                 #region "CHAREA_EXT_IN_ANALOG"
                                 bGet = true;
                                 nChUse = 2;
-                                //DSP-1
-                                if (kvpChannelInfo.Key.PhysicalNo >= PhysicalNo.ANALOG_IN_1101 && kvpChannelInfo.Key.PhysicalNo <= PhysicalNo.ANALOG_IN_1501)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
-
-                                //TC-ACC has no monitor port
-                                if (ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC4 ||
-                                    ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC8)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
                                 #endregion
                                 break;
-                            case CHAREA.EXT_IN_AES:
-                            case CHAREA.EXT_IN_SPDIF:
-                            case CHAREA.EXT_IN_AES_EBU:
-                                #region "CHAREA_EXT_IN(AES/SPDIF)"
-                                bGet = true;
-                                nChUse = 1;
-                                // Digital external inputs start as audio and cannot be chosen as
-                                // external input.
-                                nVisibilityExtIn = Visibility.Hidden;
-                                nVisibilityMonitor = Visibility.Visible;
-                                #endregion
-                                break;
-                            case CHAREA.OTHER_AUDIO_IN:
+                            case CHAREA.MonitorInput:
                                 #region "CHAREA_OTHER_AUDIO_IN"
                                 bGet = true;
                                 nChUse = 3;
-
-                                nVisibilityMonitor = Visibility.Visible;
-
-                                //Playback-1
-                                if (kvpChannelInfo.Key.PhysicalNo >= PhysicalNo.ANALOG_IN_1101 && kvpChannelInfo.Key.PhysicalNo <= PhysicalNo.ANALOG_IN_1501)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
-                                //Playback-2
-                                else if (kvpChannelInfo.Key.PhysicalNo >= PhysicalNo.D410 && kvpChannelInfo.Key.PhysicalNo <= PhysicalNo.D411)
-                                {
-                                    nVisibilityExtIn = Visibility.Hidden;
-                                }
-
-                                //TC-ACC has no monitor port
-                                if (ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC4 ||
-                                    ucp.PhysicalInfo[kvpChannelInfo.Key.PhysicalNo] == LANVEMEXCard.TC_ACC8)
-                                {
-                                    nVisibilityMonitor = Visibility.Hidden;
-                                }
                                 #endregion
                                 break;
                             default:
@@ -145,12 +82,12 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     else
                     {
                         #region "bOutput=true"
-                        // Outputs only ever hide the external-input choice. MIC and other areas
-                        // produce no row.
+                        // Outputs only ever hide the external-input choice. Other areas produce
+                        // no row.
                         bool bGet = false;
                         switch (kvpChannelInfo.Value.ChArea)
                         {
-                            case CHAREA.AUDIO_OUT_ANALOG:
+                            case CHAREA.Output:
                                 #region "CHAREA_AUDIO_OUT_ANALOG"
                                 bGet = true;
                                 nChUse = 1;
@@ -158,22 +95,12 @@ namespace MELDARIA.LANVEMEXUnitConfig
                                 #endregion
                                 break;
                             case CHAREA.MonitorOutput:
-                                #region "CHAREA_MON_OUT_ANALOG"
-                                bGet = true;
-                                nChUse = 1;
-                                nVisibilityExtIn = Visibility.Hidden;
-                                #endregion
-                                break;
-
-                            case CHAREA.OTHER_AUDIO_OUT:
                                 #region "CHAREA_OTHER_AUDIO_OUT"
                                 bGet = true;
                                 nChUse = 3;
                                 nVisibilityExtIn = Visibility.Hidden;
 
                                 #endregion
-                                break;
-                            case CHAREA.MIC:
                                 break;
                             default:
                                 break;

@@ -18,9 +18,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 		ChannelUseCollection m_clcInput;
 		ChannelUseCollection m_clcOutput;
 		/// <summary>
-		/// Holds the use code each channel had when the page opened: 1 for areas 1–5 and 7, 2 for
-		/// area 6, 3 for areas 8 and 9. Every key of a GetResult dictionary must be present here,
-		/// or the lookups in the Apply methods throw KeyNotFoundException.
+		/// Holds the use code each channel had when the page opened: 1 for Input and Output, 2 for
+		/// ExtInBus, 3 for MonitorInput and MonitorOutput. Every key of a GetResult dictionary must
+		/// be present here, or the lookups in the Apply methods throw KeyNotFoundException.
 		/// </summary>
 		Dictionary<ChannelAttribute, int> m_dicCAInfo = new Dictionary<ChannelAttribute, int>();
 		bool m_bChanged;
@@ -125,10 +125,10 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			{
 				if (cui.IsAudioSelected)
 				{
-					// VOXTALK counts as an audio input. GetAudioOutCount leaves it out.
+					// ConsoleIn counts as an audio input. GetAudioOutCount leaves it out.
 					if (cui.ChannelAttribute.IsSlotAudio
 						|| cui.ChannelAttribute.IsCobreNetAudio
-						|| cui.ChannelAttribute.PhysicalNo == PhysicalNo.VOXTALK)
+						|| cui.ChannelAttribute.PhysicalNo == PhysicalNo.ConsoleIn)
 						nAudioInCount++;
 				}
 			}
@@ -324,19 +324,15 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			{
 				switch (kvp.Value.ChArea)
 				{
-					case CHAREA.AREA1_ANALOG:
-					case CHAREA.AREA2_ANALOG:
-					case CHAREA.AREA3_ADDITIONAL:
-					case CHAREA.AREA4_DIGITAL:
-					case CHAREA.AREA5_GATEWAYIN:
-					case CHAREA.AREA7_COBRA:
+					case CHAREA.Input:
+					case CHAREA.Output:
 						m_dicCAInfo[kvp.Key] = 1;
 						break;
-					case CHAREA.AREA6_GATEWAYOUT:
+					case CHAREA.ExtInBus:
 						m_dicCAInfo[kvp.Key] = 2;
 						break;
-					case CHAREA.AREA8_TMCPOUT:
-					case CHAREA.AREA9_BFOUT:
+					case CHAREA.MonitorInput:
+					case CHAREA.MonitorOutput:
 						m_dicCAInfo[kvp.Key] = 3;
 						break;
 				}
@@ -352,9 +348,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 			foreach (ChannelUseInfo cui in m_clcInput)
 			{
-				if (cui.ChannelAttribute.PhysicalNo == PhysicalNo.VOXTALK)
+				if (cui.ChannelAttribute.PhysicalNo == PhysicalNo.ConsoleIn)
 				{
-					// VOXTALK can only be audio. Hidden keeps the cell's space, so the rows stay
+					// ConsoleIn can only be audio. Hidden keeps the cell's space, so the rows stay
 					// aligned.
 					cui.VisibilityExtIn = Visibility.Hidden;
 					cui.VisibilityMonitor = Visibility.Hidden;
@@ -395,10 +391,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 		private static IEnumerable<CHAREA> InputChAreaEnumeration()
 		{
-			yield return CHAREA.AREA1_ANALOG;
-			yield return CHAREA.AREA6_GATEWAYOUT;
-			yield return CHAREA.AREA3_ADDITIONAL;
-			yield return CHAREA.AREA8_TMCPOUT;
+			yield return CHAREA.Input;
+			yield return CHAREA.ExtInBus;
+			yield return CHAREA.MonitorInput;
 		}
 
 		private void ApplyInputChAreas(Dictionary<ChannelAttribute, int> dicCAInfo)
@@ -430,37 +425,22 @@ namespace MELDARIA.LANVEMEXUnitConfig
 				{
 					ChannelInfo ci = m_ucp.ChannelInfo[ca];
 					int nArea = dicCAInfo[ca];
-					// Code 1 sends the channel back to an audio area by its physical kind: stereo
-					// digital and VOXTALK go to AREA1_ANALOG, OPCOM to AREA3_ADDITIONAL. Code 2
-					// goes to AREA6_GATEWAYOUT and code 3 to AREA8_TMCPOUT. Any other physical
-					// number is left where it is.
+					// Code 1 sends a slot or ConsoleIn channel back to Input. Code 2 goes to
+					// ExtInBus and code 3 to MonitorInput. Any other physical number is left where
+					// it is.
 					switch (nArea)
 					{
 						case 1:
-							switch (ca.PhysicalNo)
+							if (ca.IsSlotAudio || ca.PhysicalNo == PhysicalNo.ConsoleIn)
 							{
-								case PhysicalNo.STERECODIGITAL1:
-								case PhysicalNo.STERECODIGITAL2:
-								case PhysicalNo.STERECODIGITAL3:
-								case PhysicalNo.STERECODIGITAL4:
-								case PhysicalNo.STERECODIGITAL5:
-								case PhysicalNo.STERECODIGITAL6:
-								case PhysicalNo.STERECODIGITAL7:
-								case PhysicalNo.STERECODIGITAL8:
-								case PhysicalNo.VOXTALK:
-									dlgModifyRelation(CHAREA.AREA1_ANALOG, ci);
-									break;
-								case PhysicalNo.OPCOM1:
-								case PhysicalNo.OPCOM2:
-									dlgModifyRelation(CHAREA.AREA3_ADDITIONAL, ci);
-									break;
+								dlgModifyRelation(CHAREA.Input, ci);
 							}
 							break;
 						case 2:
-							dlgModifyRelation(CHAREA.AREA6_GATEWAYOUT, ci);
+							dlgModifyRelation(CHAREA.ExtInBus, ci);
 							break;
 						case 3:
-							dlgModifyRelation(CHAREA.AREA8_TMCPOUT, ci);
+							dlgModifyRelation(CHAREA.MonitorInput, ci);
 							break;
 					}
 				}
@@ -475,9 +455,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 		private static IEnumerable<CHAREA> OutputChAreaEnumeration()
 		{
-			yield return CHAREA.AREA2_ANALOG;
-			yield return CHAREA.AREA4_DIGITAL;
-			yield return CHAREA.AREA9_BFOUT;
+			yield return CHAREA.Output;
+			yield return CHAREA.MonitorOutput;
 		}
 
 
@@ -510,26 +489,13 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					switch (nArea)
 					{
 						case 1:
-							switch (ca.PhysicalNo)
+							if (ca.IsSlotAudio)
 							{
-								case PhysicalNo.STERECODIGITAL1:
-								case PhysicalNo.STERECODIGITAL2:
-								case PhysicalNo.STERECODIGITAL3:
-								case PhysicalNo.STERECODIGITAL4:
-								case PhysicalNo.STERECODIGITAL5:
-								case PhysicalNo.STERECODIGITAL6:
-								case PhysicalNo.STERECODIGITAL7:
-								case PhysicalNo.STERECODIGITAL8:
-									dlgModifyRelation(CHAREA.AREA2_ANALOG, ci);
-									break;
-								case PhysicalNo.OPCOMOUT1:
-								case PhysicalNo.OPCOMOUT2:
-									dlgModifyRelation(CHAREA.AREA4_DIGITAL, ci);
-									break;
+								dlgModifyRelation(CHAREA.Output, ci);
 							}
 							break;
 						case 3:
-							dlgModifyRelation(CHAREA.AREA9_BFOUT, ci);
+							dlgModifyRelation(CHAREA.MonitorOutput, ci);
 							break;
 					}
 				}
@@ -560,15 +526,15 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					switch (nArea)
 					{
 						case 1:
-							if ((int)ca.PhysicalNo >= (int)PhysicalNo.STERECODIGITAL1 
-								&& (int)ca.PhysicalNo <= (int)PhysicalNo.STERECODIGITAL8)
+							if ((int)ca.PhysicalNo >= (int)PhysicalNo.Slot1 
+								&& (int)ca.PhysicalNo <= (int)PhysicalNo.Slot8)
 							{
 								// Each input that returned to audio asks for 6 filters in each
 								// layout. Outputs ask for 12.
 								m_ucp.AddFilterNum(ca, ci, fl216.AddFilterNum, 6);
 								m_ucp.AddFilterNum(ca, ci, fl192.AddFilterNum, 6);
 							}
-							else if (ca.PhysicalNo == PhysicalNo.VOXTALK)
+							else if (ca.PhysicalNo == PhysicalNo.ConsoleIn)
 							{
 								m_ucp.AddFilterNum(ca, ci, fl216.AddFilterNum, 6);
 								m_ucp.AddFilterNum(ca, ci, fl192.AddFilterNum, 6);
@@ -577,7 +543,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					}
 				}
 			}
-			m_ucp.ClearFilterNumInfo(CHAREA.AREA1_ANALOG);
+			m_ucp.ClearFilterNumInfo(CHAREA.Input);
 
 			fl216.DoLayout(m_ucp.FilterNums);
 			fl192.DoLayout(m_ucp.FilterNums);
@@ -600,8 +566,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					switch (nArea)
 					{
 						case 1:
-							if ((int)ca.PhysicalNo >= (int)PhysicalNo.STERECODIGITAL1 
-								&& (int)ca.PhysicalNo <= (int)PhysicalNo.STERECODIGITAL8)
+							if ((int)ca.PhysicalNo >= (int)PhysicalNo.Slot1 
+								&& (int)ca.PhysicalNo <= (int)PhysicalNo.Slot8)
 							{
 								m_ucp.AddFilterNum(ca, ci, fl216.AddFilterNum, 12);
 								m_ucp.AddFilterNum(ca, ci, fl192.AddFilterNum, 12);
@@ -610,7 +576,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					}
 				}
 			}
-			m_ucp.ClearFilterNumInfo(CHAREA.AREA2_ANALOG);
+			m_ucp.ClearFilterNumInfo(CHAREA.Output);
 
 			fl216.DoLayout(m_ucp.FilterNums);
 			fl192.DoLayout(m_ucp.FilterNums);
@@ -657,14 +623,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					if (m_ucp.ChannelInfo.ContainsKey(ca))
 					{
 						ChannelInfo ci = m_ucp.ChannelInfo[ca];
-						if (ci.ChArea == CHAREA.AREA8_TMCPOUT)
+						if (ci.ChArea == CHAREA.MonitorInput)
 							lstCA.Add(ca);
 					}
 				}
 
 				// Each unit in DataConst.UnitIDEnumeration() takes the next input channel that now
-				// lies in AREA8_TMCPOUT, in key order. Units left over get the Unknown attribute
-				// with number 0. With 2 such channels and 4 units, units 3 and 4 get Unknown.
+				// lies in MonitorInput, in key order. Units left over get the NoAssign attribute
+				// with number 0. With 2 such channels and 4 units, units 3 and 4 get NoAssign.
 				// Channels beyond the unit count are not assigned.
 				Dictionary<UnitIDType, ChannelAttribute> dicCa = new Dictionary<UnitIDType, ChannelAttribute>();
 				foreach (UnitIDType uidt in DataConst.UnitIDEnumeration())

@@ -7,7 +7,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 {
     /// <summary>
     /// モニタ設定の行情報コレクション: the unit's monitor inputs (the channels ChannelUseConfig
-    /// puts in AREA8_TMCPOUT) or monitor outputs, in ucp.ChannelInfo order, each showing the unit
+    /// puts in MonitorInput) or monitor outputs, in ucp.ChannelInfo order, each showing the unit
     /// that UnitConfigParam's monitor setting assigns to it.
     /// </summary>
     public class MonitorCfgCollection : ObservableCollection<MonitorCfgInfo>
@@ -15,7 +15,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         public MonitorCfgCollection(UnitConfigParam ucp, bool bOutput)
         {
             Dictionary<UnitIDType, ChannelAttribute> dicCfg = bOutput ? ucp.OutputMonitorCfg : ucp.InputMonitorCfg;
-            CHAREA nChArea = bOutput ? CHAREA.MonitorOutput : CHAREA.AREA8_TMCPOUT;
+            CHAREA nChArea = bOutput ? CHAREA.MonitorOutput : CHAREA.MonitorInput;
 
             int nChannel = 1;
             foreach (KeyValuePair<ChannelAttribute, ChannelInfo> kvp in ucp.ChannelInfo)
