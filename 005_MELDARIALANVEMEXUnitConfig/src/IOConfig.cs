@@ -155,7 +155,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 }
             }
 
-            pInfo[PhysicalNo.ConsoleIn] = m_chkConsoleIn.IsChecked == true ? LANVEMEXCard.Console_In : LANVEMEXCard.Blank;
+            pInfo[PhysicalNo.ConsoleIn] = m_chkConsoleIn.IsChecked == true ? LANVEMEXCard.D_2012C : LANVEMEXCard.Blank;
 
             pInfo[PhysicalNo.CobraRxA] = m_chkCobraInA.IsChecked == true ? LANVEMEXCard.CobraNetIn : LANVEMEXCard.Blank;
             pInfo[PhysicalNo.CobraRxB] = m_chkCobraInB.IsChecked == true ? LANVEMEXCard.CobraNetIn : LANVEMEXCard.Blank;
@@ -186,7 +186,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
             // Setting IsChecked raises Checked or Unchecked, which calls CheckNextButton while the
             // ports below are still unset; the explicit call after them gives the final state.
-            if (m_ucp.PhysicalInfo[PhysicalNo.ConsoleIn] == LANVEMEXCard.Console_In)
+            if (m_ucp.PhysicalInfo[PhysicalNo.ConsoleIn] == LANVEMEXCard.D_2012C)
             {
                 m_chkConsoleIn.IsChecked = true;
             }
