@@ -15,8 +15,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
         private List<NameInfo> m_lstNameInfo = new List<NameInfo>();
 
         /// <summary>
-        /// Builds a text box for the unit name and one per channel name, grouping input and slot,
-        /// the three bus kinds, and output and ext into three columns.
+        /// Builds a text box for the unit name and one per channel name, grouping input, bus and
+        /// output into three columns.
         /// </summary>
         public NameSetting(UnitIDType nUnitID, string sUnitName, Dictionary<ChannelAreaInfo, string> dicNames)
         {
@@ -66,12 +66,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 
                 action(CHAREA.Input, this.m_dpInput);
-                action(CHAREA.Slot, this.m_dpInput);
-                action(CHAREA.HPBus, this.m_dpBus);
-                action(CHAREA.LPBus, this.m_dpBus);
-                action(CHAREA.SubBus, this.m_dpBus);
+                action(CHAREA.AudioBus, this.m_dpBus);
                 action(CHAREA.Output, this.m_dpOutput);
-                action(CHAREA.Ext, this.m_dpOutput);
 
             }
             catch (Exception ex)
