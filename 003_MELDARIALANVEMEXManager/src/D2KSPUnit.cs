@@ -1057,7 +1057,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <param name="ucp"></param>
         public void ApplyBusInfo(UnitConfigParam ucp)
         {
-            // 不要
+            ucp.ApplyBusInfo();
         }
         #endregion
 

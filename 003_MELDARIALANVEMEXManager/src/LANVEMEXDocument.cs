@@ -356,6 +356,7 @@ namespace MELDARIA.LANVEMEX.Manager
             unit.ApplyBusInfo(ucp);
             ucp.ApplyMonitorCfg();
             unit.ApplyFilterNumInfo(ucp, DataParam.GetDB(unit.UnitID));
+            unit.RecreateEQChnl(true);
             if (ucp.UnitName != null)
             {
                 unit.SetUnitName(ucp.UnitName);
