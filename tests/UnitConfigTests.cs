@@ -78,6 +78,38 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
+        public void UnitConfigIOPageGivesNewCardsFiltersOnTheirDspAndKeepsThem()
+        {
+            // The first example unit: AD1 in Slot1 (DSP0) and DA1 in Slot5 (DSP1). Leaving the IO
+            // page (IOConfig.OnSetInactive) gives each new input 6 filters and each new output 12;
+            // leaving it again (Back, then Next) keeps them, and the filter page's budgets count them.
+            UnitConfigParam ucp = NewUnitConfig();
+            Dictionary<PhysicalNo, LANVEMEXCard> dicCards = IOPageResult(LANVEMEXCard.D_2000_AD1, LANVEMEXCard.D_2000_DA1);
+
+            ucp.ModifyPhysicalInfo(dicCards);
+            ucp.ModifyPhysicalInfo(dicCards);
+
+            Assert.All(Enumerable.Range(1, 4), ch => Assert.Equal(6, ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Input, ch)]));
+            Assert.All(Enumerable.Range(1, 4), ch => Assert.Equal(12, ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, ch)]));
+            Assert.Equal(216 - 4 * 6, UnitConfigParam.CalcDSP0FilterNum(ucp.ChannelInfo, ucp.FilterNums));
+            Assert.Equal(192 - 4 * 12, UnitConfigParam.CalcDSP1FilterNum(ucp.ChannelInfo, ucp.FilterNums));
+        }
+
+        [Fact]
+        public void UnitConfigBusCountIsStored()
+        {
+            // The IO page's bus list sets AudioBusNum; ApplyUnitConfig stores it through
+            // ApplyBusInfo, and Unit Config reopened and the bus channels show it.
+            UnitConfigParam ucp = new UnitConfigParam(Unit);
+            ucp.AudioBusNum = 16;
+
+            ucp.ApplyBusInfo();
+
+            Assert.Equal(16, new UnitConfigParam(Unit).AudioBusNum);
+            Assert.Equal(16, DataConfig.GetDB(Unit).ChannelEnumeration(CHAREA.AudioBus).Count());
+        }
+
+        [Fact]
         public void SecurityUserLevelPasscodeAndProtectionAreStored()
         {
             // PasswordSettingDialog hands on a 16-byte passcode.
@@ -198,6 +230,32 @@ namespace D2000GUI.Tests
         // ---- rules the dialogs rest on ----
 
         [Fact]
+        public void UnitConfigIOPageGivesANewCardOnlyWhatItsDspHasLeft()
+        {
+            // The second example unit: D-921 and D-922 in, D-971 out in Slot5. The filter page
+            // raises its four outputs to 24 (96 of DSP1's 192); DA1, D-971 and D-972AE then added
+            // to Slot6 to Slot8 get 12 each while DSP1 lasts, and the last card none. The inputs on
+            // DSP0 keep theirs.
+            UnitConfigParam ucp = NewUnitConfig();
+            Dictionary<PhysicalNo, LANVEMEXCard> dicCards = IOPageResult(LANVEMEXCard.D_921, LANVEMEXCard.D_971);
+            dicCards[PhysicalNo.Slot2] = LANVEMEXCard.D_922;
+            ucp.ModifyPhysicalInfo(dicCards);
+            ucp.ModifyFilterNumInfo(Enumerable.Range(1, 4).ToDictionary(ch => ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, ch), ch => 24));
+
+            dicCards[PhysicalNo.Slot6] = LANVEMEXCard.D_2000_DA1;
+            dicCards[PhysicalNo.Slot7] = LANVEMEXCard.D_971;
+            dicCards[PhysicalNo.Slot8] = LANVEMEXCard.D_972AE;
+            ucp.ModifyPhysicalInfo(dicCards);
+
+            Func<int, int> dlgOutput = ch => ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, ch)];
+            Assert.All(Enumerable.Range(1, 4), ch => Assert.Equal(24, dlgOutput(ch)));
+            Assert.All(Enumerable.Range(5, 8), ch => Assert.Equal(12, dlgOutput(ch)));
+            Assert.All(Enumerable.Range(13, 4), ch => Assert.Equal(0, dlgOutput(ch)));
+            Assert.Equal(0, UnitConfigParam.CalcDSP1FilterNum(ucp.ChannelInfo, ucp.FilterNums));
+            Assert.All(Enumerable.Range(1, 4), ch => Assert.Equal(6, ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Input, ch)]));
+        }
+
+        [Fact]
         public void CrossoverResetOnAnyMemberClearsTheWholeSet()
         {
             // XoverComb.CheckMaxChannel/CheckStereoLinkCfg reset a set from any of its channels.
@@ -256,14 +314,17 @@ namespace D2000GUI.Tests
         [Fact]
         public void MonitorConfigSelectionIsStoredPerTargetUnit()
         {
-            // MonitorConfig page: each monitor input row names the unit whose monitor it carries;
-            // GetResult goes through ModifyMonitorCfg and ApplyMonitorCfg into the unit's input
-            // monitor table, and a unit that no row selects is stored unassigned.
-            UnitConfigParam ucp = new UnitConfigParam(Unit);
-            ChannelAttribute[] aryCA = ucp.ChannelInfo.Keys.Take(2).ToArray();
+            // The first example unit's AD1 pairs, which the IO page puts in Input; on the Channel
+            // use page both are chosen as monitor, and ChannelUseConfig.OnSetInactive moves them to
+            // MonitorInput. MonitorConfig page: each monitor input row names the unit whose monitor
+            // it carries; GetResult goes through ModifyMonitorCfg and ApplyMonitorCfg into the
+            // unit's input monitor table, and a unit that no row selects is stored unassigned.
+            UnitConfigParam ucp = NewUnitConfig();
+            ucp.ModifyPhysicalInfo(IOPageResult(LANVEMEXCard.D_2000_AD1, LANVEMEXCard.D_2000_DA1));
+            ChannelAttribute[] aryCA = ucp.ChannelInfo.Keys.Where(ca => ucp.ChannelInfo[ca].ChArea == CHAREA.Input).ToArray();
             foreach (ChannelAttribute ca in aryCA)
             {
-                ucp.ChannelInfo[ca].SetChArea(CHAREA.AREA8_TMCPOUT);
+                ucp.ChannelInfo[ca].SetChArea(CHAREA.MonitorInput);
             }
             UnitIDType[] aryUnits = DataConst.UnitIDEnumeration().ToArray();
             MonitorCfgCollection mcc = new MonitorCfgCollection(ucp, false);
@@ -276,6 +337,28 @@ namespace D2000GUI.Tests
             Dictionary<UnitIDType, ChannelAttribute> dicStored = DataConfig.GetDB(Unit).GetMonitorCfg(false);
             Assert.Same(aryCA[0], dicStored[aryUnits[2]]);
             Assert.Equal(PhysicalNo.NoAssign, dicStored[aryUnits[0]].PhysicalNo);
+        }
+
+        /// <summary>
+        /// Unit New: the unit's config tables start anew, and Unit Config loads them.
+        /// </summary>
+        private static UnitConfigParam NewUnitConfig()
+        {
+            DataConfig.GetDB(Unit).Delete();
+            DataConfig.GetDB(Unit).Initialize(DateTime.Now);
+            return new UnitConfigParam(Unit);
+        }
+
+        /// <summary>
+        /// What IOConfig.GetResult hands on: every slot and port, with the given cards in Slot1 and
+        /// Slot5 and the rest blank.
+        /// </summary>
+        private static Dictionary<PhysicalNo, LANVEMEXCard> IOPageResult(LANVEMEXCard nSlot1, LANVEMEXCard nSlot5)
+        {
+            Dictionary<PhysicalNo, LANVEMEXCard> dicCards = DataConst.PhysicalEnumeration().ToDictionary(ph => ph, ph => LANVEMEXCard.Blank);
+            dicCards[PhysicalNo.Slot1] = nSlot1;
+            dicCards[PhysicalNo.Slot5] = nSlot5;
+            return dicCards;
         }
 
         /// <summary>
