@@ -1088,8 +1088,7 @@ namespace MELDARIA.D2000GUI
                 {
                     return;
                 }
-                // Window_Closing asks the same questions again; the document's answer then
-                // decides.
+                // Window_Closing checks again; what was answered here is not asked twice.
                 this.Close();
 
             }

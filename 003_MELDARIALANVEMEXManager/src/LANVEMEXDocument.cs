@@ -412,6 +412,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 case MessageBoxResult.Yes:
                     return FileSave();
                 case MessageBoxResult.No:
+                    IsModified = false;
                     return true;
                 default:
                     return false;
