@@ -38,6 +38,17 @@ namespace D2000GUI.Tests
             DataParam.GetDB(nUnitID).Load(DataStatic.CurrentMemoryNo, true, false);
         }
 
+        private static void CloseProject()
+        {
+            // what LANVEMEXDocument.Close does to every unit's databases
+            foreach (UnitIDType nUnitID in DataConst.UnitIDEnumeration())
+            {
+                DataConfig.GetDB(nUnitID).Delete();
+                DataStatic.GetDB(nUnitID).Delete();
+                DataParam.GetDB(nUnitID).Delete();
+            }
+        }
+
         private static void NewStatic(UnitIDType nUnitID)
         {
             DataStatic.GetDB(nUnitID).Delete();
@@ -116,7 +127,11 @@ namespace D2000GUI.Tests
         [Fact]
         public void ImportedUnitTakesTheOtherProjectsValuesUnderItsOwnID()
         {
+            // the other project: processors ID2 and ID3 and console ID1; its first unit is saved
+            CloseProject();
             NewUnit(Unit);
+            NewUnit(UnitIDType.ID3);
+            DataStatic.SetEnableConsoleID(ConsoleIDType.ID1, true);
             DataStatic.GetDB(Unit).SetUnitName("Imported");
             DataStatic.GetDB(Unit).SetName(In1, "Choir");
             SetMatrixInfo(Unit, 0x00000004);
@@ -124,6 +139,11 @@ namespace D2000GUI.Tests
             string sPath = SaveProject(Unit);
             try
             {
+                // this project: processor ID2 and console ID2
+                CloseProject();
+                NewUnit(Unit);
+                DataStatic.SetEnableConsoleID(ConsoleIDType.ID2, true);
+                Assert.Equal(UnitIDType.ID1, DataStatic.GetNextCreateUnitID());
                 using (FileStream fs = new FileStream(sPath, FileMode.Open, FileAccess.Read))
                 {
                     new BinaryReader(fs).ReadInt32();
@@ -135,16 +155,26 @@ namespace D2000GUI.Tests
                     DataStatic.GetDB(UnitIDType.ID1).Import(fs, DataConst.FileVersion);
                     DataParam.GetDB(UnitIDType.ID1).Import(fs, DataConst.FileVersion);
                 }
+                // LANVEMEXDocument.ImportFile: the unit is enabled, then takes this project's shared settings
+                DataStatic.SetEnableProcessorID(UnitIDType.ID1, true);
+                DataStatic.GetDB(UnitIDType.ID1).CloneSetupCertainly(Unit);
                 DataParam.GetDB(UnitIDType.ID1).Load(DataStatic.CurrentMemoryNo, true, false);
 
                 Assert.Equal("Imported", DataStatic.GetDB(UnitIDType.ID1).GetUnitName());
                 Assert.Equal("Choir", DataStatic.GetDB(UnitIDType.ID1).GetName(In1));
                 Assert.Equal(4, GetMatrixInfo(UnitIDType.ID1));
+                Assert.True(DataStatic.GetDB(UnitIDType.ID1).HasSameUnitGlobalData(Unit));
+                Assert.True(DataStatic.IsEnableConsoleID(ConsoleIDType.ID2));
+                Assert.False(DataStatic.IsEnableConsoleID(ConsoleIDType.ID1));
+                Assert.Equal(new[] { UnitIDType.ID1, UnitIDType.ID2 }, DataConst.UnitIDEnumeration().Where(DataStatic.IsExistingUnitID).ToArray());
             }
             finally
             {
                 File.Delete(sPath);
-                NewUnit(UnitIDType.ID1);
+                foreach (UnitIDType nUnitID in DataConst.UnitIDEnumeration())
+                {
+                    NewUnit(nUnitID);
+                }
             }
         }
 

@@ -597,13 +597,13 @@ namespace MELDARIA.LANVEMEX.Manager
                 unit.Import(fs, nFileVersion, nDstUnitID);
             }
             m_dicProcessor[nDstUnitID] = unit;
+            DataStatic.SetEnableProcessorID(nDstUnitID, true);
             // 共通の設定は既存のプロセッサに合わせる
             D2KSPUnit unitRef = m_dicProcessor.Values.FirstOrDefault(u => u.UnitID != nDstUnitID);
             if (unitRef != null)
             {
-                DataStatic.CloneSetup(nDstUnitID, unitRef.UnitID);
+                DataStatic.GetDB(nDstUnitID).CloneSetupCertainly(unitRef.UnitID);
             }
-            DataStatic.SetEnableProcessorID(nDstUnitID, true);
             DataStatic.GetDB(nDstUnitID).OnCompleteLoading();
             unit.InitializeDataDynamic();
             unit.Initialize();
