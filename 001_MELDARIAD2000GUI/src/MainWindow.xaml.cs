@@ -4568,7 +4568,8 @@ namespace MELDARIA.D2000GUI
 
 
             // The memory and fader layer menus hold one item a memory or layer; its
-            // CommandParameter is the number that the command's handler reads.
+            // CommandParameter is the number that the command's handler reads. Power-on memory 0 is none.
+            m_menuPrimaryMemory.Items.Add(new MenuItem() { Header = MELDARIA.LANVEMEX.Data.Properties.Resources.None, Command = LANVEMEXAppCommands.PrimaryMemory, CommandParameter = 0 });
             foreach (int nMemoryNo in DataConst.MemoryEnumeration())
             {
                 m_menuMemoryChange.Items.Add(new MenuItem() { Header = nMemoryNo.ToString(), Command = LANVEMEXAppCommands.MemoryRecall, CommandParameter = nMemoryNo });
