@@ -1038,78 +1038,51 @@ namespace MELDARIA.FlowView
                     // 何も対応してはいけない
                     break;
 
-                // A CONNECTOR that is not a ConnectorBox, or that has a card not listed here,
+                // An IN_CONNECTOR that is not a ConnectorBox, or that has a card not listed here,
                 // falls through to false.
-                case BOXTYPE.CONNECTOR:
+                case BOXTYPE.IN_CONNECTOR:
                     // 全てのカード
                     ConnectorBox connectorbox = this as ConnectorBox;
                     if (connectorbox != null)
                     {
                         switch (connectorbox.LANVEMEXCard)
                         {
-                            case LANVEMEXCard.AD_UNIT: return true;
-                            case LANVEMEXCard.DA_UNIT: return true;
-                            case LANVEMEXCard.DM_UNIT: return false;
-                            case LANVEMEXCard.PC_UNIT: return false;
-                            case LANVEMEXCard.NW_UNIT: return true;
-                            case LANVEMEXCard.MA_UNIT: return true;
+                            case LANVEMEXCard.D_2000_AD1: return true;
+                            case LANVEMEXCard.D_921: return true;
+                            case LANVEMEXCard.D_922: return true;
+                            case LANVEMEXCard.D_923AE: return false;
+                            case LANVEMEXCard.D_936R: return true;
+                            case LANVEMEXCard.D_937SP: return true;
                         }
                     }
                     break;
 
-                case BOXTYPE.INPUT:
-                case BOXTYPE.OUTPUT:
-
+                case BOXTYPE.IN_TRIM:
+                case BOXTYPE.IN_FILTER:
+                case BOXTYPE.IN_COMP:
+                case BOXTYPE.IN_AUTOMIX:
                 case BOXTYPE.IN_FADER:
+
+                case BOXTYPE.BUS_DELAY:
+                case BOXTYPE.BUS_SUBINMIX:
+                case BOXTYPE.BUS_FBS:
+                case BOXTYPE.BUS_FADER:
+
                 case BOXTYPE.OUT_FADER:
-                case BOXTYPE.ATMEMODE:
-
-                case BOXTYPE.RESETPARTS:
-                case BOXTYPE.CHLABEL:
-                case BOXTYPE.RESET:
-
-                case BOXTYPE.GC_PORT: // GAIN COMPENSATION
-
-                case BOXTYPE.EQ:
-                case BOXTYPE.HPF:
-                case BOXTYPE.EQ_6:
-                case BOXTYPE.HPF_HPF:
-                case BOXTYPE.DYNAMICS:
-                case BOXTYPE.DELAY:
-                case BOXTYPE.FADER:
-
-                case BOXTYPE.SPLITTER:
-                case BOXTYPE.SELECTOR:
-
-                case BOXTYPE.AUDIOMODULE:
-                case BOXTYPE.XOVER:
-                case BOXTYPE.MATRIX:
-
-                case BOXTYPE.FBS_AUDIOMODULE:
-                case BOXTYPE.FBS_XOVER:
-                case BOXTYPE.FBS_MATRIX:
-
-                case BOXTYPE.SRC:
-                case BOXTYPE.FLOWNAME:
-                case BOXTYPE.COMMENT:
-                case BOXTYPE.METER_BOX:
-
-                case BOXTYPE.DSP_MODULE:
-                case BOXTYPE.FLOWFB:
-                case BOXTYPE.SETMANAGER:
-
-                case BOXTYPE.MIDINOTE:
-                case BOXTYPE.MIDICC:
-                case BOXTYPE.PARALLEL_SELECTOR:
+                case BOXTYPE.NCM_FILTER:
+                case BOXTYPE.CMB_FILTER:
+                case BOXTYPE.OUT_COMP:
+                case BOXTYPE.NCM_DELAY:
+                case BOXTYPE.OUT_MUTE:
 
                     return true;
 
 
             }
 
-            // Any BOXTYPE not listed above, including EMPTY, gets no menu. A new box type must be
-            // added to the list to get copy, paste, clear or protection.
-            return false;
+            // Besides the crossover boxes, any BOXTYPE not listed above, including NONE, gets no
+            // menu. A new box type must be added to the list to get copy, paste, clear or protection.
+            return DataConst.IsXoverBox(BoxType);
         }
 
         /// <summary>
@@ -1123,23 +1096,23 @@ namespace MELDARIA.FlowView
                 return false;
             }
 
-            // Among connectors, only NW_UNIT and MA_UNIT cards can be copied or dragged. A
-            // non-ConnectorBox CONNECTOR has already been refused by IsEnableContextMenuBox.
-            if (BoxType == BOXTYPE.CONNECTOR)
+            // Among connectors, only D-936R and D-937SP cards can be copied or dragged. A
+            // non-ConnectorBox IN_CONNECTOR has already been refused by IsEnableContextMenuBox.
+            if (BoxType == BOXTYPE.IN_CONNECTOR)
             {
                 ConnectorBox connectorbox = this as ConnectorBox;
                 if (connectorbox != null)
                 {
                     switch (connectorbox.LANVEMEXCard)
                     {
-                        case LANVEMEXCard.AD_UNIT: return false;
-                        case LANVEMEXCard.DA_UNIT: return false;
+                        case LANVEMEXCard.D_2000_AD1: return false;
+                        case LANVEMEXCard.D_921: return false;
+                        case LANVEMEXCard.D_922: return false;
 
-                        case LANVEMEXCard.DM_UNIT: return false;
-                        case LANVEMEXCard.PC_UNIT: return false;
+                        case LANVEMEXCard.D_923AE: return false;
 
-                        case LANVEMEXCard.NW_UNIT: break;
-                        case LANVEMEXCard.MA_UNIT: break;
+                        case LANVEMEXCard.D_936R: break;
+                        case LANVEMEXCard.D_937SP: break;
 
                         default: return false;
                     }
@@ -1156,25 +1129,25 @@ namespace MELDARIA.FlowView
         public bool IsEnableClearBox()
         {
             // Clearing also needs edit permission, unlike copy and paste. Among connectors it is
-            // allowed for AD, DA, NW and MA cards.
+            // allowed for D-2000AD1, D-921, D-922, D-936R and D-937SP cards.
             if (!IsEnableEdit()) return false;
             if (!IsEnableContextMenuBox()) return false;
 
-            if (BoxType == BOXTYPE.CONNECTOR)
+            if (BoxType == BOXTYPE.IN_CONNECTOR)
             {
                 ConnectorBox connectorbox = this as ConnectorBox;
                 if (connectorbox != null)
                 {
                     switch (connectorbox.LANVEMEXCard)
                     {
-                        case LANVEMEXCard.AD_UNIT: break;
-                        case LANVEMEXCard.DA_UNIT: break;
+                        case LANVEMEXCard.D_2000_AD1: break;
+                        case LANVEMEXCard.D_921: break;
+                        case LANVEMEXCard.D_922: break;
 
-                        case LANVEMEXCard.DM_UNIT: return false;
-                        case LANVEMEXCard.PC_UNIT: return false;
+                        case LANVEMEXCard.D_923AE: return false;
 
-                        case LANVEMEXCard.NW_UNIT: break;
-                        case LANVEMEXCard.MA_UNIT: break;
+                        case LANVEMEXCard.D_936R: break;
+                        case LANVEMEXCard.D_937SP: break;
 
                         default: return false;
                     }
