@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using MELDARIA.AudioModuleCtrl.Logic;
 using MELDARIA.DelayCtrl.Logic;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Manager;
@@ -75,6 +77,61 @@ namespace D2000GUI.Tests
 
             Assert.Equal(480, new DelayObj(Unit, dst.RID).Delay);
             Assert.True(new DelayObj(Unit, dst.RID).IsDelayOn);
+            lst.Detach();
+        }
+
+        /// <summary>The unit's slots set as D2KSPUnit.ApplyPhysicalInfo sets them from the unit config.</summary>
+        private static void SetCards(Dictionary<PhysicalNo, LANVEMEXCard> dicCards)
+        {
+            foreach (PhysicalNo nSlot in dicCards.Keys)
+            {
+                DataParam.GetDB(Unit).FreeSlot(nSlot);
+            }
+            DataConfig.GetDB(Unit).SetPhysicalInfo(dicCards);
+            foreach (var pair in dicCards)
+            {
+                DataParam.GetDB(Unit).NewSlot(pair.Key, pair.Value);
+            }
+            DataParam.GetDB(Unit).Load(DataStatic.CurrentMemoryNo, true, false);
+        }
+
+        [Fact]
+        public void ClearOnAConnectorResetsWhatItsCardHolds()
+        {
+            SetCards(new Dictionary<PhysicalNo, LANVEMEXCard> { { PhysicalNo.Slot1, LANVEMEXCard.D_921 }, { PhysicalNo.Slot2, LANVEMEXCard.D_936R } });
+            var lst = new AudioModuleObjCollection(Unit);
+            // ConnectorBox.ClearBoxData, with the card of its manager's slot (AudioModuleManager)
+            Action<AudioModuleObj, int> clear = (obj, nConnector) => obj.ClearData(DataConfig.GetDB(Unit).GetLANVEMEXCard(obj.PhysicalNumber), nConnector);
+
+            AudioModuleObj mic = lst.QueryAudioModuleObj(PhysicalNo.Slot1, 0);
+            mic.Pad2 = 3;
+            mic.Phantom2 = true;
+            clear(mic, 1);
+            Assert.Equal(0, mic.Pad2);
+            Assert.False(mic.Phantom2);
+
+            AudioModuleObj stereo = lst.QueryAudioModuleObj(PhysicalNo.Slot2, 0);
+            stereo.ModeSel = Sel936Mode.SELECT;
+            stereo.LineSel = 4;
+            clear(stereo, 0);
+            Assert.Equal(Sel936Mode.MIXALL, stereo.ModeSel);
+            Assert.Equal(15, stereo.LineSel);
+            lst.Detach();
+        }
+
+        [Fact]
+        public void CopiedLineSelectionPastesOntoAConnectorOfTheSameCard()
+        {
+            SetCards(new Dictionary<PhysicalNo, LANVEMEXCard> { { PhysicalNo.Slot3, LANVEMEXCard.D_937SP }, { PhysicalNo.Slot4, LANVEMEXCard.D_937SP } });
+            var lst = new AudioModuleObjCollection(Unit);
+            AudioModuleObj src = lst.QueryAudioModuleObj(PhysicalNo.Slot3, 0);
+            AudioModuleObj dst = lst.QueryAudioModuleObj(PhysicalNo.Slot4, 0);
+            src.LineSel = 2;
+
+            // what ConnectorBox.SerializeData copies and PasteBoxData hands over with its card
+            dst.Paste(src.GetDBEntity(), DataConfig.GetDB(Unit).GetLANVEMEXCard(dst.PhysicalNumber));
+
+            Assert.Equal(2, new AudioModuleObj(Unit, dst.RID, 0).LineSel);
             lst.Detach();
         }
 

@@ -118,21 +118,23 @@ namespace MELDARIA.LANVEMEX.Manager
             UserControl view = null;
             switch (this.LANVEMEXCard)
             {
-                case LANVEMEXCard.BMIC_Analog11:
-                    // Mic and line cards share one view; the flag tells the two apart.
+                case LANVEMEXCard.D_2000_AD1:
+                    // Mic and line cards share one view; the flag marks the D-2000AD1.
                     view = new MicLineModuleView(true);
                     break;
-                case LANVEMEXCard.BLineIO_Analog11:
+                case LANVEMEXCard.D_921:
+                case LANVEMEXCard.D_922:
                     view = new MicLineModuleView(false);
                     break;
-                case LANVEMEXCard.BDIO_Digital4411:
-                    // Both digital card types share one view; true selects the AES3 variant.
+                case LANVEMEXCard.D_923AE:
+                    // Both digital card types share one view; true selects the D-937SP, which adds
+                    // the line select.
                     view = new DigitalModuleView(false);
                     break;
-                case LANVEMEXCard.BAIO_Stereo11:
+                case LANVEMEXCard.D_936R:
                     view = new StereoModuleView();
                     break;
-                case LANVEMEXCard.BAES3IO_Digital4411:
+                case LANVEMEXCard.D_937SP:
                     view = new DigitalModuleView(true);
                     break;
                 default:

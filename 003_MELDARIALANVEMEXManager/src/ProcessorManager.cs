@@ -203,7 +203,7 @@ namespace MELDARIA.LANVEMEX.Manager
             // ChAreaInfo.
             switch (typeOrder)
             {
-                case BOXORDERTYPE.AudioModule:
+                case BOXORDERTYPE.IN_CONNECTOR:
                     return GetAudioModuleManager(ChAreaInfo);
 
                 case BOXORDERTYPE.IN_TRIM:

@@ -399,7 +399,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
 
         protected override BOXTYPE GetBoxType()
         {
-            return BOXTYPE.MAINBOX;
+            return BOXTYPE.IN_CONNECTOR;
         }
 
         /// <summary>
@@ -460,14 +460,15 @@ namespace MELDARIA.AudioModuleCtrl.Logic
         public void ClearData(MELDARIA.LANVEMEX.Data.LANVEMEXCard card, int nConnectorOffset)
         {
 
-            // The 936-type cards clear the phantom and pad of one connector. Connector offsets
-            // other than 0 and 1 are ignored. The 940 types reset the mode and its default line
-            // selection.
+            // The mic and line cards clear the phantom and pad of one connector. Connector offsets
+            // other than 0 and 1 are ignored. The D-937SP and D-936R reset the mode and its default
+            // line selection.
             switch (card)
             {
 
-                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM936:
-                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.WB936_Back:
+                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_2000_AD1:
+                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_921:
+                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_922:
                     {
                         switch (nConnectorOffset)
                         {
@@ -490,7 +491,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
                         }
                     }
                     break;
-                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM940_Type1:
+                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_937SP:
                     {
                         {
                             // SetSelMode is called directly, so no mode change event is raised.
@@ -500,7 +501,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
                         }
                         break;
                     }
-                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM940_Type2:
+                case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_936R:
                     {
                         {
                             SetSelMode(Sel936Mode.MIXALL);
@@ -514,8 +515,8 @@ namespace MELDARIA.AudioModuleCtrl.Logic
         }
 
         /// <summary>
-        /// Only 940-type cards take pasted values. Anything that is not a DBAudioModuleEnt, or any
-        /// other card type, is ignored without an error.
+        /// Only D-937SP and D-936R cards take pasted values. Anything that is not a
+        /// DBAudioModuleEnt, or any other card type, is ignored without an error.
         /// </summary>
         public void Paste(object objClipBoardData, MELDARIA.LANVEMEX.Data.LANVEMEXCard card)
         {
@@ -524,8 +525,8 @@ namespace MELDARIA.AudioModuleCtrl.Logic
             {
                 switch (card)
                 {
-                    case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM940_Type1:
-                    case MELDARIA.LANVEMEX.Data.LANVEMEXCard.AM940_Type2:
+                    case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_937SP:
+                    case MELDARIA.LANVEMEX.Data.LANVEMEXCard.D_936R:
                         #region ==============================    For NetWork setting : AUDIOMODULESETTING    ==============================
                         {
                             // These writes skip the LineSel clamp and the property change events,

@@ -14,8 +14,8 @@ namespace MELDARIA.FlowView
 {
 	/// <summary>
 	/// Input-connector box whose template and bindings depend on the card type fixed at
-	/// construction. Mic and line cards get pad and phantom controls, digital and USB cards a
-	/// status readout, and mix cards a mode label. Any other card falls back to the empty template.
+	/// construction. Mic and line cards get pad and phantom controls, digital cards a status
+	/// readout, and the D-936R a mode label. Any other card falls back to the empty template.
 	/// </summary>
 	public class ConnectorBox: BoxButton, IBindAudioModuleObject
     {
@@ -67,8 +67,9 @@ namespace MELDARIA.FlowView
 
             switch (LANVEMEXCard)
             {
-                case LANVEMEXCard.MIC:
-                case LANVEMEXCard.LINE:
+                case LANVEMEXCard.D_2000_AD1:
+                case LANVEMEXCard.D_921:
+                case LANVEMEXCard.D_922:
                     {
                         PadComboBox cmbPad = m_BoxButton.Template.FindName("m_cmbPad", m_BoxButton) as PadComboBox;
                         if (cmbPad != null)
@@ -102,8 +103,8 @@ namespace MELDARIA.FlowView
                         }
                     }
                     break;
-                case LANVEMEXCard.DIGITAL:
-                case LANVEMEXCard.USB:
+                case LANVEMEXCard.D_923AE:
+                case LANVEMEXCard.D_937SP:
                     {
                         // Status is looked up by physical number and connector offset. When none
                         // exists, the status parts keep the box's DataContext.
@@ -127,7 +128,7 @@ namespace MELDARIA.FlowView
                         }
                     }
                     break;
-                case LANVEMEXCard.MIX:
+                case LANVEMEXCard.D_936R:
                     {
                         TextBlock txt_Mode = m_BoxButton.Template.FindName("m_txtMode", m_BoxButton) as TextBlock;
                         if (txt_Mode != null)
@@ -211,15 +212,16 @@ namespace MELDARIA.FlowView
             ControlTemplate ct = null;
             switch (type)
             {
-                case LANVEMEXCard.MIC:
-                case LANVEMEXCard.LINE:
+                case LANVEMEXCard.D_2000_AD1:
+                case LANVEMEXCard.D_921:
+                case LANVEMEXCard.D_922:
                     ct = this.FindResource("ControlTemplate_ConnectorBox_MicLine") as ControlTemplate;
                     break;
-                case LANVEMEXCard.DIGITAL:
-                case LANVEMEXCard.USB:
+                case LANVEMEXCard.D_923AE:
+                case LANVEMEXCard.D_937SP:
                     ct = this.FindResource("ControlTemplate_ConnectorBox_Digital") as ControlTemplate;
                     break;
-                case LANVEMEXCard.MIX:
+                case LANVEMEXCard.D_936R:
                     ct = this.FindResource("ControlTemplate_ConnectorBox_Stereo") as ControlTemplate;
                     break;
                 default:
@@ -258,7 +260,7 @@ namespace MELDARIA.FlowView
         /// <summary>
         /// Paste is allowed only while editing is permitted and the copied entity comes from a card
         /// of the same type, resolved from its unit and physical number. For example, mic settings
-        /// cannot be pasted onto a USB connector.
+        /// cannot be pasted onto a digital connector.
         /// </summary>
         public override bool IsEnablePaste(System.Windows.IDataObject objData)
         {
