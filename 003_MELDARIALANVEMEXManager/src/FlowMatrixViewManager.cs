@@ -46,14 +46,14 @@ namespace MELDARIA.LANVEMEX.Manager
                 }
 
                 m_dicMatrixManager = new Dictionary<FlowPanelType, MatrixManager>();
-                // The outport matrix maps to output routing; every other matrix type maps to
-                // source select, and a later one overwrites an earlier one.
+                // The output matrix goes to the output matrix panel; every other matrix type goes
+                // to the input matrix panel, and a later one overwrites an earlier one.
                 foreach (MatrixManager man in this.ProcessorManager.Unit.MatrixManagers)
                 {
                     if (man.MatrixType == MATRIXTYPE.Output)
-                        this.m_dicMatrixManager[FlowPanelType.OUTPORT_ROUTING] = man;
+                        this.m_dicMatrixManager[FlowPanelType.OutputMatrix] = man;
                     else
-                        this.m_dicMatrixManager[FlowPanelType.SOURCE_SELECT] = man;
+                        this.m_dicMatrixManager[FlowPanelType.InputMatrix] = man;
                 }
             }
         }
@@ -217,13 +217,13 @@ namespace MELDARIA.LANVEMEX.Manager
         }
 
         /// <summary>
-        /// With no view built, reports the trim and attenuator panel as the selected one.
+        /// With no view built, reports the input panel as the selected one.
         /// </summary>
         public FlowPanelType GetSelectedFlowViewTab()
         {
             if (this.m_FlowMatrixView != null)
                 return m_FlowMatrixView.SelectedFlowPanelType;
-            return FlowPanelType.INPORT_TRIM_AND_ATTENUATOR;
+            return FlowPanelType.Input;
         }
     }
 }
