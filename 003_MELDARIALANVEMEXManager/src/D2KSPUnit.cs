@@ -289,7 +289,7 @@ namespace MELDARIA.LANVEMEX.Manager
             CreateXoverChnlObj(dbConfig.ChannelEnumeration(CHAREA.Output));
 
             // FBSBoxオブジェクト作成
-            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.CHAREA_OUTPUT_MODULE))
+            foreach (int nChannel in dbConfig.ChannelEnumeration(CHAREA.AudioBus))
             {
                 CreateFBSChnlObj(nChannel);
             }
@@ -305,17 +305,16 @@ namespace MELDARIA.LANVEMEX.Manager
 
             m_lstFaderAllManager = new List<FaderAllManager>();
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.Input, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.COBRAInput, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.AudioBus, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_OUTPUT_MODULE, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_MATRIX_MINUS, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_MIX_MINUS, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.ExtInBus, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CobraBus, m_lstFaderObj));
             m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.Output, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_CONTROLLER, m_lstFaderObj));
-            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.CHAREA_DIMMER, m_lstFaderObj));
+            m_lstFaderAllManager.Add(new FaderAllManager(CHAREA.COBRAOutput, m_lstFaderObj));
 
             m_lstMuteAllManager = new List<MuteAllManager>();
             m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.Output, m_lstMuteObj));
-            m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.CHAREA_CONTROLLER, m_lstMuteObj));
+            m_lstMuteAllManager.Add(new MuteAllManager(CHAREA.COBRAOutput, m_lstMuteObj));
 
             m_lstEQManager = new List<EQManager>();
 
@@ -348,7 +347,7 @@ namespace MELDARIA.LANVEMEX.Manager
             m_lstDelayManager = new List<DelayManager>();
 
             m_lstDelayAllManager = new List<DelayAllManager>();
-            m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.CHAREA_OUTPUT_MODULE, m_lstDelayObj));
+            m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.AudioBus, m_lstDelayObj));
             m_lstDelayAllManager.Add(new DelayAllManager(CHAREA.Output, m_lstDelayObj));
 
             m_lstSubInFaderManager = new List<SubInFaderManager>();
@@ -359,22 +358,22 @@ namespace MELDARIA.LANVEMEX.Manager
 
             m_lstLevelMonitorAllManager = new List<LevelMonitorAllManager>();
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioInput, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_CTRL, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_MTR, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_SAMPLER, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_TIE, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_INPUT_ONETOUCH, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_MIX, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_MIX_REMOTEPC, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.COBRAInput, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioBusPreFader, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioBusPostFader, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.ExtInBusPreFader, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.ExtInBusPostFader, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.CobraNetBusPreFader, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.CobraNetBusPostFader, m_lstLevelObj));
             m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.AudioOutput, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_OUTPUT_MTR, m_lstLevelObj));
-            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.LEVELAREA_OUTPUT_SP, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.COBRAOutput, m_lstLevelObj));
+            m_lstLevelMonitorAllManager.Add(new LevelMonitorAllManager(LEVELAREA.TotalGain, m_lstLevelObj));
 
             m_lstContactMonitorManager = new List<ContactMonitorManager>();
-            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.NONVOLATILE));
-            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.TIESYNC));
-            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.SUBCARD));
-            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.ON_KICK));
+            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.Input_Slot7));
+            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.Input_Slot8));
+            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.Output_Slot7));
+            m_lstContactMonitorManager.Add(new ContactMonitorManager(this.UnitID, CONTACTAREA.Output_Slot8));
 
             // Each slot gets two module managers, with index 0 and index 2.
             foreach (PhysicalNo nPhysicalNo in DataConst.SlotEnumeration())
@@ -392,24 +391,24 @@ namespace MELDARIA.LANVEMEX.Manager
                 m_lstFaderManager.Add(new FaderManager(CHAREA.Input, nChannel, m_lstFaderObj));
                 m_lstTrimManager.Add(new TrimManager(nChannel, m_lstTrimObj));
             }
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.COBRAInput))
+            {
+                m_lstFaderManager.Add(new FaderManager(CHAREA.COBRAInput, nChannel, m_lstFaderObj));
+            }
             foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.AudioBus))
             {
-                m_lstFaderManager.Add(new FaderManager(CHAREA.AudioBus, nChannel, m_lstFaderObj));
-            }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_OUTPUT_MODULE))
-            {
                 m_lstFBSManager.Add(new FBSManager(nChannel, m_lstFBSChnlObj, m_lstFBSModeObj, m_lstFBSControlObj));
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_OUTPUT_MODULE, nChannel, m_lstFaderObj));
-                m_lstDelayManager.Add(new DelayManager(CHAREA.CHAREA_OUTPUT_MODULE, nChannel, m_lstDelayObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.AudioBus, nChannel, m_lstFaderObj));
+                m_lstDelayManager.Add(new DelayManager(CHAREA.AudioBus, nChannel, m_lstDelayObj));
                 m_lstSubInFaderManager.Add(new SubInFaderManager(nChannel, m_lstSubInFaderObj));
             }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_MIX_MINUS))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.ExtInBus))
             {
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_MIX_MINUS, nChannel, m_lstFaderObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.ExtInBus, nChannel, m_lstFaderObj));
             }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_MATRIX_MINUS))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CobraBus))
             {
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_MATRIX_MINUS, nChannel, m_lstFaderObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.CobraBus, nChannel, m_lstFaderObj));
             }
             foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.Output))
             {
@@ -419,10 +418,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 m_lstDelayManager.Add(new DelayManager(CHAREA.Output, nChannel, m_lstDelayObj));
                 m_lstMuteManager.Add(new MuteManager(CHAREA.Output, nChannel, m_lstMuteObj));
             }
-            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.CHAREA_CONTROLLER))
+            foreach (int nChannel in DataConst.MaxChannelEnumeration(CHAREA.COBRAOutput))
             {
-                m_lstFaderManager.Add(new FaderManager(CHAREA.CHAREA_CONTROLLER, nChannel, m_lstFaderObj));
-                m_lstMuteManager.Add(new MuteManager(CHAREA.CHAREA_CONTROLLER, nChannel, m_lstMuteObj));
+                m_lstFaderManager.Add(new FaderManager(CHAREA.COBRAOutput, nChannel, m_lstFaderObj));
+                m_lstMuteManager.Add(new MuteManager(CHAREA.COBRAOutput, nChannel, m_lstMuteObj));
             }
             foreach (BOXTYPE nBoxType in DataConst.XoverBoxEnumeration())
             {
@@ -1232,7 +1231,7 @@ namespace MELDARIA.LANVEMEX.Manager
             bool bChanged = false;
 
             // 変更する前の設定
-            Dictionary<ChannelAreaInfo, int> dicChinfoOri = DataConfig.GetDB(this.UnitID).GetFilterNumInfo(ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.CHAREA_OUTPUT_MODULE));
+            Dictionary<ChannelAreaInfo, int> dicChinfoOri = DataConfig.GetDB(this.UnitID).GetFilterNumInfo(ChannelAreaInfo.ChannelAreaInfoEnumeration(CHAREA.AudioBus));
 
             // まず外す
             foreach (ChannelAreaInfo chareainfo in dicChinfoOri.Keys)
