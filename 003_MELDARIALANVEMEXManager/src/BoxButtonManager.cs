@@ -6,7 +6,7 @@ using MELDARIA.FlowView;
 namespace MELDARIA.LANVEMEX.Manager
 {
     /// <summary>
-    /// Placeholder box manager: no window, only a plain processing-type box button.
+    /// Placeholder box manager: no window, only a plain empty (NONE) box button.
     /// </summary>
     public class BoxButtonManager : WindowManagerBase, IWindowManager, IBoxButtonWindowManager
     {
@@ -44,7 +44,7 @@ namespace MELDARIA.LANVEMEX.Manager
             int nOrder) 
         {
             MELDARIA.FlowView.BoxButton boxButton
-                = new MELDARIA.FlowView.BoxButton(nUnitID, BOXTYPE.PROCESSING, cai, nOrder);
+                = new MELDARIA.FlowView.BoxButton(nUnitID, BOXTYPE.NONE, cai, nOrder);
 
             return boxButton;
         }

@@ -280,12 +280,13 @@ namespace MELDARIA.LANVEMEX.Manager
         #region GetTrimManager - Trimのウィンドウマネージャを取得する
         private TrimManager GetTrimManager(ChannelAreaInfo ChAreaInfo)
         {
-            // Trim managers are matched on channel alone. The area in ChAreaInfo is not consulted.
+            // Trim managers hold input channels only, so a box of another area on the input flow
+            // (CobraNet input) matches none.
             foreach (TrimManager manager in this.Unit.TrimManagers)
             {
                 TrimObj obj = manager.TrimObject;
 
-                if ((obj != null) && (obj.Channel == ChAreaInfo.Channel))
+                if ((obj != null) && (obj.ChArea == ChAreaInfo.ChArea) && (obj.Channel == ChAreaInfo.Channel))
                 {
                     return manager;
                 }
@@ -332,11 +333,11 @@ namespace MELDARIA.LANVEMEX.Manager
         #region GetFBSManager - FBSのウィンドウマネージャを取得する
         private FBSManager GetFBSManager(ChannelAreaInfo ChAreaInfo)
         {
-            // Feedback suppressor managers are matched on channel alone.
+            // Feedback suppressor managers hold audio bus channels only.
             foreach (FBSManager manager in this.Unit.FBSManagers)
             {
                 var obj = manager.FBSChnlObject;
-                if (obj != null && obj.Channel == ChAreaInfo.Channel)
+                if (obj != null && obj.ChArea == ChAreaInfo.ChArea && obj.Channel == ChAreaInfo.Channel)
                 {
                     return manager;
                 }
@@ -424,12 +425,12 @@ namespace MELDARIA.LANVEMEX.Manager
         #region GetAutomixManager - Automixのウィンドウマネージャを取得する
         private AutomixManager GetAutomixManager(ChannelAreaInfo ChAreaInfo)
         {
-            // Automix managers are matched on channel alone.
+            // Automix managers hold input channels only.
             foreach (AutomixManager manager in this.Unit.AutomixManagers)
             {
                 AutomixObj obj = manager.AutomixObject;
 
-                if ((obj != null) && (obj.Channel == ChAreaInfo.Channel))
+                if ((obj != null) && (obj.ChArea == ChAreaInfo.ChArea) && (obj.Channel == ChAreaInfo.Channel))
                 {
                     return manager;
                 }
@@ -488,11 +489,11 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             CHAREA chArea;
 
-            // Only InDelay selects the InDelay area. Every other box type passed here selects the
+            // BUS_DELAY selects the audio bus area. Every other box type passed here selects the
             // Out area.
             if (typeBox == BOXORDERTYPE.BUS_DELAY)
             {
-                chArea = CHAREA.InDelay;
+                chArea = CHAREA.AudioBus;
             }
             else
             {
@@ -515,9 +516,9 @@ namespace MELDARIA.LANVEMEX.Manager
         private XoverManager GetXoverManager(ChannelAreaInfo ChAreaInfo)
         {
             // Crossover managers are found by box type rather than by channel. The unit first
-            // derives which crossover box type the channel belongs to, and the first manager with
-            // that box type is returned.
-            BOXTYPE boxType = this.Unit.GetXoverBoxType(ChAreaInfo.Channel);
+            // derives which crossover box type the output channel belongs to, and the first
+            // manager with that box type is returned; other areas have no crossover.
+            BOXTYPE boxType = (ChAreaInfo.ChArea == CHAREA.Output) ? this.Unit.GetXoverBoxType(ChAreaInfo.Channel) : BOXTYPE.NONE;
             foreach (XoverManager manager in this.Unit.XoverManagers)
             {
                 if (manager.BoxType == boxType)
@@ -534,12 +535,12 @@ namespace MELDARIA.LANVEMEX.Manager
         #region GetSubInFaderManager - SubInFaderのウィンドウマネージャを取得する
         private SubInFaderManager GetSubInFaderManager(ChannelAreaInfo ChAreaInfo)
         {
-            // Sub-input fader managers are matched on channel alone.
+            // Sub-input fader managers hold audio bus channels only.
             foreach (SubInFaderManager manager in this.Unit.SubInFaderManagers)
             {
                 SubInFaderObj obj = manager.SubInFaderObject;
 
-                if ((obj != null) && (obj.Channel == ChAreaInfo.Channel))
+                if ((obj != null) && (obj.ChArea == ChAreaInfo.ChArea) && (obj.Channel == ChAreaInfo.Channel))
                 {
                     return manager;
                 }
