@@ -82,12 +82,13 @@ namespace MELDARIA.FlowView
             {
                 switch (BoxType)
                 {
-                    case BOXTYPE.MIXOUT_METER:
+                    case BOXTYPE.BUS_AFMETER:
                         {
                             switch (ChArea)
                             {
-                                case CHAREA.MIXOUT_MIX:
-                                case CHAREA.MIXOUT_CASC:
+                                case CHAREA.AudioBus:
+                                case CHAREA.ExtInBus:
+                                case CHAREA.CobraBus:
                                     {
                                         return true;
                                     }
@@ -101,8 +102,8 @@ namespace MELDARIA.FlowView
                         {
                             switch (ChArea)
                             {
-                                case CHAREA.INPUT_INPUT:
-                                case CHAREA.INPUT_METER:
+                                case CHAREA.Input:
+                                case CHAREA.ExtInBus:
                                     {
                                         return true;
                                     }
@@ -116,8 +117,8 @@ namespace MELDARIA.FlowView
                         {
                             switch (ChArea)
                             {
-                                case CHAREA.OUTPUT_DIGITALGAIN:
-                                case CHAREA.OUTPUT_NEXTPGM:
+                                case CHAREA.Output:
+                                case CHAREA.COBRAOutput:
                                     {
                                         return true;
                                     }
