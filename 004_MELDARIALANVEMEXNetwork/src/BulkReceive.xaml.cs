@@ -663,10 +663,10 @@ namespace MELDARIA.LANVEMEXNetwork
                 if (meldariaIPCFG != null)
                 {
                     //------------------------------
-                    // D-2000Tであることを確認し、
+                    // D-2008SPであることを確認し、
                     // 配列に格納する。
                     //------------------------------
-                    if (meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2000T)) == 0 && m_meldariaIPCFG.Contains(meldariaIPCFG) == false)
+                    if (meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0 && m_meldariaIPCFG.Contains(meldariaIPCFG) == false)
                     {
                         this.m_meldariaIPCFG.Add(meldariaIPCFG);
                     }

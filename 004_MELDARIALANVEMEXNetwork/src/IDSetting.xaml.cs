@@ -492,13 +492,13 @@ namespace MELDARIA.LANVEMEXNetwork
         {
             try
             {
-                // Only entries whose system name matches the IOSERVER label are queried again.
+                // Only entries whose system name matches the D-2008SP label are queried again.
                 // m_tscTarget is then cleared and rebuilt from the successful replies, so units of
                 // any other model, and units that do not answer, drop out of the lists.
                 List<TCPIPSettingInfo> lstTcp = new List<TCPIPSettingInfo>();
                 foreach (TCPIPSettingInfo tsi in m_tscTarget)
                 {
-                    if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.IOSERVER)) == 0)
+                    if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0)
                     {
                         lstTcp.Add(tsi);
                     }

@@ -564,7 +564,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 {
                     // Only the two listed models are kept. Replies from other models still clear
                     // their pending commit below.
-                    if ((meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2008HA)) == 0)
+                    if ((meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C)) == 0)
                         || (meldariaIPCFG.ModelName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0))
                     {
                         this.m_meldariaIPCFG.Add(meldariaIPCFG);
@@ -668,7 +668,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     // A unit added by address is marked wide-area. Selecting it does not enable
                     // Modify or start the test command.
                     tsi.IsWideArea = true;
-                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D2008HA));
+                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP));
 
                     if (m_dlgWaitForFinish != null)
                     {
@@ -701,7 +701,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
                     this.m_tscValid.Add(tsi);
                     tsi.IsWideArea = true;
-                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP));
+                    tsi.SetSystemName(LabeledEnumAttribute.GetLabel(MODELNAME.D_2012C));
                 }
 
                 // The wait dialog closes even when both queries fail, so the user is never left
@@ -922,9 +922,9 @@ namespace MELDARIA.LANVEMEXNetwork
         /// </summary>
         private void Test(TCPIPSettingInfo tsi, bool bTestOn)
         {
-            // The test on/off command goes only to D2008HA units, through the currently selected
+            // The test on/off command goes only to D-2008SP units, through the currently selected
             // card.
-            if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2008HA)) == 0)
+            if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0)
             {
                 IPAddress ipNIC = this.m_cmbNICAddress.SelectedItem as IPAddress;
                 if (ipNIC != null)
@@ -949,9 +949,9 @@ namespace MELDARIA.LANVEMEXNetwork
                     bool t_bD2008SPFlg = false;
                     foreach (TCPIPSettingInfo tsi in this.m_tscValid)
                     {
-                        // The flag name says SP, but it is set when a D2008HA unit is present. The
-                        // matching message is shown when none is found.
-                        if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D2008HA)) == 0)
+                        // Set when a D-2008SP unit is present; the matching message is shown
+                        // when none is found.
+                        if (tsi.SystemName.CompareTo(LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP)) == 0)
                         {
                             t_bD2008SPFlg = true;
                             break;

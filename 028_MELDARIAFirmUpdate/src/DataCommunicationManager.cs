@@ -193,7 +193,7 @@ namespace MELDARIA.FirmUpdate
             }
         }
         /// <summary>
-        /// 転送するファームのファイル名と内容
+        /// 転送するファームのファイル名、内容と確認値
         /// </summary>
         protected virtual string FirmFileName
         {
@@ -202,6 +202,10 @@ namespace MELDARIA.FirmUpdate
         protected virtual byte[] FirmData
         {
             get { return Properties.Resources._2012CFirm; }
+        }
+        protected virtual string FirmCheck
+        {
+            get { return Properties.Resources._2012CFirmChk; }
         }
         /// <summary>
         /// リソースを解放する
@@ -585,7 +589,7 @@ namespace MELDARIA.FirmUpdate
             this.WaitMode = WAITMODE.NotifySendData;
             // The checksum resource must parse to at least three values; a null or shorter array
             // throws here.
-            UInt32[] uint32 = Parsing(Properties.Resources._2012CFirmChk);
+            UInt32[] uint32 = Parsing(FirmCheck);
             byte[] aryBuf = new byte[20];
             byte[] Value = BitConverter.GetBytes(MELDARIA.WPFHelper.EndianHelper.Change(uint32[0]));
             byte[] SigSum = BitConverter.GetBytes(MELDARIA.WPFHelper.EndianHelper.Change(uint32[1]));

@@ -36,6 +36,11 @@ namespace MELDARIA.FirmUpdate
             get { return Properties.Resources.update; }
         }
 
+        protected override string FirmCheck
+        {
+            get { return Properties.Resources.updateChk; }
+        }
+
         private void Raise(EventHandler<NotifyFirmUpdateFor2008SPEventArgs> handler)
         {
             if (handler != null)

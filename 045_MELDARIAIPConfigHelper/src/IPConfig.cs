@@ -119,7 +119,7 @@ namespace MELDARIA.IPConfigHelper
                         {
                             IPEndPoint ep = new IPEndPoint(IPAddress.Any, 0);
                             byte[] rcv = udp.Receive(ref ep);
-                            disp.BeginInvoke(dlgReply, rcv);
+                            disp.BeginInvoke(DispatcherPriority.Normal, dlgReply, rcv);
                         }
                         catch (SocketException)
                         {
@@ -129,7 +129,7 @@ namespace MELDARIA.IPConfigHelper
                 finally
                 {
                     udp.Close();
-                    if (dlgEnd != null) disp.BeginInvoke(dlgEnd);
+                    if (dlgEnd != null) disp.BeginInvoke(DispatcherPriority.Normal, dlgEnd);
                 }
             });
         }

@@ -313,6 +313,13 @@ namespace DeviceStub
             return nLength == (uint)image.Length && nSigSum == nSum;
         }
 
+        /// <summary>The image the PC sent last: a console's firmware.bin or a unit's update.bin.</summary>
+        string LatestImage()
+        {
+            string sConsole = FileOf("firmware.bin"), sUnit = FileOf("update.bin");
+            return File.Exists(sUnit) && (!File.Exists(sConsole) || File.GetLastWriteTimeUtc(sUnit) >= File.GetLastWriteTimeUtc(sConsole)) ? sUnit : sConsole;
+        }
+
         void ServeFirm(Socket s)
         {
             string sLine;
@@ -324,7 +331,7 @@ namespace DeviceStub
                 byte[] reply;
                 lock (m_lock)
                 {
-                    string sImage = FileOf("firmware.bin");
+                    string sImage = LatestImage();
                     switch (nCommand)
                     {
                         case 0x00: reply = HexReply(nCommand, true, null); break;                     // QueryAlive

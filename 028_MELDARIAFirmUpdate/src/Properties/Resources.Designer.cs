@@ -75,5 +75,13 @@ namespace MELDARIA.FirmUpdate.Properties {
                 return ((byte[])(obj));
             }
         }
+        /// <summary>
+        ///   updateChk に類似した型 System.String のローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string updateChk {
+            get {
+                return ResourceManager.GetString("updateChk", resourceCulture);
+            }
+        }
     }
 }
