@@ -1,8 +1,10 @@
-using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using MELDARIA.FirmUpdate;
 using MELDARIA.IPConfigHelper;
 using MELDARIA.LANVEMEX.Data;
+using MELDARIA.LANVEMEX.Manager;
 using MELDARIA.LANVEMEXNetwork;
 using Xunit;
 
@@ -23,31 +25,52 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
-        public void IPSearchListsTheUnitAsValid()
+        public void WizardTakesTheUnitsFoundAndAddedThroughTheVersionCheck()
         {
-            // as TCPIPSetting.DoResultSearch: keep the units of this version's model, then sort
-            // them into valid and invalid by address (the network check needs IPSettingDlg, a
-            // window)
-            TCPIPSettingCollection tscTarget = new TCPIPSettingCollection();
-            bool bDone = false;
-            IPConfig.Search(IPAddress.Loopback, (cfg) => {
-                if (cfg == null)
-                {
-                    bDone = true;
-                }
-                else if (cfg.ModelName == LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP))
-                {
-                    tscTarget.Add(new TCPIPSettingInfo(cfg));
-                }
-            });
-            Assert.True(NetworkTests.WaitFor(() => bDone, 10000));
+            string sUnit = LabeledEnumAttribute.GetLabel(MODELNAME.D_2008SP);
+            IPAddress ipaSecond = IPAddress.Parse("127.0.0.2");
+            using (DeviceStub.Device second = new DeviceStub.Device(ipaSecond, Path.Combine(m_device.DataDir, "second")))
+            {
+                second.Start();
 
-            TCPIPSettingCollection tscValid = new TCPIPSettingCollection(), tscInvalid = new TCPIPSettingCollection();
-            tscTarget.RemoveConflict(tscValid, tscInvalid);
-            Assert.Empty(tscInvalid);
-            TCPIPSettingInfo tsi = Assert.Single(tscValid);
-            Assert.Equal(m_device.MACAddress, tsi.MACAddress);
-            Assert.Equal(IPAddress.Loopback, tsi.HostAddress);
+                // TCPIPSetting: the IP search keeps the units of this version's model
+                // (DoResultSearch); a unit outside the search's reach is added by its address
+                // when it answers the ID query (DoResultIDConfig)
+                TCPIPSettingCollection tscTarget = new TCPIPSettingCollection();
+                bool bDone = false;
+                IPConfig.Search(IPAddress.Loopback, (cfg) => {
+                    if (cfg == null) bDone = true;
+                    else if (cfg.ModelName == sUnit) tscTarget.Add(new TCPIPSettingInfo(cfg));
+                });
+                Assert.True(NetworkTests.WaitFor(() => bDone, 10000));
+                IDConfig idc = null;
+                new IDConfig(ipaSecond, (c, b) => { if (b) idc = c; });
+                Assert.True(NetworkTests.WaitFor(() => idc != null, 10000));
+                TCPIPSettingInfo tsiAdded = new TCPIPSettingInfo(new TOAIPCFG(idc.HostAddress));
+                tsiAdded.SetSystemName(sUnit);
+                tscTarget.Add(tsiAdded);
+                // (the network check of the page needs IPSettingDlg, a window)
+                TCPIPSettingCollection tscDraft = new TCPIPSettingCollection(), tscInvalid = new TCPIPSettingCollection();
+                tscTarget.RemoveConflict(tscDraft, tscInvalid);
+                Assert.Empty(tscInvalid);
+
+                // VersionCheck.BeginSearch: each unit's version, into the list that the ID page
+                // and OK read
+                TCPIPSettingCollection tscAfter = new TCPIPSettingCollection();
+                int nPending = 0;
+                foreach (TCPIPSettingInfo tsi in tscDraft.Where(t => t.SystemName == sUnit))
+                {
+                    nPending++;
+                    new VersionConfig(tsi.meldariaIPCFG, (c, b) => {
+                        nPending--;
+                        if (b) tscAfter.Add(new TCPIPSettingInfo(c.ResultConfig) { VersionNo = c.VersionNo });
+                    });
+                }
+                Assert.True(NetworkTests.WaitFor(() => nPending == 0, 10000));
+                Assert.Equal(new[] { IPAddress.Loopback, ipaSecond }, tscAfter.Select(t => t.HostAddress).OrderBy(a => a.ToString()));
+                Assert.All(tscAfter, t => Assert.Equal(sUnit, t.SystemName));
+                Assert.All(tscAfter, t => Assert.Equal(m_device.VersionNo, t.VersionNo));
+            }
         }
 
         [Fact]
@@ -61,6 +84,16 @@ namespace D2000GUI.Tests
             Assert.True(NetworkTests.WaitFor(() => bDone, 60000));
             Assert.Equal(ERRORCODE.SUCCESS, fm.ErrorCode);
             Assert.NotNull(m_device.Firmware);
+
+            // VersionCheck.BeginFinalize: the restarted unit is connected once more, for no unit
+            // of the document
+            DataConnectManager dc = new DataConnectManager(UnitIDType.NONE, IPAddress.Loopback);
+            bool bComplete = false;
+            dc.NotifyCompleteEvent += (s, e) => bComplete = true;
+            dc.BeginConnect();
+            Assert.True(NetworkTests.WaitFor(() => bComplete, 10000));
+            dc.ReleasePCConnection();
+            dc.Disconnect(true);
         }
     }
 }

@@ -14,7 +14,6 @@ namespace MELDARIA.LANVEMEXNetwork
     public class TCPIPSettingInfo : INotifyPropertyChanged
     {
         string m_sStatus = "";
-        string m_sSystemName;
         int m_nUnitID;
         uint m_nVersionNo;
 
@@ -23,7 +22,6 @@ namespace MELDARIA.LANVEMEXNetwork
         public TCPIPSettingInfo(TOAIPCFG cfg)
         {
             meldariaIPCFG = cfg;
-            m_sSystemName = cfg.ModelName;
             m_nVersionNo = cfg.VersionNo;
         }
 
@@ -51,11 +49,15 @@ namespace MELDARIA.LANVEMEXNetwork
         public IPAddress NICAddress { get { return meldariaIPCFG.NICAddress; } }
         public IPAddress NICIPv4Mask { get { return meldariaIPCFG.NICIPv4Mask; } }
 
-        public string SystemName { get { return m_sSystemName; } }
+        /// <summary>
+        /// The model name travels with the configuration, so the later pages, which list the
+        /// units anew from it, keep the name given to a unit added by address.
+        /// </summary>
+        public string SystemName { get { return meldariaIPCFG.ModelName; } }
 
         public void SetSystemName(string sName)
         {
-            m_sSystemName = sName;
+            meldariaIPCFG.ModelName = sName;
             OnPropertyChanged("SystemName");
         }
 

@@ -1407,9 +1407,9 @@ namespace MELDARIA.LANVEMEXNetwork
 		/// <param name="ipaTarget">IP of reboot target</param>
 		private void BeginFinalize(IPAddress ipaTarget)
 		{
-			// The connection is always opened with the D2008SP unit type, whichever update path
+			// The connection is opened for no unit of the document (NONE), whichever update path
 			// called this.
-			DataConnectManager dc = new DataConnectManager( UnitIDType.MELDARIA_D2008SP, ipaTarget);
+			DataConnectManager dc = new DataConnectManager( UnitIDType.NONE, ipaTarget);
 			m_lstDataConnectManager.Add( dc );
 			AddHandler( dc );
 			dc.BeginConnect();
