@@ -11,9 +11,10 @@ using Xunit;
 namespace D2000GUI.Tests
 {
     /// <summary>
-    /// The IP setting wizard's jobs against the stand-in, through the classes its pages use (the
-    /// pages themselves are WPF controls): the unit list from the IP search, the unit firmware
-    /// update of the version check page.
+    /// The IP setting wizard's jobs against the stand-in (127.0.0.1, and 127.0.0.2 out of the
+    /// search's reach), through the classes its pages use (the pages themselves are WPF
+    /// controls): the unit list from the IP search and by address through the version check, the
+    /// unit firmware update of the version check page.
     /// </summary>
     public class NetworkSetupTests : IClassFixture<DeviceFixture>
     {
