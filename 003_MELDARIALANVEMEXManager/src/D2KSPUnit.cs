@@ -1127,7 +1127,7 @@ namespace MELDARIA.LANVEMEX.Manager
         public static XoverCombination[] CreateXoverCombination(UnitIDType nUnitID)
         {
             List<XoverCombination> lst = new List<XoverCombination>();
-            string sTableName = DataParam.TableName.DBEQ.ToString();
+            string sTableName = DataParam.TableName.DBXoverGainDelay.ToString();
             XoverCombination xc = null;
 
             // 出力のＣＨ数だけ、
@@ -1304,9 +1304,9 @@ namespace MELDARIA.LANVEMEX.Manager
                 BOXTYPE nNewXoverBoxType = NewXoverBoxType(chareainfo.Channel, ucp);
                 BOXTYPE nOldXoverBoxType = OldXoverBoxType(chareainfo.Channel);
 
-                // The old combination number, box type and HPF/LPF counts come from the EQ
-                // parameter table, so they must be read before any Free call below removes those
-                // rows.
+                // The old combination number, box type and HPF/LPF counts come from the crossover
+                // and EQ parameter tables, so they must be read before any Free call below removes
+                // those rows.
                 int nOldCombNum = OldCombinationNum(chareainfo.Channel);
                 int nNewCombNum = NewCombinationNum(chareainfo.Channel, ucp);
 
@@ -1494,10 +1494,9 @@ namespace MELDARIA.LANVEMEX.Manager
         private int OldCombinationNum(int nChannel)
         {
             Dictionary<string, object> wheredic = new Dictionary<string, object>();
-            wheredic["CHAREA"] = CHAREA.Output;
             wheredic["CH"] = nChannel;
 
-            string sTable = DataParam.TableName.DBEQ.ToString();
+            string sTable = DataParam.TableName.DBXoverGainDelay.ToString();
             int[] arr = DataParam.GetDB(this.UnitID).GetInt32Value(sTable, "COMBINATIONNUM", wheredic);
             if (arr.Length > 0)
             {

@@ -103,7 +103,13 @@ namespace MELDARIA.LANVEMEX.Manager
             try
             {
                 FrameworkElement fe = e.OriginalSource as FrameworkElement;
-                if (fe != null)
+                if (fe is IBindDelayObjects)
+                {
+                    // The view holds a panel for each delay of the area, the box's channel active.
+                    ((IActivatePanel)fe).ActiveCAI = ChannelAreaInfo.GetChannelAreaInfo(this.ChArea, this.Channel);
+                    MELDARIA.DelayCtrl.Logic.BindDelayObject.Bind(m_lstDelayObj.QueryDelayObj(this.ChArea), fe);
+                }
+                else if (fe != null)
                 {
                     MELDARIA.DelayCtrl.Logic.BindDelayObject.Bind(this.DelayObject, fe);
                 }

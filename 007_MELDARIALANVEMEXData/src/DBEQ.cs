@@ -11,7 +11,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// EQ: 入力・出力チャンネルごとに M_FILTERMAXNUM 個のフィルタ枠(OFFSET)を持ち、枠ごとに
     /// 割り当てたボックス(BOXNO、空きは NONE)とバンドの設定を持つ。メモリ領域ごと。
     /// </summary>
-    class DBEQ : DBParamBase, IRequireInitialize, IDBFilter, IRequireFree, IRequireSort
+    class DBEQ : DBParamBase, IRequireInitialize, IDBFilter, IRequireFree, IRequireNewXover, IRequireSort
     {
         private static readonly string[] aryCreateTableFormat =
         {
@@ -300,6 +300,36 @@ namespace MELDARIA.LANVEMEX.Data
                 {
                     SetEQParam(nMemoryArea, nChArea, nChannel, nOffset, new DBEQParam(nBoxType, nEOrder, 0, FREQ_DEFAULT, 0, true));
                     nEOrder++;
+                }
+            }
+        }
+
+        /// <summary>
+        /// クロスオーバーの段をチャンネルの空き枠に割り当てる。HPF は EORDER 0, 1、LPF は EORDER 2, 3
+        /// (XoverChnlObj が EORDER % 4 で振り分ける)で、どの段も組合せの CHOFFSET・COMBINATIONNUM を持つ。
+        /// </summary>
+        public void New(XoverCombination xc)
+        {
+            if (!DataConst.IsXoverBox(xc.BoxType)) { return; }
+            int[] aryStageNum = { xc.HPFNum, xc.LPFNum };
+            foreach (int nMemoryArea in DataConst.MemoryEnumeration())
+            {
+                DBEQParam[] aryStage =
+                {
+                    new DBEQParam(xc.BoxType, xc.ChOffset, xc.CombinationNum, 0, xc.HPFType, xc.HPFFreq, xc.HPFQ, xc.HPFAlpha, true),
+                    new DBEQParam(xc.BoxType, xc.ChOffset, xc.CombinationNum, 1, xc.HPFType2, xc.HPFFreq, xc.HPFQ2, xc.HPFAlpha2, true),
+                    new DBEQParam(xc.BoxType, xc.ChOffset, xc.CombinationNum, 2, xc.LPFType, xc.LPFFreq, xc.LPFQ, xc.LPFAlpha, true),
+                    new DBEQParam(xc.BoxType, xc.ChOffset, xc.CombinationNum, 3, xc.LPFType2, xc.LPFFreq, xc.LPFQ2, xc.LPFAlpha2, true),
+                };
+                int nStage = 0;
+                foreach (int nOffset in OffsetEnumeration())
+                {
+                    while (nStage < aryStage.Length && nStage % 2 >= aryStageNum[nStage / 2]) { nStage++; }
+                    if (nStage >= aryStage.Length) { break; }
+                    if (GetEQParam(nMemoryArea, CHAREA.Output, xc.Channel, nOffset).m_nBoxNo == BOXTYPE.NONE)
+                    {
+                        SetEQParam(nMemoryArea, CHAREA.Output, xc.Channel, nOffset, aryStage[nStage++]);
+                    }
                 }
             }
         }

@@ -111,8 +111,10 @@ namespace MELDARIA.LANVEMEX.Data
             HPFNum          = 0;
             LPFNum          = 0;
 
-            Dictionary<string, object> dicSearchCondition = new Dictionary<string, object> { { "CHAREA", CHAREA.Output }, { "CH", nChannel } };
-            Dictionary<string, object> dicParamList = new Dictionary<string, object> { { "BOXNO", 0 }, { "COMBINATIONNUM", 0 }, { "CHOFFSET", 0 }, { "EORDER", 0 } };
+            // The combination is the channel's row of the given table (the crossover gain/delay
+            // table); its filter stages are the channel's crossover rows of the output EQ table.
+            Dictionary<string, object> dicSearchCondition = new Dictionary<string, object> { { "CH", nChannel } };
+            Dictionary<string, object> dicParamList = new Dictionary<string, object> { { "BOXNO", 0 }, { "COMBINATIONNUM", 0 }, { "CHOFFSET", 0 } };
 
             DataTable dtXover = DataParam.GetDB(nUnitID).GetSelectedValues(sTableName, dicParamList, dicSearchCondition);
             if ((dtXover != null) && (dtXover.Rows.Count > 0))
@@ -120,8 +122,11 @@ namespace MELDARIA.LANVEMEX.Data
                 int nHPFNum = 0;
                 int nLPFNum = 0;
                 string sCondition = string.Format("COMBINATIONNUM > 0 AND BOXNO > 0");
+                dicSearchCondition["CHAREA"] = CHAREA.Output;
+                dicParamList["EORDER"] = 0;
+                DataTable dtStage = DataParam.GetDB(nUnitID).GetSelectedValues(DataParam.TableName.DBEQ.ToString(), dicParamList, dicSearchCondition);
 
-                foreach (DataRow drRow in dtXover.Select(sCondition))
+                foreach (DataRow drRow in dtStage.Select(sCondition))
                 {
                     int nType = Convert.ToInt32(drRow["EORDER"]);
                     // EORDER values whose remainder mod 4 is 0 or 1 count as HPF stages;
@@ -136,8 +141,8 @@ namespace MELDARIA.LANVEMEX.Data
                     }
                 }
 
-                // The box, combination and offset come from the first selected row, even when that
-                // row failed the filter condition above.
+                // The box, combination and offset come from the channel's row, which holds no
+                // combination (BOXNO 0) while the channel is not in one.
                 BoxType         = (BOXTYPE)Enum.ToObject(typeof(BOXTYPE), dtXover.Rows[0]["BOXNO"]) ;
                 CombinationNum  = Convert.ToInt32(dtXover.Rows[0]["COMBINATIONNUM"]);
                 ChOffset        = Convert.ToInt32(dtXover.Rows[0]["CHOFFSET"]);

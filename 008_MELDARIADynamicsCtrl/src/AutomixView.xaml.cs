@@ -7,7 +7,7 @@ namespace MELDARIA.DynamicsCtrl {
     public partial class AutomixView : System.Windows.Controls.UserControl {
         
         /// <summary>
-        /// Panel starts empty; the host adds its controls after construction.
+        /// The panel holds the gate, ducker and NOM controls that the manager binds to the channel.
         /// </summary>
         public AutomixView() {
             // Creates m_dpPanel; it is null until this runs.

@@ -27,7 +27,9 @@ namespace MELDARIA.EQCtrl
 
         protected EQChnl m_eqChnl;
         protected EQPointObj[] m_aryEQObject;
-        /// <summary>0: not dragging, 1: moving the point (subclasses add their own modes).</summary>
+        /// <summary>
+        /// 0: not dragging, 1: moving the point, 2: changing Q (subclasses add their own modes).
+        /// </summary>
         protected int m_nDragMode;
         protected Point m_ptPrev;
         protected Point m_ptBegin;
@@ -246,7 +248,14 @@ namespace MELDARIA.EQCtrl
             Focus();
             if (EQObject != null && EQObject.IsEnableEdit())
             {
-                m_nDragMode = 1;
+                // A double click switches the band on or off.
+                if (e.ClickCount == 2)
+                {
+                    EQObject.SetFilterOnOff(!EQObject.IsFilterOn);
+                    return;
+                }
+                // With Shift held, dragging changes Q instead of moving the point.
+                m_nDragMode = (Keyboard.Modifiers == ModifierKeys.Shift && EQObject.IsSelectableQ()) ? 2 : 1;
                 Canvas canvas = Parent as Canvas;
                 if (canvas != null)
                 {
@@ -259,13 +268,35 @@ namespace MELDARIA.EQCtrl
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (m_nDragMode == 1 && IsMouseCaptured)
+            Canvas canvas = Parent as Canvas;
+            if (m_nDragMode == 1 && IsMouseCaptured && canvas != null)
             {
-                Canvas canvas = Parent as Canvas;
-                if (canvas != null)
-                {
-                    SetPos(e.GetPosition(canvas));
-                }
+                SetPos(e.GetPosition(canvas));
+            }
+            else if (m_nDragMode == 2 && IsMouseCaptured && canvas != null)
+            {
+                // As on a crossover handle: dragging up raises the Q index one step per pixel,
+                // reversed below 0 dB; the reference moves only when the index is accepted.
+                Point ptCur = e.GetPosition(canvas);
+                int nDeltaQ = Convert.ToInt32(m_ptPrev.Y - ptCur.Y);
+                if (Gain < 0)
+                    nDeltaQ *= -1;
+                if (EQObject.SetQIndex(EQObject.GetQIndex() + nDeltaQ))
+                    m_ptPrev.Y = ptCur.Y;
+            }
+        }
+
+        /// <summary>
+        /// A right press drags the point's object; dropped on its EQ window, it opens the menu of
+        /// filter types there.
+        /// </summary>
+        protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseRightButtonDown(e);
+            if (EQObject != null && EQObject.IsEnableEdit())
+            {
+                e.Handled = true;
+                DragDrop.DoDragDrop(this, new DataObject(typeof(EQPointObj), EQObject), DragDropEffects.Copy);
             }
         }
 

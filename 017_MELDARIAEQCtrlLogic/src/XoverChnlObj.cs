@@ -21,7 +21,7 @@ namespace MELDARIA.EQCtrl.Logic
         {
             // Returns null when the channel has no crossover filter rows for this box type, so
             // callers must check for null.
-            int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, CHAREA.Input, nChannel, nBoxType);
+            int[] tbXoverData = EQChnlObj.QueryEQData(nUnitID, DataParam.TableName.DBEQ, CHAREA.Output, nChannel, nBoxType);
             if (tbXoverData != null && tbXoverData.Length > 0)
             {
                 return new XoverChnlObj(nUnitID, nChannel, nBoxType, tbXoverData);
@@ -41,7 +41,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <param name="nBoxType"></param>
         /// <param name="aryEQRID"></param>
         public XoverChnlObj(UnitIDType nUnitID, int nChannel, BOXTYPE nBoxType, int[] aryEQRID)
-            : base(nUnitID, CHAREA.Input, nChannel, nBoxType)
+            : base(nUnitID, CHAREA.Output, nChannel, nBoxType)
         {
             // The slot arrays must exist before CreateEQPoint runs, because it stores each point
             // into them by EORDER.
