@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MELDARIA.EQCtrl.Logic;
 using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEXUnitConfig;
 using MELDARIA.DataGridSetting;
@@ -75,6 +76,50 @@ namespace D2000GUI.Tests
             Assert.Equal(3, ucp.XoverCombInfo[6].CombinationNum);
             Assert.Equal(1, ucp.XoverCombInfo[6].ChOffset);
             Assert.True(ucp.XoverCombInfo.IsCombinationHead(5));
+        }
+
+        [Fact]
+        public void CrossoverSetStoredByUnitConfigGetsItsChannelObjects()
+        {
+            StoreThreeWayCrossover();
+
+            // D2KSPUnit.CreateXoverChnlObj: each output channel gets the object of the first
+            // crossover box with rows; GetXoverBoxType and the XoverManager's view read them.
+            XoverChnlObjCollection lst = new XoverChnlObjCollection(Unit);
+            foreach (int nChannel in DataConfig.GetDB(Unit).ChannelEnumeration(CHAREA.Output))
+            {
+                XoverChnlObj obj = DataConst.XoverBoxEnumeration()
+                    .Select(nBoxType => XoverChnlObj.CreateXoverChnlObj(Unit, nChannel, nBoxType)).FirstOrDefault(o => o != null);
+                if (obj != null)
+                {
+                    lst.Add(obj);
+                }
+            }
+
+            Assert.Equal(BOXTYPE.CMB_XOVER5, lst.QueryEQChnlObj(CHAREA.Output, 6).BoxType);
+            List<XoverChnlObj> lstSet = lst.QueryEQChnlList(BOXTYPE.CMB_XOVER5);
+            Assert.Equal(new[] { 5, 6, 7 }, lstSet.Select(o => o.Channel));
+            Assert.Null(lstSet[0].HPFObject[0]);
+            Assert.Equal(500.0, lstSet[0].LPFObject[0].Freq, 1);
+            Assert.Equal(500.0, lstSet[1].HPFObject[0].Freq, 1);
+            Assert.Equal(2900.0, lstSet[1].LPFObject[0].Freq, 1);
+            Assert.Null(lstSet[2].LPFObject[0]);
+            Assert.NotNull(lstSet[2].Gain);
+        }
+
+        [Fact]
+        public void CrossoverSetStoredByUnitConfigIsReadBackWhenReopened()
+        {
+            StoreThreeWayCrossover();
+
+            XoverCombinationCollection xcc = new UnitConfigParam(Unit).XoverCombInfo;
+
+            Assert.All(new[] { 5, 6, 7 }, ch => Assert.Equal(BOXTYPE.CMB_XOVER5, xcc[ch].BoxType));
+            Assert.Equal(new[] { 0, 1, 2 }, new[] { 5, 6, 7 }.Select(ch => xcc[ch].ChOffset));
+            Assert.Equal(new[] { 0, 1, 1 }, new[] { 5, 6, 7 }.Select(ch => xcc[ch].HPFNum));
+            Assert.Equal(new[] { 1, 1, 0 }, new[] { 5, 6, 7 }.Select(ch => xcc[ch].LPFNum));
+            Assert.Equal(3, xcc[7].CombinationNum);
+            Assert.Equal(0, xcc[8].CombinationNum);
         }
 
         [Fact]
@@ -279,8 +324,39 @@ namespace D2000GUI.Tests
         }
 
         /// <summary>
+        /// Unit Config finished on a unit with 8 outputs (the pairs of slots 5 and 6) with a
+        /// three-way set on outputs 5..7 of 8 filters each, applied to the unit's tables as
+        /// D2KSPUnit.ApplyOutputFilterNumInfo does for channels that become a crossover, then
+        /// loaded to the work area as RecreateEQChnl does.
+        /// </summary>
+        private static void StoreThreeWayCrossover()
+        {
+            DataConfig.GetDB(Unit).Initialize(DateTime.Now);
+            ChannelInfoCollection cic = new ChannelInfoCollection();
+            for (int nPair = 0; nPair < 4; nPair++)
+            {
+                cic[ChannelAttribute.GetAttribute(PhysicalNo.Slot5 + nPair / 2, nPair % 2)] = new ChannelInfo(CHAREA.Output, 2 * nPair + 1);
+            }
+            DataConfig.GetDB(Unit).SetChannelInfo(cic);
+            DataParam dbParam = DataParam.GetDB(Unit);
+            dbParam.Initialize(DateTime.Now);
+            UnitConfigParam ucp = new UnitConfigParam(Unit);
+            ThreeWaySet(5).CopyTo(ucp.XoverCombInfo);
+            foreach (int nChannel in new[] { 5, 6, 7 })
+            {
+                XoverCombination xc = ucp.XoverCombInfo[nChannel];
+                ucp.FilterNums[ChannelAreaInfo.GetChannelAreaInfo(CHAREA.Output, nChannel)] = 8;
+                dbParam.NewXover(xc);
+                dbParam.NewFilter(nChannel, BOXTYPE.CMB_FILTER, 8 - xc.HPFNum - xc.LPFNum);
+                dbParam.SortFilter(nChannel);
+            }
+            DataConfig.GetDB(Unit).SetFilterNumInfo(ucp.FilterNums);
+            dbParam.LoadToWorkAreaForEQ();
+        }
+
+        /// <summary>
         /// A three-way set on channels nHead..nHead + 2, built the way the XoverComb page builds
-        /// its result (head 0 HPF / 1 LPF, middle 1 / 1, last 1 / 0).
+        /// its result (the head channel's crossover box; head 0 HPF / 1 LPF, middle 1 / 1, last 1 / 0).
         /// </summary>
         private static XoverCombinationCollection ThreeWaySet(int nHead)
         {
@@ -289,7 +365,7 @@ namespace D2000GUI.Tests
             for (int nOffset = 0; nOffset < 3; nOffset++)
             {
                 int nChannel = nHead + nOffset;
-                xcc[nChannel] = new XoverCombination("Channel " + nChannel, nChannel, BOXTYPE.NONE, 3, nOffset,
+                xcc[nChannel] = new XoverCombination("Channel " + nChannel, nChannel, (BOXTYPE)(nHead - 1 + 38), 3, nOffset,
                     aryFilters[nOffset, 0], aryFilters[nOffset, 1], false, string.Empty);
             }
             return xcc;
