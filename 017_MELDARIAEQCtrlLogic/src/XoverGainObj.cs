@@ -101,7 +101,7 @@ namespace MELDARIA.EQCtrl.Logic
         /// <returns></returns>
         protected override CHAREA GetChArea()
         {
-            return CHAREA.Input;
+            return CHAREA.Output;
         }
         /// <summary>
         /// GetEOrder
