@@ -356,7 +356,8 @@ namespace D2000GUI.Tests
 
         /// <summary>
         /// A three-way set on channels nHead..nHead + 2, built the way the XoverComb page builds
-        /// its result (the head channel's crossover box; head 0 HPF / 1 LPF, middle 1 / 1, last 1 / 0).
+        /// its result (the head channel's crossover box; head 0 HPF / 1 LPF, middle 1 / 1, last
+        /// 1 / 0).
         /// </summary>
         private static XoverCombinationCollection ThreeWaySet(int nHead)
         {
