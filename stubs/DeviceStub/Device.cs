@@ -53,7 +53,7 @@ namespace DeviceStub
             Directory.CreateDirectory(DataDir);
             UnitID = 1;
             ConsoleID = 1;
-            VersionNo = 0x02010000;
+            VersionNo = 0x04010000;
             DspVersionNo = 0x01000000;
             BootVersionNo = 0x01000000;
             Slots = new byte[8];
@@ -421,11 +421,25 @@ namespace DeviceStub
                         EditStatus = (byte)(data.Length > 0 ? data[0] : 1);
                         Edits.Add(new KeyValuePair<byte, byte[]>(nCommand, contents));
                         return EditReply(nCommand, true, 0, null);
+                    case 0x0B:                                                                          // ExecuteTrash: recalls the memory
+                        if (data.Length > 0) PresetNo = data[0];
+                        goto case 0x02;
+                    case 0x02:                                                                          // ExecuteStore: memory number, time stamp
+                    case 0x08:                                                                          // ClearAllMonitor: monitor
+                    case 0x09:                                                                          // ExecuteMuteAll: state
+                        // Answered with the first byte of each record, one byte an entry as the
+                        // program reads them.
+                        Edits.Add(new KeyValuePair<byte, byte[]>(nCommand, contents));
+                        List<byte[]> lstDone = Records(contents);
+                        byte[] aryFirst = new byte[lstDone.Count];
+                        for (int i = 0; i < aryFirst.Length; i++) aryFirst[i] = lstDone[i][0];
+                        return EditReply(nCommand, true, aryFirst.Length, aryFirst);
+                    case 0x03:                                                                          // FBSControl: taken, its progress is asked with 0x55
+                        Edits.Add(new KeyValuePair<byte, byte[]>(nCommand, contents));
+                        return EditReply(nCommand, true, 0, null);
                 }
                 if ((nCommand >= 0x20 && nCommand <= 0x2E) || (nCommand >= 0x40 && nCommand <= 0x48)
-                    || nCommand == 0x02 || nCommand == 0x03 || nCommand == 0x04 || nCommand == 0x05
-                    || nCommand == 0x07 || nCommand == 0x08 || nCommand == 0x09 || nCommand == 0x0B
-                    || nCommand == 0x61)
+                    || nCommand == 0x04 || nCommand == 0x05 || nCommand == 0x07 || nCommand == 0x61)
                 {
                     // Edits and operations: kept, acknowledged with the count, and parameter edits
                     // echoed to the status connections as the matching Change command.
