@@ -67,7 +67,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// Holds a command that must wait until the FBS query reply arrives before it is sent.
         /// NoCommand means nothing is waiting.
         /// </summary>
-        private DataEditCommand m_cmdPending;
+        private DataEditCommand m_cmdPending = DataEditCommand.NoCommand;
         private ParseDataEditMessage m_pdem;
         
         /// <summary>
