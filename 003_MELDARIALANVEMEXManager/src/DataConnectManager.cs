@@ -549,6 +549,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 			for (int i = 0; i < m_aryVersionNo.Length; i++) {
 				m_aryVersionNo[i] = convertToUnitEndian(pm.Data[0], i * 4);
 			}
+			DataDynamic.GetDB(UnitID).SetProcessorVersion(m_aryVersionNo);
 
 			//次のクエリを実行
 			QuerySlotStatus();
@@ -578,6 +579,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 				m_dicSlotStatus[pn] = (LANVEMEXCard)((int)pm.Data[0][nBytePos]);
 				nBytePos++;
 			}
+			DataDynamic.GetDB(UnitID).SetSlotStatus(m_dicSlotStatus);
 
 			//次のクエリを実行
 			QueryEditParam();

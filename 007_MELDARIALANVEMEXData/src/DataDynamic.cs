@@ -735,6 +735,40 @@ namespace MELDARIA.LANVEMEX.Data
             }
         }
 
+        /// <summary>
+        /// The unit's firmware, DSP and boot versions as the unit reported them, for the firmware
+        /// version window.
+        /// </summary>
+        public void SetProcessorVersion(uint[] aryVersionNo)
+        {
+            string sTableName = TableName.DBProcessorVersion.ToString();
+            int[] aryRID = GetInt32Value(sTableName, "RID", null);
+            Dictionary<string, object> dicParam = new Dictionary<string, object>();
+            dicParam["ENABLED"] = 1;
+            dicParam["FIRMVER"] = (int)aryVersionNo[0];
+            dicParam["DSPVER"] = (int)aryVersionNo[1];
+            dicParam["BOOTVER"] = (int)aryVersionNo[2];
+            SetInt32Values(sTableName, dicParam, aryRID[0]);
+        }
+
+        /// <summary>
+        /// The cards the unit reported go into DBSlotStatus, the configured ones into DBSlotConfig,
+        /// each slot enabled: the slot status dialog compares the two.
+        /// </summary>
+        public void SetSlotStatus(Dictionary<PhysicalNo, LANVEMEXCard> dicSlotStatus)
+        {
+            Dictionary<PhysicalNo, LANVEMEXCard> dicConfig = DataConfig.GetDB(UnitID).GetPhysicalInfo();
+            List<byte[]> lstStatus = new List<byte[]>();
+            List<byte[]> lstConfig = new List<byte[]>();
+            foreach (KeyValuePair<PhysicalNo, LANVEMEXCard> kvp in dicSlotStatus)
+            {
+                lstStatus.Add(new byte[] { (byte)kvp.Key, 1, (byte)kvp.Value });
+                lstConfig.Add(new byte[] { (byte)kvp.Key, 1, (byte)dicConfig[kvp.Key] });
+            }
+            ApplyStatusDataAsync(lstStatus, TableName.DBSlotStatus);
+            ApplyStatusDataAsync(lstConfig, TableName.DBSlotConfig);
+        }
+
         #endregion apply status data
 
         #region reset status data
