@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -26,9 +27,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 		private const int g_nWaitReceive = 20000;
 
 		/// <summary>
-		/// 全メモリを表す選択番号
+		/// 名前 (静的データ、static.db) の選択番号。その方向は全メモリの方向を代表する
 		/// </summary>
-		private const int g_nAllMemory = 0xFF;
+		private const int g_nNames = (int)DataParam.PROGRAM_ID.NAME;
 
 		public enum WAITMODE {
 			Idle,
@@ -89,6 +90,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 		Dictionary<int, DataSyncStatusInfo> m_dicMemoryStatus = new Dictionary<int, DataSyncStatusInfo>();
 		Queue<int> m_queStore = new Queue<int>();
 		int m_nCurrentStore;
+		string m_sEditDataPath;
 
 		/// <summary>
 		/// 接続確認済みのユニットと同期する
@@ -123,7 +125,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 				m_dicMemoryStatus[nMemory] = new DataSyncStatusInfo(m_nLocalID, StatusType.Memory, nMemory,
 					CONNECTSTATUS.Checking, DIRECTION.NONE, 0, "", "");
 			}
-			m_dicMemoryStatus[g_nAllMemory] = new DataSyncStatusInfo(m_nLocalID, StatusType.Memory, g_nAllMemory,
+			m_dicMemoryStatus[g_nNames] = new DataSyncStatusInfo(m_nLocalID, StatusType.Memory, g_nNames,
 				CONNECTSTATUS.Checking, DIRECTION.NONE, 0, "", "");
 		}
 
@@ -194,7 +196,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 		/// </summary>
 		public bool TrueForAllDirection(DIRECTION nDirection) {
 			foreach (KeyValuePair<int, DataSyncStatusInfo> kvp in m_dicMemoryStatus) {
-				if (kvp.Key != g_nAllMemory && kvp.Value.Direction != nDirection) {
+				if (kvp.Key != g_nNames && kvp.Value.Direction != nDirection) {
 					return false;
 				}
 			}
@@ -277,8 +279,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 			WaitMode = WAITMODE.Sync;
 			m_bReceived = false;
 			m_queStore.Clear();
+			m_sEditDataPath = null;
 			foreach (KeyValuePair<int, DataSyncStatusInfo> kvp in m_dicMemoryStatus) {
-				if (kvp.Key != g_nAllMemory && kvp.Value.Direction != DIRECTION.NONE) {
+				if (kvp.Value.Direction != DIRECTION.NONE) {
 					m_queStore.Enqueue(kvp.Key);
 				}
 			}
@@ -440,8 +443,8 @@ namespace MELDARIA.LANVEMEX.Manager {
 				if (pm.Command == DataSyncCommand.ReadyConfigData) {
 					string sName = Encoding.ASCII.GetString(pm.Data);
 					Download(sName, (sPath) => {
-						if (!IsInOrderToBackup && DSType != DataSyncType.TX_FOR_VER) {
-							DataStatic.GetDB(UnitID).LoadFromFile(sPath, FileVersion);
+						if (IsLoading) {
+							DataConfig.GetDB(UnitID).LoadFromFile(sPath, FileVersion);
 						}
 						m_bReceived = true;
 						if (NotifyReceivedConfigDataEvent != null) {
@@ -469,7 +472,14 @@ namespace MELDARIA.LANVEMEX.Manager {
 					string sName = Encoding.ASCII.GetString(pm.Data);
 					int nMemory = m_nCurrentStore;
 					Download(sName, (sPath) => {
-						if (!IsInOrderToBackup && DSType != DataSyncType.TX_FOR_VER) {
+						if (!IsLoading) {
+							// バックアップは受け取ったファイルのまま残す
+						} else if (nMemory == g_nNames) {
+							DataStatic.GetDB(UnitID).LoadFromFile(sPath, FileVersion);
+						} else if (nMemory == (int)DataParam.PROGRAM_ID.EDIT) {
+							// 編集データはメモリを読み込んでから作業領域に移す
+							m_sEditDataPath = sPath;
+						} else {
 							DataParam.GetDB(UnitID).LoadFromFile(nMemory, sPath, FileVersion, DataConfig.GetDB(UnitID));
 						}
 						m_bReceived = true;
@@ -490,6 +500,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 				break;
 			case STEP.EndDataSync:
 				if (pm.Command != DataSyncCommand.EndDataSync) { Fail(); return; }
+				if (m_bReceived && IsLoading) {
+					LoadWorkArea();
+				}
 				if (m_bReceived && (DSType == DataSyncType.BulkRx || DSType == DataSyncType.TX_FOR_VER)) {
 					SyncStatus = SyncStatus.CompleteBulkRX;
 					Raise(NotifyBulkReceivedEvent);
@@ -525,10 +538,54 @@ namespace MELDARIA.LANVEMEX.Manager {
 			}
 		}
 
+		/// <summary>
+		/// 受信したデータをDBに読み込む (バックアップでは読み込まない)
+		/// </summary>
+		bool IsLoading {
+			get { return !IsInOrderToBackup && DSType != DataSyncType.TX_FOR_VER; }
+		}
+
+		/// <summary>
+		/// 一括受信したユニットは空のテーブルに作業領域を作り、送受信フラグを作る。
+		/// 受信した編集データはその後で作業領域に移す。
+		/// </summary>
+		void LoadWorkArea() {
+			if (DSType == DataSyncType.BulkRx) {
+				DataParam.GetDB(UnitID).LoadToWorkAreaWithCreate(DataStatic.CurrentMemoryNo);
+				DataParam.GetDB(UnitID).CreateSendFlag();
+				DataStatic.GetDB(UnitID).CreateSendFlag();
+			}
+			if (m_sEditDataPath != null) {
+				CopyWorkArea(m_sEditDataPath, false);
+			}
+		}
+
+		/// <summary>
+		/// 編集データ (メモリ0) は作業領域のテーブルそのものをファイルに書く (bSave)、またはファイルから読む
+		/// </summary>
+		void CopyWorkArea(string sPath, bool bSave) {
+			SQLiteCommand cmd = DataParam.GetDB(UnitID).CreateCommand();
+			cmd.CommandText = "ATTACH DATABASE @FILE AS EDITDATA";
+			cmd.Parameters.AddWithValue("@FILE", sPath);
+			cmd.ExecuteNonQuery();
+			cmd.Parameters.Clear();
+			try {
+				foreach (string sTable in Enum.GetNames(typeof(DataParam.TableName))) {
+					cmd.CommandText = string.Format(bSave
+						? "CREATE TABLE EDITDATA.{0} AS SELECT * FROM main.{0}"
+						: "DELETE FROM main.{0}; INSERT INTO main.{0} SELECT * FROM EDITDATA.{0}", sTable);
+					cmd.ExecuteNonQuery();
+				}
+			} finally {
+				cmd.CommandText = "DETACH DATABASE EDITDATA";
+				cmd.ExecuteNonQuery();
+			}
+		}
+
 		void SendConfig() {
 			string sName = "config.db";
 			string sPath = Path.Combine(GetTempDirectory(), sName);
-			DataStatic.GetDB(UnitID).SaveToFile(sPath, FileVersion);
+			DataConfig.GetDB(UnitID).SaveToFile(sPath, FileVersion);
 			Upload(sPath, sName, () => {
 				Send(STEP.SendConfig, DataSyncCommand.NotifySendConfigData, Encoding.ASCII.GetBytes(sName));
 			});
@@ -554,9 +611,17 @@ namespace MELDARIA.LANVEMEX.Manager {
 				Send(STEP.ReceiveStore, DataSyncCommand.ReadyStoreDataForSQLite, new byte[] { (byte)m_nCurrentStore });
 			} else {
 				int nMemory = m_nCurrentStore;
-				string sName = string.Format("store{0:D3}.db", nMemory);
+				// 設定の config.db と同じく D2KSPUnit.ExtractToDB、LANVEMEXDocument.CreateBackupFile の名前
+				string sName = (nMemory == g_nNames) ? "static.db" : string.Format("preset{0}.db", nMemory);
 				string sPath = Path.Combine(GetTempDirectory(), sName);
-				DataParam.GetDB(UnitID).SaveToFile(nMemory, sPath);
+				if (nMemory == g_nNames) {
+					DataStatic.GetDB(UnitID).SaveToFile(sPath, FileVersion);
+				} else if (nMemory == (int)DataParam.PROGRAM_ID.EDIT) {
+					File.Delete(sPath);
+					CopyWorkArea(sPath, true);
+				} else {
+					DataParam.GetDB(UnitID).SaveToFile(nMemory, sPath);
+				}
 				Upload(sPath, sName, () => {
 					byte[] ary = new byte[1 + sName.Length];
 					ary[0] = (byte)nMemory;
