@@ -764,6 +764,43 @@ namespace MELDARIA.LANVEMEXNetwork
 						}
 					}
 
+					// The edit connections read these flags when they are built: the other units
+					// move to the first unit's preset, and a unit with no preset gets the parameters.
+					UnitIDType nUnitID = m_lstCommManager.Count > 0 ? m_lstCommManager[0].UnitID : 0;
+					if (nUnitID != 0)
+					{
+						int nPresetNo = DataStatic.GetDB(nUnitID).GetRemotePresetNo();
+						foreach (DataSyncManager dsm in m_lstCommManager)
+						{
+							if (dsm.UnitID != nUnitID)
+							{
+								int nCurrentRemotePresetNo = DataStatic.GetDB(dsm.UnitID).GetRemotePresetNo();
+								if (nCurrentRemotePresetNo != nPresetNo)
+								{
+									DataStatic.GetDB(dsm.UnitID).SetRemotePresetNo(nPresetNo);
+									dsm.IsMustLoadPreset = true;
+								}
+							}
+						}
+
+						foreach (DataSyncManager dsm in m_lstCommManager)
+						{
+							if (dsm.IsMustLoadInitialPreset)
+							{
+								DataParam.GetDB(dsm.UnitID).SetFlagChangeSafeArea(DataStatic.GetDB(dsm.UnitID).GetRemotePresetNo());
+								dsm.IsMustSendParam = true;
+
+								// ステータス更新
+								DataSyncStatusInfo dssi = dsm.GetDataMemoryCommStatus(0);
+								// Units that load their initial preset have entry 0 marked as
+								// PC-to-unit and online, to match the parameters now queued for
+								// sending.
+								dssi.Direction = DIRECTION.PCtoSP;
+								dssi.ConnectStatus = CONNECTSTATUS.OK;
+							}
+						}
+					}
+
 					foreach (DataSyncManager dsm in m_lstCommManager)
 					{
 						if (dsm.SyncStatus == SyncStatus.CompleteSync)
@@ -809,9 +846,9 @@ namespace MELDARIA.LANVEMEXNetwork
 		}
 
 		/// <summary>
-		/// Acts only once every manager is waiting in Connect mode. It then aligns every other
-		/// unit's remote preset number to the first manager's unit and flags those units to reload
-		/// their preset.
+		/// Acts only once every manager is waiting in Connect mode. It then moves the document to
+		/// the first manager's unit's preset when a manager other than Connect took the unit's
+		/// data (FinalizeSyncAsync has already flagged the units to follow that preset).
 		/// </summary>
 		private void OnNotifyDataEditConnected(object sender, NotifyDataSyncEventArgs e)
 		{
@@ -840,18 +877,6 @@ namespace MELDARIA.LANVEMEXNetwork
 				if (nUnitID != 0)
 				{
 					int nPresetNo = DataStatic.GetDB(nUnitID).GetRemotePresetNo();
-					foreach (DataSyncManager dsm in m_lstCommManager)
-					{
-						if (dsm.UnitID != nUnitID)
-						{
-							int nCurrentRemotePresetNo = DataStatic.GetDB(dsm.UnitID).GetRemotePresetNo();
-							if (nCurrentRemotePresetNo != nPresetNo)
-							{
-								DataStatic.GetDB(dsm.UnitID).SetRemotePresetNo(nPresetNo);
-								dsm.IsMustLoadPreset = true;
-							}
-						}
-					}
 
 					// 先に実施するプリセットを反映するかだが、真のプリセットを変更、副になってから転送する
 					foreach (DataSyncManager dsm in m_lstCommManager)
@@ -863,23 +888,6 @@ namespace MELDARIA.LANVEMEXNetwork
 							docLANVEMEX.ChangeMemory(nPresetNo, false, false, true);
 							docLANVEMEX.IsModified = true;
 							break;
-						}
-					}
-
-					foreach (DataSyncManager dsm in m_lstCommManager)
-					{
-						if (dsm.IsMustLoadInitialPreset)
-						{
-							DataParam.GetDB(dsm.UnitID).SetFlagChangeSafeArea(DataStatic.GetDB(dsm.UnitID).GetRemotePresetNo());
-							dsm.IsMustSendParam = true;
-
-							// ステータス更新
-							DataSyncStatusInfo dssi = dsm.GetDataMemoryCommStatus(0);
-							// Units that load their initial preset have entry 0 marked as
-							// PC-to-unit and online, to match the parameters now queued for
-							// sending.
-							dssi.Direction = DIRECTION.PCtoSP;
-							dssi.ConnectStatus = CONNECTSTATUS.OK;
 						}
 					}
 				}
