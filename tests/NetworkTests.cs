@@ -41,10 +41,10 @@ namespace D2000GUI.Tests
     }
 
     /// <summary>
-    /// The network managers against the stand-in: connect and read IDs and versions, bulk send
-    /// and receive back, an edit reaching the unit, a status reaching the program, disconnect,
-    /// firmware upload; then the message parsers' error paths. Unit ID4 is used so that other
-    /// areas' tests on other units are not disturbed.
+    /// The network managers against the stand-in: connect and read IDs, versions and slots, bulk
+    /// send and receive back, an edit, a memory store and a trash reaching the unit, a status
+    /// reaching the program, disconnect, firmware upload; then the message parsers' error paths.
+    /// Unit ID4 is used so that other areas' tests on other units are not disturbed.
     /// </summary>
     public class NetworkTests : IClassFixture<DeviceFixture>
     {
@@ -71,10 +71,41 @@ namespace D2000GUI.Tests
             return cond();
         }
 
+        private DataConnectManager Connect()
+        {
+            DataConnectManager dcm = new DataConnectManager(Unit, IPAddress.Loopback);
+            bool bComplete = false;
+            dcm.NotifyCompleteEvent += (s, e) => bComplete = true;
+            dcm.BeginConnect();
+            Assert.True(WaitFor(() => bComplete, 10000));
+            return dcm;
+        }
+
+        /// <summary>A sync as DataSyncWnd runs it: go on at the confirmation, Update once prepared.</summary>
+        private static DataSyncManager Sync(DataConnectManager dcm, DataSyncType nType, SyncStatus nDone)
+        {
+            DataSyncManager dsm = new DataSyncManager(dcm, nType, DataConst.FileVersion);
+            bool bAborted = false;
+            dsm.NotifyConfirmEvent += (s, e) => dsm.Continue();
+            dsm.NotifyPreparedEvent += (s, e) => dsm.BeginSync();
+            dsm.NotifyAbortedEvent += (s, e) => bAborted = true;
+            dsm.BeginConnect();
+            Assert.True(WaitFor(() => dsm.SyncStatus == nDone || bAborted, 60000));
+            Assert.Equal(nDone, dsm.SyncStatus);
+            return dsm;
+        }
+
+        private static int Delay(int nChannel)
+        {
+            return DataParam.GetDB(Unit).GetInt32Value(DataParam.TableName.DBDelay.ToString(), "DELAY",
+                new Dictionary<string, object> { { "CHAREA", CHAREA.Output }, { "CH", nChannel } })[0];
+        }
+
         #region jobs
         [Fact]
-        public void ConnectReadsVersionsThenDisconnects()
+        public void ConnectReadsVersionsAndSlotsThenDisconnects()
         {
+            m_device.Slots[0] = (byte)LANVEMEXCard.D_2000_AD1;
             DataConnectManager dcm = new DataConnectManager(Unit, IPAddress.Loopback);
             bool bComplete = false, bDisconnected = false;
             dcm.NotifyCompleteEvent += (s, e) => bComplete = true;
@@ -82,9 +113,18 @@ namespace D2000GUI.Tests
             dcm.BeginConnect();
 
             Assert.True(WaitFor(() => bComplete, 10000));
-            Assert.Equal(m_device.VersionNo, dcm.GetVertionNo(0));
-            Assert.Equal(m_device.BootVersionNo, dcm.GetVertionNo(2));
+            m_device.Slots[0] = 0;
             Assert.Equal(1, m_device.PCConnection);
+            // the firmware version window and the slot information read what the unit reported
+            DataDynamic dd = DataDynamic.GetDB(Unit);
+            string sVersion = DataDynamic.TableName.DBProcessorVersion.ToString();
+            Assert.Equal(new[] { (int)m_device.VersionNo, (int)m_device.DspVersionNo, (int)m_device.BootVersionNo },
+                dd.GetInt32Values(sVersion, new Dictionary<string, object> { { "FIRMVER", 0 }, { "DSPVER", 0 }, { "BOOTVER", 0 } },
+                    dd.GetInt32Value(sVersion, "RID", null)[0]));
+            Dictionary<string, object> dicSlot1 = new Dictionary<string, object> { { "ENABLED", 1 }, { "PHYSICALNO", PhysicalNo.Slot1 } };
+            Assert.Equal(new[] { (int)LANVEMEXCard.D_2000_AD1 }, dd.GetInt32Value(DataDynamic.TableName.DBSlotStatus.ToString(), "D2KCARD", dicSlot1));
+            Assert.Equal(new[] { (int)DataConfig.GetDB(Unit).GetPhysicalInfo()[PhysicalNo.Slot1] },
+                dd.GetInt32Value(DataDynamic.TableName.DBSlotConfig.ToString(), "D2KCARD", dicSlot1));
 
             dcm.Disconnect(true);
             Assert.True(WaitFor(() => bDisconnected, 10000));
@@ -108,38 +148,58 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
-        public void BulkSendThenBulkReceiveBringsTheSameData()
+        public void BulkSendThenBulkReceiveBringsTheUnitBack()
         {
-            // send: all data of the unit goes up by FTP
-            DataSyncManager tx = new DataSyncManager(IPAddress.Loopback, DataSyncType.BulkTx, 10);
-            bool bSent = false, bAborted = false;
-            tx.NotifyConfirmEvent += (s, e) => tx.Continue();
-            tx.NotifyPreparedEvent += (s, e) => tx.BeginSync();
-            tx.NotifyFinalizeSyncEvent += (s, e) => bSent = true;
-            tx.NotifyAbortedEvent += (s, e) => bAborted = true;
-            tx.BeginConnect();
-            Assert.True(WaitFor(() => bSent || bAborted, 60000));
-            Assert.True(bSent);
-            Assert.Equal(Unit, tx.UnitID);
-            Assert.NotNull(m_device.ConfigFile);
-            Assert.Equal(NetworkConst.MemoryAreaEnumeration().Count(), m_device.StoreFiles.Count);
-            tx.AbortSync();
+            // memory 2 and the edit data hold different delays
+            DataParam dp = DataParam.GetDB(Unit);
+            Dictionary<string, object> dicOut1 = new Dictionary<string, object> { { "CHAREA", CHAREA.Output }, { "CH", 1 } };
+            dp.SetInt32Value(DataParam.TableName.DBDelay.ToString(), "DELAY", 1234, dicOut1, false);
+            dp.Store(2, DateTime.UtcNow.ToFileTimeUtc());
+            dp.SetInt32Value(DataParam.TableName.DBDelay.ToString(), "DELAY", 777, dicOut1, false);
+            Func<string, int> nConfigRows = (sTable) => DataConfig.GetDB(Unit).GetAllValues(sTable, Unit).Rows.Count;
+            int[] aryConfig = { nConfigRows("DBChannel"), nConfigRows("DBSlot"), nConfigRows("DBAudioBus") };
+            int nWorkRows = dp.GetAllValues(DataParam.TableName.DBDelay.ToString(), Unit).Rows.Count;
+            long nStaticStamp = DataStatic.GetDB(Unit).GetTimeStamp();
+            Assert.True(aryConfig.All(n => n > 0) && nWorkRows > 0);
 
-            // receive: the backup path keeps the files as they came
-            DataSyncManager rx = new DataSyncManager(IPAddress.Loopback, DataSyncType.TX_FOR_VER, 10);
-            rx.IsInOrderToBackup = true;
+            // bulk send: configuration, names, edit data and every memory go up by FTP
+            DataConnectManager dcm = Connect();
+            DataSyncManager tx = Sync(dcm, DataSyncType.BulkTx, SyncStatus.CompleteSync);
+            Assert.Equal(1 + NetworkConst.MemoryAreaEnumeration().Count(), m_device.StoreFiles.Count);
+            tx.Disconnect(true);
+            dcm.Disconnect(true);
+
+            // bulk receive into a document without the unit
+            DataConfig.GetDB(Unit).Delete();
+            DataStatic.GetDB(Unit).Delete();
+            dp.Delete();
+            dcm = Connect();
+            DataSyncManager rx = Sync(dcm, DataSyncType.BulkRx, SyncStatus.CompleteBulkRX);
+            Assert.Equal(aryConfig, new[] { nConfigRows("DBChannel"), nConfigRows("DBSlot"), nConfigRows("DBAudioBus") });
+            Assert.Equal(nStaticStamp, DataStatic.GetDB(Unit).GetTimeStamp());
+            Assert.Equal(nWorkRows, dp.GetAllValues(DataParam.TableName.DBDelay.ToString(), Unit).Rows.Count);
+            Assert.Equal(777, Delay(1));
+            dp.Load(2, true, false);
+            Assert.Equal(1234, Delay(1));
+            rx.Disconnect(true);
+            dcm.Disconnect(true);
+
+            // version check's backup keeps the files as they came
+            DataSyncManager backup = new DataSyncManager(IPAddress.Loopback, DataSyncType.TX_FOR_VER, 10);
+            backup.IsInOrderToBackup = true;
             List<string> lstFiles = new List<string>();
             bool bReceived = false;
-            rx.NotifyPreparedEvent += (s, e) => rx.Continue();
-            rx.NotifyReceivedConfigDataEvent += (s, e) => lstFiles.Add(e.FilePath);
-            rx.NotifyReceivedStoredDataEvent += (s, e) => lstFiles.Add(e.FilePath);
-            rx.NotifyBulkReceivedEvent += (s, e) => bReceived = true;
-            rx.BeginConnect();
+            backup.NotifyPreparedEvent += (s, e) => backup.Continue();
+            backup.NotifyReceivedConfigDataEvent += (s, e) => lstFiles.Add(e.FilePath);
+            backup.NotifyReceivedStoredDataEvent += (s, e) => lstFiles.Add(e.FilePath);
+            backup.NotifyBulkReceivedEvent += (s, e) => bReceived = true;
+            backup.BeginConnect();
             Assert.True(WaitFor(() => bReceived, 60000));
             Assert.Equal(1 + m_device.StoreFiles.Count, lstFiles.Count);
+            Assert.Contains(lstFiles, f => Path.GetFileName(f) == "static.db");
             Assert.Equal(File.ReadAllBytes(m_device.ConfigFile), File.ReadAllBytes(lstFiles[0]));
-            rx.Disconnect(true);
-            rx.DeleteTempFiles();
+            backup.Disconnect(true);
+            backup.DeleteTempFiles();
         }
 
         [Fact]
@@ -151,6 +211,32 @@ namespace D2000GUI.Tests
             dem.BeginConnect();
             Assert.True(WaitFor(() => m_device.PresetNo == 3, 10000));
             Assert.Contains(m_device.Edits, kv => kv.Key == (byte)DataEditCommand.UpdatePresetNo);
+            dem.Disconnect(true);
+        }
+
+        [Fact]
+        public void MemoryStoreAndTrashKeepTheLink()
+        {
+            DataEditManager dem = new DataEditManager(Unit, false, false, false, false);
+            bool bConnected = false, bClosed = false;
+            int nDone = 0;
+            dem.NotifyConnectEvent += (s, e) => bConnected = true;
+            dem.NotifyCloseEvent += (s, e) => bClosed = true;
+            dem.NotifyReadyEndConnectEvent += (s, e) => nDone++;
+            dem.TargetIPAddress = IPAddress.Loopback;
+            dem.BeginConnect();
+            Assert.True(WaitFor(() => bConnected, 10000));
+
+            DataStatic.SetCurrentMemoryNo(4, false);
+            DataParam.StoreAll(4, DateTime.UtcNow.ToFileTimeUtc());
+            Assert.True(WaitFor(() => nDone == 1 || bClosed, 10000));
+            // recalling the current memory again discards the edits: the unit recalls it as well
+            m_device.PresetNo = 1;
+            DataStatic.SetCurrentMemoryNo(4, true);
+            Assert.True(WaitFor(() => nDone == 2 || bClosed, 10000));
+            Assert.False(bClosed);
+            Assert.Equal(4, m_device.PresetNo);
+            Assert.Contains(m_device.Edits, kv => kv.Key == (byte)DataEditCommand.ExecuteStore && kv.Value[1] == 4);
             dem.Disconnect(true);
         }
 
