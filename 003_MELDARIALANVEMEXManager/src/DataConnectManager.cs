@@ -549,7 +549,10 @@ namespace MELDARIA.LANVEMEX.Manager {
 			for (int i = 0; i < m_aryVersionNo.Length; i++) {
 				m_aryVersionNo[i] = convertToUnitEndian(pm.Data[0], i * 4);
 			}
-			DataDynamic.GetDB(UnitID).SetProcessorVersion(m_aryVersionNo);
+			// a unit of the project keeps what it reported (the version check's reconnect is for none)
+			if (DataDynamic.GetDB(UnitID) != null) {
+				DataDynamic.GetDB(UnitID).SetProcessorVersion(m_aryVersionNo);
+			}
 
 			//次のクエリを実行
 			QuerySlotStatus();
@@ -579,7 +582,9 @@ namespace MELDARIA.LANVEMEX.Manager {
 				m_dicSlotStatus[pn] = (LANVEMEXCard)((int)pm.Data[0][nBytePos]);
 				nBytePos++;
 			}
-			DataDynamic.GetDB(UnitID).SetSlotStatus(m_dicSlotStatus);
+			if (DataDynamic.GetDB(UnitID) != null) {
+				DataDynamic.GetDB(UnitID).SetSlotStatus(m_dicSlotStatus);
+			}
 
 			//次のクエリを実行
 			QueryEditParam();

@@ -645,17 +645,8 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public void CreateBackupFile(string sFilePath, string sTempDirectory, IPAddress ipaTarget, uint nReceivedFileVersion)
         {
-            // The readers append their file names to the folder. The unit hands each stored
-            // memory back under the name the sync sent it with (storeNNN.db): the readers take presetN.db.
+            // The readers append their file names to the folder.
             sTempDirectory = sTempDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            foreach (int nMemory in DataConst.MemoryEnumeration())
-            {
-                string sStore = string.Format("{0}store{1:D3}.db", sTempDirectory, nMemory);
-                if (File.Exists(sStore))
-                {
-                    File.Copy(sStore, string.Format("{0}preset{1}.db", sTempDirectory, nMemory), true);
-                }
-            }
             using (FileStream fs = new FileStream(sFilePath, FileMode.Create, FileAccess.Write))
             {
                 BinaryWriter bw = new BinaryWriter(fs);
