@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Data;
 using System.Data.SQLite;
@@ -386,13 +387,21 @@ namespace MELDARIA.LANVEMEX.Data
             get { return m_dicDBParam[m_dicTableName[typeof(DBName)]] as DBName; }
         }
 
+        /// <summary>
+        /// Where the shared tables are read: the first existing unit, since only the project's
+        /// own units are filled (loaded, received or imported); while there is none, the first
+        /// entry, which the static setters fill as well.
+        /// </summary>
+        private static IEnumerable<DataStatic> SharedDB
+            => m_dicDB.Values.Where(db => IsExistingUnitID(db.UnitID)).Concat(m_dicDB.Values);
+
         private static DBPresetInfo DBPresetInfo
         {
             get
             {
                 // Shared table. Every unit holds the same copy, kept equal by the static setters,
-                // so the first unit found is read. Returns null only when no unit exists.
-                foreach (DataStatic db in m_dicDB.Values)
+                // so the first existing unit is read (SharedDB).
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBPresetInfo)]] as DBPresetInfo;
                 }
@@ -404,7 +413,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBPowerOnMemory)]] as DBPowerOnMemory;
                 }
@@ -426,7 +435,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBConsoleChAssign)]] as DBConsoleChAssign;
                 }
@@ -438,7 +447,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBConsoleFuncSwAssign)]] as DBConsoleFuncSwAssign;
                 }
@@ -485,7 +494,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBConsoleName)]] as DBConsoleName;
                 }
@@ -497,7 +506,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBConsoleKnob)]] as DBConsoleKnob;
                 }
@@ -509,7 +518,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBConsole)]] as DBConsole;
                 }
@@ -521,7 +530,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBInitialFaderLayer)]] as DBInitialFaderLayer;
                 }
@@ -538,7 +547,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBPasscode)]] as DBPasscode;
                 }
@@ -550,7 +559,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBSecurity)]] as DBSecurity;
                 }
@@ -572,7 +581,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBChangeSafePreset)]] as DBChangeSafePreset;
                 }
@@ -584,7 +593,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBFaderLayerOfPreset)]] as DBFaderLayerOfPreset;
                 }
@@ -596,7 +605,7 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                foreach (DataStatic db in m_dicDB.Values)
+                foreach (DataStatic db in SharedDB)
                 {
                     return db.m_dicDBParam[m_dicTableName[typeof(DBChangeSafe)]] as DBChangeSafe;
                 }
