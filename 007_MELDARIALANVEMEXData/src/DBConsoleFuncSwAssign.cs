@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
+using System.Linq;
 
 namespace MELDARIA.LANVEMEX.Data
 {
@@ -10,7 +11,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// コンソールファンクションスイッチ割当テーブル: コンソール・スイッチ番号ごとの機能、パラメータ、位置。
     /// 行は DBConsoleFuncSwAssignEnt で入出力する。
     /// </summary>
-    public class DBConsoleFuncSwAssign : DBStaticBase, IRequireInitialize, IRequireFileIO
+    public class DBConsoleFuncSwAssign : DBStaticBase, IRequireInitialize, IRequireFileIO, IUnitGlobalData
     {
         private static readonly string[] aryCreateTableFormat = {
             "CONSOLEUNITID", "SWNO", "FUNCTION", "PARAMETER", "POSITION"
@@ -104,6 +105,34 @@ namespace MELDARIA.LANVEMEX.Data
         public override Type GetDataType()
         {
             return typeof(DBConsoleFuncSwAssignEnt);
+        }
+
+        /// <summary>
+        /// ユニット共通データ: コンソール・スイッチごとに参照ユニットの割当に合わせる。
+        /// </summary>
+        public void CloneSetup(UnitIDType nRefUnitID)
+        {
+            DBTableBase tbl = DataStatic.GetDB(nRefUnitID).GetDBTable(TableName);
+            foreach (Dictionary<string, object> dicWhere in DBConsoleName.ConsoleSwitchKeyEnumeration(1))
+            {
+                CloneSetup(tbl, dicWhere);
+            }
+        }
+
+        public bool HasSameUnitGlobalData(UnitIDType nRefUnitID)
+        {
+            DBTableBase tbl = DataStatic.GetDB(nRefUnitID).GetDBTable(TableName);
+            return DBConsoleName.ConsoleSwitchKeyEnumeration(1).All(dicWhere => HasSameUnitGlobalData(tbl, dicWhere));
+        }
+
+        /// <summary>
+        /// 割当のカラム。CONSOLEUNITID と SWNO は行を決めるので含めない。
+        /// </summary>
+        public override IEnumerable<string> CommonParamEnumeration()
+        {
+            yield return "FUNCTION";
+            yield return "PARAMETER";
+            yield return "POSITION";
         }
 
         /// <summary>

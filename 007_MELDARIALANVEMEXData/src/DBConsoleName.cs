@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 
 using MELDARIA.WPFHelper;
 
@@ -13,7 +14,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// コンソール名テーブル: コンソールごとにコンソール名(SWNO 0)とファンクションスイッチ名(SWNO 1..)。
     /// 名前の格納は DBName と同じ(1文字1ワード、NAME1..NAME20)。
     /// </summary>
-    public class DBConsoleName : DBStaticBase, IRequireInitialize, IRequireFileIO
+    public class DBConsoleName : DBStaticBase, IRequireInitialize, IRequireFileIO, IUnitGlobalData
     {
         private static readonly string[] aryCreateTableFormat = {
             "CONSOLEUNITID", "SWNO",
@@ -116,6 +117,46 @@ namespace MELDARIA.LANVEMEX.Data
         public override Type GetDataType()
         {
             return typeof(DBConsoleNameEnt);
+        }
+
+        /// <summary>
+        /// ユニット共通データ: コンソール名(SWNO 0)とスイッチ名(SWNO 1..)を行ごとに参照ユニットに合わせる。
+        /// </summary>
+        public void CloneSetup(UnitIDType nRefUnitID)
+        {
+            DBTableBase tbl = DataStatic.GetDB(nRefUnitID).GetDBTable(TableName);
+            foreach (Dictionary<string, object> dicWhere in ConsoleSwitchKeyEnumeration(0))
+            {
+                CloneSetup(tbl, dicWhere);
+            }
+        }
+
+        public bool HasSameUnitGlobalData(UnitIDType nRefUnitID)
+        {
+            DBTableBase tbl = DataStatic.GetDB(nRefUnitID).GetDBTable(TableName);
+            return ConsoleSwitchKeyEnumeration(0).All(dicWhere => HasSameUnitGlobalData(tbl, dicWhere));
+        }
+
+        /// <summary>
+        /// コンソール・スイッチごとの行の条件(CONSOLEUNITID, SWNO nFirstSwNo..)。
+        /// </summary>
+        internal static IEnumerable<Dictionary<string, object>> ConsoleSwitchKeyEnumeration(int nFirstSwNo)
+        {
+            foreach (ConsoleIDType nConsoleID in DataConst.ConsoleIDEnumeration())
+            {
+                for (int nSwNo = nFirstSwNo; nSwNo <= DataConst.M_CONSOLEFUNCSWNUM; nSwNo++)
+                {
+                    yield return new Dictionary<string, object> { { "CONSOLEUNITID", Convert.ToInt32(nConsoleID) }, { "SWNO", nSwNo } };
+                }
+            }
+        }
+
+        /// <summary>
+        /// 名前のカラム。CONSOLEUNITID と SWNO は行を決めるので含めない。
+        /// </summary>
+        public override IEnumerable<string> CommonParamEnumeration()
+        {
+            return DBName.aryNameTag;
         }
 
         public string GetName(ConsoleIDType nConsoleID, int nSwNo)

@@ -12,7 +12,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// <summary>
     /// パスコードテーブル: ユーザーレベル有効フラグとパスコード(M_PASSCODESIZE バイト)の1行。
     /// </summary>
-    public class DBPasscode : DBStaticBase, IRequireInitialize, IRequireFileIO
+    public class DBPasscode : DBStaticBase, IRequireInitialize, IRequireFileIO, IUnitGlobalData
     {
         private static readonly string[] aryCreateTableFormat = {
             "USERLEVEL",
@@ -111,6 +111,24 @@ namespace MELDARIA.LANVEMEX.Data
         public override Type GetDataType()
         {
             return typeof(DBPasscodeEnt);
+        }
+
+        /// <summary>
+        /// ユニット共通データ: 1行をそのまま参照ユニットに合わせる。
+        /// </summary>
+        public void CloneSetup(UnitIDType nRefUnitID)
+        {
+            CloneSetup(DataStatic.GetDB(nRefUnitID).GetDBTable(TableName), null);
+        }
+
+        public bool HasSameUnitGlobalData(UnitIDType nRefUnitID)
+        {
+            return HasSameUnitGlobalData(DataStatic.GetDB(nRefUnitID).GetDBTable(TableName), null);
+        }
+
+        public override IEnumerable<string> CommonParamEnumeration()
+        {
+            return aryCreateTableFormat;
         }
 
         private DataRow GetRecord()
