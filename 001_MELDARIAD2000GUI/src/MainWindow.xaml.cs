@@ -4829,6 +4829,12 @@ namespace MELDARIA.D2000GUI
                 }
                 RefreshUserLogOnLevelIndicator();
             }
+            else
+            {
+                // Without user level no logon is asked and every setting is open.
+                DataDynamic.UserLogonLevel = ProtectionLevel.High;
+                RefreshUserLogOnLevelIndicator();
+            }
         }
 
 

@@ -221,11 +221,15 @@ namespace MELDARIA.LANVEMEX.Data
             }
         }
 
+        /// <summary>
+        /// Without user level there is no logon and every setting is open, so the program starts
+        /// at the administrator's level; UserLogon sets it when user level is on.
+        /// </summary>
         public static ProtectionLevel UserLogonLevel
         {
             get;
             set;
-        }
+        } = ProtectionLevel.High;
 
         public static bool IsMutingAll
         {
