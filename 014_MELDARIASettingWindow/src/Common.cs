@@ -17,14 +17,14 @@ namespace MELDARIA.SettingWindow
         {
             try
             {
-                // Only the pick list depends on the function. F_MEM_RECALL and LED_1 add no items,
-                // and any other value also leaves the menu empty.
+                // Only the pick list depends on the function. Any other function leaves the menu
+                // empty.
                 switch ((CCFunction)this.m_nMasterIndex)
                 {
-                    //端子or拡張端子
-                    case CCFunction.EXTIN:
-                    case CCFunction.IN_A:
-                    case CCFunction.EXT_IN_1:
+                    //メイク・パルス(チャンネルオンオフ・LED)
+                    case CCFunction.IF_ChannelOnOff:
+                    case CCFunction.IF_LEDCtrl:
+                    case CCFunction.OF_LEDCtrl:
                         foreach (MenuElement me in MenuElementConst.m_aryCtrlInMenu)
                         {
                             // true enables every item, and typeof(ControlMenu) is passed through
@@ -32,19 +32,13 @@ namespace MELDARIA.SettingWindow
                             AddSameLevelMenuItem(me, true, typeof(ControlMenu));
                         }
                         break;
-                    //外部制御出力端子or拡張端子
-                    case CCFunction.EC_OUT_1:
-                    case CCFunction.EC_OUT_RACK_1:
+                    //モーメンタリ・ラッチ(コンソール切替・エラーステータス)
+                    case CCFunction.OF_ConsoleSwitch:
+                    case CCFunction.OF_ErrorStatus:
                         foreach (MenuElement me in MenuElementConst.m_aryCtrlOutMenu)
                         {
                             AddSameLevelMenuItem(me, true, typeof(ControlMenu));
                         }
-                        break;
-                    //機能(記憶呼出し)
-                    case CCFunction.F_MEM_RECALL:
-                        break;
-                    //LED
-                    case CCFunction.LED_1:
                         break;
                 }
             }
@@ -68,11 +62,11 @@ namespace MELDARIA.SettingWindow
             {
                 switch ((CCFunction)this.m_nMasterIndex)
                 {
-                    //メモリ
-                    case CCFunction.MEM_1:
-                    case CCFunction.F_MEM_STORE:
-                    case CCFunction.F_MEM_RECALL:
-                    case CCFunction.F_FADERLAYER_1:
+                    //チャンネル
+                    case CCFunction.IF_VolumeUp:
+                    case CCFunction.IF_VolumeDown:
+                    case CCFunction.IF_ChannelOnOff:
+                    case CCFunction.OF_ChannelOnOff:
                         foreach (MenuElement me in MenuElementConst.m_aryCHAREAMenu)
                         {
                             // Each channel area is listed, but it is enabled only if the database
@@ -81,8 +75,8 @@ namespace MELDARIA.SettingWindow
                         }
                         break;
                     //モジュール
-                    case CCFunction.MODULE_1:
-                    case CCFunction.EXT_IN_1:
+                    case CCFunction.IF_ModuleCtrl:
+                    case CCFunction.OF_ModuleCtrl:
                         foreach (MenuElement me in MenuElementConst.m_arySlotMenu)
                         {
                             // An item's index is the slot number 1..8 from m_arySlotMenu, cast to
@@ -91,8 +85,8 @@ namespace MELDARIA.SettingWindow
                             AddSameLevelMenuItem(me, DataConfig.GetDB(nUnitID).IsStereoInputModule((PhysicalNo)me.m_nIndex), typeof(PositionMenu));
                         }
                         break;
-                    //外部制御出力端子
-                    case CCFunction.EC_OUT_1:
+                    //コンソール切替
+                    case CCFunction.OF_ConsoleSwitch:
                         foreach (MenuElement me in MenuElementConst.m_aryUnitMenu)
                         {
                             // The console check uses the static DataStatic and not the per-unit
@@ -123,11 +117,11 @@ namespace MELDARIA.SettingWindow
             {
                 switch ((CCFunction)this.m_nMasterIndex)
                 {
-                    //メモリ
-                    case CCFunction.MEM_1:
-                    case CCFunction.F_MEM_STORE:
-                    case CCFunction.F_MEM_RECALL:
-                    case CCFunction.F_FADERLAYER_1:
+                    //チャンネル
+                    case CCFunction.IF_VolumeUp:
+                    case CCFunction.IF_VolumeDown:
+                    case CCFunction.IF_ChannelOnOff:
+                    case CCFunction.OF_ChannelOnOff:
                         // The array is sized from the channel count of the chosen area. A count of
                         // zero adds no items, and a count larger than tbNoAccessKeyText minus one
                         // throws IndexOutOfRangeException in the loop below.
@@ -157,8 +151,8 @@ namespace MELDARIA.SettingWindow
                             }
                         }
                         break;
-                    //外部制御出力端子
-                    case CCFunction.EC_OUT_1:
+                    //コンソール切替
+                    case CCFunction.OF_ConsoleSwitch:
                         foreach (MenuElement me in MenuElementConst.m_aryConsoleMenu)
                         {
                             AddSameLevelMenuItem(me, true, typeof(SelectionMenu));

@@ -531,7 +531,7 @@ namespace MELDARIA.SettingWindow
         public void InitContactInfo()
         {
             // The Parameter default per function: 1 for IF_Memory, OF_Memory,
-            // OF_ThroughOut and DISABLE, 0 for the rest listed. A function not listed keeps its old
+            // OF_ThroughOut and OF_ErrorStatus, 0 for the rest listed. A function not listed keeps its old
             // Parameter.
             switch (ContactInfo.Function) {
                 case CCFunction.None:
@@ -557,7 +557,7 @@ namespace MELDARIA.SettingWindow
                     break;
                 case CCFunction.OF_Memory:
                 case CCFunction.OF_ThroughOut:
-                case CCFunction.DISABLE:
+                case CCFunction.OF_ErrorStatus:
                     ContactInfo.Parameter = 1;
                     break;
             }

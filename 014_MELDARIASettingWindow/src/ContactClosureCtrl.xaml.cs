@@ -108,8 +108,8 @@ namespace MELDARIA.SettingWindow
 
         #region Private Event Method
         /// <summary>
-        /// "No" is 1-based, so index - 1 is the changed pin and index is the pin after it. BGM uses
-        /// that next pin as its paired BGMForceStop pin. On the last pin, index is past the end of
+        /// "No" is 1-based, so index - 1 is the changed pin and index is the pin after it.
+        /// VolumeUp uses that next pin as its paired VolumeDown pin. On the last pin, index is past the end of
         /// the list and the access throws; the catch below logs it.
         /// </summary>
         void cAssign_FunctionChanged(object sender, RoutedEventArgs e)
@@ -119,19 +119,19 @@ namespace MELDARIA.SettingWindow
                 ContactAssign contact = sender as ContactAssign;
                 int index = contact.ContactInfo.No;
 
-                // When the pin's previous function was BGM, the pin after it loses its paired
+                // When the pin's previous function was VolumeUp, the pin after it loses its paired
                 // force-stop role.
-                if( m_lstContactInfoBackUp[ index - 1 ].Function == CCFunction.BGM )
+                if( m_lstContactInfoBackUp[ index - 1 ].Function == CCFunction.IF_VolumeUp )
                 {
                     m_lstContactAssign[ index].ContactInfo.Function = CCFunction.None;
                     m_lstContactInfoBackUp[ index ].Function = CCFunction.None;
                 }
 
-                // Choosing BGM turns the next pin into BGMForceStop automatically.
-                if ( contact.ContactInfo.Function == CCFunction.BGM )
+                // Choosing VolumeUp turns the next pin into VolumeDown automatically.
+                if ( contact.ContactInfo.Function == CCFunction.IF_VolumeUp )
                 {
-                    m_lstContactAssign[ index ].ContactInfo.Function = CCFunction.BGMForceStop;
-                    m_lstContactInfoBackUp[ index ].Function = CCFunction.BGMForceStop;
+                    m_lstContactAssign[ index ].ContactInfo.Function = CCFunction.IF_VolumeDown;
+                    m_lstContactInfoBackUp[ index ].Function = CCFunction.IF_VolumeDown;
                 }
 
                 if( contact.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
@@ -167,7 +167,7 @@ namespace MELDARIA.SettingWindow
             }
         }
         /// <summary>
-        /// A BGM pin and the BGMForceStop pin after it share the same position, with selection
+        /// A VolumeUp pin and the VolumeDown pin after it share the same position, with selection
         /// reset to 1. Editing either pin updates the other.
         /// </summary>
         void cAssign_PositionChanged(object sender, RoutedEventArgs e)
@@ -177,21 +177,21 @@ namespace MELDARIA.SettingWindow
                 ContactAssign ca = sender as ContactAssign;
                 int index = ca.ContactInfo.No;
 
-                if( ca.ContactInfo.Function == CCFunction.BGM )
+                if( ca.ContactInfo.Function == CCFunction.IF_VolumeUp )
                 {
                     m_lstContactAssign[ index - 1 ].ContactInfo.Selection = 1;
                     m_lstContactAssign[ index ].ContactInfo.Position = ca.ContactInfo.Position;
                     m_lstContactAssign[ index ].ContactInfo.Selection = 1;
                 }
-                else if ( ca.ContactInfo.Function == CCFunction.BGMForceStop )
+                else if ( ca.ContactInfo.Function == CCFunction.IF_VolumeDown )
                 {
-                    // index - 2 is the pin before this one, which is the BGM pin of the pair. On
+                    // index - 2 is the pin before this one, which is the VolumeUp pin of the pair. On
                     // pin 1 this index is negative and throws.
                     m_lstContactAssign[ index - 2 ].ContactInfo.Position = ca.ContactInfo.Position;
                 }
 
-                if ( ca.ContactInfo.Function == CCFunction.KeypadCall ||
-                     ca.ContactInfo.Function == CCFunction.LineInRecord ||
+                if ( ca.ContactInfo.Function == CCFunction.IF_ChannelOnOff ||
+                     ca.ContactInfo.Function == CCFunction.OF_ChannelOnOff ||
                      ca.ContactInfo.Function == CCFunction.OF_ConsoleSwitch )
                 {
                     m_lstContactAssign[ index - 1 ].ContactInfo.Selection = 1;
@@ -210,7 +210,7 @@ namespace MELDARIA.SettingWindow
             }
         }
         /// <summary>
-        /// Selection is kept in step across a BGM/BGMForceStop pair in the same way as position.
+        /// Selection is kept in step across a VolumeUp/VolumeDown pair in the same way as position.
         /// </summary>
         void cAssign_SelectionChanged(object sender, RoutedEventArgs e)
         {
@@ -219,11 +219,11 @@ namespace MELDARIA.SettingWindow
                 ContactAssign ca = sender as ContactAssign;
                 int index = ca.ContactInfo.No;
 
-                if( ca.ContactInfo.Function == CCFunction.BGM )
+                if( ca.ContactInfo.Function == CCFunction.IF_VolumeUp )
                 {
                     m_lstContactAssign[ index ].ContactInfo.Selection = ca.ContactInfo.Selection;
                 }
-                else if( ca.ContactInfo.Function == CCFunction.BGMForceStop )
+                else if( ca.ContactInfo.Function == CCFunction.IF_VolumeDown )
                 {
                     m_lstContactAssign[ index - 2 ].ContactInfo.Selection = ca.ContactInfo.Selection;
                 }
@@ -245,8 +245,8 @@ namespace MELDARIA.SettingWindow
         #region Private Method
         /// <summary>
         /// Reads a pin's stored setting and resets it to NoFunction when the target it points to is
-        /// no longer available. For BGM and keypad functions that means the channel area; for zone
-        /// functions, the stereo input module; for ConsoleSwitch, the console ID. A reset is
+        /// no longer available. For the volume and channel on/off functions that means the channel
+        /// area; for module functions, the stereo input module; for ConsoleSwitch, the console ID. A reset is
         /// written back at once and raises OnDataChanged.
         /// </summary>
         private ContactClosureInfo CheckAndGetContactClosureInfo( int nContactNo )
@@ -257,10 +257,10 @@ namespace MELDARIA.SettingWindow
                 bool bCleared = false;
                 switch( info.Function )
                 {
-                    case CCFunction.BGM:
-                    case CCFunction.BGMForceStop:
-                    case CCFunction.KeypadCall:
-                    case CCFunction.LineInRecord:
+                    case CCFunction.IF_VolumeUp:
+                    case CCFunction.IF_VolumeDown:
+                    case CCFunction.IF_ChannelOnOff:
+                    case CCFunction.OF_ChannelOnOff:
                         {
                             if( !DataConfig.GetDB( UnitID ).IsEnableChannelAreaInfo( ChannelAreaInfo.GetChannelAreaInfo( (CHAREA)info.Position, info.Selection ) ) )
                             {
@@ -268,8 +268,8 @@ namespace MELDARIA.SettingWindow
                             }
                             break;
                         }
-                    case CCFunction.ZoneMike:
-                    case CCFunction.ZoneLaunch:
+                    case CCFunction.IF_ModuleCtrl:
+                    case CCFunction.OF_ModuleCtrl:
                         {
                             if( !DataConfig.GetDB( UnitID ).IsStereoInputModule( (PhysicalNo)info.Position ) )
                             {

@@ -192,8 +192,8 @@ namespace MELDARIA.SettingWindow
 		{
 			switch (Function)
 			{
-			case CCFunction.ModuleSwitching:
-			case CCFunction.ModuleSwitchingLogic:
+			case CCFunction.IF_ModuleCtrl:
+			case CCFunction.OF_ModuleCtrl:
 
 				// Parameter is 0-based here: 0 gives "In 1" and 3 gives "In 4".
 				return tbModuleText[Parameter];
@@ -218,16 +218,16 @@ namespace MELDARIA.SettingWindow
 		{
 			switch (Function)
 			{
-			case CCFunction.ChanOnOff:
-			case CCFunction.LEDControl:
-			case CCFunction.LEDControlLogic:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.IF_LEDCtrl:
+			case CCFunction.OF_LEDCtrl:
 
 				// Control is 0 or 1 and picks one of the two entries of each table.
 				return tbCtrlInText[Control];
 
 
 			case CCFunction.OF_ConsoleSwitch:
-			case CCFunction.ErrorLocation:
+			case CCFunction.OF_ErrorStatus:
 
 				return tbCtrlOutText[Control];
 
@@ -248,28 +248,21 @@ namespace MELDARIA.SettingWindow
 			return true;
 		}
 
-		public static readonly string[] tbCHAREAText = 
-		{ 
-			Resources.None, DataConst.GetChannelTypeString(CHAREA.CH1), DataConst.GetChannelTypeString(CHAREA.CH2), DataConst.GetChannelTypeString(CHAREA.CH3),
-			DataConst.GetChannelTypeString(CHAREA.CH4), DataConst.GetChannelTypeString(CHAREA.CH5), DataConst.GetChannelTypeString(CHAREA.CH6), DataConst.GetChannelTypeString(CHAREA.CH7)
-		};
-
 		public string GetPositionText()
 		{
 			switch (Function)
 			{
-			case CCFunction.Direct:
-			case CCFunction.DirectLogic:
-			case CCFunction.ChanOnOff:
-			case CCFunction.ChanOnOffLogic:
-				// Index 0 of tbCHAREAText is None, so Position 0 means no channel area and 1..7
-				// map straight to CH1..CH7.
-				return tbCHAREAText[Position];
+			case CCFunction.IF_VolumeUp:
+			case CCFunction.IF_VolumeDown:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.OF_ChannelOnOff:
+				// Position holds the channel area (CHAREA); 0 means no channel area.
+				return Position == 0 ? Resources.None : DataConst.GetChannelTypeString((CHAREA)Position);
 
 
 
-			case CCFunction.ModuleSwitching:
-			case CCFunction.ModuleSwitchingLogic:
+			case CCFunction.IF_ModuleCtrl:
+			case CCFunction.OF_ModuleCtrl:
 
 				// Slot positions are 1-based: Position 1 gives "Slot 1" and 8 gives "Slot 8". 0 is
 				// out of range.
@@ -327,12 +320,12 @@ namespace MELDARIA.SettingWindow
 		{
 			switch (Function)
 			{
-			case CCFunction.MemoryRecall:
-			case CCFunction.ModuleSwitching:
-			case CCFunction.MemoryRecallLogic:
-			case CCFunction.ModuleSwitchingLogic:
+			case CCFunction.IF_Memory:
+			case CCFunction.IF_ModuleCtrl:
+			case CCFunction.OF_Memory:
+			case CCFunction.OF_ModuleCtrl:
 			case CCFunction.OF_ThroughOut:
-			case CCFunction.ErrorLocation:
+			case CCFunction.OF_ErrorStatus:
 				return true;
 
 
@@ -348,12 +341,12 @@ namespace MELDARIA.SettingWindow
 			// Same functions as GetControlText, which returns empty text for all others.
 			switch (Function)
 			{
-			case CCFunction.ChanOnOff:
-			case CCFunction.LEDControl:
-			case CCFunction.LEDControlLogic:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.IF_LEDCtrl:
+			case CCFunction.OF_LEDCtrl:
 
 			case CCFunction.OF_ConsoleSwitch:
-			case CCFunction.ErrorLocation:
+			case CCFunction.OF_ErrorStatus:
 				return true;
 
 
@@ -370,13 +363,13 @@ namespace MELDARIA.SettingWindow
 			// Same functions as GetPositionText, which returns empty text for all others.
 			switch (Function)
 			{
-			case CCFunction.Direct:
-			case CCFunction.DirectLogic:
-			case CCFunction.ChanOnOff:
-			case CCFunction.ChanOnOffLogic:
+			case CCFunction.IF_VolumeUp:
+			case CCFunction.IF_VolumeDown:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.OF_ChannelOnOff:
 			
-			case CCFunction.ModuleSwitching:
-			case CCFunction.ModuleSwitchingLogic:
+			case CCFunction.IF_ModuleCtrl:
+			case CCFunction.OF_ModuleCtrl:
 
 			case CCFunction.OF_ConsoleSwitch:
 				return true;
@@ -395,10 +388,10 @@ namespace MELDARIA.SettingWindow
 			// Same functions as GetSelectionText, which shows Selection only for these.
 			switch (Function)
 			{
-			case CCFunction.Direct:
-			case CCFunction.DirectLogic:
-			case CCFunction.ChanOnOff:
-			case CCFunction.ChanOnOffLogic:
+			case CCFunction.IF_VolumeUp:
+			case CCFunction.IF_VolumeDown:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.OF_ChannelOnOff:
 
 			case CCFunction.OF_ConsoleSwitch:
 				return true;
@@ -430,10 +423,10 @@ namespace MELDARIA.SettingWindow
 		{
 			switch (Function)
 			{
-			case CCFunction.Direct:
-			case CCFunction.DirectLogic:
-			case CCFunction.ChanOnOff:
-			case CCFunction.ChanOnOffLogic:
+			case CCFunction.IF_VolumeUp:
+			case CCFunction.IF_VolumeDown:
+			case CCFunction.IF_ChannelOnOff:
+			case CCFunction.OF_ChannelOnOff:
 
 			case CCFunction.OF_ConsoleSwitch:
 

@@ -32,7 +32,7 @@ namespace MELDARIA.SettingWindow
 		    new RoutedCommand(CCFunction.OF_LEDCtrl.ToString(), typeof(FunctionTypeMenu)),
 		    new RoutedCommand(CCFunction.OF_ThroughOut.ToString(), typeof(FunctionTypeMenu)),          // スルーアウト
 		    new RoutedCommand(CCFunction.OF_ConsoleSwitch.ToString(), typeof(FunctionTypeMenu)),       // コンソール切替
-		    new RoutedCommand(CCFunction.DISABLE.ToString(), typeof(FunctionTypeMenu)),              // 空き
+		    new RoutedCommand(CCFunction.OF_ErrorStatus.ToString(), typeof(FunctionTypeMenu)),       // エラーステータス
 		};
 
         // コマンドハンドラ

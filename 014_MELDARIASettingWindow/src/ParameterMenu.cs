@@ -63,6 +63,11 @@ namespace MELDARIA.SettingWindow
                             }
                         }
                         break;
+                    case CCFunction.OF_ErrorStatus:     // エラーステータス
+                        foreach (MenuElement me in MenuElementConst.m_aryErrorStatusMenu) {
+                            AddMenuItem(me, true, typeof(ParameterMenu));
+                        }
+                        break;
                     // These functions add no items, so the menu opens empty.
                     case CCFunction.OF_ChannelOnOff:     // チャンネルオンオフ（出力）
                         break;
