@@ -210,8 +210,8 @@ namespace MELDARIA.SettingWindow
                     // Parameter must be 0 to 3 here; other values throw IndexOutOfRangeException.
                     return tbModuleText[Parameter];
 
-                case CFSFunction.PhantomOn: // ファントム電源ON
-                case CFSFunction.Pad: // PAD
+                case CFSFunction.MemoryChange: // メモリーチェンジ
+                case CFSFunction.FaderLayer: // フェーダーレイヤー
                 default:
                     return Parameter.ToString();
             }
@@ -253,9 +253,9 @@ namespace MELDARIA.SettingWindow
         {
             switch (Function)
             {
-                case CFSFunction.PhantomOn: // ファントム電源ON
+                case CFSFunction.MemoryChange: // メモリーチェンジ
                 case CFSFunction.ModuleCtrl: // 入力モジュールの選択
-                case CFSFunction.Pad: // PAD
+                case CFSFunction.FaderLayer: // フェーダーレイヤー
                     return true;
 
                 default:
