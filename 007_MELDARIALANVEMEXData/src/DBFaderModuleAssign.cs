@@ -8,7 +8,7 @@ namespace MELDARIA.LANVEMEX.Data
 {
     /// <summary>
     /// フェーダーモジュール割当テーブル: 物理番号(スロット)とモジュール内位置ごとに割り当てたチャンネルエリア。
-    /// 行は割り当てたときに作り、行の無い位置は未割当(CHAREA None, CH 0)。
+    /// 行はコントロールスロットごとにモジュール 1..20(VCA IN 12, VCA OUT 8)を未割当(CHAREA None, CH 0)で作る。
     /// </summary>
     public class DBFaderModuleAssign : DBStaticBase, IRequireInitialize, IRequireFileIO
     {
@@ -37,6 +37,15 @@ namespace MELDARIA.LANVEMEX.Data
         public void Initialize()
         {
             Delete();
+            DbCommand cmd = Connection.CreateCommand();
+            foreach (PhysicalNo nPhysicalNo in DataConst.ControlSlotEnumeration())
+            {
+                for (int nModuleNo = 1; nModuleNo <= DataConst.M_VCAFADERNUM + DataConst.M_VCAROTENCNUM; nModuleNo++)
+                {
+                    cmd.CommandText = string.Format(sInsertRecordFormat, TableName, Convert.ToInt32(nPhysicalNo), nModuleNo, Convert.ToInt32(CHAREA.None), 0);
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
         public override void Attach(object obj)
@@ -112,19 +121,10 @@ namespace MELDARIA.LANVEMEX.Data
 
         public void SetChannelAreaInfo(PhysicalNo nPhysicalNo, int nChannel, ChannelAreaInfo cai)
         {
-            Dictionary<string, object> dicWhere = GetWhere(nPhysicalNo, nChannel);
-            int[] aryRID = GetInt32Value("RID", dicWhere);
-            if (aryRID.Length == 0)
-            {
-                DbCommand cmd = Connection.CreateCommand();
-                cmd.CommandText = string.Format(sInsertRecordFormat, TableName, Convert.ToInt32(nPhysicalNo), nChannel, 0, 0);
-                cmd.ExecuteNonQuery();
-                aryRID = GetInt32Value("RID", dicWhere);
-            }
             Dictionary<string, object> dicParam = new Dictionary<string, object>();
             dicParam["CHAREA"] = Convert.ToInt32(cai.ChArea);
             dicParam["CH"] = cai.Channel;
-            foreach (int nRID in aryRID)
+            foreach (int nRID in GetInt32Value("RID", GetWhere(nPhysicalNo, nChannel)))
             {
                 SetInt32Values(dicParam, nRID);
                 DataStatic.GetDB(this.UnitID).SetSendFlag(TableName, nRID);
