@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.ComponentModel;
 using System.Collections.Generic;
+using System.Linq;
 
 using MELDARIA.WPFHelper;
 using MELDARIA.LANVEMEX.Data;
@@ -143,9 +144,13 @@ namespace MELDARIA.DataGridSetting
                 if (_ccaDataModel.UnitID != value)
                 {
                     _ccaDataModel.UnitID = value;
+                    // Another unit has other areas and channels, so the fader is unassigned until
+                    // they are chosen on it.
+                    this.ChannelArea = CHAREA.None;
                     OnPropertyChanged("UnitID");
                     OnPropertyChanged("UnitIDString");
                     OnPropertyChanged("IsNotUnitIDNone");
+                    OnPropertyChanged("ChannelAreas");
                 }
             }
         }
@@ -198,6 +203,34 @@ namespace MELDARIA.DataGridSetting
             get { return (this.UnitID != UnitIDType.NONE); }
         }
 
+        /// <summary>
+        /// The grid's choices: NONE and the project's processors; None and the flow areas the unit
+        /// still has free on this layer; the channels of the chosen area.
+        /// </summary>
+        public IEnumerable<UnitIDType> UnitIDs
+        {
+            get { return new[] { UnitIDType.NONE }.Concat(DataConst.UnitIDEnumeration().Where(DataStatic.IsExistingUnitID)); }
+        }
+
+        public IEnumerable<CHAREA> ChannelAreas
+        {
+            get
+            {
+                IEnumerable<CHAREA> areas = DataConst.FlowChAreaEnumeration().Where(a => this.UnitID != UnitIDType.NONE
+                    && this._ccaDataModel.m_dlgIsAvailableChannelAreaOnConsoleLayer_DataModel(a));
+                return new[] { CHAREA.None }.Concat(areas);
+            }
+        }
+
+        public IEnumerable<int> Channels
+        {
+            get
+            {
+                int nChannelNum = this.ChannelArea == CHAREA.None ? 0 : DataConfig.GetDB(this.UnitID).GetChannelNum(this.ChannelArea);
+                return Enumerable.Range(1, nChannelNum);
+            }
+        }
+
 
         /// <summary>
         /// ConsoleChAssignRow.ChannelArea Getting 설정하거나 반환
@@ -247,6 +280,7 @@ namespace MELDARIA.DataGridSetting
                     OnPropertyChanged("ChannelArea");
                     OnPropertyChanged("IsNotChAreaNone");
                     OnPropertyChanged("CHAREAString");
+                    OnPropertyChanged("Channels");
                 }
             }
         }
