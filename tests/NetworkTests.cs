@@ -57,7 +57,7 @@ namespace D2000GUI.Tests
         }
 
         /// <summary>Runs the test thread's dispatcher (timers, posted notices) until the condition holds.</summary>
-        private static bool WaitFor(Func<bool> cond, int nMilliseconds)
+        internal static bool WaitFor(Func<bool> cond, int nMilliseconds)
         {
             DateTime dtEnd = DateTime.Now.AddMilliseconds(nMilliseconds);
             while (!cond() && DateTime.Now < dtEnd)
