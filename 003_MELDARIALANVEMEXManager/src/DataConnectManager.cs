@@ -549,8 +549,8 @@ namespace MELDARIA.LANVEMEX.Manager {
 			for (int i = 0; i < m_aryVersionNo.Length; i++) {
 				m_aryVersionNo[i] = convertToUnitEndian(pm.Data[0], i * 4);
 			}
-			// a unit of the project keeps what it reported (the version check's reconnect is for none)
-			if (DataDynamic.GetDB(UnitID) != null) {
+			// a unit's data keeps what it reported (the version check's reconnect is for no unit)
+			if (DataConfig.GetDB(UnitID) != null) {
 				DataDynamic.GetDB(UnitID).SetProcessorVersion(m_aryVersionNo);
 			}
 
@@ -582,7 +582,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 				m_dicSlotStatus[pn] = (LANVEMEXCard)((int)pm.Data[0][nBytePos]);
 				nBytePos++;
 			}
-			if (DataDynamic.GetDB(UnitID) != null) {
+			if (DataConfig.GetDB(UnitID) != null) {
 				DataDynamic.GetDB(UnitID).SetSlotStatus(m_dicSlotStatus);
 			}
 
