@@ -72,7 +72,6 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>トーンジェネレータ、OSCメーター</summary>
         TG_METER,
         // Members other files name; this version has no member of the same meaning.
-        AudioModule,
         METER,
     }
 }

@@ -37,8 +37,6 @@ namespace MELDARIA.LANVEMEX.Data
 		// Members other files name; this version has no member of the same meaning.
 		FUNCTIONCLEAR,
 		LocalPA_LED,
-		Pad,
-		PhantomOn,
 		ff_NITE,
 		ff_Pass,
 		ff_Plus,

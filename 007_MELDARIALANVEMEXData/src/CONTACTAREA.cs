@@ -19,10 +19,5 @@ namespace MELDARIA.LANVEMEX.Data
 
         /// <summary>Slot8 出力</summary>
         Output_Slot8,
-        // Members other files name; this version has no member of the same meaning.
-        NONVOLATILE,
-        ON_KICK,
-        SUBCARD,
-        TIESYNC,
     }
 }

@@ -27,12 +27,9 @@ namespace MELDARIA.LANVEMEX.Data
         FW_OUTPUT,
         FW_ROUTER,
         HEAD,
-        INPORT_TRIM_AND_ATTENUATOR,
         InputMeter,
         Meter,
         OTHERS,
-        OUTPORT_ROUTING,
-        SOURCE_SELECT,
         SUB_IN,
     }
 }

@@ -44,15 +44,6 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>収録用へモニター信号を割り当てる場合の入力信号となるバス。</summary>
         ConsoleMonitorBus,
         // Members other files name; this version has no member of the same meaning.
-        LEVELAREA_INPUT_CTRL,
-        LEVELAREA_INPUT_MTR,
-        LEVELAREA_INPUT_ONETOUCH,
-        LEVELAREA_INPUT_SAMPLER,
-        LEVELAREA_INPUT_TIE,
-        LEVELAREA_MIX,
-        LEVELAREA_MIX_REMOTEPC,
-        LEVELAREA_OUTPUT_MTR,
-        LEVELAREA_OUTPUT_SP,
         LOCAL_AFTER_FADER,
         LOCAL_AFTER_MIX,
         LOCAL_IN,

@@ -12,9 +12,5 @@ namespace MELDARIA.LANVEMEX.Data
         /// <summary>D-2012C</summary>
         [LabeledEnum("D-2012C")]
         D_2012C = 1,
-        // Members other files name; this version has no member of the same meaning.
-        D2000T,
-        D2008HA,
-        IOSERVER,
     }
 }

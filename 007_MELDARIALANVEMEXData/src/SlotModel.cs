@@ -25,31 +25,10 @@ namespace MELDARIA.LANVEMEX.Data
         CobraTxB,
         // Members other files name; this version has no member of the same meaning.
         ANALOG_IN_1101,
-        ANALOG_IN_1501,
         ANALOG_OUT_1101,
         ANALOG_OUT_1501,
         D404,
         D409,
-        D410,
-        D411,
-        Input1,
-        Input3,
-        OPCOM1,
-        OPCOM2,
-        OPCOMOUT1,
-        OPCOMOUT2,
-        Output2,
-        Output4,
-        STERECODIGITAL1,
-        STERECODIGITAL2,
-        STERECODIGITAL3,
-        STERECODIGITAL4,
-        STERECODIGITAL5,
-        STERECODIGITAL6,
-        STERECODIGITAL7,
-        STERECODIGITAL8,
-        UserController,
-        VOXTALK,
     }
 
 
@@ -131,7 +110,6 @@ namespace MELDARIA.LANVEMEX.Data
         // Members other files name; this version has no member of the same meaning.
         IOBOX,
         LANVEMEX_Console,
-        MELDARIA_D2008SP,
     }
 
     public enum TargetBoxType
