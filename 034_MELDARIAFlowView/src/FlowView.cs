@@ -61,14 +61,13 @@ namespace MELDARIA.FlowView
                 this.m_ListBox.PreviewKeyDown += new KeyEventHandler(m_ListBox_PreviewKeyDown);
 
                 this.FlowPanelType = nFlowPanelType;
-                // The name panel goes into the grid after the list box, so it is drawn on top of
-                // it.
+                // The name panel goes into the grid's first row, above the list box.
                 this.m_panelFlowView = new FlowViewNamePanel(this.FlowPanelType);
                 //暫定HED,SUB_IN時のYOFF調整
-                if (this.FlowPanelType == FlowPanelType.HEAD || this.FlowPanelType == FlowPanelType.SUB_IN)
+                if (this.FlowPanelType == FlowPanelType.Input || this.FlowPanelType == FlowPanelType.Bus)
                 {
-                    // HEAD and SUB_IN panels shift the name panel 120 to the right; the other
-                    // panel types keep no margin.
+                    // Input and bus rows start with the 120-wide channel label, so the name panel
+                    // shifts 120 to the right to sit over the boxes; output rows keep no margin.
                     this.m_panelFlowView.Margin = new Thickness(120, 0, 0, 0);
                 }
                 this.m_Grid.Children.Add(this.m_panelFlowView);
@@ -234,10 +233,10 @@ namespace MELDARIA.FlowView
                 var stackpanel = new StackPanel();
                 stackpanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
                 //その他合成はGPIOがUnit01と同じ場所にあるので、少し移動
-                if (this.FlowPanelType == FlowPanelType.OTHERS)
+                if (this.FlowPanelType == FlowPanelType.Output)
                 {
-                    // OTHERS panels push the label 610 to the right so it stays clear of whatever
-                    // sits at the left edge of that panel.
+                    // Output rows start with boxes, so the label goes 610 to the right, past the
+                    // box names and over the channel label column.
                     stackpanel.Margin = new Thickness(610, 0, 0, 0); //フェーダーを除いたListboxの幅(600)いったん
                 }
                 //その他合成以外は見栄えも悪いし左寄せする

@@ -12,8 +12,8 @@ namespace MELDARIA.FlowView
     public partial class FlowViewNamePanel : UserControl
     {
         /// <summary>
-        /// Builds one fixed-width label per block type, stacked top to bottom in the order given
-        /// for the panel type.
+        /// Builds one fixed-width label per block type, left to right over the flow's box columns,
+        /// in the order given for the panel type.
         /// </summary>
         public FlowViewNamePanel(FlowPanelType nTypeFlow)
         {
@@ -21,11 +21,11 @@ namespace MELDARIA.FlowView
             m_nameStack.Margin = new Thickness(7, 0, 0, 0);
             foreach (var box in this.FlowNamePanelBoxTypeOrderEnumeration(nTypeFlow))
             {
-                // NONE has no label of its own, so its slot in the direct-out order shows the
-                // BX_MATRIX_OUT label instead and the row count stays at eight.
+                // The output's crossover slot holds a CMB_XOVERn box, or a NONE box without a
+                // crossover, so its NONE entry in the output order shows the CMB_XOVER1 label.
                 if (box == BOXTYPE.NONE)
                 {
-                    m_nameStack.Children.Add(CreateNameLabel(BOXTYPE.BX_MATRIX_OUT));
+                    m_nameStack.Children.Add(CreateNameLabel(BOXTYPE.CMB_XOVER1));
                 }
                 else
                 {
@@ -72,36 +72,36 @@ namespace MELDARIA.FlowView
         {
             switch(nTypeFlow)
             {
-                case FlowPanelType.FW_DSP:
-                    yield return BOXTYPE.BX_EQ;
-                    yield return BOXTYPE.BX_DYNAMICS;
-                    yield return BOXTYPE.BX_DELAY;
-                    yield return BOXTYPE.BX_XOVER;
-                    yield return BOXTYPE.BX_FBS;
-                    yield return BOXTYPE.BX_FADER;
+                case FlowPanelType.Bus:
+                    yield return BOXTYPE.BUS_DELAY;
+                    yield return BOXTYPE.BUS_SUBINMIX;
+                    yield return BOXTYPE.BUS_FBS;
+                    yield return BOXTYPE.BUS_PFMETER;
+                    yield return BOXTYPE.BUS_FADER;
+                    yield return BOXTYPE.BUS_AFMETER;
                     break;
-                case FlowPanelType.FW_DIRECTOUT:
-                    yield return BOXTYPE.BX_BSW;
-                    yield return BOXTYPE.BX_EX;
+                case FlowPanelType.Output:
+                    yield return BOXTYPE.OUT_FADER;
+                    yield return BOXTYPE.OUT_METER;
                     yield return BOXTYPE.NONE;
-                    yield return BOXTYPE.BX_MATRIXSEND;
-                    yield return BOXTYPE.BX_LINK;
-                    yield return BOXTYPE.BX_STREAMING;
-                    yield return BOXTYPE.BX_ANALYZER_AEC;
-                    yield return BOXTYPE.BX_ANALYZER_NC;
+                    yield return BOXTYPE.NCM_FILTER;
+                    yield return BOXTYPE.OUT_COMP;
+                    yield return BOXTYPE.NCM_DELAY;
+                    yield return BOXTYPE.OUT_MUTE;
+                    yield return BOXTYPE.TG_METER;
                     break;
-                // Input, router, output and any unlisted panel type all share this list.
-                case FlowPanelType.FW_INPUT:
+                // The input panel and any unlisted panel type share this list.
+                case FlowPanelType.Input:
                 case FlowPanelType.FW_ROUTER:
                 case FlowPanelType.FW_OUTPUT:
                 default:
-                    yield return BOXTYPE.BX_AD_IN;
-                    yield return BOXTYPE.BX_DA_OUT;
-                    yield return BOXTYPE.BX_DIGIN;
-                    yield return BOXTYPE.BX_DIGOUT;
-                    yield return BOXTYPE.BX_MIC;
-                    yield return BOXTYPE.BX_LINE;
-                    yield return BOXTYPE.BX_MATRIX;
+                    yield return BOXTYPE.IN_CONNECTOR;
+                    yield return BOXTYPE.IN_TRIM;
+                    yield return BOXTYPE.IN_FILTER;
+                    yield return BOXTYPE.IN_COMP;
+                    yield return BOXTYPE.IN_AUTOMIX;
+                    yield return BOXTYPE.IN_METER;
+                    yield return BOXTYPE.IN_FADER;
                     break;
             }
         }
