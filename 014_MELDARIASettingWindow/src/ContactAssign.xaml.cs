@@ -219,17 +219,17 @@ namespace MELDARIA.SettingWindow
         public bool bLast
         {
              get {
-                // bLast is true only for the final contact of a card: No 8 on either intros-switch
+                // bLast is true only for the final contact of a card: No 8 on either 8-contact
                 // card, and on the 24-contact card No 24 for inputs or No 16 for outputs. Every
                 // other card gives false.
                 switch (LANVEMEXCard) {
-                    case LANVEMEXCard.CONTACT_OUTPUT_INTROSSWITCH:
-                    case LANVEMEXCard.CONTACT_INPUT_INTROSSWITCH:
+                    case LANVEMEXCard.D_981:
+                    case LANVEMEXCard.D_984VC:
                         if (ContactInfo.No == 8) {
                             return true;
                         }
                         break;
-                    case LANVEMEXCard.CONTACT_24INPUT_OUTPUT:
+                    case LANVEMEXCard.D_983:
                         if (!bOutput) {
                             if (ContactInfo.No == 24) {
                                 return true;
@@ -569,12 +569,12 @@ namespace MELDARIA.SettingWindow
                 case CCFunction.OF_ModuleCtrl:
                     {
                         // Position becomes the first slot in SlotEnumeration order that holds a
-                        // control module or control stereo module. If there is none, Position
-                        // keeps its previous value. A slot missing from the dictionary throws.
+                        // stereo input module. If there is none, Position keeps its previous
+                        // value. A slot missing from the dictionary throws.
                         Dictionary<PhysicalNo, LANVEMEXCard> dicLANVEMEXCard = DataConfig.GetDB(UnitID).GetPhysicalInfo();
                         foreach (var slot in DataConst.SlotEnumeration()) {
                             LANVEMEXCard card = dicLANVEMEXCard[slot];
-                            if (card == LANVEMEXCard.CONTROL_MODULE || card == LANVEMEXCard.CONTROL_STEREO_MODULE) {
+                            if (card == LANVEMEXCard.D_936R || card == LANVEMEXCard.D_937SP) {
                                 ContactInfo.Position = (int)slot;
                                 break;
                             }

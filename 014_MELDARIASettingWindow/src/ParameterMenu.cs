@@ -45,7 +45,7 @@ namespace MELDARIA.SettingWindow
                         // The static array is rebuilt on every OF_ThroughOut menu, so it always
                         // matches the card of the menu most recently built.
                         m_aryThroughOutMenu = null;
-                        if (card == LANVEMEXCard.CONTACT_24INPUT_OUTPUT) {
+                        if (card == LANVEMEXCard.D_983) {
                             m_aryThroughOutMenu = new MenuElement[24];
                             for (int i = 0; i < m_aryThroughOutMenu.Length; ++i) {
                                 m_aryThroughOutMenu[i] = new MenuElement(
