@@ -124,25 +124,25 @@ namespace MELDARIA.ConsoleMonitor
         {
             switch (nLevelArea)
             {
-                case LEVELAREA.LOCAL_PRE_FADER:
-                case LEVELAREA.LOCAL_AFTER_FADER:
+                case LEVELAREA.AudioInput:
+                case LEVELAREA.COBRAInput:
                     return "PFL";
-                case LEVELAREA.REMOTE_IN:
-                case LEVELAREA.REMOTE_PRE_FADER:
-                case LEVELAREA.REMOTE_AFTER_FADER:
+                case LEVELAREA.AudioBusPreFader:
+                case LEVELAREA.ExtInBusPreFader:
+                case LEVELAREA.CobraNetBusPreFader:
                     return "PFL";
-                case LEVELAREA.LOCAL_OUT:
-                case LEVELAREA.LOCAL_OUT_MIX:
-                case LEVELAREA.LOCAL_AFTER_MIX:
+                case LEVELAREA.AudioBusPostFader:
+                case LEVELAREA.ExtInBusPostFader:
+                case LEVELAREA.CobraNetBusPostFader:
                     return "AFL";
-                case LEVELAREA.REMOTE_OUT:
-                case LEVELAREA.REMOTE_AFTER_MIX:
+                case LEVELAREA.AudioOutput:
+                case LEVELAREA.COBRAOutput:
                     return "AFL";
                    
-                case LEVELAREA.SIDE_CHAIN:
+                case LEVELAREA.TotalGain:
                     return "TGL";
-                case LEVELAREA.LOCAL_IN:
-                // LOCAL_IN and any unlisted area show no label.
+                case LEVELAREA.None:
+                // None and any unlisted area show no label.
                 default:
                     return "";
             }

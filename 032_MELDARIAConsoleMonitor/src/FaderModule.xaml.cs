@@ -79,7 +79,7 @@ namespace MELDARIA.ConsoleMonitor
             else
             {
                 ActiveConsoleChInfo = null;
-                co = new ChannelDataObj(UnitIDType.IOBOX, ChannelAreaInfo.GetChannelAreaInfo(CHAREA.None, 0));
+                co = new ChannelDataObj(UnitIDType.NONE, ChannelAreaInfo.GetChannelAreaInfo(CHAREA.None, 0));
                 ActiveChannelDataObject = null;
                 ActiveStatusObject = null;
             }
