@@ -290,22 +290,22 @@ namespace MELDARIA.SettingWindow
 
             //チャンネルエリアメニュー
             m_aryCHAREAMenu = new MenuElement[]{ new MenuElement(DataConst.GetChannelTypeString(CHAREA.Input) + "(_I)", (int)CHAREA.Input, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.MONITOR) + "(_C)", (int)CHAREA.MONITOR, true),
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.COBRAInput) + "(_C)", (int)CHAREA.COBRAInput, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.AudioBus) + "(_B)", (int)CHAREA.AudioBus, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.ExtInBus) + "(_E)", (int)CHAREA.ExtInBus, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.SURROUND) + "(_S)", (int)CHAREA.SURROUND, true),
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.CobraBus) + "(_S)", (int)CHAREA.CobraBus, true),
                                                  new MenuElement(DataConst.GetChannelTypeString(CHAREA.Output) + "(_O)", (int)CHAREA.Output, true),
-                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.THROUGH) + "(_T)", (int)CHAREA.THROUGH, true) };
+                                                 new MenuElement(DataConst.GetChannelTypeString(CHAREA.COBRAOutput) + "(_T)", (int)CHAREA.COBRAOutput, true) };
 
             //チャンネルエリアメニュー
             m_aryCHAREAMenu_withNone = new MenuElement[]{ new MenuElement(Properties.Resources.None_A, 0, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.Input) + "(_I)", (int)CHAREA.Input, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.MONITOR) + "(_C)", (int)CHAREA.MONITOR, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.COBRAInput) + "(_C)", (int)CHAREA.COBRAInput, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.AudioBus) + "(_B)", (int)CHAREA.AudioBus, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.ExtInBus) + "(_E)", (int)CHAREA.ExtInBus, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.SURROUND) + "(_S)", (int)CHAREA.SURROUND, true),
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.CobraBus) + "(_S)", (int)CHAREA.CobraBus, true),
                                                           new MenuElement(DataConst.GetChannelTypeString(CHAREA.Output) + "(_O)", (int)CHAREA.Output, true),
-                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.THROUGH) + "(_T)", (int)CHAREA.THROUGH, true) };
+                                                          new MenuElement(DataConst.GetChannelTypeString(CHAREA.COBRAOutput) + "(_T)", (int)CHAREA.COBRAOutput, true) };
 
             //スロットメニュー
             m_arySlotMenu = new MenuElement[8];
