@@ -52,7 +52,7 @@ namespace D2000GUI.Tests
             // ModifyCobraNetAssignInfo and ApplyChannelInfo, so a fresh UnitConfigParam reads it back.
             ChannelAttribute ca = ChannelAttribute.GetAttribute(DataConst.CobraNetEnumeration().First(), 0);
             UnitConfigParam ucp = new UnitConfigParam(Unit);
-            CHAREA nNewArea = ucp.ChannelInfo[ca].ChArea == CHAREA.COBRAInput ? CHAREA.AudioBus : CHAREA.COBRAInput;
+            CHAREA nNewArea = ucp.ChannelInfo[ca].ChArea == CHAREA.COBRAInput ? CHAREA.CobraBus : CHAREA.COBRAInput;
 
             Assert.True(ucp.ModifyCobraNetAssignInfo(new Dictionary<ChannelAttribute, CHAREA> { { ca, nNewArea } }));
             ucp.ApplyChannelInfo();
@@ -108,6 +108,20 @@ namespace D2000GUI.Tests
 
             Assert.Equal(16, new UnitConfigParam(Unit).AudioBusNum);
             Assert.Equal(16, DataConfig.GetDB(Unit).ChannelEnumeration(CHAREA.AudioBus).Count());
+        }
+
+        [Fact]
+        public void UnitConfigStereoPageListsTheBusPairs()
+        {
+            // The first example unit's 16 buses: the Stereo page's bus column (StereoCfgCollection
+            // area 2) has a row for each bus pair of the IO page's bus count.
+            UnitConfigParam ucp = NewUnitConfig();
+            ucp.AudioBusNum = 16;
+
+            StereoCfgCollection scc = new StereoCfgCollection(ucp, 2);
+
+            Assert.Equal(Enumerable.Range(0, 8).Select(n => 2 * n + 1), scc.Select(sci => sci.ChannelInfo.Channel));
+            Assert.All(scc, sci => Assert.Equal(CHAREA.AudioBus, sci.ChannelInfo.ChArea));
         }
 
         [Fact]

@@ -95,9 +95,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			ChannelAttribute = ca;
 			ChannelGroup = nChannel;
 			Name = sName;
-			IsInSelected = (nChArea == CHAREA.Input);
-			IsSubInSelected = (nChArea == CHAREA.SUB_INPUT);
-			IsBusSelected = (nChArea == CHAREA.AudioBus);
+			IsInSelected = (nChArea == CHAREA.COBRAInput);
+			IsSubInSelected = (nChArea == CHAREA.CobraSubIn);
+			IsBusSelected = (nChArea == CHAREA.CobraBus);
 			IsInEnabled = true;
 			IsSubInEnabled = true;
 			IsBusEnabled = true;
@@ -141,7 +141,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 	}
 
 	/// <summary>
-	/// Lists the input, sub input and bus channels of the unit; other areas are left out.
+	/// Lists the unit's CobraNet input, sub input and bus channels; other areas are left out.
 	/// </summary>
 	public class CobraNetAssignCollection : ObservableCollection<CobraNetAssignInfo>
 	{
@@ -166,9 +166,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			{
 				switch (kvp.Value.ChArea)
 				{
-					case CHAREA.Input:
-					case CHAREA.SUB_INPUT:
-					case CHAREA.AudioBus:
+					case CHAREA.COBRAInput:
+					case CHAREA.CobraSubIn:
+					case CHAREA.CobraBus:
 						Add(new CobraNetAssignInfo(kvp.Key, i, ChannelAssign.GetTitle(kvp.Key), kvp.Value.ChArea));
 						++i;
 						break;
@@ -190,15 +190,15 @@ namespace MELDARIA.LANVEMEXUnitConfig
 				// Input wins over sub input, which wins over bus, when more than one flag is set.
 				if (cai.IsInSelected)
 				{
-					nChArea = CHAREA.Input;
+					nChArea = CHAREA.COBRAInput;
 				}
 				else if (cai.IsSubInSelected)
 				{
-					nChArea = CHAREA.SUB_INPUT;
+					nChArea = CHAREA.CobraSubIn;
 				}
 				else if (cai.IsBusSelected)
 				{
-					nChArea = CHAREA.AudioBus;
+					nChArea = CHAREA.CobraBus;
 				}
 				dic[cai.ChannelAttribute] = nChArea;
 			}

@@ -168,6 +168,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 switch (ci.ChArea)
                 {
                     case CHAREA.COBRAInput:    // 0x03 CobraNet入力
+                    case CHAREA.CobraSubIn:
+                    case CHAREA.CobraBus:
                     case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
                     case CHAREA.None:         // 0x07 未接続
                         return true;
@@ -248,6 +250,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     switch (dicCAInfo[ca])
                     {
                         case CHAREA.COBRAInput:    // 0x03 CobraNet入力
+                        case CHAREA.CobraSubIn:
+                        case CHAREA.CobraBus:
                             break;
                         case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
                             break;
@@ -328,6 +332,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     switch (ci.ChArea)
                     {
                         case CHAREA.COBRAInput:    // 0x03 CobraNet入力
+                        case CHAREA.CobraSubIn:
+                        case CHAREA.CobraBus:
                         case CHAREA.COBRAOutput:   // 0x05 CobraNet出力
                         case CHAREA.None:         // 0x07 未接続
                             return true;
@@ -344,6 +350,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
         {
             // The order here sets the order in which the areas are built and compacted.
             yield return CHAREA.COBRAInput;    // 0x03 CobraNet入力
+            yield return CHAREA.CobraSubIn;
+            yield return CHAREA.CobraBus;
             yield return CHAREA.COBRAOutput;   // 0x05 CobraNet出力
             yield return CHAREA.None;         // 0x07 未接続
         }

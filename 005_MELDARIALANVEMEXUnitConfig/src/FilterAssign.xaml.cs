@@ -32,7 +32,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 this.m_lblTitle.Text = GetTitle(nChArea, nChannel, nPhysicalNo);
                 // Analog inputs offer only the 0 and 6 slopes. Hidden, not Collapsed, keeps the
                 // columns aligned with other rows.
-                if (nChArea == CHAREA.AUDIO_IN_ANALOG)
+                if (nChArea == CHAREA.Input)
                 {
                     m_rdb12.Visibility = Visibility.Hidden;
                     m_rdb18.Visibility = Visibility.Hidden;
@@ -215,13 +215,13 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
         private static string GetTitle(CHAREA nChArea, int nChannel, PhysicalNo nPhysicalNo)
         {
-            if (nChArea == CHAREA.AUDIO_IN_ANALOG)
+            if (nChArea == CHAREA.Input)
             {
-                // Inputs up to D404, plus D409, are labelled DSP#1; the rest of the range is
-                // labelled DSP#2. Outside the range the title is empty.
-                if (nPhysicalNo >= PhysicalNo.ANALOG_IN_1101 && nPhysicalNo <= PhysicalNo.D409)
+                // Inputs in Slot1 to Slot4, plus ConsoleIn, are labelled DSP#1; the rest of the
+                // range is labelled DSP#2. Outside the range the title is empty.
+                if (nPhysicalNo >= PhysicalNo.Slot1 && nPhysicalNo <= PhysicalNo.ConsoleIn)
                 {
-                    if (nPhysicalNo <= PhysicalNo.D404 || nPhysicalNo == PhysicalNo.D409)
+                    if (nPhysicalNo <= PhysicalNo.Slot4 || nPhysicalNo == PhysicalNo.ConsoleIn)
                     {
                         return string.Format("DSP#1:Audio In:{0}", nChannel);
                     }
@@ -231,11 +231,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     }
                 }
             }
-            else if (nChArea == CHAREA.AUDIO_OUT_ANALOG)
+            else if (nChArea == CHAREA.Output)
             {
-                // Outputs in the ANALOG_OUT_1101 to 1501 range are labelled DSP#1; every other
-                // output is labelled DSP#2.
-                if (nPhysicalNo >= PhysicalNo.ANALOG_OUT_1101 && nPhysicalNo <= PhysicalNo.ANALOG_OUT_1501)
+                // Outputs in Slot1 to Slot4 are labelled DSP#1; every other output is labelled
+                // DSP#2.
+                if (nPhysicalNo >= PhysicalNo.Slot1 && nPhysicalNo <= PhysicalNo.Slot4)
                 {
                     return string.Format("DSP#1:Audio Out:{0}", nChannel);
                 }

@@ -126,7 +126,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         {
                             // Bus channels have their filter count set to 0 instead of being
                             // matched to a partner.
-                            if (cai.ChArea == CHAREA.CH_BUS)
+                            if (cai.ChArea == CHAREA.AudioBus)
                             { //暂时按1：1设定
                                 m_ucp.FilterNums[cai] = 0;
                             }

@@ -555,11 +555,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
             try
             {
                 ChannelAreaInfo cai;
-                // For area 2, group channels are listed first and bus channels follow from the
-                // sorted list below.
+                // For area 2, the audio buses (the bus count) are listed first and the ext-in and
+                // CobraNet buses follow from the sorted list below.
                 if (nArea == 2)
                 {
-                    foreach (ChannelInfo ci in m_ucp.ChannelInfoEnumeration(CHAREA.GROUP))
+                    foreach (ChannelInfo ci in m_ucp.ChannelInfoEnumeration(CHAREA.AudioBus))
                     {
                         cai = ChannelAreaInfo.GetChannelAreaInfo(ci.ChArea, ci.Channel);
                         this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
@@ -582,7 +582,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                             switch (ci.ChArea)
                             {
                                 case CHAREA.Input:
-                                case CHAREA.INPUT_FX:
+                                case CHAREA.COBRAInput:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;
                             }
@@ -592,7 +592,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                             switch (ci.ChArea)
                             {
                                 case CHAREA.Output:
-                                case CHAREA.OUTPUT_FX:
+                                case CHAREA.COBRAOutput:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;
                             }
@@ -601,8 +601,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         {
                             switch (ci.ChArea)
                             {
-                                case CHAREA.AudioBus:
-                                case CHAREA.BUSOUT:
+                                case CHAREA.ExtInBus:
+                                case CHAREA.CobraBus:
                                     this.Add(new StereoCfgInfo(ci, m_ucp.StereoCfg[cai]));
                                     break;
 

@@ -58,7 +58,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         public XoverCombinationCollection GetResult(bool bFinalize)
         {
             XoverCombinationCollection dicTemp = new XoverCombinationCollection();
-            BOXTYPE nBoxType = BOXTYPE.Not_used_511;
+            BOXTYPE nBoxType = BOXTYPE.NONE;
             int nSlopeNum, nHPFNum, nLPFNum;
             bool bTemplate;
             string sTemplatePath;
@@ -73,7 +73,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                     nChannelOffset = 0;
                     if (slopeInfo.CombinationNum == 0)
                     {
-                        nBoxType = BOXTYPE.Not_used_511;
+                        nBoxType = BOXTYPE.NONE;
                     }
                     else
                     {
