@@ -1750,7 +1750,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public Dictionary<ChannelAreaInfo, string> GetNames()
         {
-            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.Output, CHAREA.CHAREA_CONTROLLER };
+            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.COBRAInput, CHAREA.ExtInBus, CHAREA.CobraBus, CHAREA.Output, CHAREA.COBRAOutput };
             return DataStatic.GetDB(this.UnitID).GetNames(ChannelAreaInfoEnumeration(aryChArea));
         }
 
@@ -1771,7 +1771,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <returns></returns>
         public Dictionary<ChannelAreaInfo, ChangeSafeGroup> GetChangeSafeCh()
         {
-            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.CHAREA_OUTPUT_MODULE, CHAREA.CHAREA_MIX_MINUS, CHAREA.CHAREA_MATRIX_MINUS, CHAREA.Output, CHAREA.CHAREA_CONTROLLER };
+            CHAREA[] aryChArea = { CHAREA.Input, CHAREA.AudioBus, CHAREA.COBRAInput, CHAREA.ExtInBus, CHAREA.CobraBus, CHAREA.Output, CHAREA.COBRAOutput };
             return DataStatic.GetDB(this.UnitID).GetChangeSafeCh(ChannelAreaInfoEnumeration(aryChArea));
         }
 

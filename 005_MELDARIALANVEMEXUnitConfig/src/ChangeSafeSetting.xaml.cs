@@ -264,14 +264,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
 			};
 
 
- 			// Order fixes the layout: sub input and mic go with buses, line in with inputs, line
- 			// out with outputs.
- 			dlgSetupChSafeSetting(CHAREA.LINE_IN, m_dpInput);
+ 			// Order fixes the layout: each section's areas (DataConst.IsInputSection, IsBusSection,
+ 			// IsOutputSection) go in its column.
+ 			dlgSetupChSafeSetting(CHAREA.COBRAInput, m_dpInput);
  			dlgSetupChSafeSetting(CHAREA.Input, m_dpInput);
-			dlgSetupChSafeSetting(CHAREA.SUB_INPUT, m_dpBus);
- 			dlgSetupChSafeSetting(CHAREA.MIC, m_dpBus);
+			dlgSetupChSafeSetting(CHAREA.ExtInBus, m_dpBus);
+ 			dlgSetupChSafeSetting(CHAREA.CobraBus, m_dpBus);
  			dlgSetupChSafeSetting(CHAREA.AudioBus, m_dpBus);
- 			dlgSetupChSafeSetting(CHAREA.LINE_OUT, m_dpOutput);
+ 			dlgSetupChSafeSetting(CHAREA.COBRAOutput, m_dpOutput);
  			dlgSetupChSafeSetting(CHAREA.Output, m_dpOutput);
 
 			foreach (int nMemNo in DataConst.MemoryEnumeration())

@@ -66,8 +66,12 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 
                 action(CHAREA.Input, this.m_dpInput);
+                action(CHAREA.COBRAInput, this.m_dpInput);
                 action(CHAREA.AudioBus, this.m_dpBus);
+                action(CHAREA.ExtInBus, this.m_dpBus);
+                action(CHAREA.CobraBus, this.m_dpBus);
                 action(CHAREA.Output, this.m_dpOutput);
+                action(CHAREA.COBRAOutput, this.m_dpOutput);
 
             }
             catch (Exception ex)
