@@ -21,15 +21,9 @@ namespace MELDARIA.LANVEMEX.Data
         Output,
         // Members other files name; this version has no member of the same meaning.
         BusMeter,
-        FW_DIRECTOUT,
-        FW_DSP,
-        FW_INPUT,
         FW_OUTPUT,
         FW_ROUTER,
-        HEAD,
         InputMeter,
         Meter,
-        OTHERS,
-        SUB_IN,
     }
 }

@@ -43,19 +43,6 @@ namespace MELDARIA.LANVEMEX.Data
 
         /// <summary>収録用へモニター信号を割り当てる場合の入力信号となるバス。</summary>
         ConsoleMonitorBus,
-        // Members other files name; this version has no member of the same meaning.
-        LOCAL_AFTER_FADER,
-        LOCAL_AFTER_MIX,
-        LOCAL_IN,
-        LOCAL_OUT,
-        LOCAL_OUT_MIX,
-        LOCAL_PRE_FADER,
-        REMOTE_AFTER_FADER,
-        REMOTE_AFTER_MIX,
-        REMOTE_IN,
-        REMOTE_OUT,
-        REMOTE_PRE_FADER,
-        SIDE_CHAIN,
     }
     
     /// <summary>

@@ -23,12 +23,6 @@ namespace MELDARIA.LANVEMEX.Data
         CobraRxB,
         CobraTxA,
         CobraTxB,
-        // Members other files name; this version has no member of the same meaning.
-        ANALOG_IN_1101,
-        ANALOG_OUT_1101,
-        ANALOG_OUT_1501,
-        D404,
-        D409,
     }
 
 
@@ -108,7 +102,6 @@ namespace MELDARIA.LANVEMEX.Data
         ID3,
         ID4,
         // Members other files name; this version has no member of the same meaning.
-        IOBOX,
         LANVEMEX_Console,
     }
 
