@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
 using MELDARIA.EQCtrl.Logic;
 
 namespace MELDARIA.EQCtrl
@@ -40,6 +41,7 @@ namespace MELDARIA.EQCtrl
                 btn.Tag = eqPoint;
                 btn.MinWidth = 24;
                 btn.Click += new RoutedEventHandler(btn_Click);
+                btn.MouseRightButtonDown += new MouseButtonEventHandler(btn_MouseRightButtonDown);
                 m_panel.Children.Add(btn);
                 nNo++;
             }
@@ -62,6 +64,22 @@ namespace MELDARIA.EQCtrl
             {
                 ActivePoint = btn.Tag as EQPointObj;
                 UpdateChecked();
+            }
+        }
+
+        /// <summary>
+        /// As on EQPoint, a right press drags the button's point object; dropped on the EQ window,
+        /// it opens the menu of filter types there. A Through band has no visible point, so this is
+        /// its way to a type.
+        /// </summary>
+        private void btn_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ToggleButton btn = sender as ToggleButton;
+            EQPointObj eqPoint = (btn != null) ? btn.Tag as EQPointObj : null;
+            if (eqPoint != null && eqPoint.IsEnableEdit())
+            {
+                e.Handled = true;
+                DragDrop.DoDragDrop(btn, new DataObject(typeof(EQPointObj), eqPoint), DragDropEffects.Copy);
             }
         }
 
