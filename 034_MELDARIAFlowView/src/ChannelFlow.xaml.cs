@@ -333,10 +333,10 @@ namespace MELDARIA.FlowView
 			switch (ActiveObject.ChAreaInfo.ChArea)
 			{
 				case CHAREA.Input:
-				case CHAREA.AudioBus:
 				case CHAREA.COBRAOutput:
 					nLevelArea = DataConst.GetRelationLevelArea(ActiveObject.ChAreaInfo.ChArea, false);
 					break;
+				case CHAREA.AudioBus:
 				case CHAREA.ExtInBus:
 				case CHAREA.CobraBus:
 				case CHAREA.COBRAInput:
