@@ -1128,6 +1128,7 @@ namespace MELDARIA.D2000GUI
                         // so no view refers to the old units.
                         doc.Close();
                         doc.New();
+                        UserLogon(doc);
                         DeleteContents();
                     }
                     else
