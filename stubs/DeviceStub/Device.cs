@@ -5,6 +5,9 @@
 //   (ParseDataEditMessage), 2010 unit status (ParseDataStatusMessage), 2011 firmware update
 //   (FirmUpdate.ParseMessage), 2015/2016 console status and operation (ParseDataCMMessage),
 //   21 FTP for the files of ftp://<address>/data/, UDP 2007 IP configuration search.
+// It keeps the parameter edits it receives on 2009 but never applies them to the data files it hands
+// back on 2008 (memory 0 and the stored memories; store and trash move no file), so a unit-to-PC sync
+// after edits brings back the data last sent to it.
 // Start: mono DeviceStub.exe [address] [data folder]; it runs until killed.
 using System;
 using System.Collections.Generic;
