@@ -15,8 +15,9 @@ namespace MELDARIA.LANVEMEX.Manager
     /// <summary>
     /// メインウィンドウの表示を指揮する。ユニットマネージャの一覧とアクティブなユニット、
     /// メインビュー(プロセッサのフロー/マトリクス、コンソール)、コンテンツビュー(選択したボックスの
-    /// 編集画面)、コンソールレベルモニタ、All Mute ビュー、ルーティングモニタのドッキングと
-    /// フローティング、ユニットごとのターゲットボックスを扱う。
+    /// 編集画面と、フェーダーのボックスではそのチャンネル領域のフェーダー一覧)、レベルモニタ(コンソール、
+    /// プロセッサ)、All Mute ビュー、ルーティングモニタのドッキングとフローティング、ユニットごとの
+    /// ターゲットボックスを扱う。
     /// </summary>
     public class MainWindowDirector
     {
@@ -31,10 +32,14 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <summary>ユニットごとのターゲットボックス</summary>
         private readonly Dictionary<UnitIDType, TargetBoxUnitChief> m_dicTargetBoxChief = new Dictionary<UnitIDType, TargetBoxUnitChief>();
 
-        /// <summary>コンテンツビュー: ターゲットボックスの編集画面を入れる</summary>
+        /// <summary>コンテンツビュー: ターゲットボックスの項目の m_ctrlProcessorContents を入れる</summary>
         private readonly UserControl m_ctrlContents = new UserControl();
-        /// <summary>コンソールレベルモニタ: コンソールの現在のフェーダーレイヤのレベルモニタを入れる</summary>
+        /// <summary>レベルモニタ: コンソールの現在のフェーダーレイヤのレベルモニタ、またはプロセッサの m_ctrlProcessorLevelMonitor を入れる</summary>
         private readonly UserControl m_ctrlLevelMonitor = new UserControl();
+        /// <summary>コンテンツビューの項目: ボックスの編集画面と、フェーダーのボックスではそのチャンネル領域のフェーダー一覧</summary>
+        private readonly ContentsControl m_ctrlProcessorContents;
+        /// <summary>プロセッサのレベルモニタの項目: レベルエリアごとのレベルモニタ一覧</summary>
+        private readonly ContentsControl m_ctrlProcessorLevelMonitor;
         /// <summary>ルーティングモニタ: ターゲットボックスのチャンネルのルーティングを入れる</summary>
         private readonly UserControl m_ctrlRoutingMonitor = new UserControl();
 
@@ -47,8 +52,27 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <summary>コンテンツビューに表示中のボックス</summary>
         private TargetBox m_boxContents;
 
+        /// <summary>レベルモニタのタブを選んだメータのボックス</summary>
+        private TargetBox m_boxLevelMonitor;
+
         private MainWindowDirector()
         {
+            // 対象チャンネルはコンテンツビューに表示中のボックス、対象レベルエリアはレベルモニタのメータのボックス
+            System.Func<ChannelAreaInfo> dlgGetContentsTargetChannelAreaInfo = () =>
+            {
+                return m_boxContents != null ? m_boxContents.ChAreaInfo : null;
+            };
+            System.Func<LevelAreaInfo> dlgGetLevelMonitorTargetLevelAreaInfo = () =>
+            {
+                if (m_boxLevelMonitor == null)
+                {
+                    return null;
+                }
+                BOXTYPE nMeterBoxType = DataConst.GetMeterBoxType(m_boxLevelMonitor.ChArea, m_boxLevelMonitor.Order);
+                return LevelAreaInfo.GetLevelAreaInfo(DataConst.GetRelationLevelArea(m_boxLevelMonitor.ChArea, nMeterBoxType), m_boxLevelMonitor.Channel);
+            };
+            m_ctrlProcessorContents = new ContentsControl(ViewKind.Contents, dlgGetContentsTargetChannelAreaInfo, dlgGetLevelMonitorTargetLevelAreaInfo);
+            m_ctrlProcessorLevelMonitor = new ContentsControl(ViewKind.ConsoleLevelMonitor, dlgGetContentsTargetChannelAreaInfo, dlgGetLevelMonitorTargetLevelAreaInfo);
         }
 
         public static MainWindowDirector Instance
@@ -257,7 +281,10 @@ namespace MELDARIA.LANVEMEX.Manager
             m_ctrlContents.Content = null;
             m_ctrlLevelMonitor.Content = null;
             m_ctrlRoutingMonitor.Content = null;
+            m_ctrlProcessorContents.ClearContentsTabItems();
+            m_ctrlProcessorLevelMonitor.ClearContentsTabItems();
             m_boxContents = null;
+            m_boxLevelMonitor = null;
         }
 
         /// <summary>
@@ -393,7 +420,7 @@ namespace MELDARIA.LANVEMEX.Manager
         }
 
         /// <summary>
-        /// フローパネルのタブが変わった。
+        /// フローパネルのタブが変わった: そのフローパネルのターゲットを表示に反映する(RefreshActiveTarget)。
         /// </summary>
         public void ChangeActiveFlowPanel(FlowPanelType nFlowPanelType)
         {
@@ -406,7 +433,8 @@ namespace MELDARIA.LANVEMEX.Manager
         }
 
         /// <summary>
-        /// ターゲットボックスを表示に反映する: ボックスボタンのアクティブ表示とコンテンツビュー。
+        /// ターゲットボックスを表示に反映する: ボックスボタンのアクティブ表示、コンテンツビューの表示と項目、
+        /// メータのボックスではレベルモニタのタブ。
         /// </summary>
         public void RefreshActiveTarget()
         {
@@ -418,17 +446,39 @@ namespace MELDARIA.LANVEMEX.Manager
             TargetBox boxNow = chief.GetUnitActiveTargetBox(TargetBoxType.Now);
             TargetBox boxPre = chief.GetUnitActiveTargetBox(TargetBoxType.Pre);
             m_manFlowMatrixView.SetBoxButtonActiveNonActive(boxNow, boxPre);
+            // マトリクスのフローパネルではコンテンツビューを隠す
+            RefreshContentsViewPlacement();
 
-            if (boxNow == null || boxNow.IsMeter)
+            if (boxNow == null)
             {
+                // アクティブなフローパネルにターゲットが無い(マトリクスなど): 表示するボックスは無い
+                m_ctrlProcessorContents.ClearContentsTabItems();
+                m_boxContents = null;
+                return;
+            }
+            if (boxNow.IsMeter)
+            {
+                // メータのボックスはレベルモニタのタブを選ぶ
+                if (m_boxLevelMonitor == null || !m_boxLevelMonitor.Equals(boxNow))
+                {
+                    TargetBox boxPreMeter = m_boxLevelMonitor;
+                    m_boxLevelMonitor = boxNow;
+                    ChangeLevelMonitorProcessor(boxPreMeter);
+                }
                 return;
             }
             if (m_boxContents == null || !m_boxContents.Equals(boxNow) || m_ctrlContents.Content == null)
             {
-                ProcessorManager manProcessor = ActiveUnitManager as ProcessorManager;
-                WindowManagerBase manWnd = manProcessor.GetWndManager(boxNow);
-                m_ctrlContents.Content = manWnd != null ? manWnd.CreateAnotherView() : null;
+                // 表示中のボックス(同じユニットのもの)と種類を比べて項目を作る
+                BoxButton btnPre = (m_boxContents != null && m_boxContents.UnitID == boxNow.UnitID && m_ctrlContents.Content != null)
+                    ? m_manFlowMatrixView.GetBoxButton(m_boxContents) : null;
+                BoxButton btnTarget = m_manFlowMatrixView.GetBoxButton(boxNow);
                 m_boxContents = boxNow;
+                m_ctrlContents.Content = m_ctrlProcessorContents;
+                if (btnTarget != null)
+                {
+                    ChangeContentsItems(btnTarget, btnPre);
+                }
             }
             if (ViewSettings.GetInstance().GetVisible(ViewKind.RoutingMonitorView))
             {
@@ -436,6 +486,60 @@ namespace MELDARIA.LANVEMEX.Manager
                     new ChannelAreaInfo[] { ChannelAreaInfo.GetChannelAreaInfo(boxNow.ChArea, boxNow.Channel) },
                     GetRMArea(boxNow.ChArea));
             }
+        }
+
+        /// <summary>
+        /// コンテンツビューの項目をボックスのものにする: ボックスの編集画面と、フェーダー種別のボックスではそのチャンネル
+        /// 領域のフェーダー一覧。表示中のボックスと種類が同じなら、種類によって項目をそのまま使うか、先頭の項目
+        /// (ボックスの編集画面)だけを置き換える。
+        /// </summary>
+        private void ChangeContentsItems(BoxButton btnTarget, BoxButton btnPre)
+        {
+            ProcessorManager manProcessor = ActiveUnitManager as ProcessorManager;
+            ContentsControl ctrl = m_ctrlProcessorContents;
+            IBoxButtonWindowManager manWnd = btnTarget.WindowManager;
+            // 作り直す前のタブ
+            ContentsType nPreContentsType = ctrl.ActiveContentsType;
+            bool bSameBoxType = btnPre != null && btnPre.BoxType == btnTarget.BoxType;
+
+            if (!bSameBoxType || !TargetBoxButtonManager.IsTheSameContentsViewBoxType(btnTarget.BoxType))
+            {
+                if (bSameBoxType && TargetBoxButtonManager.IsCanReplaceContentsViewBoxType(btnTarget.BoxType))
+                {
+                    // 先頭の項目だけを置き換え、他のタブはそのまま
+                    if (manWnd != null)
+                    {
+                        ctrl.ReplaceContentsItem(0, manProcessor.CreateCanReplaceContentsItem(btnTarget.BoxType, manWnd));
+                    }
+                }
+                else
+                {
+                    if (manWnd != null)
+                    {
+                        ContentsItem[] contentsItems = manProcessor.CreateBoxButtonContentsItems(btnTarget.BoxType, manWnd
+                                                            , ChannelAreaInfo.GetChannelAreaInfo(btnTarget.ChArea, btnTarget.Channel));
+                        ctrl.ClearContentsTabItems();
+                        foreach (ContentsItem item in contentsItems)
+                        {
+                            ctrl.AddContentsItem(item);
+                        }
+                    }
+                    // ボックスの設定画面のタブにしておく
+                    ctrl.ActiveContentsType = ContentsType.OnlyOneType;
+                }
+            }
+
+            // 同じ種類のボックスで、タブを保つ種類なら前のタブに合わせる
+            if (bSameBoxType && TargetBoxButtonManager.IsTheSameContentsTabSelectionBoxType(btnTarget.BoxType))
+            {
+                ctrl.ActiveContentsType = nPreContentsType;
+            }
+            // フェーダー種別はフェーダー一覧のタブ
+            if (TargetBoxButtonManager.IsFaderBox(btnTarget.BoxType))
+            {
+                ctrl.ActiveContentsType = DataConst.GetFaderContentsType(btnTarget.ChArea);
+            }
+            ctrl.ActivateChannel();
         }
 
         private static RMAREA GetRMArea(CHAREA nChArea)
@@ -536,6 +640,55 @@ namespace MELDARIA.LANVEMEX.Manager
             m_ctrlLevelMonitor.Content = manLevel != null ? manLevel.CreateView() : null;
         }
 
+        /// <summary>
+        /// レベルモニタの内容を作り直す: コンソールは現在のフェーダーレイヤのもの、プロセッサはレベルエリアごとの一覧。
+        /// </summary>
+        private void RefreshLevelMonitorContents()
+        {
+            if (IsProcessorView)
+            {
+                ChangeLevelMonitorProcessor(m_boxLevelMonitor);
+            }
+            else
+            {
+                ChangeLevelMonitorConsoleFaderLayer();
+            }
+        }
+
+        /// <summary>
+        /// プロセッサのレベルモニタを作り直す: レベルエリアごとのレベルモニタ一覧を入れ、レベルモニタのメータの
+        /// タブを選ぶ。メータの種類が前(boxPreMeter)と同じで、タブを保つ種類なら前のタブのままにする。
+        /// </summary>
+        private void ChangeLevelMonitorProcessor(TargetBox boxPreMeter)
+        {
+            ProcessorManager manProcessor = ActiveUnitManager as ProcessorManager;
+            ContentsControl ctrl = m_ctrlProcessorLevelMonitor;
+            // 作り直す前のタブ
+            ContentsType nPreContentsType = ctrl.ActiveContentsType;
+
+            List<ContentsItem> colContentsItems = new List<ContentsItem>();
+            // TargetBoxButtonManager は使わない
+            manProcessor.CreateLevelMonitorContentsItem(ref colContentsItems, null);
+            ctrl.ClearContentsTabItems();
+            foreach (ContentsItem item in colContentsItems)
+            {
+                ctrl.AddContentsItem(item);
+            }
+
+            ctrl.ActiveContentsType = nPreContentsType;
+            if (m_boxLevelMonitor != null)
+            {
+                BOXTYPE nMeterBoxType = DataConst.GetMeterBoxType(m_boxLevelMonitor.ChArea, m_boxLevelMonitor.Order);
+                if (boxPreMeter == null || nMeterBoxType != DataConst.GetMeterBoxType(boxPreMeter.ChArea, boxPreMeter.Order)
+                    || !TargetBoxButtonManager.IsTheSameContentsTabSelectionBoxType(nMeterBoxType))
+                {
+                    ctrl.ActiveContentsType = DataConst.GetMeterContentsType(m_boxLevelMonitor.ChArea, nMeterBoxType);
+                }
+            }
+            m_ctrlLevelMonitor.Content = ctrl;
+            ctrl.ActivateChannel();
+        }
+
         #endregion
 
         #region Views
@@ -601,7 +754,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 case ViewKind.Contents:
                     return !IsContentsViewHideScene;
                 case ViewKind.ConsoleLevelMonitor:
-                    return !IsProcessorView && IsActiveUnitOnline;
+                    return IsActiveUnitOnline;
                 case ViewKind.RoutingMonitorView:
                     return IsProcessorView;
             }
@@ -624,33 +777,34 @@ namespace MELDARIA.LANVEMEX.Manager
             }
 
             ViewSettings vs = ViewSettings.GetInstance();
+            // コンテンツビューはプロセッサだけ(IsContentsViewHideScene)
+            if (IsShowView(ViewKind.Contents) && vs.GetDockState(ViewKind.Contents))
+            {
+                CloseFloatingWindow(m_ctrlContents, ViewKind.Contents);
+                DetachFromParent(m_ctrlContents);
+                m_ctrlContents.Height = vs.GetViewPARAM(ViewKind.Contents).DockHeight;
+                DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
+                dockMainView.Children.Add(m_ctrlContents);
+            }
+            // レベルモニタはコンソールとプロセッサ。内容は続く RefreshMainViewFloatingWindow が入れる
+            if (IsShowView(ViewKind.ConsoleLevelMonitor) && vs.GetDockState(ViewKind.ConsoleLevelMonitor))
+            {
+                CloseFloatingWindow(m_ctrlLevelMonitor, ViewKind.ConsoleLevelMonitor);
+                DetachFromParent(m_ctrlLevelMonitor);
+                ViewPARAM param = vs.GetViewPARAM(ViewKind.ConsoleLevelMonitor);
+                m_ctrlLevelMonitor.Height = param.DockHeight;
+                // Splitter true: 下、false: 上
+                DockPanel.SetDock(m_ctrlLevelMonitor, param.Splitter ? Dock.Bottom : Dock.Top);
+                dockMainView.Children.Add(m_ctrlLevelMonitor);
+            }
             if (IsProcessorView)
             {
-                if (IsShowView(ViewKind.Contents) && vs.GetDockState(ViewKind.Contents))
-                {
-                    CloseFloatingWindow(m_ctrlContents, ViewKind.Contents);
-                    DetachFromParent(m_ctrlContents);
-                    m_ctrlContents.Height = vs.GetViewPARAM(ViewKind.Contents).DockHeight;
-                    DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
-                    dockMainView.Children.Add(m_ctrlContents);
-                }
                 ContentControl ctcMain = m_manFlowMatrixView.CreateView();
                 DetachFromParent(ctcMain);
                 dockMainView.Children.Add(ctcMain);
             }
             else
             {
-                if (IsShowView(ViewKind.ConsoleLevelMonitor) && vs.GetDockState(ViewKind.ConsoleLevelMonitor))
-                {
-                    ChangeLevelMonitorConsoleFaderLayer();
-                    CloseFloatingWindow(m_ctrlLevelMonitor, ViewKind.ConsoleLevelMonitor);
-                    DetachFromParent(m_ctrlLevelMonitor);
-                    ViewPARAM param = vs.GetViewPARAM(ViewKind.ConsoleLevelMonitor);
-                    m_ctrlLevelMonitor.Height = param.DockHeight;
-                    // Splitter true: 下、false: 上
-                    DockPanel.SetDock(m_ctrlLevelMonitor, param.Splitter ? Dock.Bottom : Dock.Top);
-                    dockMainView.Children.Add(m_ctrlLevelMonitor);
-                }
                 ContentControl ctcMain = m_manConsoleView.CreateView();
                 DetachFromParent(ctcMain);
                 dockMainView.Children.Add(ctcMain);
@@ -666,7 +820,7 @@ namespace MELDARIA.LANVEMEX.Manager
             RefreshFloatingWindow(m_ctrlContents, ViewKind.Contents, !ViewSettings.GetInstance().GetDockState(ViewKind.Contents));
             if (IsShowView(ViewKind.ConsoleLevelMonitor))
             {
-                ChangeLevelMonitorConsoleFaderLayer();
+                RefreshLevelMonitorContents();
             }
             RefreshFloatingWindow(m_ctrlLevelMonitor, ViewKind.ConsoleLevelMonitor, !ViewSettings.GetInstance().GetDockState(ViewKind.ConsoleLevelMonitor));
             RefreshFloatingWindow(m_ctrlRoutingMonitor, ViewKind.RoutingMonitorView, true);
@@ -688,6 +842,35 @@ namespace MELDARIA.LANVEMEX.Manager
                     manAllMute.Detach();
                     m_wndAllMute = null;
                 }
+            }
+        }
+
+        /// <summary>
+        /// コンテンツビューをフローパネルのタブに合わせて置く: マトリクスのタブでは外し(IsContentsViewHideScene)、
+        /// それ以外では設定どおりメインビューの下にドッキング、またはフローティングにする。
+        /// </summary>
+        private void RefreshContentsViewPlacement()
+        {
+            ViewSettings vs = ViewSettings.GetInstance();
+            RefreshFloatingWindow(m_ctrlContents, ViewKind.Contents, !vs.GetDockState(ViewKind.Contents));
+            if (m_dockMainView == null)
+            {
+                return;
+            }
+            if (IsShowView(ViewKind.Contents) && vs.GetDockState(ViewKind.Contents))
+            {
+                if (m_ctrlContents.Parent != m_dockMainView)
+                {
+                    DetachFromParent(m_ctrlContents);
+                    m_ctrlContents.Height = vs.GetViewPARAM(ViewKind.Contents).DockHeight;
+                    DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
+                    // ReplaceDockPanelChildren と同じく先頭(メインビューより前)に置く
+                    m_dockMainView.Children.Insert(0, m_ctrlContents);
+                }
+            }
+            else if (m_ctrlContents.Parent == m_dockMainView)
+            {
+                m_dockMainView.Children.Remove(m_ctrlContents);
             }
         }
 

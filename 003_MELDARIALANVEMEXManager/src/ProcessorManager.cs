@@ -712,9 +712,16 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public MELDARIA.LANVEMEXCtrl.ContentsItem[] CreateBoxButtonContentsItems(BOXTYPE nBoxType, MELDARIA.FlowView.IBoxButtonWindowManager manWnd, TargetBoxButtonManager manTargetBoxButton)
         {
+            return CreateBoxButtonContentsItems(nBoxType, manWnd, manTargetBoxButton.ActiveTargetContentsChannelAreaInfo);
+        }
+
+        /// <summary>
+        /// ボックスのコンテンツビューの項目(設定を表示するチャンネル領域情報を直接渡す)。
+        /// </summary>
+        public MELDARIA.LANVEMEXCtrl.ContentsItem[] CreateBoxButtonContentsItems(BOXTYPE nBoxType, MELDARIA.FlowView.IBoxButtonWindowManager manWnd, ChannelAreaInfo cai)
+        {
             var lstItem = new List<MELDARIA.LANVEMEXCtrl.ContentsItem>();
             lstItem.Add(CreateCanReplaceContentsItem(nBoxType, manWnd));
-            ChannelAreaInfo cai = manTargetBoxButton.ActiveTargetContentsChannelAreaInfo;
             if (TargetBoxButtonManager.IsFaderBox(nBoxType) && cai != null)
             {
                 FaderAllManager manFaderAll = GetFaderAllManager(cai.ChArea);
