@@ -34,8 +34,14 @@ namespace D2000GUI.Tests
             // one input pair on the first fader key, so that input 1's parameters are in use
             ChannelAttribute ca = DataConfig.GetDB(nUnitID).GetChannelInfo().Keys.First();
             DataConfig.GetDB(nUnitID).SetChannelInfo(new ChannelInfoCollection { { ca, new ChannelInfo(CHAREA.Input, 1) } });
+            // ApplyUnitConfig: D2KSPUnit.OnChannelInfoChanged, then the work area is loaded
             DataParam.GetDB(nUnitID).ChannelInfoChanged(dtNow);
+            DataDynamic.GetDB(nUnitID).ChannelInfoChanged();
             DataParam.GetDB(nUnitID).Load(DataStatic.CurrentMemoryNo, true, false);
+            // CreateUnit's end, as OpenFile's (D2KSPUnit.InitializeDataDynamic between the two is
+            // left out: nothing here reads the dynamic tables)
+            DataStatic.GetDB(nUnitID).OnCompleteLoading();
+            DataStatic.OnCompleteLoadingAll();
         }
 
         private static void CloseProject()
@@ -176,6 +182,24 @@ namespace D2000GUI.Tests
                     NewUnit(nUnitID);
                 }
             }
+        }
+
+        [Fact]
+        public void NewUnitTellsTheMemoryViewTheCurrentMemory()
+        {
+            // MemoryViewPanel takes DataStatic.CurrentMemoryNo when MemoryNoChanged is raised
+            int nNotified = -1;
+            EventHandler handler = delegate { nNotified = DataStatic.CurrentMemoryNo; };
+            DataStatic.MemoryNoChanged += handler;
+            try
+            {
+                NewUnit(Unit);
+            }
+            finally
+            {
+                DataStatic.MemoryNoChanged -= handler;
+            }
+            Assert.Equal(DataStatic.CurrentMemoryNo, nNotified);
         }
 
         // ---- rules ----

@@ -293,8 +293,10 @@ namespace MELDARIA.LANVEMEX.Manager
             D2KSPUnit unit = CreateProcessor(nUnitID);
             unit.Initialize();
             ApplyUnitConfig(unit, ucp);
+            DataStatic.GetDB(nUnitID).OnCompleteLoading();
             unit.InitializeDataDynamic();
             unit.Initialize();
+            DataStatic.OnCompleteLoadingAll();
             IsModified = true;
             return unit;
         }
@@ -354,6 +356,9 @@ namespace MELDARIA.LANVEMEX.Manager
             unit.ApplyChannelInfo(ucp);
             unit.ApplyStereoCfg(ucp);
             unit.ApplyBusInfo(ucp);
+            // チャンネル数に合わせてパラメータを有効/無効にし、作業領域に読み込む
+            unit.OnChannelInfoChanged(DateTime.UtcNow);
+            DataParam.GetDB(unit.UnitID).Load(DataStatic.CurrentMemoryNo, true, false);
             ucp.ApplyMonitorCfg();
             unit.ApplyFilterNumInfo(ucp, DataParam.GetDB(unit.UnitID));
             unit.RecreateEQChnl(true);
