@@ -9,6 +9,7 @@ using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Wnd;
 using MELDARIA.LANVEMEXCtrl;
 using MELDARIA.RoutingMonitor;
+using MELDARIA.WPFHelper;
 
 namespace MELDARIA.LANVEMEX.Manager
 {
@@ -73,6 +74,8 @@ namespace MELDARIA.LANVEMEX.Manager
             };
             m_ctrlProcessorContents = new ContentsControl(ViewKind.Contents, dlgGetContentsTargetChannelAreaInfo, dlgGetLevelMonitorTargetLevelAreaInfo);
             m_ctrlProcessorLevelMonitor = new ContentsControl(ViewKind.ConsoleLevelMonitor, dlgGetContentsTargetChannelAreaInfo, dlgGetLevelMonitorTargetLevelAreaInfo);
+            m_ctrlProcessorContents.DockAction += DockActionHandler;
+            m_ctrlProcessorLevelMonitor.DockAction += DockActionHandler;
         }
 
         public static MainWindowDirector Instance
@@ -712,6 +715,28 @@ namespace MELDARIA.LANVEMEX.Manager
             if (!vs.GetVisible(nViewKind))
             {
                 vs.ChangeSetVisible(nViewKind, true);
+            }
+        }
+
+        /// <summary>
+        /// ContentsControl のドッキング切替ボタン: そのビューのドッキング/フローティングを反転し、ビューを置き直す。
+        /// </summary>
+        private void DockActionHandler(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                ContentsControl view = e.Source as ContentsControl;
+                if (view != null && m_dockMainView != null)
+                {
+                    ChangeSetDockingFloating(view.ViewKind, !ViewSettings.GetInstance().GetDockState(view.ViewKind));
+                    ReplaceDockPanelChildren(ref m_dockMainView);
+                    RefreshMainViewFloatingWindow();
+                    RefreshActiveTarget();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                LoggingHelper.ErrorLog(ex);
             }
         }
 
