@@ -51,7 +51,7 @@ namespace MELDARIA.LANVEMEXCtrl
                     bind.Source = ChangeSafeInfo;
                     bind.NotifyOnTargetUpdated = true;
                     chkSafe.DataContext = ChangeSafeInfo;
-                    chkSafe.SetBinding(TextBox.TextProperty, bind);
+                    chkSafe.SetBinding(CheckBox.IsCheckedProperty, bind);
                 };
             setBinding(m_chkSafe_a, "Safe_a");
             setBinding(m_chkSafe_b, "Safe_b");
