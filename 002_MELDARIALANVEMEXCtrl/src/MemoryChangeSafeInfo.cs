@@ -87,7 +87,7 @@ namespace MELDARIA.LANVEMEXCtrl
                 // Indexer assignment adds the key when it is absent, so after any set the
                 // dictionary always holds an entry for this group.
                 ChangeSafe[ChangeSafeGroup.セーフI] = value;
-                NotifyPropertyChange("bSafe_a");
+                NotifyPropertyChange("Safe_a");
             }
         }
         /// <summary>
@@ -100,7 +100,7 @@ namespace MELDARIA.LANVEMEXCtrl
             {
                 m_bSafe_b = value;
                 ChangeSafe[ChangeSafeGroup.セーフII] = value;
-                NotifyPropertyChange("bSafe_b");
+                NotifyPropertyChange("Safe_b");
             }
         }
         /// <summary>
@@ -113,7 +113,7 @@ namespace MELDARIA.LANVEMEXCtrl
             {
                 m_bSafe_c = value;
                 ChangeSafe[ChangeSafeGroup.録音] = value;
-                NotifyPropertyChange("bSafe_c");
+                NotifyPropertyChange("Safe_c");
             }
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace MELDARIA.LANVEMEXCtrl
             {
                 m_bSafe_d = value;
                 ChangeSafe[ChangeSafeGroup.ベーシック] = value;
-                NotifyPropertyChange("bSafe_d");
+                NotifyPropertyChange("Safe_d");
             }
         }
 
