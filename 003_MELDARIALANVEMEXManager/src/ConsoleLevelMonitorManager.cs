@@ -100,7 +100,7 @@ namespace MELDARIA.LANVEMEX.Manager
             foreach( UnitIDType uid in DataConst.UnitIDEnumeration() )
             {
                 // Units that don't exist, or whose level collection is null, are left out of the
-                // dictionary. Lookups on them later fail.
+                // dictionary. Positions targeting them are skipped later.
                 if (DataStatic.IsExistingUnitID(uid))
                 {
                     LevelStatusObjCollection lsoc = DataDynamic.GetDB(uid).GetLevelStatusObj();
@@ -133,7 +133,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     // A target unit ID of 0 means nothing is assigned to this position, so both
                     // slots stay null.
-                    if (cch.CCA.TargetUnitID != 0)
+                    if (cch.CCA.TargetUnitID != 0 && dLSOC.ContainsKey(cch.CCA.TargetUnitID))
                     {
                         bool isStereo = false;
                         bool isStereoLeft = false;
@@ -151,9 +151,8 @@ namespace MELDARIA.LANVEMEX.Manager
                         
                         if (!isStereo)
                         {
-                            // The indexer throws KeyNotFoundException if the target unit was left
-                            // out of dLSOC. ViewLoaded catches and logs it, and then nothing is
-                            // bound to the panel.
+                            // Positions whose target unit was left out of dLSOC are skipped above,
+                            // so both of their slots stay null.
                             foreach( LevelStatusObj lso in (Collection<LevelStatusObj>)dLSOC[cch.CCA.TargetUnitID])
                             {
                                 if( lso.AreaInfo.LevelArea == cch.CCA.MeterArea &&
