@@ -19,7 +19,7 @@ namespace MELDARIA.LANVEMEX.Manager
 
         private TCPAsyncClient m_ctrl = null;
         /// <summary>
-        /// A single queue, created once, is shared by every connection this instance makes.
+        /// A fresh queue is created for each connection this instance makes.
         /// </summary>
         private FIFOQueue m_rcvQueue = new FIFOQueue(g_nReceiveBufferLength);
 
@@ -78,7 +78,7 @@ namespace MELDARIA.LANVEMEX.Manager
         
         /// <summary>
         /// Each member is closed and set to null, so calling this again does nothing; after it runs
-        /// the instance cannot start its timers again.
+        /// only the next BeginConnect restores the disconnect timer.
         /// </summary>
         protected virtual void DeleteResource()
         {
@@ -194,6 +194,10 @@ namespace MELDARIA.LANVEMEX.Manager
                 // The version row is cleared before every connect attempt, so stale version data
                 // never outlives the previous link.
                 Clear2012CVersion(this.ConsoleID);
+                m_bDisconnect = false;
+                m_rcvQueue = new FIFOQueue(g_nReceiveBufferLength);
+                if (m_thTimeoutDisconnect == null)
+                    m_thTimeoutDisconnect = new TimerHelper();
                 m_ctrl = new TCPAsyncClient(OnClose);
 				m_ctrl.BeginConnect(new IPEndPoint(m_ipaTarget, PortNo), OnConnect);
             }
