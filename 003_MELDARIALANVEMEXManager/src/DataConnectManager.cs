@@ -346,6 +346,10 @@ namespace MELDARIA.LANVEMEX.Manager {
 
 					//閉じる
 					bw.Close();
+				} else {
+					// Nothing of this table is to be queried: nothing is sent, so go on with the
+					// next queued query.
+					QueryEditParam();
 				}
 			}
 
@@ -414,8 +418,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 				ProcessQuery(command);
 			} else {
 				// Completion fires once the queue is empty; a command whose CreateQueryEditData
-				// yields zero entries sends nothing and starts no timer, and no reply will come
-				// back to drive the next step.
+				// yields zero entries is skipped and the next queued query runs instead.
 				if (NotifyCompleteEvent != null) {
 					NotifyCompleteEvent(this, new NotifyDataConnectEventArgs(this));
 				}
