@@ -110,16 +110,33 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             try
             {
-                // Only a MatrixCtrl source releases its handlers. Each handler was added once in
-                // CreateMatrixCtrlView.
+                // Only a MatrixCtrl source releases its handlers. Each handler was added in
+                // CreateMatrixCtrlView and is added again when the control is loaded again.
                 var matrixCtrl = e.OriginalSource as MELDARIA.MatrixCtrl.MatrixCtrl;
 
                 if (matrixCtrl != null)
                 {
                     // Both handlers are removed together, so an unloaded control no longer marks
-                    // the document modified.
+                    // the document modified until it is loaded again.
                     matrixCtrl.Unloaded -= ViewUnloaded;
                     matrixCtrl.ChangeSafeGroupChanged -= view_ChangeSafeGroupChanged;
+                    matrixCtrl.Loaded -= ViewReloaded;
+                    matrixCtrl.Loaded += ViewReloaded;
+                }
+            }
+            catch (Exception ex) { LoggingHelper.ErrorLog(ex); }
+        }
+
+        private void ViewReloaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var matrixCtrl = sender as MELDARIA.MatrixCtrl.MatrixCtrl;
+                if (matrixCtrl != null)
+                {
+                    matrixCtrl.Loaded -= ViewReloaded;
+                    matrixCtrl.Unloaded += ViewUnloaded;
+                    matrixCtrl.ChangeSafeGroupChanged += view_ChangeSafeGroupChanged;
                 }
             }
             catch (Exception ex) { LoggingHelper.ErrorLog(ex); }
