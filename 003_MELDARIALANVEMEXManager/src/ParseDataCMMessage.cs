@@ -139,6 +139,7 @@ namespace MELDARIA.LANVEMEX.Manager
                         Data.Add(BitConverter.ToUInt32(bDataContents, i * 4));
                     }
 
+                    m_bWaitContents = false;
                     bRes = true;
                 }
             }
