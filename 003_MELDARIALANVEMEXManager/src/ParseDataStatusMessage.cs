@@ -181,6 +181,7 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     // 内容アクセス用
                     byte[] bDataContents = fq.Read(ContentsLength);
+                    m_bWaitContents = false;
 
                     MemoryStream ms = new MemoryStream(bDataContents);
                     BinaryReader br = new BinaryReader(ms);
