@@ -91,13 +91,15 @@ namespace MELDARIA.LANVEMEX.Manager
                             List<EQChnlObj> lstTarget;
 
                             lstTarget = lstData.QueryEQChnlList(this.BoxType);
-                            // The rebuild adds only per-channel entries and no combined curve at
-                            // the end.
+                            // The rebuild adds per-channel entries and the combined curve at the
+                            // end, as the constructor does.
                             foreach (EQChnlObj eqobj in lstTarget)
                             {
                                 m_liCollection.Add(new GraphLineInfo(eqobj.Channel));
                                 m_lstEQChnlData.Add(new ResponseChnlObj(eqobj, m_gc));
                             }
+                            m_liCollection.Add(new GraphLineInfo(0)); //마지막 컨트롤은 합성
+                            m_lstEQChnlData.Add(new SynthesisChnlObj(lstTarget));
                         }
 					}
 
