@@ -475,6 +475,12 @@ namespace MELDARIA.LANVEMEXNetwork
                             this.m_tscInvalid.Clear();
                             this.m_tscTarget.Clear();
 
+                            if (this.m_lstQueryID.Count < 1 && this.m_dlgWaitForFinish != null) {
+                                var dlg = this.m_dlgWaitForFinish;
+                                this.m_dlgWaitForFinish = null;
+                                dlg.Close();
+                            }
+
                             this.m_btnStart.IsEnabled = true;
                         }
                         else
