@@ -743,6 +743,15 @@ namespace MELDARIA.LANVEMEXNetwork
                             this.m_tscInvalid.Clear();
                             this.m_tscTarget.Clear();
 
+                            // 問合せが無い場合は finish を閉じる。
+                            if (this.m_lstQueryID.Count < 1 && this.m_dlgWaitForFinish != null)
+                            {
+                                WaitForFinish dlg = this.m_dlgWaitForFinish;
+                                this.m_dlgWaitForFinish = null;
+
+                                dlg.Close();
+                            }
+
                             // start ボタンを有効化する。
                             this.m_btnStart.IsEnabled = true;
                         }
