@@ -281,7 +281,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 m_queReceive.Write(aryReceiveData);
 
                 // A parse that returns false means the reply is not complete yet; nothing is
-                // reported and the receive timer stays stopped until more data arrives.
+                // reported and the receive timer is started again to wait for the rest.
                 if (pm.Parsing(m_queReceive) && pm.Command == DataEditCommand.QueryConsoleIP)
                 {
                     Action<byte[]> setIP = null;
@@ -346,6 +346,10 @@ namespace MELDARIA.LANVEMEXNetwork
                     }
 
                     client.Disconnect();
+                }
+                else
+                {
+                    m_tmout.Start(TIMERKEY.RECEIVE, 5000);
                 }
             }
             catch (Exception exp)
