@@ -302,9 +302,11 @@ namespace MELDARIA.LANVEMEXNetwork
                                 if (tmpipaddr == 0)
                                 {
                                     // Fallback when the stored console address is missing or all
-                                    // zero: the queried address is compared without reversing the
-                                    // bytes, unlike the branch above.
-                                    tmpipaddr = BitConverter.ToUInt32(kvp.Value.GetAddressBytes(), 0);
+                                    // zero: the queried address is compared, reversed in the same
+                                    // way as the branch above.
+                                    bytes = kvp.Value.GetAddressBytes();
+                                    Array.Reverse(bytes);
+                                    tmpipaddr = BitConverter.ToUInt32(bytes, 0);
                                 }
                                 if (wkipaddr == tmpipaddr)
                                 {
@@ -423,6 +425,7 @@ namespace MELDARIA.LANVEMEXNetwork
                         if (tsi.UnitID == dlg.ResultID)
                         {
                             tsi.UnitID = Convert.ToInt32(oldID);
+                            this.m_dicAddress[oldID] = tsi.HostAddress;
                         }
                     }
                 }
