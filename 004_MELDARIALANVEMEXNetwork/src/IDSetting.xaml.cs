@@ -408,7 +408,7 @@ namespace MELDARIA.LANVEMEXNetwork
             try
             {
                 // 檢查搜尋是否成功
-                if (bSuccess)
+                if (bSuccess && !m_bIDChanging)
                 {
                     // A failed query adds nothing. The unit is left out of m_tscTarget, but it
                     // still counts toward emptying the query list.
