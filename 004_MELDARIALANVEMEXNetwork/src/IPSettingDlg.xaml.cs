@@ -93,11 +93,11 @@ namespace MELDARIA.LANVEMEXNetwork
                 {
                     InitEntries(m_aryHost, HostAddress.GetAddressBytes());
                 }
-                if (SubnetMask != null)
+                if (SubnetMask != null && m_arySubnet != null)
                 {
                     InitEntries(m_arySubnet, SubnetMask.GetAddressBytes());
                 }
-                if (DefaultGW != null)
+                if (DefaultGW != null && m_aryDG != null)
                 {
                     InitEntries(m_aryDG, DefaultGW.GetAddressBytes());
                 }
@@ -224,7 +224,14 @@ namespace MELDARIA.LANVEMEXNetwork
                     }
                 }
                 else if (m_aryDG.Contains(tb))
+                {
                     CheckEntries(m_aryDG);
+                    // The unit's own address is no clash here, so a gateway-only change is kept.
+                    if (m_btnOK.IsEnabled)
+                    {
+                        CheckValidHost(true);
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -393,7 +400,7 @@ namespace MELDARIA.LANVEMEXNetwork
             }
         }
 
-        private void CheckValidHost()
+        private void CheckValidHost(bool bSkipSelected = false)
         {
             string sHost = String.Format("{0}.{1}.{2}.{3}",
             m_tbHost1.Text, m_tbHost2.Text, m_tbHost3.Text, m_tbHost4.Text);
@@ -403,7 +410,7 @@ namespace MELDARIA.LANVEMEXNetwork
             foreach (TCPIPSettingInfo tsi in lstOthers)
             {
                 // An address already used by any other entry in the collection blocks OK.
-                if (tsi.HostAddress.Equals(ipNew))
+                if (tsi.HostAddress.Equals(ipNew) && !(bSkipSelected && tsi == SelectedInfo))
                     bIsCurrent = true;
             }
 
