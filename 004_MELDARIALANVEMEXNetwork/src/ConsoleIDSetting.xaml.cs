@@ -165,7 +165,8 @@ namespace MELDARIA.LANVEMEXNetwork
                 {
                     // Same rule as the Modify button: valid entries can always be edited, invalid
                     // ones only while valid consoles number fewer than the document's count.
-                    if (m_lvValid.Items.Contains(this.m_tsiActive) || this.m_tscValid.Count < this.m_nDocConsoleNum)
+                    if (m_lvValid.Items.Contains(this.m_tsiActive)
+                        || (this.m_tscInvalid.Contains(this.m_tsiActive) && this.m_tscValid.Count < this.m_nDocConsoleNum))
                     {
                         this.ModifySetting(this.m_tsiActive);
                     }

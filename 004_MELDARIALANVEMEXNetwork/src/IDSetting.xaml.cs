@@ -199,7 +199,8 @@ namespace MELDARIA.LANVEMEXNetwork
             try
             {
                 // 如果資料配置各項作用中則修復指派該組態給IP之Device ID
-                if (m_tsiActive != null)
+                if (m_tsiActive != null
+                    && (m_tscValid.Contains(m_tsiActive) || m_tscInvalid.Contains(m_tsiActive)))
                     ModifySetting(m_tsiActive);
             }
             catch (Exception ex)

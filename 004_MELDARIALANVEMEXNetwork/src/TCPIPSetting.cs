@@ -476,7 +476,8 @@ namespace MELDARIA.LANVEMEXNetwork
         {
             try
             {
-                if (m_tsiActive != null)
+                if (m_tsiActive != null
+                    && (this.m_tscValid.Contains(m_tsiActive) || this.m_tscInvalid.Contains(m_tsiActive)))
                 {
                     this.ModifySetting(m_tsiActive);
                 }
