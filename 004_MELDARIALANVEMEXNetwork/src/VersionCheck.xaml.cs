@@ -970,11 +970,17 @@ namespace MELDARIA.LANVEMEXNetwork
 					}
 				}
 
+				if (0 == m_lstQueryVersion.Count && 0 == m_lstQueryConsoleVersion.Count)
+				{
+					RefreshListControl();
+					return;
+				}
+
 				m_lblMessage.Text = LANVEMEX.Data.Properties.Resources.VER_MES_GETTINGVERSION;
 				m_dlgWaitForFinish = new WaitForFinish( LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO );
 				m_dlgWaitForFinish.Owner = ParentSheet;
-				// This call blocks until the last version callback closes the dialog. If
-				// m_tscDraft holds no 2008SP or 2012C unit, no callback runs to close it.
+				// This call blocks until the last version callback closes the dialog. It is
+				// shown only when at least one query is pending.
 				m_dlgWaitForFinish.ShowDialog();
 			}
 			catch (System.Exception excep)
