@@ -310,9 +310,9 @@ namespace MELDARIA.LANVEMEXUnitConfig
         /// <returns>値がtrueの場合は、キャンセルして次のページに戻る falseの場合はそのまま移動する。</returns>
         public bool OnWizardFinish()
         {
-            // Finish does not call OnSetInactive, so changes made on this page are not applied
-            // when the wizard is finished here.
-            return true;
+            // Finish calls OnSetInactive, so changes made on this page are applied when the
+            // wizard is finished here.
+            return OnSetInactive();
         }
 
         /// <summary>このページが表示される可能性があるかどうかの状態を返す</summary>
