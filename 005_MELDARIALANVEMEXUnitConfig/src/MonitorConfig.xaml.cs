@@ -239,7 +239,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
         /// <returns></returns>
         public bool OnWizardFinish()
         {
-            return true;
+            return OnSetInactive();
         }
 
 
