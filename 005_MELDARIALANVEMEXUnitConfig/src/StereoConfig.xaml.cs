@@ -200,9 +200,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
         /// <returns></returns>
         public bool OnWizardFinish()
         {
-            // Finish commits nothing, so only changes made before leaving by Back or Next reach
-            // m_ucp.
-            return true;
+            // Finish commits pending changes to m_ucp, as Back and Next do.
+            return OnSetInactive();
         }
 
 
