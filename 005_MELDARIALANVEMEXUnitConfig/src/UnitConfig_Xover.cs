@@ -74,7 +74,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
             Dictionary<int, XoverTemplateEnt> dicXoverEnt = new Dictionary<int, XoverTemplateEnt>();
             try
             {
-                using (FileStream fstm = new FileStream(sTemplatePath, FileMode.Open))
+                using (FileStream fstm = new FileStream(sTemplatePath, FileMode.Open, FileAccess.Read))
                 {
                     BinaryReader br = new BinaryReader(fstm);
 
