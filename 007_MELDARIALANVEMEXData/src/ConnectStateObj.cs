@@ -31,7 +31,7 @@ namespace MELDARIA.LANVEMEX.Data
             get { return m_cs; }
             set
             {
-                // ToolTipText is derived from the state, so both property names are raised
+                // ToolTipText and IsEnabled are derived from the state, so all three property names are raised
                 // whenever the state is set. Notifications fire even when the value has not
                 // changed.
                 m_cs = value;
@@ -39,6 +39,7 @@ namespace MELDARIA.LANVEMEX.Data
                 {
                     hd(this, new PropertyChangedEventArgs("ConnectState"));
                     hd(this, new PropertyChangedEventArgs("ToolTipText"));
+                    hd(this, new PropertyChangedEventArgs("IsEnabled"));
                 }
             }
         }
