@@ -170,9 +170,16 @@ namespace MELDARIA.LANVEMEX.Data
         {
             try
             {
-                // Each adapter notification adds another handler, so one adapter passed more than
-                // once fires the handler more than once.
-                e.DataAdapter.RowUpdated += new EventHandler<System.Data.Common.RowUpdatedEventArgs>(adpt_RowUpdated);
+                // The handler is added when the adapter is created and removed when it is
+                // released, so each live adapter carries one handler.
+                if (e.IsCreated)
+                {
+                    e.DataAdapter.RowUpdated += new EventHandler<System.Data.Common.RowUpdatedEventArgs>(adpt_RowUpdated);
+                }
+                else
+                {
+                    e.DataAdapter.RowUpdated -= new EventHandler<System.Data.Common.RowUpdatedEventArgs>(adpt_RowUpdated);
+                }
             }
             catch (Exception ex)
             {
