@@ -112,8 +112,13 @@ namespace MELDARIA.LANVEMEX.Data
 					cmd.ExecuteNonQuery();
 				}
 			}
-			catch( Exception )
+			catch( Exception exc )
 			{
+				//	例外の記録
+				LoggingHelper.ErrorLog( exc );
+
+				//	再度スローする
+				throw;
 			}
 		}
 
@@ -163,8 +168,7 @@ namespace MELDARIA.LANVEMEX.Data
 		{
 			//	条件設定用ディクショナリ作成
 			Dictionary<String, Object> dict = new Dictionary<string, object>();
-			// Only rows whose value is 0 are selected, so a row already set to 1 is never found
-			// here and the method returns false.
+			// The value only names the column to select; a null filter reads every row.
 			dict["USINGCHANGESAFE"] = 0;
 
 			//	値を取り出す
