@@ -205,12 +205,10 @@ namespace MELDARIA.LANVEMEX.Data
             DataTable dtSource = GetDataTable(TableName, sSQL);
             if (dtSource != null)
             {
-                // The count is taken from every row in the table, but a record is written only
-                // when a console and position pair from the enumerations matches a row. A row
-                // outside those pairs would make the count larger than the number of records
-                // written.
-                byte[] bCount = BitConverter.GetBytes(dtSource.Rows.Count);
-                ms.Write(bCount, 0, bCount.Length);
+                // A record is kept only when a console and position pair from the enumerations
+                // matches a row, and the count is taken from the kept records, so rows outside
+                // those pairs are neither counted nor written.
+                List<DBEntity> lstEnt = new List<DBEntity>();
                 // Returns the entity for the first row matching the pair, or null when none
                 // matches. Duplicate rows for a pair write only once.
                 Func<ConsoleIDType, int, DBEntity> func = (ConsoleIDType nConsoleID, int nPosition) =>
@@ -231,9 +229,13 @@ namespace MELDARIA.LANVEMEX.Data
                     {
                         DBEntity ent = func(nConsoleID, nPosition);
                         if (ent != null)
-                            ent.Write(ms);
+                            lstEnt.Add(ent);
                     }
                 }
+                byte[] bCount = BitConverter.GetBytes(lstEnt.Count);
+                ms.Write(bCount, 0, bCount.Length);
+                foreach (DBEntity entWrite in lstEnt)
+                    entWrite.Write(ms);
             }
         }
 
