@@ -72,10 +72,10 @@ namespace MELDARIA.LANVEMEX.Data {
 				var bw = new BinaryWriter( ms );
 				var nStatusParamLength = GetStatusParamLength( lstStatusParam );
 				foreach ( var nEID in lstSendEID ) {
-					// Records are written while the parameter bytes still fit in the stream's
+					// Records are written while the whole record still fits in the stream's
 					// capacity. Only EIDs actually written are returned, so the caller can resend
 					// the rest. Each record is one command byte followed by the parameters.
-					if ( ( ms.Position + nStatusParamLength ) <= ms.Capacity ) {
+					if ( ( ms.Position + 1 + nStatusParamLength ) <= ms.Capacity ) {
 						bw.Write( bCommand );
 						this.CreateStatusParam( nEID, bw, lstStatusParam, false );
 						lstResultEID.Add( nEID );
@@ -91,7 +91,7 @@ namespace MELDARIA.LANVEMEX.Data {
 				var bw = new BinaryWriter( ms );
 				var nStatusParamLength = GetStatusParamLength( lstStatusParam );
 				foreach ( var nEID in lstSendEID ) {
-					if ( ( ms.Position + nStatusParamLength ) <= ms.Capacity ) {
+					if ( ( ms.Position + 1 + nStatusParamLength ) <= ms.Capacity ) {
 						bw.Write( bCommand );
 						this.CreateStatusParam( nEID, bw, lstStatusParam, true );
 						lstResultEID.Add( nEID );
