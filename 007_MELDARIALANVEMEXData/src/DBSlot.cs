@@ -76,7 +76,7 @@ namespace MELDARIA.LANVEMEX.Data
             var cmd = Connection.CreateCommand();
 
 
-            // InputChNum and OutputChNum are not recomputed here.
+            // InputChNum and OutputChNum are recomputed after the rows are inserted.
             foreach (DataRow drRow in dtRows)
             {
 
@@ -91,7 +91,7 @@ namespace MELDARIA.LANVEMEX.Data
                 cmd.ExecuteNonQuery();
             }
 
-
+            CalcChannelNum();
         }
 
         /// <summary>
