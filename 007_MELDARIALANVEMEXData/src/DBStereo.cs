@@ -55,8 +55,10 @@ namespace MELDARIA.LANVEMEX.Data
 		/// <summary>装置初期化処理</summary>
 		public void Initialize()
 		{
-			// Every channel of each area gets a row with stereo off. Rows are appended without
-			// clearing first, so a second call adds duplicate rows.
+			// Every channel of each area gets a row with stereo off. The table is emptied first,
+			// so a second call does not add duplicate rows.
+			this.Delete();
+
 			DbCommand cmd = Connection.CreateCommand();
 
 			Action<CHAREA> func = (nChArea) => {
