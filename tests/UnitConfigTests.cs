@@ -169,6 +169,21 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
+        public void CrossoverSetStoredByUnitConfigIsSentOnEveryChannel()
+        {
+            StoreThreeWayCrossover();
+
+            // DataEditManager's send of all parameters: every channel of the set gets its gain
+            // and delay row flagged.
+            DataParam dbParam = DataParam.GetDB(Unit);
+            string sTable = DataParam.TableName.DBXoverGainDelay.ToString();
+            dbParam.ResetSendFlag(sTable, null);
+            dbParam.SetSendFlagForAll();
+
+            Assert.Equal(3, dbParam.GetSendEID(sTable).Count);
+        }
+
+        [Fact]
         public void SecurityUserLevelPasscodeAndProtectionAreStored()
         {
             // PasswordSettingDialog hands on a 16-byte passcode.

@@ -394,8 +394,10 @@ namespace MELDARIA.LANVEMEX.Data
 				string sExpr = String.Format("BOXNO > 0");
 				DataRow[] arrRows = dtSelect.Select(sExpr);
 				if (arrRows.Length > 0) {
-					// Only the first matching row is returned, so the result has at most one RID.
-					lstVal.Add(Convert.ToInt32(arrRows[0]["RID"]));
+					// Every matching row is returned, one RID per enabled channel.
+					foreach (DataRow dr in arrRows) {
+						lstVal.Add(Convert.ToInt32(dr["RID"]));
+					}
 				}
 			}
 
