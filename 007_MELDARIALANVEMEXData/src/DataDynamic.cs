@@ -1319,7 +1319,7 @@ namespace MELDARIA.LANVEMEX.Data
             {
                 // Only links that have already been looked up get changed;
                 // GetBetweenConnectStateObj seeds any others fresh later.
-                if (m_dicBetweenConnectStateObj.ContainsKey(tg))
+                if (m_dicBetweenConnectStateObj != null && m_dicBetweenConnectStateObj.ContainsKey(tg))
                 {
                     m_dicBetweenConnectStateObj[tg].ConnectState = ConnectState.Other;
                 }
@@ -1689,10 +1689,12 @@ namespace MELDARIA.LANVEMEX.Data
                                     // M1K、IOのモニタボタンを押して本画面にてCh有効化状態でモニタースルー状態で、本画面からAPP画面に切り替えるときに低確率でダニるⅱ 対策
                                     DataDynamic dyn = DataDynamic.GetDB(m_nUnitID);
                                     // GetDB returns null for a unit with no registered instance.
-                                    // IsDisabledMonSelChange looks up its own dictionary by
-                                    // UnitID, which throws if that unit never stored a value, and
-                                    // the catch block below does not cover the dispatched action.
-                                    if (dyn != null && dyn.IsDisabledMonSelChange == false)
+                                    // The disable flag is read from its dictionary by UnitID; a
+                                    // unit that never stored a value counts as not disabled.
+                                    bool bDisabled = false;
+                                    if (dyn != null && dyn.m_dicDisableMonSelChange != null)
+                                        dyn.m_dicDisableMonSelChange.TryGetValue(dyn.UnitID, out bDisabled);
+                                    if (dyn != null && bDisabled == false)
                                         DataDynamic.MonitorSelectChanged(this, new NotifyMonitorSelectChangedEventArgs(m_nUnitID, m_nChArea, m_nChannel));
                                 }
                             }
