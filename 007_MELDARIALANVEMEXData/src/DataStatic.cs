@@ -661,13 +661,18 @@ namespace MELDARIA.LANVEMEX.Data
                                 {
                                     dbfio.Load(cmd, nFileVersion);
                                 }
-                                catch (Exception)
+                                catch (Exception exLoad)
                                 {
+                                    LoggingHelper.ErrorLog(exLoad);
                                     try
                                     {
                                         if (tbFileVer9.ContainsKey(dbt.GetType()))
                                         {
                                             dbinitf = dbt as IRequireInitialize;
+                                        }
+                                        if (dbinitf != null)
+                                        {
+                                            dbinitf.Initialize();
                                         }
                                     }
                                     catch (Exception ex)
