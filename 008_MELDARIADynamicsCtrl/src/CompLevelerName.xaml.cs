@@ -124,6 +124,10 @@ namespace MELDARIA.DynamicsCtrl
             {
                 this.m_grdType.Visibility = Visibility.Hidden;
             }
+            else if (objCompLeveler != null)
+            {
+                this.m_grdType.Visibility = Visibility.Visible;
+            }
 
             ShowOrHideControls();
         }
