@@ -84,6 +84,18 @@ namespace D2000GUI.Tests
             Assert.Equal(0.0, fq.GetDelay(16000.0), 6);
         }
 
+        // Horn EQ: its corner follows the boost in half-dB steps, so that 20 kHz is raised by the
+        // boost; a boost below the first step (0.2 dB) takes the first step's corner, as 0.5 dB
+        // does, and raises 20 kHz less.
+        [Fact]
+        public void HornEQBelowTheFirstHalfDecibelStep()
+        {
+            double dStep = Response(Band(FILTERKIND.HornEQ, 20000, 0.5, 0)).GetAmplitude(20000.0);
+            Assert.Equal(0.5, dStep, 2);
+            double dSmall = Response(Band(FILTERKIND.HornEQ, 20000, 0.2, 0)).GetAmplitude(20000.0);
+            Assert.InRange(dSmall, 0.2, dStep - 0.05);
+        }
+
         // Crossover filters: a 12 dB Butterworth (Q = 1/sqrt2) is 3.01 dB down at its corner, and
         // one octave below a high-pass corner 10*log10(1 + 2^4) = 12.30 dB down; a high-pass and a
         // low-pass at the same corner cross there.

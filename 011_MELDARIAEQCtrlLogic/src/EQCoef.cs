@@ -585,8 +585,8 @@ namespace MELDARIA.EQCtrl.Logic
             // The frequency is not taken from the caller but looked up from gain in half-dB steps
             // and written back into eqParam. For example gain 0.5 gives index 0, gain 18 gives
             // index 35, the last entry. Convert.ToInt32 rounds to even, so gains between steps map
-            // to the nearest half-dB.
-            eqParam.dFreq = g_tbHEQFreq[Convert.ToInt32(eqParam.dGain * 2) - 1];
+            // to the nearest half-dB, and gains that round below the first step use index 0.
+            eqParam.dFreq = g_tbHEQFreq[Math.Max(Convert.ToInt32(eqParam.dGain * 2) - 1, 0)];
 
             #endregion
 
