@@ -137,8 +137,8 @@ namespace MELDARIA.EQCtrl.Logic
         }
 
         /// <summary>
-        /// Most preferences are saved only here, when the finalizer runs. ImportDirName and
-        /// LastSelectedImportType are written at once by their setters.
+        /// Preferences are also saved here, when the finalizer runs. Resolution, display mode,
+        /// ImportDirName and LastSelectedImportType are written at once by their setters.
         /// </summary>
         ~EQSettings()
         {
@@ -230,6 +230,8 @@ namespace MELDARIA.EQCtrl.Logic
         {
             m_bFreqIncrementsFine = bIsFineFreq;
             m_bGainIncrements = bIsFineGain ? 0.1 : 0.5;
+            ProfileHelper.WriteProfileString(m_sAppName, m_sKeyName, "FreqIncFine", m_bFreqIncrementsFine ? "1" : "0");
+            ProfileHelper.WriteProfileString(m_sAppName, m_sKeyName, "GainInc", m_bGainIncrements == 0.1 ? "1" : "0");
         }
 
         /// <summary>
@@ -251,6 +253,7 @@ namespace MELDARIA.EQCtrl.Logic
         public void SetQDispMode(QDispMode newMode)
         {
             m_nQDispMode = newMode;
+            ProfileHelper.WriteProfileInt(m_sAppName, m_sKeyName, "QDispMode", (int)m_nQDispMode);
             m_nDispOctaveModeChanged++;
             if (PropertyChanged != null)
             {
