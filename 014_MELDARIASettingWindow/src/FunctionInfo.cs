@@ -237,7 +237,11 @@ namespace MELDARIA.SettingWindow
             switch (Function)
             {
                 case CFSFunction.ModuleCtrl: // 入力モジュールの選択
-                    // Position must be 1 to 32 while this function is selected.
+                    // Position is 1 to 32 while this function is selected, or 0 for no position.
+                    if (Position == 0)
+                    {
+                        return String.Empty;
+                    }
                     return tbIDSlotText[Position - 1];
 
                 default:
