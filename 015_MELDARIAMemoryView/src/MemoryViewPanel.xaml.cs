@@ -113,8 +113,8 @@ namespace MELDARIA.MemoryView
                     // SetCurrentMemory below moves the list selection. That can raise
                     // SelectionChanged and run ResetButtonBasePanel again with the new current
                     // memory.
-                    ResetButtonBasePanel();         // 換記憶體
                     m_SelectPanel.SetCurrentMemory(nRecallNo);
+                    ResetButtonBasePanel();         // 換記憶體
                 }
             }
             catch (Exception ex)
@@ -395,7 +395,7 @@ namespace MELDARIA.MemoryView
 
             if (DataParam.IsEditing())
             {
-                bEnableStore = true;
+                bEnableStore = (m_nCurrentMemoryNo >= 1);
             }
 
             // Trash follows unsafe edits of the live memory, not of the panel's chosen number.
@@ -405,7 +405,7 @@ namespace MELDARIA.MemoryView
             }
 
             // Current memory doesn't no == what panel's has chosen.
-            if (m_nCurrentMemoryNo != DataStatic.CurrentMemoryNo)
+            if (m_nCurrentMemoryNo != DataStatic.CurrentMemoryNo && m_nCurrentMemoryNo >= 1)
             {
                 bEnableRecall = true;
                 bEnableStore = true;
