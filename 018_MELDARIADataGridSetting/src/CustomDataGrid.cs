@@ -72,7 +72,7 @@ namespace MELDARIA.DataGridSetting
 
                 int rowIndex = this.Items.IndexOf(this.CurrentItem),
                     rowMaxIndex = this.Items.Count,
-                    colIndex = this.SelectionUnit != DataGridSelectionUnit.FullRow ? this.Columns.IndexOf(this.CurrentColumn) : 0,
+                    colIndex = this.SelectionUnit != DataGridSelectionUnit.FullRow ? (this.CurrentColumn != null ? this.CurrentColumn.DisplayIndex : -1) : 0,
                     colMaxIndex = this.Columns.Count;
 
                 for (int tableRow = 0, gridRow = rowIndex; gridRow < rowMaxIndex && tableRow < table.Count; gridRow++, tableRow++)
