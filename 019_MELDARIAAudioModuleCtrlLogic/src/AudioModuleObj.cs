@@ -99,7 +99,7 @@ namespace MELDARIA.AudioModuleCtrl.Logic
                     value = 15;
                 }
                 SetInt32Value("LINESEL", value);
-                NotifyPropertyChange("LINESEL");
+                NotifyPropertyChange("LineSel");
             }
         }
         #endregion
