@@ -70,6 +70,7 @@ namespace MELDARIA.MeterPanel
             if (objLevel != null)
             {
                 ActiveObject = objLevel;
+                m_vbPanel.Visibility = Visibility.Visible;
                 m_ctrlMeter.BindParameter("Level", 96, 0);
                 m_ctrlMeter.DataContext = objLevel;
                 m_lblName.SetBinding(TextBlock.TextProperty, "Name");

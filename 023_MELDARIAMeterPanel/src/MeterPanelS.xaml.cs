@@ -44,6 +44,7 @@ namespace MELDARIA.MeterPanel
                     ActiveRObject = objLevelL;
                 }
 
+                this.m_vbPanel.Visibility = Visibility.Visible;
                 this.m_ctrlMeterL.BindParameter("Level", 96, 0);
                 this.m_ctrlMeterL.DataContext = ActiveLObject;
                 this.m_ctrlMeterR.BindParameter("Level", 96, 0);
