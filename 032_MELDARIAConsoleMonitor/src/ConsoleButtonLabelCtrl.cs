@@ -300,6 +300,7 @@ namespace MELDARIA.ConsoleMonitor
                 {
                     MonitorSWOn = true;
                     ChangeSetSELMONIButtonColor();
+                    m_btnSELMONI.CaptureMouse();
                 }
                 else
                 {
@@ -328,6 +329,7 @@ namespace MELDARIA.ConsoleMonitor
                 {
                     MonitorSWOn = false;
                     ChangeSetSELMONIButtonColor();
+                    m_btnSELMONI.ReleaseMouseCapture();
                 }
                 else
                 {
