@@ -158,8 +158,9 @@ namespace MELDARIA.ConsoleMonitor
             // redraw when the level changes.
             b.NotifyOnTargetUpdated = true;
             this.SetBinding(ConsoleLEDCtrl.LevelValueProperty, b);
-            // Each call adds another handler without removing the earlier one, so rebinding
-            // several times makes DrawLevelMeter run once per call on every update.
+            // The earlier handler is removed before adding, so DrawLevelMeter runs once per update
+            // however many times the control is rebound.
+            this.TargetUpdated -= new EventHandler<DataTransferEventArgs>(ConsoleLEDCtrl_TargetUpdated);
             this.TargetUpdated += new EventHandler<DataTransferEventArgs>(ConsoleLEDCtrl_TargetUpdated);
             
 

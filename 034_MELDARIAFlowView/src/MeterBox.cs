@@ -309,12 +309,15 @@ namespace MELDARIA.FlowView
             //if DataContext is null, xml not bind object.
             if (this.IsEnableMonitor)
             {
-                // The handlers are added each time BindObject runs, so a reused box that is bound
-                // again gets duplicate subscriptions.
+                // The earlier handlers are removed before adding, so a reused box that is bound
+                // again keeps one subscription each.
                 Button btnMon = this.m_BoxButton.Template.FindName("m_btnMonOn", this.m_BoxButton) as Button;
                 if (btnMon != null)
                 {
                     btnMon.Visibility = Visibility.Visible;
+                    this.TargetUpdated -= new EventHandler<DataTransferEventArgs>(this.MeterBox_TargetUpdated);
+                    btnMon.PreviewMouseLeftButtonDown -= new MouseButtonEventHandler(this.btnMon_PreviewMouseLeftButtonDown);
+                    btnMon.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(this.btnMon_PreviewMouseLeftButtonUp);
                     this.TargetUpdated +=new EventHandler<DataTransferEventArgs>(this.MeterBox_TargetUpdated);
                     btnMon.PreviewMouseLeftButtonDown +=new MouseButtonEventHandler(this.btnMon_PreviewMouseLeftButtonDown);
                     btnMon.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(this.btnMon_PreviewMouseLeftButtonUp);
