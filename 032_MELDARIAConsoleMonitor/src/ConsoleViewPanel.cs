@@ -380,7 +380,7 @@ namespace MELDARIA.ConsoleMonitor
 
             // Modules keep their previous binding when there is no status object or no assignment
             // for this position.
-            if (cfso != null && cci.CCA != null)
+            if (cfso != null && cci != null && cci.CCA != null)
             {
                 module.BindConsoleFaderObj(cci, cfso);
             }
@@ -405,7 +405,7 @@ namespace MELDARIA.ConsoleMonitor
                     nConsolePos);
 
             LANVEMEX.Data.UnitIDType nCurrentUnitID = LANVEMEX.Data.UnitIDType.NONE;
-            if (cci != null)
+            if (cci != null && cci.CCA != null)
                 nCurrentUnitID = cci.CCA.TargetUnitID;
 
             // The delegate gets the console position and the current unit, and returns true only
