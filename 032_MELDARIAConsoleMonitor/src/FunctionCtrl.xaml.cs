@@ -209,10 +209,13 @@ namespace MELDARIA.ConsoleMonitor
             }
 
             // setup tooltips
-            m_listToolTip[i-1].Content = cfsInfo.Name;
+            if (cfsInfo != null)
+            {
+               m_listToolTip[i-1].Content = cfsInfo.Name;
 
-            // An empty name leaves the label without a tooltip.
-            m_listLabel[i-1].ToolTip = (cfsInfo.Name == "" ? null : m_listToolTip[i-1]);
+               // An empty name leaves the label without a tooltip.
+               m_listLabel[i-1].ToolTip = (cfsInfo.Name == "" ? null : m_listToolTip[i-1]);
+            }
          }
       }
 
