@@ -81,7 +81,7 @@ namespace MELDARIA.PresetHelper
             {
                 if (pcfp.Valid == false)
                 {
-                    m_lstInvalid.Add(pcfp);
+                    if (!m_lstInvalid.Contains(pcfp)) m_lstInvalid.Add(pcfp);
                 }
                 else
                 {
