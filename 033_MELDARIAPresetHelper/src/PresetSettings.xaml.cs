@@ -209,7 +209,10 @@ namespace MELDARIA.PresetHelper
 			{
 				if ( !pcfp.Valid )
 				{
-					m_lstInvalid.Add( pcfp );
+					if ( !m_lstInvalid.Contains( pcfp ) )
+					{
+						m_lstInvalid.Add( pcfp );
+					}
 
 				}
 				else
