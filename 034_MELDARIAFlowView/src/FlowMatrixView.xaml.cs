@@ -205,9 +205,9 @@ namespace MELDARIA.FlowView
 		{
 			if ( m_tab.SelectedItem == m_tabInput || m_tab.SelectedItem == m_tabBus || m_tab.SelectedItem == m_tabOutput )
 			{
-				// Expects each flow tab's content to be a Grid whose first child is the FlowView;
-				// other content is cast to null or throws, and the exception is not caught here.
-				FlowView flowView = ( ( ( m_tab.SelectedItem as TabItem ).Content as Grid ).Children[0] as FlowView );
+				// Expects each flow tab's content to be the FlowView itself; other content is
+				// cast to null and nothing moves.
+				FlowView flowView = ( ( m_tab.SelectedItem as TabItem ).Content as FlowView );
 				if ( flowView != null )
 				{
 					ListBox lb = flowView.FindName("m_ListBox") as ListBox;
