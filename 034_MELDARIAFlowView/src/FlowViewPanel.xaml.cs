@@ -218,10 +218,12 @@ namespace MELDARIA.FlowView
             FlowView fv = null;
             switch (nType)
             {
-                case FlowPanelType.Input: fv = m_fvInput; break;
-                case FlowPanelType.Bus: fv = m_fvBus; break;
+                case FlowPanelType.Input:
+                case FlowPanelType.InputMeter: fv = m_fvInput; break;
+                case FlowPanelType.Bus:
+                case FlowPanelType.BusMeter: fv = m_fvBus; break;
                 case FlowPanelType.Output: fv = m_fvOutput; break;
-                // InputMeter and BusMeter have no view of their own, so they give null.
+                // InputMeter and BusMeter have no view of their own, so they use their parent panel's view.
                 default : break;
             }
             return fv;
@@ -236,8 +238,8 @@ namespace MELDARIA.FlowView
         {
             int nIndex = -1;
 
-            // Meter box types map to InputMeter or BusMeter, which GetTargetFlowView does not
-            // handle, so meter boxes always give -1 here.
+            // Meter box types map to InputMeter or BusMeter, which GetTargetFlowView resolves to
+            // the Input or Bus view.
             FlowPanelType nType = GetFlowPanelType(bb.BoxType);
             FlowView fv = GetTargetFlowView(nType);
             if (fv != null){
