@@ -108,8 +108,8 @@ namespace MELDARIA.FlowView
 
             //Filter type
             TextBlock objEqCombination = m_BoxButton.Template.FindName("m_txtEQ", m_BoxButton) as TextBlock;
-            // This runs even when ActiveObject is null, and GetPFTypeString reads ActiveObject.
-            if (objEqCombination != null)
+            // GetPFTypeString reads ActiveObject, so the text is set only when one is bound.
+            if (objEqCombination != null && ActiveObject != null)
             {
                 objEqCombination.Text = this.GetPFTypeString();
             }
