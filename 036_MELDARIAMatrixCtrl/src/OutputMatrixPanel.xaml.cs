@@ -480,7 +480,10 @@ namespace MELDARIA.MatrixCtrl
         {
             // Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4.
             int nValue = Convert.ToInt32( e.NewValue );
-            m_ctrlMatrix.SetGainAllSelectedItems( nValue );
+            if ( m_ctrlMatrix != null )
+            {
+                m_ctrlMatrix.SetGainAllSelectedItems( nValue );
+            }
         }
 
         private void m_lbBusNo_GotFocus( object sender, RoutedEventArgs e )
