@@ -124,7 +124,12 @@ namespace MELDARIA.MatrixCtrl
         {
             // No range check is done; an int from the menu is cast straight to COBRASELAREA, and
             // ActiveObject must already be bound.
+            bool bChanged = ActiveObject.SrcArea != (COBRASELAREA)nPosition;
             ActiveObject.SrcArea = (COBRASELAREA)nPosition;
+            if (bChanged)
+            {
+                ActiveObject.SrcChannel = 1;
+            }
             return true;
         }
 
@@ -146,7 +151,7 @@ namespace MELDARIA.MatrixCtrl
             // selection button is shown or hidden again.
             if (obj != null && !obj.m_bDefault)
             {
-                obj.SelectionType = 1;
+                obj.SetCurrentValue(SelectionTypeProperty, 1);
                 obj.ShowOrHideControls();
             }
         }
