@@ -110,10 +110,11 @@ namespace MELDARIA.XoverCtrl
         {
             if (m_collection != null)
             {
-                // SelectionChanged is unhooked before ItemsSource is cleared, so emptying the list
-                // does not push a selection. Attach does not hook it again.
+                // SelectionChanged is unhooked while ItemsSource is cleared, so emptying the list
+                // does not push a selection. It is hooked again afterwards.
                 m_lvEQTable.SelectionChanged -= new SelectionChangedEventHandler(m_lvEQTable_SelectionChanged);
                 m_lvEQTable.ItemsSource = null;
+                m_lvEQTable.SelectionChanged += new SelectionChangedEventHandler(m_lvEQTable_SelectionChanged);
                 m_collection.Detach();
                 m_collection = null;
             }
