@@ -151,7 +151,7 @@ namespace MELDARIA.LANVEMEX.Data
             Dictionary<String, Object> dicInsertParam = new Dictionary<string, object>();
             // SAVED is passed here as the column to read back; the 0 acts only as a placeholder
             // value.
-            dicInsertParam["SAVED"] = (int)0;
+            dicInsertParam["SAVED"] = 0;
             DataTable dtChSettings = GetSelectedValues(TableName, dicInsertParam, dicWhereParam);
             //条件チェック
             if (dtChSettings != null && dtChSettings.Rows.Count > 0)

@@ -34,7 +34,7 @@ namespace MELDARIA.LANVEMEX.Data
       // Creates one row per memory number with all four groups off.
       foreach (int num in DataConst.MemoryEnumeration())
       {
-        dbCommand.CommandText = string.Format(DBChangeSafePreset.sInsertRecordFormat, (object) this.TableName, (object) num, (object) 0, (object) 0, (object) 0, (object) 0);
+        dbCommand.CommandText = string.Format(DBChangeSafePreset.sInsertRecordFormat, this.TableName, num, 0, 0, 0, 0);
         dbCommand.ExecuteNonQuery();
       }
     }
@@ -45,7 +45,7 @@ namespace MELDARIA.LANVEMEX.Data
       if (changeSafePresetEnt == null)
         return;
       DbCommand dbCommand = ((DbConnection) this.Connection).CreateCommand();
-      dbCommand.CommandText = string.Format(DBChangeSafePreset.sInsertRecordFormat, (object) this.TableName, (object) changeSafePresetEnt.MEMORYNO, (object) changeSafePresetEnt.GROUPA, (object) changeSafePresetEnt.GROUPB, (object) changeSafePresetEnt.GROUPC, (object) changeSafePresetEnt.GROUPD);
+      dbCommand.CommandText = string.Format(DBChangeSafePreset.sInsertRecordFormat, this.TableName, changeSafePresetEnt.MEMORYNO, changeSafePresetEnt.GROUPA, changeSafePresetEnt.GROUPB, changeSafePresetEnt.GROUPC, changeSafePresetEnt.GROUPD);
       dbCommand.ExecuteNonQuery();
     }
 
@@ -54,16 +54,16 @@ namespace MELDARIA.LANVEMEX.Data
       this.Delete();
       DbCommand dbCommand = ((DbConnection) this.Connection).CreateCommand();
       // Each file row is copied with its column values in the order of aryCreateTableFormat.
-      foreach (DataRow allValue in DBHelper.GetAllValues((DbDataAdapter) this.Select(cmdFile), this.TableName))
+      foreach (DataRow allValue in DBHelper.GetAllValues(this.Select(cmdFile), this.TableName))
       {
-        dbCommand.CommandText = string.Format(DBChangeSafePreset.sReplaceRecordFormat1, (object) this.TableName, (object) DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, allValue));
+        dbCommand.CommandText = string.Format(DBChangeSafePreset.sReplaceRecordFormat1, this.TableName, DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, allValue));
         dbCommand.ExecuteNonQuery();
       }
     }
 
     public void Save(DbCommand cmdFile, uint nFileVersion)
     {
-      string str1 = string.Format("CREATE TABLE {0} ({1})", (object) this.TableName, (object) DBTableBase.GetInitializeTable(DBChangeSafePreset.aryCreateTableFormat));
+      string str1 = string.Format("CREATE TABLE {0} ({1})", this.TableName, DBTableBase.GetInitializeTable(DBChangeSafePreset.aryCreateTableFormat));
       cmdFile.CommandText = str1;
       cmdFile.ExecuteNonQuery();
       DataTable allValues = this.GetAllValues(this.UnitID);
@@ -74,7 +74,7 @@ namespace MELDARIA.LANVEMEX.Data
         DataRow dataRow = row as DataRow;
         if (dataRow != null)
         {
-          string str2 = string.Format(DBChangeSafePreset.sReplaceRecordFormat2, (object) this.TableName, (object) DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, dataRow));
+          string str2 = string.Format(DBChangeSafePreset.sReplaceRecordFormat2, this.TableName, DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, dataRow));
           cmdFile.CommandText = str2;
           cmdFile.ExecuteNonQuery();
         }
@@ -87,7 +87,7 @@ namespace MELDARIA.LANVEMEX.Data
     public bool IsChangeSafeOn(int nMemoryNo, ChangeSafeGroup nGroup)
     {
       Dictionary<string, object> dicWhere = new Dictionary<string, object>();
-      dicWhere["MEMORYNO"] = (object) nMemoryNo;
+      dicWhere["MEMORYNO"] = nMemoryNo;
       string sParamName;
       ChangeSafeGroup changeSafeGroup = nGroup;
       switch (changeSafeGroup)
@@ -108,7 +108,7 @@ namespace MELDARIA.LANVEMEX.Data
           return false;
       }
       Dictionary<string, object> dicParam = new Dictionary<string, object>();
-      dicParam[sParamName] = (object) 0;
+      dicParam[sParamName] = 0;
       DataTable selectedValues = this.GetSelectedValues(dicParam, dicWhere);
       if (selectedValues != null && selectedValues.Rows.Count > 0)
       {
@@ -128,7 +128,7 @@ namespace MELDARIA.LANVEMEX.Data
     public void SetChangeSafe(int nMemoryNo, ChangeSafeGroup nGroup, bool bOn)
     {
       Dictionary<string, object> dicWhere = new Dictionary<string, object>();
-      dicWhere["MEMORYNO"] = (object) nMemoryNo;
+      dicWhere["MEMORYNO"] = nMemoryNo;
       string key;
       ChangeSafeGroup changeSafeGroup = nGroup;
       switch (changeSafeGroup)
@@ -150,7 +150,7 @@ namespace MELDARIA.LANVEMEX.Data
       }
       Dictionary<string, object> dicParam = new Dictionary<string, object>();
       // true is stored as 1 and false as 0.
-      dicParam[key] = (object) (bOn ? 1 : 0);
+      dicParam[key] = bOn ? 1 : 0;
       foreach (int primaryKey in this.GetInt32Value("RID", dicWhere))
         this.SetInt32Values(dicParam, primaryKey);
     }
@@ -182,11 +182,11 @@ namespace MELDARIA.LANVEMEX.Data
     public void Clear()
     {
       Dictionary<string, object> dicParam = new Dictionary<string, object>();
-      dicParam["GROUPA"] = (object) Convert.ToInt32(0);
-      dicParam["GROUPB"] = (object) Convert.ToInt32(0);
-      dicParam["GROUPC"] = (object) Convert.ToInt32(0);
-      dicParam["GROUPD"] = (object) Convert.ToInt32(0);
-      this.SetInt32Values(dicParam, (Dictionary<string, object>) null);
+      dicParam["GROUPA"] = 0;
+      dicParam["GROUPB"] = 0;
+      dicParam["GROUPC"] = 0;
+      dicParam["GROUPD"] = 0;
+      this.SetInt32Values(dicParam, null);
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ namespace MELDARIA.LANVEMEX.Data
       Dictionary<string, object> whereParams = new Dictionary<string, object>();
       foreach (int num in DataConst.MemoryEnumeration())
       {
-        whereParams["MEMORYNO"] = (object) num;
+        whereParams["MEMORYNO"] = num;
         this.CloneSetup(dbTable, whereParams);
       }
     }
@@ -212,7 +212,7 @@ namespace MELDARIA.LANVEMEX.Data
       Dictionary<string, object> whereParams = new Dictionary<string, object>();
       foreach (int num in DataConst.MemoryEnumeration())
       {
-        whereParams["MEMORYNO"] = (object) num;
+        whereParams["MEMORYNO"] = num;
         if (!this.HasSameUnitGlobalData(dbTable, whereParams))
           return false;
       }

@@ -26,7 +26,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
       try
       {
-        this.UNITID = (byte) Convert.ToInt64((object) nUnitID);
+        this.UNITID = (byte) Convert.ToInt64(nUnitID);
         this.MEMORYNO = (byte) Convert.ToInt64(dtRow["MEMORYNO"]);
         this.GROUPA = (byte) Convert.ToInt64(dtRow["GROUPA"]);
         this.GROUPB = (byte) Convert.ToInt64(dtRow["GROUPB"]);

@@ -34,7 +34,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
       DbCommand dbCommand = ((DbConnection) this.Connection).CreateCommand();
       // 32 is the default priority written for a new unit.
-      dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", (object) this.TableName, (object) 32);
+      dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", this.TableName, 32);
       dbCommand.ExecuteNonQuery();
     }
 
@@ -47,7 +47,7 @@ namespace MELDARIA.LANVEMEX.Data
       if (conductorPriorityEnt == null)
         return;
       DbCommand dbCommand = ((DbConnection) this.Connection).CreateCommand();
-      dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", (object) this.TableName, (object) conductorPriorityEnt.PRIORITY);
+      dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", this.TableName, conductorPriorityEnt.PRIORITY);
       dbCommand.ExecuteNonQuery();
     }
 
@@ -59,13 +59,13 @@ namespace MELDARIA.LANVEMEX.Data
     {
       this.Delete();
       DbCommand dbCommand = ((DbConnection) this.Connection).CreateCommand();
-      DataRow[] allValues = DBHelper.GetAllValues((DbDataAdapter) this.Select(cmdFile), this.TableName);
+      DataRow[] allValues = DBHelper.GetAllValues(this.Select(cmdFile), this.TableName);
       DBCobraConductorPriorityEnt conductorPriorityEnt;
       foreach (DataRow dtRow in allValues)
       {
         // The entity constructor narrows PRIORITY to a byte, so file values above 255 wrap around.
         conductorPriorityEnt = new DBCobraConductorPriorityEnt(this.UnitID, dtRow, nFileVersion);
-        dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", (object) this.TableName, (object) conductorPriorityEnt.PRIORITY);
+        dbCommand.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", this.TableName, conductorPriorityEnt.PRIORITY);
         dbCommand.ExecuteNonQuery();
       }
     }
@@ -75,7 +75,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// </summary>
     public void Save(DbCommand cmdFile, uint nFileVersion)
     {
-      string str = string.Format("CREATE TABLE {0} ({1})", (object) this.TableName, (object) "[RID] INTEGER PRIMARY KEY,[PRIORITY] INTEGER");
+      string str = string.Format("CREATE TABLE {0} ({1})", this.TableName, "[RID] INTEGER PRIMARY KEY,[PRIORITY] INTEGER");
       cmdFile.CommandText = str;
       cmdFile.ExecuteNonQuery();
       DataTable allValues = this.GetAllValues(this.UnitID);
@@ -87,7 +87,7 @@ namespace MELDARIA.LANVEMEX.Data
         if (dtRow != null)
         {
           DBCobraConductorPriorityEnt conductorPriorityEnt = new DBCobraConductorPriorityEnt(this.UnitID, dtRow, nFileVersion);
-          cmdFile.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", (object) this.TableName, (object) conductorPriorityEnt.PRIORITY);
+          cmdFile.CommandText = string.Format("REPLACE INTO {0} (PRIORITY) VALUES({1})", this.TableName, conductorPriorityEnt.PRIORITY);
           cmdFile.ExecuteNonQuery();
         }
       }
@@ -99,8 +99,8 @@ namespace MELDARIA.LANVEMEX.Data
     private int GetCobraValue(string sParamName)
     {
       Dictionary<string, object> dicParam = new Dictionary<string, object>();
-      dicParam[sParamName] = (object) 0;
-      DataTable selectedValues = this.GetSelectedValues(dicParam, (Dictionary<string, object>) null);
+      dicParam[sParamName] = 0;
+      DataTable selectedValues = this.GetSelectedValues(dicParam, null);
       if (selectedValues != null)
       {
         foreach (DataRow row in (InternalDataCollectionBase) selectedValues.Rows)
@@ -115,7 +115,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// </summary>
     private void SetCobraValue(string sParamName, int nParam)
     {
-      foreach (int primaryKey in this.GetInt32Value("RID", (Dictionary<string, object>) null))
+      foreach (int primaryKey in this.GetInt32Value("RID", null))
       {
         this.SetInt32Value(sParamName, nParam, primaryKey);
         DataStatic.GetDB(this.UnitID).SetSendFlag(this.TableName, primaryKey);

@@ -34,7 +34,7 @@ namespace MELDARIA.LANVEMEX.Data
     private void Load(UnitIDType nUnitID, DataRow dtRow, uint nFileVersion)
     {
       // The unit ID is taken from the caller, not from the row.
-      this.UNITID = (byte) Convert.ToInt64((object) nUnitID);
+      this.UNITID = (byte) Convert.ToInt64(nUnitID);
       this.PRIORITY = (byte) Convert.ToInt64(dtRow["PRIORITY"]);
     }
 

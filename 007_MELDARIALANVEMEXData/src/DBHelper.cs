@@ -17,7 +17,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
       // Placeholders are out of order: {3} is the key column and {2} its value, so the key column
       // is both selected and filtered on.
-      return string.Format("SELECT {0}, {3} FROM {1} WHERE {3}={2}", (object) sParam, (object) sTableName, (object) nPrimaryKey, (object) sPrimaryKey);
+      return string.Format("SELECT {0}, {3} FROM {1} WHERE {3}={2}", sParam, sTableName, nPrimaryKey, sPrimaryKey);
     }
 
     /// <summary>
@@ -27,17 +27,17 @@ namespace MELDARIA.LANVEMEX.Data
     public static string CreateSelectMsgInt32Value(string sTableName, string sParam, Dictionary<string, object> dicWhere, string sPrimaryKey)
     {
       StringBuilder stringBuilder = new StringBuilder(1024);
-      stringBuilder.Append(string.Format("SELECT {0}, {2} FROM {1}", (object) sParam, (object) sTableName, (object) sPrimaryKey));
+      stringBuilder.Append(string.Format("SELECT {0}, {2} FROM {1}", sParam, sTableName, sPrimaryKey));
       if (dicWhere != null && dicWhere.Count > 0)
       {
         stringBuilder.Append(" WHERE ");
         foreach (KeyValuePair<string, object> keyValuePair in dicWhere)
-          stringBuilder.Append(string.Format("{0}={1:D} AND ", (object) keyValuePair.Key, keyValuePair.Value));
+          stringBuilder.Append(string.Format("{0}={1:D} AND ", keyValuePair.Key, keyValuePair.Value));
         // Removes the trailing " AND " (5 characters) left by the loop. For example, {MEMORYNO=3}
         // gives "WHERE MEMORYNO=3".
         stringBuilder.Remove(stringBuilder.Length - 5, 5);
       }
-      return ((object) stringBuilder).ToString();
+      return stringBuilder.ToString();
     }
 
     /// <summary>
@@ -50,12 +50,12 @@ namespace MELDARIA.LANVEMEX.Data
       if (dicParam != null && dicParam.Count > 0)
       {
         foreach (KeyValuePair<string, object> keyValuePair in dicParam)
-          stringBuilder.Append(string.Format("{0}, ", (object) keyValuePair.Key));
-        stringBuilder.Append(string.Format("{2} FROM {0} WHERE {2}={1}", (object) sTableName, (object) nPrimaryKey, (object) sPrimaryKey));
+          stringBuilder.Append(string.Format("{0}, ", keyValuePair.Key));
+        stringBuilder.Append(string.Format("{2} FROM {0} WHERE {2}={1}", sTableName, nPrimaryKey, sPrimaryKey));
       }
       else
-        stringBuilder.Append(string.Format("* FROM {0} WHERE {2}={1}", (object) sTableName, (object) nPrimaryKey, (object) sPrimaryKey));
-      return ((object) stringBuilder).ToString();
+        stringBuilder.Append(string.Format("* FROM {0} WHERE {2}={1}", sTableName, nPrimaryKey, sPrimaryKey));
+      return stringBuilder.ToString();
     }
 
     /// <summary>
@@ -68,19 +68,19 @@ namespace MELDARIA.LANVEMEX.Data
       if (dicParam != null && dicParam.Count > 0)
       {
         foreach (KeyValuePair<string, object> keyValuePair in dicParam)
-          stringBuilder.Append(string.Format("{0}, ", (object) keyValuePair.Key));
-        stringBuilder.Append(string.Format("{1} FROM {0}", (object) sTableName, (object) sPrimaryKey));
+          stringBuilder.Append(string.Format("{0}, ", keyValuePair.Key));
+        stringBuilder.Append(string.Format("{1} FROM {0}", sTableName, sPrimaryKey));
       }
       else
-        stringBuilder.Append(string.Format("* FROM {0}", (object) sTableName));
+        stringBuilder.Append(string.Format("* FROM {0}", sTableName));
       if (dicWhere != null && dicWhere.Count > 0)
       {
         stringBuilder.Append(" WHERE ");
         foreach (KeyValuePair<string, object> keyValuePair in dicWhere)
-          stringBuilder.Append(string.Format("{0}={1:D} AND ", (object) keyValuePair.Key, keyValuePair.Value));
+          stringBuilder.Append(string.Format("{0}={1:D} AND ", keyValuePair.Key, keyValuePair.Value));
         stringBuilder.Remove(stringBuilder.Length - 5, 5);
       }
-      return ((object) stringBuilder).ToString();
+      return stringBuilder.ToString();
     }
 
     /// <summary>
@@ -194,7 +194,7 @@ namespace MELDARIA.LANVEMEX.Data
       {
         LoggingHelper.ErrorLog(ex);
       }
-      return (DataTable) null;
+      return null;
     }
 
     /// <summary>
@@ -204,7 +204,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
       try
       {
-        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", (object) sTableName);
+        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", sTableName);
         DataSet dataSet = new DataSet();
         dadpt.Fill(dataSet, sTableName);
         return dataSet.Tables[sTableName];
@@ -213,7 +213,7 @@ namespace MELDARIA.LANVEMEX.Data
       {
         LoggingHelper.ErrorLog(ex);
       }
-      return (DataTable) null;
+      return null;
     }
 
     /// <summary>
@@ -224,14 +224,14 @@ namespace MELDARIA.LANVEMEX.Data
       DataRow[] dataRowArray = new DataRow[0];
       try
       {
-        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", (object) sTableName);
+        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", sTableName);
         DataSet dataSet = new DataSet();
         dadpt.Fill(dataSet, sTableName);
         DataTable table = dataSet.Tables[sTableName];
         if (table.Rows.Count > 0)
         {
           dataRowArray = new DataRow[table.Rows.Count];
-          ((DataRowCollection) table.Rows).CopyTo(dataRowArray, 0);
+          table.Rows.CopyTo(dataRowArray, 0);
         }
       }
       catch (Exception ex)
@@ -245,7 +245,7 @@ namespace MELDARIA.LANVEMEX.Data
     {
       try
       {
-        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", (object) sTableName);
+        dadpt.SelectCommand.CommandText = string.Format("SELECT * FROM {0}", sTableName);
         DataSet dataSet = new DataSet();
         dadpt.Fill(dataSet, sTableName);
         return dataSet.Tables[sTableName];

@@ -41,7 +41,7 @@ namespace MELDARIA.LANVEMEX.Data
         /// </summary>
         public List<int> GetSendEID( string sTableName )
         {
-            SQLiteCommand cmd = Connection.CreateCommand() as SQLiteCommand;
+            SQLiteCommand cmd = Connection.CreateCommand();
             cmd.CommandText = string.Format( "SELECT EID, RID FROM {0} WHERE TABLENAME=@TABLENAME AND SENDFLAG=1", TableName );
             cmd.Parameters.AddWithValue( "@TABLENAME", sTableName );
 
@@ -61,14 +61,14 @@ namespace MELDARIA.LANVEMEX.Data
         public void SetSendFlag( string sTableName, bool bOn, int nElementID )
         {
             try {
-                SQLiteCommand cmdSelect = Connection.CreateCommand() as SQLiteCommand;
+                SQLiteCommand cmdSelect = Connection.CreateCommand();
                 // Selects the flag row for one element of one table; the update below finds that
                 // row again by its original RID.
                 cmdSelect.CommandText = string.Format( "SELECT SENDFLAG, RID, EID, TABLENAME FROM {0} WHERE TABLENAME=@TABLENAME AND EID={1}",
                                                         TableName, nElementID );
                 cmdSelect.Parameters.AddWithValue( "@TABLENAME", sTableName );
 
-                SQLiteCommand cmdUpdate = Connection.CreateCommand() as SQLiteCommand;
+                SQLiteCommand cmdUpdate = Connection.CreateCommand();
                 cmdUpdate.CommandText = string.Format( "UPDATE {0} SET SENDFLAG=@SENDFLAG WHERE TABLENAME=@TABLENAME AND RID=@RID", TableName );
                 cmdUpdate.Parameters.AddWithValue( "@TABLENAME", sTableName );
 
@@ -112,7 +112,7 @@ namespace MELDARIA.LANVEMEX.Data
             try {
                 StringBuilder sbSQL = new StringBuilder( 256 );
 
-                SQLiteCommand cmdSelect = Connection.CreateCommand() as SQLiteCommand;
+                SQLiteCommand cmdSelect = Connection.CreateCommand();
 
                 sbSQL.Append( string.Format( "SELECT SENDFLAG, RID, EID, TABLENAME FROM {0} WHERE TABLENAME=@TABLENAME",
                                                                      TableName ) );
@@ -128,7 +128,7 @@ namespace MELDARIA.LANVEMEX.Data
 
                 sbSQL = new StringBuilder( 256 );
 
-                SQLiteCommand cmdUpdate = Connection.CreateCommand() as SQLiteCommand;
+                SQLiteCommand cmdUpdate = Connection.CreateCommand();
                 sbSQL.Append( string.Format( "UPDATE {0} SET SENDFLAG=@SENDFLAG WHERE TABLENAME=@TABLENAME", TableName ) );
                 if (dicWhere != null) {
                     foreach (var pair in dicWhere) {
@@ -185,13 +185,13 @@ namespace MELDARIA.LANVEMEX.Data
         /// <param name="sTableName"></param>
         public void Create(string sTableName)
         {
-            SQLiteCommand cmdTemp = Connection.CreateCommand() as SQLiteCommand;
+            SQLiteCommand cmdTemp = Connection.CreateCommand();
             // Reads every RID of the target table to create one flag row for each.
             cmdTemp.CommandText = string.Format("SELECT RID FROM {0}", sTableName);
             SQLiteDataAdapter da = Select(cmdTemp);
             DataSet ds = new DataSet();
             da.Fill(ds);
-            SQLiteCommand cmdInsert = Connection.CreateCommand() as SQLiteCommand;
+            SQLiteCommand cmdInsert = Connection.CreateCommand();
             cmdInsert.Parameters.AddWithValue("@TABLENAME", sTableName);
 
             DataTable tbl = ds.Tables[0];

@@ -65,7 +65,7 @@ namespace MELDARIA.LANVEMEX.Data
 
 					foreach (int nCh in DataConst.MaxChannelEnumeration(nChArea)) {
 						
-						cmd.CommandText = String.Format(sInsertRecordFormat, TableName, Convert.ToInt32(nChArea), nCh, (int)0);
+						cmd.CommandText = String.Format(sInsertRecordFormat, TableName, Convert.ToInt32(nChArea), nCh, 0);
 						cmd.ExecuteNonQuery();
 					}
 			};

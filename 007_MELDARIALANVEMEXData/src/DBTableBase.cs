@@ -918,7 +918,7 @@ namespace MELDARIA.LANVEMEX.Data
                 if (data.IsKeyParam) {
                     switch (data.TypeCode) {
                         case TypeCode.Byte:
-                            dicWhere[data.Name] = (byte)br.ReadByte();
+                            dicWhere[data.Name] = br.ReadByte();
                             break;
 
                         case TypeCode.Int16:
@@ -926,19 +926,19 @@ namespace MELDARIA.LANVEMEX.Data
                             // BinaryReader's little-endian reads. EndianHelper.Change swaps them
                             // back before use, and CreateSendParam applies the same swap when
                             // writing.
-                            dicWhere[data.Name] = (short)EndianHelper.Change(br.ReadInt16());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadInt16());
                             break;
 
                         case TypeCode.UInt16:
-                            dicWhere[data.Name] = (ushort)EndianHelper.Change(br.ReadUInt16());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadUInt16());
                             break;
 
                         case TypeCode.Int32:
-                            dicWhere[data.Name] = (int)EndianHelper.Change(br.ReadInt32());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadInt32());
                             break;
 
                         case TypeCode.UInt32:
-                            dicWhere[data.Name] = (uint)EndianHelper.Change(br.ReadUInt32());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadUInt32());
                             break;
                     }
                 }
@@ -949,23 +949,23 @@ namespace MELDARIA.LANVEMEX.Data
                     if (data.IsKeyParam == false) {
                         switch (data.TypeCode) {
                             case TypeCode.Byte:
-                                dicParam[data.Name] = (byte)br.ReadByte();
+                                dicParam[data.Name] = br.ReadByte();
                                 break;
 
                             case TypeCode.Int16:
-                                dicParam[data.Name] = (short)EndianHelper.Change(br.ReadInt16());
+                                dicParam[data.Name] = EndianHelper.Change(br.ReadInt16());
                                 break;
 
                             case TypeCode.UInt16:
-                                dicParam[data.Name] = (ushort)EndianHelper.Change(br.ReadUInt16());
+                                dicParam[data.Name] = EndianHelper.Change(br.ReadUInt16());
                                 break;
 
                             case TypeCode.Int32:
-                                dicParam[data.Name] = (int)EndianHelper.Change(br.ReadInt32());
+                                dicParam[data.Name] = EndianHelper.Change(br.ReadInt32());
                                 break;
 
                             case TypeCode.UInt32:
-                                dicParam[data.Name] = (uint)EndianHelper.Change(br.ReadUInt32());
+                                dicParam[data.Name] = EndianHelper.Change(br.ReadUInt32());
                                 break;
                         }
                     }
@@ -1028,23 +1028,23 @@ namespace MELDARIA.LANVEMEX.Data
                 if (data.IsKeyParam) {
                     switch (data.TypeCode) {
                         case TypeCode.Byte:
-                            dicWhere[data.Name] = (byte)br.ReadByte();
+                            dicWhere[data.Name] = br.ReadByte();
                             break;
 
                         case TypeCode.Int16:
-                            dicWhere[data.Name] = (short)EndianHelper.Change(br.ReadInt16());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadInt16());
                             break;
 
                         case TypeCode.UInt16:
-                            dicWhere[data.Name] = (ushort)EndianHelper.Change(br.ReadUInt16());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadUInt16());
                             break;
 
                         case TypeCode.Int32:
-                            dicWhere[data.Name] = (int)EndianHelper.Change(br.ReadInt32());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadInt32());
                             break;
 
                         case TypeCode.UInt32:
-                            dicWhere[data.Name] = (uint)EndianHelper.Change(br.ReadUInt32());
+                            dicWhere[data.Name] = EndianHelper.Change(br.ReadUInt32());
                             break;
                     }
                 }
