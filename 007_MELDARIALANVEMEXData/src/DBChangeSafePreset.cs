@@ -63,8 +63,7 @@ namespace MELDARIA.LANVEMEX.Data
 
     public void Save(DbCommand cmdFile, uint nFileVersion)
     {
-      string str1 = string.Format("CREATE TABLE {0} ({1})", this.TableName, DBTableBase.GetInitializeTable(DBChangeSafePreset.aryCreateTableFormat));
-      cmdFile.CommandText = str1;
+      cmdFile.CommandText = string.Format("CREATE TABLE {0} ({1})", this.TableName, DBTableBase.GetInitializeTable(DBChangeSafePreset.aryCreateTableFormat));
       cmdFile.ExecuteNonQuery();
       DataTable allValues = this.GetAllValues(this.UnitID);
       if (allValues == null)
@@ -74,8 +73,7 @@ namespace MELDARIA.LANVEMEX.Data
         DataRow dataRow = row as DataRow;
         if (dataRow != null)
         {
-          string str2 = string.Format(DBChangeSafePreset.sReplaceRecordFormat2, this.TableName, DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, dataRow));
-          cmdFile.CommandText = str2;
+          cmdFile.CommandText = string.Format(DBChangeSafePreset.sReplaceRecordFormat2, this.TableName, DBTableBase.GetReplaceBody(DBChangeSafePreset.aryCreateTableFormat, dataRow));
           cmdFile.ExecuteNonQuery();
         }
       }
@@ -89,8 +87,7 @@ namespace MELDARIA.LANVEMEX.Data
       Dictionary<string, object> dicWhere = new Dictionary<string, object>();
       dicWhere["MEMORYNO"] = nMemoryNo;
       string sParamName;
-      ChangeSafeGroup changeSafeGroup = nGroup;
-      switch (changeSafeGroup)
+      switch (nGroup)
       {
         case ChangeSafeGroup.セーフI:
           sParamName = "GROUPA";
@@ -130,8 +127,7 @@ namespace MELDARIA.LANVEMEX.Data
       Dictionary<string, object> dicWhere = new Dictionary<string, object>();
       dicWhere["MEMORYNO"] = nMemoryNo;
       string key;
-      ChangeSafeGroup changeSafeGroup = nGroup;
-      switch (changeSafeGroup)
+      switch (nGroup)
       {
         case ChangeSafeGroup.セーフI:
           key = "GROUPA";

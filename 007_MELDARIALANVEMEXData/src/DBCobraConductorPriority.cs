@@ -75,8 +75,7 @@ namespace MELDARIA.LANVEMEX.Data
     /// </summary>
     public void Save(DbCommand cmdFile, uint nFileVersion)
     {
-      string str = string.Format("CREATE TABLE {0} ({1})", this.TableName, "[RID] INTEGER PRIMARY KEY,[PRIORITY] INTEGER");
-      cmdFile.CommandText = str;
+      cmdFile.CommandText = string.Format("CREATE TABLE {0} ({1})", this.TableName, "[RID] INTEGER PRIMARY KEY,[PRIORITY] INTEGER");
       cmdFile.ExecuteNonQuery();
       DataTable allValues = this.GetAllValues(this.UnitID);
       if (allValues == null)

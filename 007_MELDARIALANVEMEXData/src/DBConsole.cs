@@ -211,8 +211,7 @@ namespace MELDARIA.LANVEMEX.Data
 
 				Byte[] aryB = BitConverter.GetBytes( anVal[0] );
 				Array.Reverse( aryB );
-				IPAddress ipaTarget = new IPAddress( aryB );
-				return ipaTarget;
+				return new IPAddress( aryB );
 			}
 			catch( Exception )
 			{

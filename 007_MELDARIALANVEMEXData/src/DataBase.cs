@@ -94,8 +94,7 @@ namespace MELDARIA.LANVEMEX.Data {
 			return m_dicDBParam[sTableName].GetInt32Value(sParam, dicWhere);
 		}
 		public Int32[] GetInt32Values(String sTableName, Dictionary<string, object> dicParam, Int32 nElementID) {
-			Int32[] nValues = m_dicDBParam[sTableName].GetInt32Values(dicParam, nElementID);
-			return nValues;
+			return m_dicDBParam[sTableName].GetInt32Values(dicParam, nElementID);
 		}
 		public DataTable GetSelectedValues(string sTableName,
 			Dictionary<string, object> dicParam, Dictionary<string, object> dicWhere) {

@@ -2134,8 +2134,7 @@ namespace MELDARIA.LANVEMEX.Data
             {
                 ConsoleFuncSwAssign cfsa = dbcfsa.GetConsoleConsoleFuncSwAssign(nConsoleID, nSwNo);
                 string sName = dbcn.GetName(nConsoleID, nSwNo);
-                ConsoleFuncSwInfo cfsi = new ConsoleFuncSwInfo(cfsa, sName);
-                return cfsi;
+                return new ConsoleFuncSwInfo(cfsa, sName);
             }
             return null;
         }
@@ -2231,8 +2230,7 @@ namespace MELDARIA.LANVEMEX.Data
                 }
             }
 
-            ConsoleChInfo cci = new ConsoleChInfo(cca, nKnobColor);
-            return cci;
+            return new ConsoleChInfo(cca, nKnobColor);
         }
 
         /// <summary>
