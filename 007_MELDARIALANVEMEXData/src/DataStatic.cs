@@ -1466,7 +1466,7 @@ namespace MELDARIA.LANVEMEX.Data
             // Selecting the current number again is sent as a "last recall" so the receiver can
             // tell a re-recall from a change.
             bool bLastRecall = false;
-            if (nNewMemoryNo >= 1 && nNewMemoryNo <= 32)
+            if (nNewMemoryNo >= 1 && nNewMemoryNo <= DataConst.M_MAXMEMORY)
             {
                 if (m_nCurrentMemoryNo == nNewMemoryNo)
                 {
