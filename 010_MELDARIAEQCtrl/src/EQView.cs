@@ -67,10 +67,9 @@ namespace MELDARIA.EQCtrl
         {
             try
             {
-                Type hogeType1 = typeof(Viewbox);
                 // Under a Viewbox the panel is fixed at 580 wide. Otherwise NaN lets it size
                 // automatically to its container.
-                if (hogeType1.IsInstanceOfType(this.Parent))
+                if (typeof(Viewbox).IsInstanceOfType(this.Parent))
                 {
                     this.m_dpEQCtrl.Width = 580;
                 }

@@ -44,10 +44,8 @@ namespace MELDARIA.FBSCtrl {
         private void FBSCtrl_Loaded(object sender, RoutedEventArgs e) {
             try {
                 // フロート表示用の横幅調整
-                var p = typeof(Viewbox);
-
                 // サイズの調整を行う
-                if (p.IsInstanceOfType(this.Parent)) {
+                if (typeof(Viewbox).IsInstanceOfType(this.Parent)) {
                     // A Viewbox measures its child with unlimited space, so a fixed width is set
                     // there; NaN restores automatic width in any other parent.
                     m_ctrl.Width = 580;
