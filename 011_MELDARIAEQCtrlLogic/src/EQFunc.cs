@@ -364,8 +364,7 @@ namespace MELDARIA.EQCtrl.Logic
         static public double RoundGain(double dGain, double dStep)
         {
             int i = Convert.ToInt32(dGain * (1 / dStep));
-            double ret = Convert.ToDouble(i / (1 / dStep));
-            return ret;
+            return i / (1 / dStep);
         }
         static public double RoundGain(double dGain)
         {
