@@ -375,13 +375,13 @@ namespace MELDARIA.EQCtrl.Logic
         /// </summary>
         static public double IncGain(double dGain, double dGainStep)
         {
-            double num2 = (dGain * (1 / dGainStep)) + 1;
-            return (num2 / (1 / dGainStep));
+            double dSteps = (dGain * (1 / dGainStep)) + 1;
+            return (dSteps / (1 / dGainStep));
         }
         static public double DecGain(double dGain, double dGainStep)
         {
-            double num = (dGain * (1 / dGainStep)) - 1;
-            return (num / (1 / dGainStep));
+            double dSteps = (dGain * (1 / dGainStep)) - 1;
+            return (dSteps / (1 / dGainStep));
         }
     }
 }
