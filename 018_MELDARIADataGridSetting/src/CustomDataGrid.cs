@@ -3,12 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Controls;
 
 using MELDARIA.WPFHelper;
-
-using DataGrid = System.Windows.Controls.DataGrid;
-using DataGridSelectionUnit = System.Windows.Controls.DataGridSelectionUnit;
 
 namespace MELDARIA.DataGridSetting
 {
