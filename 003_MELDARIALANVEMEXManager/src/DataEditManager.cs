@@ -198,69 +198,69 @@ namespace MELDARIA.LANVEMEX.Manager
         {
             // Send param command
             m_dicSendParamCommand = new Dictionary<string, DataEditCommand>();
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFader).ToString()] = DataEditCommand.UpdateFader;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBTrim).ToString()] = DataEditCommand.UpdateTrim;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBEQ).ToString()] = DataEditCommand.UpdateFilter;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFBS).ToString()] = DataEditCommand.UpdateFBS;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBFBSMode).ToString()] = DataEditCommand.UpdateFBSMode;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBXoverGainDelay).ToString()] = DataEditCommand.UpdateXGD;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBDelay).ToString()] = DataEditCommand.UpdateDelay;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBCompLeveler).ToString()] = DataEditCommand.UpdateCL;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBAutomix).ToString()] = DataEditCommand.UpdateAutomix;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBNOMAttn).ToString()] = DataEditCommand.UpdateNOMAttn;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMatrix).ToString()] = DataEditCommand.UpdateMatrix;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSubInFader).ToString()] = DataEditCommand.UpdateSubInFader;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBSelector).ToString()] = DataEditCommand.UpdateSelector;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBAudioModule).ToString()] = DataEditCommand.UpdateModule;
-            m_dicSendParamCommand[((DataParam.TableName)DataParam.TableName.DBMute).ToString()] = DataEditCommand.UpdateMute;
+            m_dicSendParamCommand[DataParam.TableName.DBFader.ToString()] = DataEditCommand.UpdateFader;
+            m_dicSendParamCommand[DataParam.TableName.DBTrim.ToString()] = DataEditCommand.UpdateTrim;
+            m_dicSendParamCommand[DataParam.TableName.DBEQ.ToString()] = DataEditCommand.UpdateFilter;
+            m_dicSendParamCommand[DataParam.TableName.DBFBS.ToString()] = DataEditCommand.UpdateFBS;
+            m_dicSendParamCommand[DataParam.TableName.DBFBSMode.ToString()] = DataEditCommand.UpdateFBSMode;
+            m_dicSendParamCommand[DataParam.TableName.DBXoverGainDelay.ToString()] = DataEditCommand.UpdateXGD;
+            m_dicSendParamCommand[DataParam.TableName.DBDelay.ToString()] = DataEditCommand.UpdateDelay;
+            m_dicSendParamCommand[DataParam.TableName.DBCompLeveler.ToString()] = DataEditCommand.UpdateCL;
+            m_dicSendParamCommand[DataParam.TableName.DBAutomix.ToString()] = DataEditCommand.UpdateAutomix;
+            m_dicSendParamCommand[DataParam.TableName.DBNOMAttn.ToString()] = DataEditCommand.UpdateNOMAttn;
+            m_dicSendParamCommand[DataParam.TableName.DBMatrix.ToString()] = DataEditCommand.UpdateMatrix;
+            m_dicSendParamCommand[DataParam.TableName.DBSubInFader.ToString()] = DataEditCommand.UpdateSubInFader;
+            m_dicSendParamCommand[DataParam.TableName.DBSelector.ToString()] = DataEditCommand.UpdateSelector;
+            m_dicSendParamCommand[DataParam.TableName.DBAudioModule.ToString()] = DataEditCommand.UpdateModule;
+            m_dicSendParamCommand[DataParam.TableName.DBMute.ToString()] = DataEditCommand.UpdateMute;
 
             // Send static command
             m_dicSendStaticCommand = new Dictionary<string, DataEditCommand>();
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBName).ToString()] = DataEditCommand.UpdateName;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBPresetInfo).ToString()] = DataEditCommand.UpdatePresetInfo;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBContactClosure).ToString()] = DataEditCommand.UpdateContactClosure;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBFaderModuleAssign).ToString()] = DataEditCommand.UpdateFaderModuleAssign;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBCobraBundle).ToString()] = DataEditCommand.UpdateCobraBundle;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBSyncMode).ToString()] = DataEditCommand.UpdateSyncMode;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBAuxComm).ToString()] = DataEditCommand.UpdateAuxComm;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBPowerOnMemory).ToString()] = DataEditCommand.UpdatePowerOnMemory;
-            m_dicSendStaticCommand[((DataStatic.TableName)DataStatic.TableName.DBInitialFaderLayer).ToString()] = DataEditCommand.UpdateInitialFaderLayer;
+            m_dicSendStaticCommand[DataStatic.TableName.DBName.ToString()] = DataEditCommand.UpdateName;
+            m_dicSendStaticCommand[DataStatic.TableName.DBPresetInfo.ToString()] = DataEditCommand.UpdatePresetInfo;
+            m_dicSendStaticCommand[DataStatic.TableName.DBContactClosure.ToString()] = DataEditCommand.UpdateContactClosure;
+            m_dicSendStaticCommand[DataStatic.TableName.DBFaderModuleAssign.ToString()] = DataEditCommand.UpdateFaderModuleAssign;
+            m_dicSendStaticCommand[DataStatic.TableName.DBCobraBundle.ToString()] = DataEditCommand.UpdateCobraBundle;
+            m_dicSendStaticCommand[DataStatic.TableName.DBSyncMode.ToString()] = DataEditCommand.UpdateSyncMode;
+            m_dicSendStaticCommand[DataStatic.TableName.DBAuxComm.ToString()] = DataEditCommand.UpdateAuxComm;
+            m_dicSendStaticCommand[DataStatic.TableName.DBPowerOnMemory.ToString()] = DataEditCommand.UpdatePowerOnMemory;
+            m_dicSendStaticCommand[DataStatic.TableName.DBInitialFaderLayer.ToString()] = DataEditCommand.UpdateInitialFaderLayer;
 
             // Send dynamic command
             m_dicSendDynamicCommand = new Dictionary<string, DataEditCommand>();
             // The send key is MONITORSELECTSTATUS, while the query key and query table use
             // MONITORSELECT.
-            m_dicSendDynamicCommand[((DataDynamic.TableName)DataDynamic.TableName.DBStatusMonitorSelectStatus).ToString()] = DataEditCommand.UpdateMonitorSel;
+            m_dicSendDynamicCommand[DataDynamic.TableName.DBStatusMonitorSelectStatus.ToString()] = DataEditCommand.UpdateMonitorSel;
             
             // Query command
             m_dicQueryCommand = new Dictionary<string, DataEditCommand>();
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFader).ToString()] = DataEditCommand.QueryFader;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBTrim).ToString()] = DataEditCommand.QueryTrim;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBEQ).ToString()] = DataEditCommand.QueryFilter;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFBS).ToString()] = DataEditCommand.QueryFBS;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBFBSMode).ToString()] = DataEditCommand.QueryFBSMode;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBXoverGainDelay).ToString()] = DataEditCommand.QueryXGD;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBDelay).ToString()] = DataEditCommand.QueryDelay;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBCompLeveler).ToString()] = DataEditCommand.QueryCL;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBAutomix).ToString()] = DataEditCommand.QueryAutomix;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBNOMAttn).ToString()] = DataEditCommand.QueryNOMAttn;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMatrix).ToString()] = DataEditCommand.QueryMatrix;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSubInFader).ToString()] = DataEditCommand.QuerySubInFader;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBSelector).ToString()] = DataEditCommand.QuerySelector;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBAudioModule).ToString()] = DataEditCommand.QueryModule;
-            m_dicQueryCommand[((DataParam.TableName)DataParam.TableName.DBMute).ToString()] = DataEditCommand.QueryMute;
+            m_dicQueryCommand[DataParam.TableName.DBFader.ToString()] = DataEditCommand.QueryFader;
+            m_dicQueryCommand[DataParam.TableName.DBTrim.ToString()] = DataEditCommand.QueryTrim;
+            m_dicQueryCommand[DataParam.TableName.DBEQ.ToString()] = DataEditCommand.QueryFilter;
+            m_dicQueryCommand[DataParam.TableName.DBFBS.ToString()] = DataEditCommand.QueryFBS;
+            m_dicQueryCommand[DataParam.TableName.DBFBSMode.ToString()] = DataEditCommand.QueryFBSMode;
+            m_dicQueryCommand[DataParam.TableName.DBXoverGainDelay.ToString()] = DataEditCommand.QueryXGD;
+            m_dicQueryCommand[DataParam.TableName.DBDelay.ToString()] = DataEditCommand.QueryDelay;
+            m_dicQueryCommand[DataParam.TableName.DBCompLeveler.ToString()] = DataEditCommand.QueryCL;
+            m_dicQueryCommand[DataParam.TableName.DBAutomix.ToString()] = DataEditCommand.QueryAutomix;
+            m_dicQueryCommand[DataParam.TableName.DBNOMAttn.ToString()] = DataEditCommand.QueryNOMAttn;
+            m_dicQueryCommand[DataParam.TableName.DBMatrix.ToString()] = DataEditCommand.QueryMatrix;
+            m_dicQueryCommand[DataParam.TableName.DBSubInFader.ToString()] = DataEditCommand.QuerySubInFader;
+            m_dicQueryCommand[DataParam.TableName.DBSelector.ToString()] = DataEditCommand.QuerySelector;
+            m_dicQueryCommand[DataParam.TableName.DBAudioModule.ToString()] = DataEditCommand.QueryModule;
+            m_dicQueryCommand[DataParam.TableName.DBMute.ToString()] = DataEditCommand.QueryMute;
 
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBName).ToString()] = DataEditCommand.QueryName;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBPresetInfo).ToString()] = DataEditCommand.QueryPresetInfo;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBContactClosure).ToString()] = DataEditCommand.QueryContactClosure;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBFaderModuleAssign).ToString()] = DataEditCommand.QueryFaderModuleAssign;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBCobraBundle).ToString()] = DataEditCommand.QueryCobraBundle;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBSyncMode).ToString()] = DataEditCommand.QuerySyncMode;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBAuxComm).ToString()] = DataEditCommand.QueryAuxComm;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBPowerOnMemory).ToString()] = DataEditCommand.QueryPowerOnMemory;
-            m_dicQueryCommand[((DataStatic.TableName)DataStatic.TableName.DBInitialFaderLayer).ToString()] = DataEditCommand.QueryInitialFaderLayer;
+            m_dicQueryCommand[DataStatic.TableName.DBName.ToString()] = DataEditCommand.QueryName;
+            m_dicQueryCommand[DataStatic.TableName.DBPresetInfo.ToString()] = DataEditCommand.QueryPresetInfo;
+            m_dicQueryCommand[DataStatic.TableName.DBContactClosure.ToString()] = DataEditCommand.QueryContactClosure;
+            m_dicQueryCommand[DataStatic.TableName.DBFaderModuleAssign.ToString()] = DataEditCommand.QueryFaderModuleAssign;
+            m_dicQueryCommand[DataStatic.TableName.DBCobraBundle.ToString()] = DataEditCommand.QueryCobraBundle;
+            m_dicQueryCommand[DataStatic.TableName.DBSyncMode.ToString()] = DataEditCommand.QuerySyncMode;
+            m_dicQueryCommand[DataStatic.TableName.DBAuxComm.ToString()] = DataEditCommand.QueryAuxComm;
+            m_dicQueryCommand[DataStatic.TableName.DBPowerOnMemory.ToString()] = DataEditCommand.QueryPowerOnMemory;
+            m_dicQueryCommand[DataStatic.TableName.DBInitialFaderLayer.ToString()] = DataEditCommand.QueryInitialFaderLayer;
             
-            m_dicQueryCommand[((DataDynamic.TableName)DataDynamic.TableName.DBStatusMonitorSelectRequest).ToString()] = DataEditCommand.QueryMonitorSel;
+            m_dicQueryCommand[DataDynamic.TableName.DBStatusMonitorSelectRequest.ToString()] = DataEditCommand.QueryMonitorSel;
 
             // Whole process
             m_dicDBParamTableNameForQuery = new Dictionary<DataEditCommand, DataParam.TableName>();
