@@ -183,15 +183,15 @@ namespace MELDARIA.LANVEMEX.Manager
             ContentsWindow wnd = ucContent.Parent as ContentsWindow;
             if (wnd != null)
             {
-                (wnd as ContentControl).Content = null;
+                wnd.Content = null;
                 // The content is cleared first so the control survives the close, then the
                 // location is saved before the window is gone.
-                ViewSettings.GetInstance().ChangeSetWindowLocation(viewkind, (wnd as Window));
-                (wnd as Window).Closing -= this.ContentsWindow_Closing;
-                (wnd as FrameworkElement).Loaded -= this.ContentsWindow_Loaded;
-                (wnd as Window).Activated -= this.ContentsWindow_Activated;
-                (wnd as Window).Deactivated -= this.ContentsWindow_Deactivated;
-                (wnd as Window).Close();
+                ViewSettings.GetInstance().ChangeSetWindowLocation(viewkind, wnd);
+                wnd.Closing -= this.ContentsWindow_Closing;
+                wnd.Loaded -= this.ContentsWindow_Loaded;
+                wnd.Activated -= this.ContentsWindow_Activated;
+                wnd.Deactivated -= this.ContentsWindow_Deactivated;
+                wnd.Close();
             }
         }
 
@@ -205,12 +205,12 @@ namespace MELDARIA.LANVEMEX.Manager
             ContentsWindow wnd = ucContent.Parent as ContentsWindow;
             if (wnd != null)
             {
-                (wnd as ContentControl).Content = null;
-                (wnd as Window).Closing -= this.ContentsWindow_Closing;
-                (wnd as FrameworkElement).Loaded -= this.ContentsWindow_Loaded;
-                (wnd as Window).Activated -= this.ContentsWindow_Activated;
-                (wnd as Window).Deactivated -= this.ContentsWindow_Deactivated;
-                (wnd as Window).Close();
+                wnd.Content = null;
+                wnd.Closing -= this.ContentsWindow_Closing;
+                wnd.Loaded -= this.ContentsWindow_Loaded;
+                wnd.Activated -= this.ContentsWindow_Activated;
+                wnd.Deactivated -= this.ContentsWindow_Deactivated;
+                wnd.Close();
             }
 
             ContentsWindow _cntsWnd = new ContentsWindow(viewkind);
