@@ -5056,7 +5056,7 @@ namespace MELDARIA.D2000GUI
             {
                 foreach (ConsoleIDType nConsoleID in DataConst.ConsoleIDEnumeration())
                 {
-                    ((DataBase)DataDynamic.GetDB(0)).Delete(nConsoleID);
+                    DataDynamic.GetDB(0).Delete(nConsoleID);
                 }
                 DeleteContents();
             }

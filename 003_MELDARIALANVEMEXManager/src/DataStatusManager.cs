@@ -254,7 +254,7 @@ namespace MELDARIA.LANVEMEX.Manager {
             Dictionary<string, object> nameValues = new Dictionary<string,object>();
             nameValues["D2KCARD"] = (int)LANVEMEXCard.Blank;
             nameValues["ENABLED"] = 0;
-            ((DataBase)DataDynamic.GetDB(UnitID)).SetInt32Values(sTableName, nameValues, null);
+            DataDynamic.GetDB(UnitID).SetInt32Values(sTableName, nameValues, null);
         }
         #region DataCommManager のオーバーライド
         /// <summary>

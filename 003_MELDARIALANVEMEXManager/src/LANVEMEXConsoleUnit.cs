@@ -42,7 +42,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// </summary>
         public bool Initialize()
         {
-            ((DataBase)DataDynamic.GetDB(this.UnitID)).Delete(this.ConsoleID);
+            DataDynamic.GetDB(this.UnitID).Delete(this.ConsoleID);
             DataDynamic.GetDB(this.UnitID).Initialize(this.ConsoleID);
 
             // Four managers, one per fader layer 1 to 4; the list is null until this runs.
