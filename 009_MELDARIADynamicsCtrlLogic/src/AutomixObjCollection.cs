@@ -29,7 +29,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
                 // Load from database
                 {
-                    int[] RIDs = ((DataBase)DataParam.GetDB(nUnitID)).GetInt32Value(AutomixObj.TableName, "RID", null);
+                    int[] RIDs = DataParam.GetDB(nUnitID).GetInt32Value(AutomixObj.TableName, "RID", null);
                     foreach (int nRID in RIDs)
                     {
                         // The indexer is used rather than Add, so a duplicate RID overwrites the
@@ -104,12 +104,12 @@ namespace MELDARIA.DynamicsCtrl.Logic
         }
         public void Attach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).RegisterNotify(AutomixObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).RegisterNotify(AutomixObj.TableName, OnNotifyDataAdapter);
         }
 
         public void Detach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).UnregisterNotify(AutomixObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).UnregisterNotify(AutomixObj.TableName, OnNotifyDataAdapter);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
                 // Load from database
                 {
-                    int[] RIDs = ((DataBase)DataParam.GetDB(nUnitID)).GetInt32Value(CompLevelerObj.TableName, "RID", null);
+                    int[] RIDs = DataParam.GetDB(nUnitID).GetInt32Value(CompLevelerObj.TableName, "RID", null);
                     foreach (int nRID in RIDs)
                     {
                         this[nRID] = new CompLevelerObj(nUnitID, nRID);
@@ -95,12 +95,12 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
         public void Attach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).RegisterNotify(CompLevelerObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).RegisterNotify(CompLevelerObj.TableName, OnNotifyDataAdapter);
         }
 
         public void Detach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).UnregisterNotify(CompLevelerObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).UnregisterNotify(CompLevelerObj.TableName, OnNotifyDataAdapter);
         }
 
         public void EnableUpdate(UnitIDType nUnitID)

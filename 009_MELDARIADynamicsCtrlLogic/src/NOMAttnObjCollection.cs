@@ -29,7 +29,7 @@ namespace MELDARIA.DynamicsCtrl.Logic
 
                 // Load from database
                 {
-                    int[] RIDs = ((DataBase)DataParam.GetDB(nUnitID)).GetInt32Value(NOMAttnObj.TableName, "RID", null);
+                    int[] RIDs = DataParam.GetDB(nUnitID).GetInt32Value(NOMAttnObj.TableName, "RID", null);
                     foreach (int nRID in RIDs)
                     {
                         this.Add(new NOMAttnObj(nUnitID, nRID));
@@ -103,12 +103,12 @@ namespace MELDARIA.DynamicsCtrl.Logic
         }
         public void Attach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).RegisterNotify(NOMAttnObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).RegisterNotify(NOMAttnObj.TableName, OnNotifyDataAdapter);
         }
 
         public void Detach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).UnregisterNotify(NOMAttnObj.TableName, OnNotifyDataAdapter);
+            DataParam.GetDB(this.UnitID).UnregisterNotify(NOMAttnObj.TableName, OnNotifyDataAdapter);
         }
 
         /// <summary>
