@@ -201,13 +201,13 @@ namespace MELDARIA.EQCtrl.Logic
             // the EORDER sort.
             if (nTableType != DataParam.TableName.DBEQ)
             {
-                return (DataParam.GetDB(nUnitID) as DataBase).GetInt32Value(nTableType.ToString(), "RID", dicEqualValue);
+                return DataParam.GetDB(nUnitID).GetInt32Value(nTableType.ToString(), "RID", dicEqualValue);
             }
 
             Dictionary<string, object> dicOrValue = new Dictionary<string, object>();
             dicOrValue["EORDER"] = -1;
 
-            DataTable dtSource = (DataParam.GetDB(nUnitID) as DataBase).GetSelectedValues(nTableType.ToString(), dicOrValue, dicEqualValue);
+            DataTable dtSource = DataParam.GetDB(nUnitID).GetSelectedValues(nTableType.ToString(), dicOrValue, dicEqualValue);
 
             return SortByEOrder(nTableType.ToString(), dtSource);
         }
@@ -232,7 +232,7 @@ namespace MELDARIA.EQCtrl.Logic
             Dictionary<string, object> dicOrValue = new Dictionary<string, object>();
             dicOrValue["EORDER"] = -1;
 
-            DataTable dtSource = (DataParam.GetDB(nUnitID) as DataBase).GetSelectedValues(nTableType.ToString(), dicOrValue, dicEqualValue);
+            DataTable dtSource = DataParam.GetDB(nUnitID).GetSelectedValues(nTableType.ToString(), dicOrValue, dicEqualValue);
 
             return SortByEOrder(nTableType.ToString(), dtSource);
         }
