@@ -222,7 +222,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 IPSettingDlg dlg = new IPSettingDlg(m_tscTarget);
                 // 設置對話盒的標題與康主視窗為對話盒呼叫者
                 dlg.Title = MELDARIA.LANVEMEX.Data.Properties.Resources.IP_ADD_TARGETUNIT;
-                dlg.Owner = ParentSheet as Window;
+                dlg.Owner = ParentSheet;
                 // 產生新IP新增的對話盒，如果是按下確定則新增如下動作
                 if (dlg.ShowDialog() == true)
                 {
@@ -230,7 +230,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     // and closes this wait dialog.
                     m_lstQueryID.Add(new IDConfig(dlg.HostAddress, DoResultIDConfig));
                     m_dlgWaitForFinish = new WaitForFinish(MELDARIA.LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO);
-                    m_dlgWaitForFinish.Owner = ParentSheet as Window;
+                    m_dlgWaitForFinish.Owner = ParentSheet;
                     m_dlgWaitForFinish.ShowDialog();
                 }
             }
@@ -387,7 +387,7 @@ namespace MELDARIA.LANVEMEXNetwork
                 m_thTimeout.Start(TIMEOUT.CHECKING, 20000);
                 m_thTimeout.Start(TIMEOUT.RESTART, 30000);
                 m_dlgWaitForFinish = new WaitForFinish(MELDARIA.LANVEMEX.Data.Properties.Resources.MES_RESTARTING);
-                m_dlgWaitForFinish.Owner = ParentSheet as Window;
+                m_dlgWaitForFinish.Owner = ParentSheet;
                 // ShowDialog blocks until DoResultIDConfig or OnRestartComplete closes the dialog.
                 m_dlgWaitForFinish.ShowDialog();
             }
@@ -456,7 +456,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     m_dlgWaitForFinish.Close();
                     m_dlgWaitForFinish = null;
                 }
-                MessageBox.Show(ParentSheet as Window, MELDARIA.LANVEMEX.Data.Properties.Resources.IP_MES_FAILDRESTARTUNIT, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(ParentSheet, MELDARIA.LANVEMEX.Data.Properties.Resources.IP_MES_FAILDRESTARTUNIT, "D-2000 Series", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             catch (Exception ex)
             {
@@ -525,7 +525,7 @@ namespace MELDARIA.LANVEMEXNetwork
                     if (m_dlgWaitForFinish == null)
                     {
                         m_dlgWaitForFinish = new WaitForFinish(MELDARIA.LANVEMEX.Data.Properties.Resources.MES_GETTINGINFO);
-                        m_dlgWaitForFinish.Owner = ParentSheet as Window;
+                        m_dlgWaitForFinish.Owner = ParentSheet;
                         m_dlgWaitForFinish.ShowDialog();
                     }
                 }
@@ -676,7 +676,7 @@ namespace MELDARIA.LANVEMEXNetwork
             // can treat it as the unit's own.
             IDSettingDlg dlg = new IDSettingDlg(m_tsiActive.UnitID);
             dlg.Title = MELDARIA.LANVEMEX.Data.Properties.Resources.ID_UNITID_SETTING;
-            dlg.Owner = ParentSheet as Window;
+            dlg.Owner = ParentSheet;
             dlg.ExistingID.Add(tsiActive.UnitID);
             
             if (dlg.ShowDialog() == true)
