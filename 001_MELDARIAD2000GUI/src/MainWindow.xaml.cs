@@ -3461,7 +3461,7 @@ namespace MELDARIA.D2000GUI
             {
                 ConsoleSelMoniLinkSetting cslSettingInstance = new ConsoleSelMoniLinkSetting();
                 cslSettingInstance.Owner = this;
-                if ((bool)cslSettingInstance.ShowDialog().GetValueOrDefault())
+                if (cslSettingInstance.ShowDialog().GetValueOrDefault())
                 {
                     LANVEMEXDocument.GetDocument().IsModified = true;
                 }
@@ -3950,7 +3950,7 @@ namespace MELDARIA.D2000GUI
                     AuxCommSetting acsInstance = new AuxCommSetting(nSpeed, nDefaultTcpPortNo, bTCPIP, bUseFineGain, bLimit);
                     acsInstance.Owner = this;
                     // While connected the dialog is limited and its result is never saved.
-                    if ((bool)acsInstance.ShowDialog().GetValueOrDefault() && !bLimit)
+                    if (acsInstance.ShowDialog().GetValueOrDefault() && !bLimit)
                     {
                         LANVEMEXDocument.GetDocument().IsModified = true;
                         dsc.SetUsingTCPIP(acsInstance.UseTCPResult);
