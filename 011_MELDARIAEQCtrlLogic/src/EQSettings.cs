@@ -123,7 +123,7 @@ namespace MELDARIA.EQCtrl.Logic
                 // finalizer writes the flag back the same way.
                 m_bGainIncrements = bGainIncfine ? 0.1 : 0.5;
 
-                QDispMode qMode = (QDispMode)ProfileHelper.GetProfileInt(m_sAppName, m_sKeyName, "QDispMode", (int)0);
+                QDispMode qMode = (QDispMode)ProfileHelper.GetProfileInt(m_sAppName, m_sKeyName, "QDispMode", 0);
                 // Goes through SetQDispMode, so the change counter already starts at 1 after
                 // construction.
                 SetQDispMode(qMode);
