@@ -111,8 +111,7 @@ namespace MELDARIA.LANVEMEX.Manager {
                 id = FaderObjects[0].UnitID;
             }
 
-            var view = new FaderAllView(id, ChArea, panel);
-            return view;
+            return new FaderAllView(id, ChArea, panel);
         }
         #endregion Public Method
 
