@@ -40,7 +40,7 @@ namespace MELDARIA.LANVEMEX.Manager
         #endregion
         #region Constructor / Destructor
         public DataCMOManager(ConsoleIDType nConsoleID, IPAddress ipaTarget)
-            : base(nConsoleID, 2016)
+            : base(nConsoleID, DataConst.M_TCPPORT_CONSOLE_OPERATION)
         {
             try
             {

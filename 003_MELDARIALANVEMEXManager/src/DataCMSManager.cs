@@ -66,7 +66,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <param name="nConsoleID">D2K主機編號</param>
         /// <param name="ipaTarget">D2K主機的 IPAddress</param>
         public DataCMSManager(ConsoleIDType nConsoleID, IPAddress ipaTarget)
-            : base(nConsoleID, 2015)
+            : base(nConsoleID, DataConst.M_TCPPORT_CONSOLE_STATUS)
         {
             try
             {

@@ -95,7 +95,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 		public DataConnectManager(
 			UnitIDType			nUnitID,
 			IPAddress			ipaTarget)
-			: base(nUnitID, 2009) {
+			: base(nUnitID, DataConst.M_TCPPORT_RTEDIT) {
 			try {
 				Create();
 

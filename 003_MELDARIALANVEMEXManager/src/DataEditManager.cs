@@ -118,7 +118,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// the connect succeeds.
         /// </summary>
         public DataEditManager(UnitIDType nUnitID, bool bIsMustLoadPreset, bool bMustQueryParam, bool bMustSendParam, bool bReconnect)
-            : base(nUnitID, 2009)
+            : base(nUnitID, DataConst.M_TCPPORT_RTEDIT)
         {
             try
             {

@@ -93,7 +93,7 @@ namespace MELDARIA.LANVEMEX.Manager {
         /// </summary>
         /// <param name="nUnitID">LANVEMEXUnit ID</param>
         public DataStatusManager(UnitIDType nUnitID)
-            : base(nUnitID, 2010) {
+            : base(nUnitID, DataConst.M_TCPPORT_STATUS) {
             // The four level/meter status commands get a timer each so their replies can be
             // delayed and merged; 65535 is a separate timer key used only for the monitor-selector
             // lock.

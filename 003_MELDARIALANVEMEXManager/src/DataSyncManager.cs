@@ -19,7 +19,7 @@ namespace MELDARIA.LANVEMEX.Manager {
 	/// (編集用接続へ引き継ぎ) → Completed。
 	/// </summary>
 	public class DataSyncManager : DataCommManager {
-		public const int g_nPortNo = 2008;
+		public const int g_nPortNo = DataConst.M_TCPPORT_DATASYNC;
 
 		/// <summary>
 		/// 応答待ち時間
