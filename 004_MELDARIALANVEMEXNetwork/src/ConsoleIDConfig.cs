@@ -134,7 +134,7 @@ namespace MELDARIA.LANVEMEXNetwork
 
             // ProcessClose is registered here so a closed connection stops the timers.
             m_client = new TCPAsyncClient(ProcessClose);
-            m_client.BeginConnect(new IPEndPoint(ipHostAddress, 2009), ProcessConnect);
+            m_client.BeginConnect(new IPEndPoint(ipHostAddress, DataConst.M_TCPPORT_RTEDIT), ProcessConnect);
 
             m_tmout = new TimerHelper();
             m_tmout.RegisterTimer(TIMERKEY.CONNECT, OnConnectTimeout);

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Manager;
 using MELDARIA.IPConfigHelper;
 using MELDARIA.NetworkConfig;
@@ -82,7 +83,7 @@ namespace MELDARIA.LANVEMEXNetwork
             m_client = new TCPAsyncClient( this.ProcessClose);
             // Port 2015 carries the version protocol. No request is sent: after connecting the
             // code only waits for the console to send data.
-            m_client.BeginConnect(new IPEndPoint(ipHostAddress, 2015), this.ProcessConnect);
+            m_client.BeginConnect(new IPEndPoint(ipHostAddress, DataConst.M_TCPPORT_CONSOLE_STATUS), this.ProcessConnect);
             m_tmout = new TimerHelper();
             m_tmout.RegisterTimer(TIMERKEY.CONNECT, this.OnConnectTimeout);
             m_tmout.RegisterTimer(TIMERKEY.RECEIVE, this.OnReceiveTimeout);

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using MELDARIA.LANVEMEX.Data;
 using MELDARIA.IPConfigHelper;
 using MELDARIA.NetworkConfig;
 using MELDARIA.WPFHelper;
@@ -121,7 +122,7 @@ namespace MELDARIA.LANVEMEXNetwork
             m_dlgResult = dlgResult;
             m_client = new TCPAsyncClient(this.ProcessClose);
             // Port 2008 carries the ID protocol. ConsoleVersionConfig uses 2015 for versions.
-            m_client.BeginConnect(new IPEndPoint(ipHostAddress, 2008), this.ProcessConnect);
+            m_client.BeginConnect(new IPEndPoint(ipHostAddress, DataConst.M_TCPPORT_DATASYNC), this.ProcessConnect);
             m_tmout = new TimerHelper();
             m_tmout.RegisterTimer(TIMERKEY.CONNECT, this.OnConnectTimeout);
             m_tmout.RegisterTimer(TIMERKEY.RECEIVE, this.OnReceiveTimeout);

@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
+using MELDARIA.LANVEMEX.Data;
 using MELDARIA.LANVEMEX.Manager;
 using MELDARIA.IPConfigHelper;
 using MELDARIA.WPFHelper;
@@ -102,7 +103,7 @@ namespace MELDARIA.LANVEMEXNetwork
             m_dlgResult = dlgResult;
 
             m_client = new TCPAsyncClient(ProcessClose);
-            m_client.BeginConnect(new IPEndPoint(ipHostAddress, 2009),
+            m_client.BeginConnect(new IPEndPoint(ipHostAddress, DataConst.M_TCPPORT_RTEDIT),
                 this.ProcessConnect);
 
 
