@@ -511,8 +511,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 		{
 			// Two layouts, with 216 and 192 slots, are filled side by side. Kept channels go in
 			// first, then channels that returned to audio.
-			FilterLayout fl216 = new FilterLayout(0, 216);
-			FilterLayout fl192 = new FilterLayout(1, 192);
+			FilterLayout fl216 = new FilterLayout(0, DataConst.M_DSP0FILTERNUM);
+			FilterLayout fl192 = new FilterLayout(1, DataConst.M_DSP1FILTERNUM);
 
 			SetNotChangedChannels(dicCAInfo, fl216.AddFilterNum);
 			SetNotChangedChannels(dicCAInfo, fl192.AddFilterNum);
@@ -551,8 +551,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 		private void ApplyOutputFilterNum(Dictionary<ChannelAttribute, int> dicCAInfo)
 		{
-			FilterLayout fl216 = new FilterLayout(0, 216);
-			FilterLayout fl192 = new FilterLayout(1, 192);
+			FilterLayout fl216 = new FilterLayout(0, DataConst.M_DSP0FILTERNUM);
+			FilterLayout fl192 = new FilterLayout(1, DataConst.M_DSP1FILTERNUM);
 
 			SetNotChangedChannels(dicCAInfo, fl216.AddFilterNum);
 			SetNotChangedChannels(dicCAInfo, fl192.AddFilterNum);

@@ -271,7 +271,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
             // 訂濾波器個數的佈局
             FilterLayout lfDSP0 = new FilterLayout(0, 192 + 6 + 18);
-            FilterLayout lfDSP1 = new FilterLayout(1, 192);
+            FilterLayout lfDSP1 = new FilterLayout(1, DataConst.M_DSP1FILTERNUM);
 
             // A slot counts as unchanged only when its old and new LANVEMEXCard compare equal. Those
             // slots keep their channel numbers and filter counts as they stand in the layout.
@@ -934,7 +934,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                 }
                 // This returns the remaining budget, which is negative if the budget is exceeded.
                 // A return of 0 also occurs after an error.
-                return (216 - nSum);
+                return (DataConst.M_DSP0FILTERNUM - nSum);
             }
             catch (Exception e)
             {
@@ -963,7 +963,7 @@ namespace MELDARIA.LANVEMEXUnitConfig
                         }
                     }
                 }
-                return (192 - nSum);
+                return (DataConst.M_DSP1FILTERNUM - nSum);
             }
             catch (Exception e)
             {
