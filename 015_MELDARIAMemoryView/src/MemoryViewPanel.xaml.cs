@@ -106,7 +106,7 @@ namespace MELDARIA.MemoryView
                 int nRecallNo = DataStatic.CurrentMemoryNo;
 
                 // Change current memory no. (when recall or store only)
-                if (nRecallNo >= 1 && nRecallNo <= 32)
+                if (nRecallNo >= 1 && nRecallNo <= DataConst.M_MAXMEMORY)
                 {
                     m_nCurrentMemoryNo = nRecallNo;
 
