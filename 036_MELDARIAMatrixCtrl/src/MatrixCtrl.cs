@@ -87,15 +87,15 @@ namespace MELDARIA.MatrixCtrl
 
                 if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
-                    nColNum = nAecNum;
+                    int nAudioBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                    nColNum = nAudioBusNum;
                 }
                 else if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
-                    int nAocNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
-                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
-                    nColNum = nInNum + nAocNum + nMixNum;
+                    int nExtInBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nAudioBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                    int nCobraBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
+                    nColNum = nExtInBusNum + nAudioBusNum + nCobraBusNum;
                 }
 
                 return nColNum;
@@ -109,15 +109,15 @@ namespace MELDARIA.MatrixCtrl
                 int nRowNum = 0;
                 if ( MatrixType == MATRIXTYPE.Input )
                 {
-                    int nGCNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Input );
-                    int nAop = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAInput );
-                    nRowNum = nGCNum + nAop;
+                    int nInputNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Input );
+                    int nCobraInputNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAInput );
+                    nRowNum = nInputNum + nCobraInputNum;
                 }
                 else if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nAiNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
-                    int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAOutput );
-                    nRowNum = nAiNum + nDcNum;
+                    int nOutputNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
+                    int nCobraOutputNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.COBRAOutput );
+                    nRowNum = nOutputNum + nCobraOutputNum;
                 }
                 return nRowNum;
             }
@@ -133,10 +133,10 @@ namespace MELDARIA.MatrixCtrl
             {
                 if ( MatrixType == MATRIXTYPE.Output )
                 {
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
-                    int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                    int nExtInBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nAudioBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
 
-                    return nInNum + nAecNum;
+                    return nExtInBusNum + nAudioBusNum;
                 }
                 else
                 {
@@ -383,15 +383,15 @@ namespace MELDARIA.MatrixCtrl
             //Mix to Mix
             if ( MatrixType == MATRIXTYPE.Output )
             {
-                int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
-                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
-                int nDcNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
+                int nExtInBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                int nAudioBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                int nOutputNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.Output );
 
                 //close Cobra row channel
-                for ( int i = nDcNum; i < RowTotalNum; i++ )
+                for ( int i = nOutputNum; i < RowTotalNum; i++ )
                 {
                     bSizeChangedEventRemoved = true;
-                    for ( int j = nInNum + nAecNum; j < ColTotalNum; j++ )
+                    for ( int j = nExtInBusNum + nAudioBusNum; j < ColTotalNum; j++ )
                     {
                         DataGridCell cell = DataGridHelper.GetCell( m_dgMatrix, i, j );
                         if ( cell != null )
@@ -450,7 +450,7 @@ namespace MELDARIA.MatrixCtrl
             // items, so columns and rows are never added twice.
             if ( objList.Count > 0 && m_listMatrixSubItem.Count == 0 )
             {
-                int nAecNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
+                int nAudioBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.AudioBus );
                 //Mix to Mix
                 if ( MatrixType == MATRIXTYPE.Output )
                 {
@@ -462,22 +462,22 @@ namespace MELDARIA.MatrixCtrl
                     SetMatrixSubObjToMatrixItemList( CHAREA.COBRAOutput, CHAREA.AudioBus, objects );
                     SetMatrixSubObjToMatrixItemList( CHAREA.COBRAOutput, CHAREA.ExtInBus, objects );
 
-                    int nInNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
-                    int nMixNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
+                    int nExtInBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.ExtInBus );
+                    int nCobraBusNum = DataConfig.GetDB( UnitID ).GetChannelNum( CHAREA.CobraBus );
 
                     // Column templates are laid out in the order audio bus, then Ext.In bus, then Cobra bus. Each
                     // call's offset is the total of the groups before it, so the template indexes
                     // run 0 to ColTotalNum - 1 without gaps.
-                    AddMatrixColumn( nAecNum, 0 );
-                    AddMatrixColumn( nInNum, nAecNum );
-                    AddMatrixColumn( nMixNum, nAecNum + nInNum );
+                    AddMatrixColumn( nAudioBusNum, 0 );
+                    AddMatrixColumn( nExtInBusNum, nAudioBusNum );
+                    AddMatrixColumn( nCobraBusNum, nAudioBusNum + nExtInBusNum );
 
                 }
                 else if ( MatrixType == MATRIXTYPE.Input )
                 {
                     SetMatrixSubObjToMatrixItemList( CHAREA.Input, CHAREA.AudioBus, objects );
                     SetMatrixSubObjToMatrixItemList( CHAREA.COBRAInput, CHAREA.AudioBus, objects );
-                    AddMatrixColumn( nAecNum, 0 );
+                    AddMatrixColumn( nAudioBusNum, 0 );
                 }
 
                 //Create Row Dtatcontext
