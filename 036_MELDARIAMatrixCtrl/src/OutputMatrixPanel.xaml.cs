@@ -110,17 +110,17 @@ namespace MELDARIA.MatrixCtrl
                 //----------------------------------------------------------
                 //修正ContentControl的Content屬性是string，但是有加入_的話，就看不出來到底有沒有被選到
                 //所以要改成AccessText
-                AccessText resourceACTAddressTextBlock        = new AccessText();
-                resourceACTAddressTextBlock.Text              = MELDARIA.MatrixCtrl.Properties.Resources.NUMERICAL;
-                this.m_NumericalButton.Content                = resourceACTAddressTextBlock;
+                AccessText accessNumerical                    = new AccessText();
+                accessNumerical.Text                          = MELDARIA.MatrixCtrl.Properties.Resources.NUMERICAL;
+                this.m_NumericalButton.Content                = accessNumerical;
 
-                AccessText resourceACTAddressTextBlock1       = new AccessText();
-                resourceACTAddressTextBlock1.Text             = MELDARIA.MatrixCtrl.Properties.Resources.CHANNALNAME;
-                this.m_chkChName.Content                      = resourceACTAddressTextBlock1;
+                AccessText accessChannalName                  = new AccessText();
+                accessChannalName.Text                        = MELDARIA.MatrixCtrl.Properties.Resources.CHANNALNAME;
+                this.m_chkChName.Content                      = accessChannalName;
 
-                AccessText resourceACTAddressTextBlock2       = new AccessText();
-                resourceACTAddressTextBlock2.Text             = MELDARIA.MatrixCtrl.Properties.Resources.SAFEGROUP;
-                this.m_SafeButton.Content                     = resourceACTAddressTextBlock2;
+                AccessText accessSafeGroup                    = new AccessText();
+                accessSafeGroup.Text                          = MELDARIA.MatrixCtrl.Properties.Resources.SAFEGROUP;
+                this.m_SafeButton.Content                     = accessSafeGroup;
                 //----------------------------------------------------------
 
                 m_rectIDColor.Stroke = ColorAttribute.GetAttribute( nUnitID );
