@@ -162,10 +162,8 @@ namespace MELDARIA.FirmUpdate
                     = new Action<ParseMessage>(OnQueryUpdateMode);
                 m_dicActions[FirmUpdateCommand.NotifySendData] 
                     = new Action<ParseMessage>(OnNotifySendData);
-                // This resolves to the QueryCheckStatus(ParseMessage) overload, the reply handler,
-                // not the parameterless method that sends the request.
                 m_dicActions[FirmUpdateCommand.QueryCheckStatus] 
-                    = new Action<ParseMessage>(QueryCheckStatus);
+                    = new Action<ParseMessage>(OnQueryCheckStatus);
                 m_dicActions[FirmUpdateCommand.QueryWriteStatus] 
                     = new Action<ParseMessage>(OnQueryWriteStatus);
 
@@ -805,7 +803,7 @@ namespace MELDARIA.FirmUpdate
         /// チェック状態確認の通信結果ハンドラ
         /// </summary>
         /// <param name="pm"></param>
-        private void QueryCheckStatus(ParseMessage pm)
+        private void OnQueryCheckStatus(ParseMessage pm)
         {
             m_thTimeout.Stop(TIMEOUT.RECEIVE);
             if (this.WaitMode == WAITMODE.QueryCheckStatus)
