@@ -126,7 +126,7 @@ namespace MELDARIA.FirmUpdate
         /// <summary>
         /// 転送するファームのファイル名
         /// </summary>
-        private const string m_s2012FirmData = "firmware.bin";
+        private const string m_s2012FirmFileName = "firmware.bin";
         private Dictionary<FirmUpdateCommand, Action<ParseMessage>> m_dicActions;
         private bool m_bAbort;
         private ProgressHelper m_ph;
@@ -195,7 +195,7 @@ namespace MELDARIA.FirmUpdate
         /// </summary>
         protected virtual string FirmFileName
         {
-            get { return m_s2012FirmData; }
+            get { return m_s2012FirmFileName; }
         }
         protected virtual byte[] FirmData
         {

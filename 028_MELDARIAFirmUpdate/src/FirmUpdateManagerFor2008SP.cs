@@ -9,7 +9,7 @@ namespace MELDARIA.FirmUpdate
     public class FirmUpdateManagerFor2008SP
         : FirmUpdateManagerFor2012C
     {
-        private const string m_s2008SPFirmData = "update.bin";
+        private const string m_s2008SPFirmFileName = "update.bin";
 
         public FirmUpdateManagerFor2008SP(
             IPAddress ipaTarget,
@@ -28,7 +28,7 @@ namespace MELDARIA.FirmUpdate
 
         protected override string FirmFileName
         {
-            get { return m_s2008SPFirmData; }
+            get { return m_s2008SPFirmFileName; }
         }
 
         protected override byte[] FirmData
