@@ -193,27 +193,27 @@ namespace MELDARIA.FBSCtrl.Logic
         /// </summary>
         public override void GetLocationInfo(ref CHAREA nChArea, ref int nChannel, ref BOXTYPE nBoxType)
         {
-            Dictionary<string, object> objDbParamWhere = new Dictionary<string, object>();
-            objDbParamWhere["CH"] = 0;
-            objDbParamWhere["BOXNO"] = 0;
+            Dictionary<string, object> param = new Dictionary<string, object>();
+            param["CH"] = 0;
+            param["BOXNO"] = 0;
 
             // The result is read by position: [0] is CH and [1] is BOXNO, in the order the keys
             // were added.
-            int[] arrParams = GetInt32Values(objDbParamWhere);
+            int[] arrParams = GetInt32Values(param);
             nChannel = arrParams[0];
             nBoxType = (BOXTYPE)arrParams[1];
         }
 
         public override EQParam GetEQParam()
         {
-            Dictionary<string, object> objDbParamWhere = new Dictionary<string, object>();
-            objDbParamWhere["FREQ"] = 10000;
-            objDbParamWhere["GAIN"] = 0;
-            objDbParamWhere["QINDEX"] = 0;
-            objDbParamWhere["MODE"] = 0;
+            Dictionary<string, object> param = new Dictionary<string, object>();
+            param["FREQ"] = 10000;
+            param["GAIN"] = 0;
+            param["QINDEX"] = 0;
+            param["MODE"] = 0;
 
             // Positions follow key order: [0] FREQ, [1] GAIN, [2] QINDEX, [3] MODE.
-            int[] arrParams = GetInt32Values(objDbParamWhere);
+            int[] arrParams = GetInt32Values(param);
 
             EQParam eqParam = new EQParam();
             // The filter kind is fixed to PEQ, matching GetFilterTypeData.
