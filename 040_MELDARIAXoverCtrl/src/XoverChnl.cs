@@ -16,15 +16,6 @@ namespace MELDARIA.XoverCtrl
         public XoverChnl(GraphWnd newWnd, EQChnlObj eqChnlObject)
             : base(newWnd, eqChnlObject)
         {
-            try
-            {
-                List<EQPointObj> lstEQPoint = eqChnlObject.EQPointList;
-            }
-            catch (Exception ex)
-            {
-                LoggingHelper.ErrorLog(ex);
-                throw ex;
-            }
         }
 
         private XoverChnlObj XoverChnlObject
