@@ -34,28 +34,28 @@ namespace MELDARIA.XoverCtrl
             XoverChnlObj xoverChnlObject = eqChnlObject as XoverChnlObj;
             // Each filter takes two point objects, one per filter stage; only the first decides
             // whether the handle is created.
-            EQPointObj eqPointObject1 = xoverChnlObject.HPFObject[0];
-            EQPointObj eqPointObject2 = xoverChnlObject.HPFObject[1];
-            if (null != eqPointObject1)
+            EQPointObj hpfObject1 = xoverChnlObject.HPFObject[0];
+            EQPointObj hpfObject2 = xoverChnlObject.HPFObject[1];
+            if (null != hpfObject1)
             {
-                HPF = new XoverHPF(this, eqPointObject1, eqPointObject2);
+                HPF = new XoverHPF(this, hpfObject1, hpfObject2);
                 // Handles are appended in the order HPF, LPF, Gain, so a missing object just
                 // leaves its property null.
                 m_lstEQPoint.AddLast(new LinkedListNode<EQPoint>(HPF));
             }
 
-            EQPointObj eqPointObject3 = xoverChnlObject.LPFObject[0];
-            EQPointObj eqPointObject4 = xoverChnlObject.LPFObject[1];
-            if (null != eqPointObject3)
+            EQPointObj lpfObject1 = xoverChnlObject.LPFObject[0];
+            EQPointObj lpfObject2 = xoverChnlObject.LPFObject[1];
+            if (null != lpfObject1)
             {
-                LPF = new XoverLPF(this, eqPointObject3, eqPointObject4);
+                LPF = new XoverLPF(this, lpfObject1, lpfObject2);
                 m_lstEQPoint.AddLast(new LinkedListNode<EQPoint>(LPF));
             }
 
-            EQPointObj eqPointObject5 = xoverChnlObject.Gain;
-            if (null != eqPointObject5)
+            EQPointObj gainObject = xoverChnlObject.Gain;
+            if (null != gainObject)
             {
-                Gain = new XoverGain(this, eqPointObject5);
+                Gain = new XoverGain(this, gainObject);
                 m_lstEQPoint.AddLast(new LinkedListNode<EQPoint>(Gain));
             }
         }
@@ -66,14 +66,14 @@ namespace MELDARIA.XoverCtrl
         /// </summary>
         public Point GetGainPos()
         {
-            EQPointObj eqPointObj1 = this.XoverChnlObject.HPFObject[0];
-            EQPointObj eqPointObj2 = this.XoverChnlObject.LPFObject[0];
+            EQPointObj hpfObject = this.XoverChnlObject.HPFObject[0];
+            EQPointObj lpfObject = this.XoverChnlObject.LPFObject[0];
 
-            double frequence1 = null != eqPointObj1 ? eqPointObj1.Freq : CONSTVALUE.g_dFreqMin;
-            double frequency2 = null != eqPointObj2 ? eqPointObj2.Freq : CONSTVALUE.g_dFreqMax;
+            double hpfFreq = null != hpfObject ? hpfObject.Freq : CONSTVALUE.g_dFreqMin;
+            double lpfFreq = null != lpfObject ? lpfObject.Freq : CONSTVALUE.g_dFreqMax;
 
             // Geometric mean: cutoffs of 100 Hz and 10000 Hz put the handle at 1000 Hz.
-            double frequence = Math.Sqrt(frequence1 * frequency2);
+            double frequence = Math.Sqrt(hpfFreq * lpfFreq);
             // Assumes the gain object exists; without one this throws.
             double gain = this.XoverChnlObject.Gain.Gain;
             return this.m_gwnd.GetGraphPoint(frequence, gain);
