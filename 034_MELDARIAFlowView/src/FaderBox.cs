@@ -125,15 +125,15 @@ namespace MELDARIA.FlowView
                 }
             }
             //xml not bind need grouping box object.
-            Border b2 = this.m_BoxButton.Template.FindName("m_bdGrouping", this.m_BoxButton) as Border;
-            if (b2 != null)
+            Border bdGrouping = this.m_BoxButton.Template.FindName("m_bdGrouping", this.m_BoxButton) as Border;
+            if (bdGrouping != null)
             {
-                Binding b1 = new Binding("GroupingNo");
+                Binding binding = new Binding("GroupingNo");
                 // The source is set explicitly, so the grouping colour follows ActiveObject rather
                 // than any DataContext.
-                b1.Source = this.ActiveObject;
-                b1.Converter = new ChannelColorBrushConverter();
-                b2.SetBinding(Border.BackgroundProperty, b1);
+                binding.Source = this.ActiveObject;
+                binding.Converter = new ChannelColorBrushConverter();
+                bdGrouping.SetBinding(Border.BackgroundProperty, binding);
             }
         }
 
