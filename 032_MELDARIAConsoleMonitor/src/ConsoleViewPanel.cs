@@ -164,9 +164,9 @@ namespace MELDARIA.ConsoleMonitor
                 // second handler.
                 this.m_bActive = true;
 
-                this.TargetUpdated += ConsoleView_TargetUpdated;
+                this.TargetUpdated += ConsoleViewPanel_TargetUpdated;
                 // Timer 1 drives the delayed rebind; it is only started from
-                // ConsoleView_TargetUpdated.
+                // ConsoleViewPanel_TargetUpdated.
                 this.m_thFaderLayerChange.RegisterTimer(1, OnFaderLayerChange);
             }
             catch (Exception ex)
@@ -250,7 +250,7 @@ namespace MELDARIA.ConsoleMonitor
         /// <summary>
         /// 當DataGrid目標（綁定來源）被更新時之事件處理函數
         /// </summary>
-        private void ConsoleView_TargetUpdated(object sender, DataTransferEventArgs e)
+        private void ConsoleViewPanel_TargetUpdated(object sender, DataTransferEventArgs e)
         {
             try
             {
@@ -473,7 +473,7 @@ namespace MELDARIA.ConsoleMonitor
         public void Activate()
         {
             this.m_bActive = true;
-            this.TargetUpdated += ConsoleView_TargetUpdated;
+            this.TargetUpdated += ConsoleViewPanel_TargetUpdated;
         }
 
         public void Inactivate()
@@ -481,7 +481,7 @@ namespace MELDARIA.ConsoleMonitor
             // Removing the handler stops bound FaderLayer changes from starting the rebind timer
             // while inactive.
             this.m_bActive = false;
-            this.TargetUpdated -= ConsoleView_TargetUpdated;
+            this.TargetUpdated -= ConsoleViewPanel_TargetUpdated;
         }
     }
 }
