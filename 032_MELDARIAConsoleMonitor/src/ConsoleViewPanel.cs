@@ -424,7 +424,7 @@ namespace MELDARIA.ConsoleMonitor
                 {
                     // Finds the module at this position; if none matches, null is passed on to the
                     // bind below.
-                    Func<IConsoleModule> fin = () =>
+                    Func<IConsoleModule> findModule = () =>
                     {
                         foreach (IConsoleModule module in this.m_listConsoleModule)
                             if (module.ModulePos == nModulePos)
@@ -435,7 +435,7 @@ namespace MELDARIA.ConsoleMonitor
 
                     this.BindConsoleFaderObjects(
                         cci,
-                        fin(),
+                        findModule(),
                         this.SelectedSettingLayer);
                 }
             }
