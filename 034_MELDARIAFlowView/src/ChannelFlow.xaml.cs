@@ -56,10 +56,10 @@ namespace MELDARIA.FlowView
 				else if (FlowPanelType == FlowPanelType.Bus)
 				{// Bus時、左右にチャンネル名を表示.
 					DockPanel.SetDock(cl, Dock.Left);
-					ChannelLabel m_clRight = cl.CloneForBusRight();
-					DockPanel.SetDock(m_clRight, Dock.Right);
+					ChannelLabel clRight = cl.CloneForBusRight();
+					DockPanel.SetDock(clRight, Dock.Right);
 					m_dpChannelFlow.Children.Add(cl);
-					m_dpChannelFlow.Children.Add(m_clRight);
+					m_dpChannelFlow.Children.Add(clRight);
 					this.Width = 705;
 				}
 				else
