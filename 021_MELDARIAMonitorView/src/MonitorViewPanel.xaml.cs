@@ -118,7 +118,7 @@ namespace MELDARIA.MonitorView
 
                 DataDynamic.SetMonitorIDType(MonitorDestinationID);
 
-                RaiseEvent(new RoutedEventArgs(MonitorViewPanel.MonitorDestinationChangedEvent, (object)this));
+                RaiseEvent(new RoutedEventArgs(MonitorViewPanel.MonitorDestinationChangedEvent, this));
             }
             catch (Exception exp)
             {
