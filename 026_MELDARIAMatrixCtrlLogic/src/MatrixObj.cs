@@ -493,7 +493,7 @@ namespace MELDARIA.MatrixCtrl.Logic
                         wheres["CH"] = nTargetCh;
                     // Read the partner row's current word so that bytes which are not pair items
                     // stay as stored. The partner row must exist for the [0] index to succeed.
-                    int[] aryMatrixInfo = ((DataBase)DataParam.GetDB(UnitID)).GetInt32Value(GetTableName(), "MATRIXINFO", wheres);
+                    int[] aryMatrixInfo = DataParam.GetDB(UnitID).GetInt32Value(GetTableName(), "MATRIXINFO", wheres);
                     int nTargetMatrixInfo = aryMatrixInfo[0];
                     if (subSrc.IsStereoItemPair)
                         nTargetMatrixInfo = OverWriteTargetMatrixInfo(nTargetMatrixInfo, nSrcPos);

@@ -29,7 +29,7 @@ namespace MELDARIA.MatrixCtrl.Logic
                 condition.Add("OFFSET", 0);
                 condition.Add("ENABLED", 0);
 
-                DataTable result = ((DataBase)DataParam.GetDB(nUnitID)).GetSelectedValues(MatrixObj.TableName, condition, null);
+                DataTable result = DataParam.GetDB(nUnitID).GetSelectedValues(MatrixObj.TableName, condition, null);
 
                 if (result != null)
                 {
@@ -135,12 +135,12 @@ namespace MELDARIA.MatrixCtrl.Logic
         /// </summary>
         public void Attach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).RegisterNotify(MatrixObj.TableName, new EventHandler<MELDARIA.LANVEMEX.Data.NotifyDataAdapterEventArgs>(OnNotifyDataAdapter));
+            DataParam.GetDB(this.UnitID).RegisterNotify(MatrixObj.TableName, new EventHandler<MELDARIA.LANVEMEX.Data.NotifyDataAdapterEventArgs>(OnNotifyDataAdapter));
         }
 
         public void Detach()
         {
-            ((DataBase)DataParam.GetDB(this.UnitID)).UnregisterNotify(MatrixObj.TableName, new EventHandler<MELDARIA.LANVEMEX.Data.NotifyDataAdapterEventArgs>(OnNotifyDataAdapter));
+            DataParam.GetDB(this.UnitID).UnregisterNotify(MatrixObj.TableName, new EventHandler<MELDARIA.LANVEMEX.Data.NotifyDataAdapterEventArgs>(OnNotifyDataAdapter));
         }
         #endregion
 
@@ -390,7 +390,7 @@ namespace MELDARIA.MatrixCtrl.Logic
             foreach (KeyValuePair<int, MatrixObj> pair in this)
             {
                 // The record keeps its own RID, so the value read belongs to that row.
-                int nEnabled = ((DataBase)DataParam.GetDB(nUnitID)).GetInt32Value(MatrixObj.TableName, "ENABLED", 0, pair.Value.RID);
+                int nEnabled = DataParam.GetDB(nUnitID).GetInt32Value(MatrixObj.TableName, "ENABLED", 0, pair.Value.RID);
                 pair.Value.IsEnabled = nEnabled != 0;
             }
         }

@@ -12,8 +12,8 @@ namespace MELDARIA.MatrixCtrl.Logic
     {
         public SelectorObjCollection(UnitIDType nUnitID)
         {
-            int[] aryRID = ((DataBase)DataParam.GetDB(nUnitID))
-                .GetInt32Value(DataParam.TableName.DBSelector.ToString(), "RID", (Dictionary<string, object>)null);
+            int[] aryRID = DataParam.GetDB(nUnitID)
+                .GetInt32Value(DataParam.TableName.DBSelector.ToString(), "RID", null);
             foreach (int nRID in aryRID)
             {
                 base.Add(new SelectorObj(nUnitID, nRID));
