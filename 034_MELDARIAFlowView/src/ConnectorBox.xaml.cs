@@ -74,7 +74,7 @@ namespace MELDARIA.FlowView
                         PadComboBox cmbPad = m_BoxButton.Template.FindName("m_cmbPad", m_BoxButton) as PadComboBox;
                         if (cmbPad != null)
                         {
-                            Binding binding = new Binding(AudioModuleConst.tbPad[(int)this.ConnectorOffset]);
+                            Binding binding = new Binding(AudioModuleConst.tbPad[this.ConnectorOffset]);
                             binding.Mode = BindingMode.TwoWay;
                             cmbPad.SetBinding(PadComboBox.SelectedIndexProperty, binding);
                             // This is assigned directly rather than bound, so
@@ -85,10 +85,10 @@ namespace MELDARIA.FlowView
                         ToggleButton btnPhantom = m_BoxButton.Template.FindName("m_btnPhantom", m_BoxButton) as ToggleButton;
                         if (btnPhantom != null)
                         {
-                            Binding binding = new Binding(AudioModuleConst.tbPhantom[(int)this.ConnectorOffset]);
+                            Binding binding = new Binding(AudioModuleConst.tbPhantom[this.ConnectorOffset]);
                             binding.Mode = BindingMode.TwoWay;
                             btnPhantom.SetBinding(ToggleButton.IsCheckedProperty, binding);
-                            btnPhantom.SetBinding(ContentControl.ContentProperty, AudioModuleConst.tbPhantomText[(int)this.ConnectorOffset]);
+                            btnPhantom.SetBinding(ContentControl.ContentProperty, AudioModuleConst.tbPhantomText[this.ConnectorOffset]);
 
                             // Phantom is enabled from the pad selection in the same template and
                             // from the edit right. IsEnableEdit is passed as a delegate so the

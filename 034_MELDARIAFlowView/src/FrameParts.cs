@@ -62,7 +62,7 @@ namespace MELDARIA.FlowView
             // Turns the channel into an index within the combination. For example, with Channel 6
             // and a first-entry BoxType value of 41, the offset is 6 - (41 - 37) = 2, the third
             // entry. A result outside the list throws here, before any binding is made.
-            CombinationOffset = Channel - ((int)((EQChnlObj)(lstEQChnlData[0])).BoxType - 37);
+            CombinationOffset = Channel - ((int)lstEQChnlData[0].BoxType - 37);
             ActiveObject = lstEQChnlData[CombinationOffset];
 
             // The protection level drives IsEnableEdit. Binding it here means
@@ -504,7 +504,7 @@ namespace MELDARIA.FlowView
                 object objD = objData.GetData(DataConst.GetBoxButtonDataFormats(BoxType));
                 if (objD != null)
                 {
-                    ((FaderObj)ActiveObject).Paste(objD);
+                    ActiveObject.Paste(objD);
                     return true;
                 }
             }
