@@ -164,7 +164,7 @@ namespace MELDARIA.MatrixCtrl
             {
                 // The menu is created on every click so it starts from the current area; it is
                 // cleared straight after opening so a right-click cannot reopen a stale one.
-                m_btnPosition.ContextMenu = new CobraSelectMenu((int)PositionType, SetPosition);
+                m_btnPosition.ContextMenu = new CobraSelectMenu(PositionType, SetPosition);
                 m_btnPosition.ContextMenu.PlacementTarget = m_btnPosition;
                 m_btnPosition.ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
                 m_btnPosition.ContextMenu.IsOpen = true;// ContextMenu開啟
@@ -183,7 +183,7 @@ namespace MELDARIA.MatrixCtrl
                 // GetAttachedCHAREA.
                 m_btnSelection.ContextMenu = new SelectionMenu(
                                                     CCFunction.AUXDCARD, 
-                                                    (int)SelectionType, 
+                                                    SelectionType, 
                                                     SetSelection, 
                                                     UnitID,
                                                     GetAttachedCHAREA((COBRASELAREA)PositionType));
