@@ -265,13 +265,13 @@ namespace MELDARIA.XoverCtrl
             if (m_aryEQObject != null && m_aryEQObject.Length > 0 && m_aryEQObject[0] != null)
             {
                 abFilterKinds[0] = m_aryEQObject[0].FilterKind;
-                nQParams[0] = (int)m_aryEQObject[0].GetQIndex();
-                nAlphParams[0] = (int)m_aryEQObject[0].GetAlphaIndex();
+                nQParams[0] = m_aryEQObject[0].GetQIndex();
+                nAlphParams[0] = m_aryEQObject[0].GetAlphaIndex();
                 if (m_aryEQObject.Length > 1 && m_aryEQObject[1] != null)
                 {
                     abFilterKinds[1] = m_aryEQObject[1].FilterKind;
-                    nQParams[1] = (int)m_aryEQObject[1].GetQIndex();
-                    nAlphParams[1] = (int)m_aryEQObject[1].GetAlphaIndex();
+                    nQParams[1] = m_aryEQObject[1].GetQIndex();
+                    nAlphParams[1] = m_aryEQObject[1].GetAlphaIndex();
                 }
                 else
                 {

@@ -237,7 +237,7 @@ namespace MELDARIA.XoverCtrl
                 // The zone comes from the first channel that has points. It stays 0 if no channel
                 // has any.
                 if(zone == 0 && eqChnlObj.EQPointNum > 0)
-                    zone = ((ParamBaseObj)eqChnlObj.GetEQPoint(0)).UnitID;
+                    zone = eqChnlObj.GetEQPoint(0).UnitID;
             }
             int channelCount = m_lstEQChnl.Count;
             // There is one cross point per ordered pair of distinct channels. Three channels give
