@@ -916,13 +916,11 @@ namespace MELDARIA.FlowView
         {
             try
             {
-                BoxButton thisObj = this as BoxButton;
-
-                if (thisObj != null && thisObj.IsEnableCopyPasteBox())
+                if (this.IsEnableCopyPasteBox())
                 {
                     // DoDragDrop blocks until the drop finishes or is cancelled. The payload
                     // format is keyed by BoxType.
-                    DragDrop.DoDragDrop(thisObj, thisObj.GetDataObject(), DragDropEffects.Copy);
+                    DragDrop.DoDragDrop(this, this.GetDataObject(), DragDropEffects.Copy);
                 }
             }
             catch (Exception ex)
