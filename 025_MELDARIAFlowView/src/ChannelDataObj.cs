@@ -65,8 +65,7 @@ namespace MELDARIA.FlowView {
 				// Checked before the lookup so only a real slot indexes the dictionary; a slot
 				// absent from it throws.
 				if (PhysicalNo == PhysicalNo.NoAssign) { return LANVEMEXCard.Blank; }
-				var card = dic[PhysicalNo];
-				return card;
+				return dic[PhysicalNo];
 			}
 		}
 
