@@ -185,8 +185,7 @@ namespace MELDARIA.FaderCtrl.Logic
             // Returns the first enabled object on the channel, or null when none is enabled or the
             // channel is absent.
             var v = from p in this where p.Channel == nChannel && p.IsEnabled select p;
-            TrimObj objTrim = v.FirstOrDefault();
-            return objTrim;
+            return v.FirstOrDefault();
         }
 
 
