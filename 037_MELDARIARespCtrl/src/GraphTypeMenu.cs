@@ -113,7 +113,6 @@ namespace MELDARIA.RespCtrl
 
                 if (bSeparator)
                 {
-                    menuItem = new MenuItem();
                     Items.Add(new Separator());
                 }
                 // Bindings sit on the menu itself, so the item's command routes up to this menu
