@@ -73,7 +73,7 @@ namespace MELDARIA.MeterPanel
                         {
                             // Encoders are renumbered by subtracting 12, so module 13 is labelled
                             // 1 in the encoder panel.
-                            mp.BindObject(objects[nModulePos - 1, 0], nModulePos - 12);
+                            mp.BindObject(objects[nModulePos - 1, 0], nModulePos - DataConst.M_CONSOLEFADERNUM);
                             m_panelEncoder.Children.Add(mp);
                         }
                     }
@@ -95,7 +95,7 @@ namespace MELDARIA.MeterPanel
                         }
                         else
                         {
-                            mps.BindObject(objects[nModulePos - 1, 0], objects[nModulePos - 1, 1], nModulePos - 12, IsOdd);
+                            mps.BindObject(objects[nModulePos - 1, 0], objects[nModulePos - 1, 1], nModulePos - DataConst.M_CONSOLEFADERNUM, IsOdd);
                             m_panelEncoder.Children.Add(mps);
                         }
                     }
