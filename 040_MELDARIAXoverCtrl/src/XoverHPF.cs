@@ -30,7 +30,7 @@ namespace MELDARIA.XoverCtrl
 
         /// <summary>FILTERKIND[Xover Type][Filter 0 / Filter 1]</summary>
         private static readonly FILTERKIND[,] tbRuntimeClass ={
-                {0,0},  //Thru
+                { FILTERKIND.Thru, FILTERKIND.Thru },  //Thru
                 { FILTERKIND.HPF6, FILTERKIND.Thru },   //6
                 { FILTERKIND.HPF12, FILTERKIND.Thru },    //12B
                 { FILTERKIND.HPF12, FILTERKIND.Thru },    //12W
