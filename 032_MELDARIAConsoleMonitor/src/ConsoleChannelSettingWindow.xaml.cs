@@ -148,7 +148,7 @@ namespace MELDARIA.ConsoleMonitor
             get
             {
                 //エンコーダーは、プルダウンで色は変更できないので、ここでは色設定できない状態にしておく
-                if (Position > 20)
+                if (Position > DataConst.M_CONSOLEMODULENUM)
                 {
                     //Layer2以降のFaderはプルダウンで色は変更できないのでfalseを返しておく
                     return false;
