@@ -275,15 +275,23 @@ namespace MELDARIA.EQCtrl
             }
             else if (m_nDragMode == 2 && IsMouseCaptured && canvas != null)
             {
-                // As on a crossover handle: dragging up raises the Q index one step per pixel,
-                // reversed below 0 dB; the reference moves only when the index is accepted.
-                Point ptCur = e.GetPosition(canvas);
-                int nDeltaQ = Convert.ToInt32(m_ptPrev.Y - ptCur.Y);
-                if (Gain < 0)
-                    nDeltaQ *= -1;
-                if (EQObject.SetQIndex(EQObject.GetQIndex() + nDeltaQ))
-                    m_ptPrev.Y = ptCur.Y;
+                DragQ(EQObject, e.GetPosition(canvas));
             }
+        }
+
+        /// <summary>
+        /// Dragging up raises the Q index one step per pixel. For example, previous Y 100 and
+        /// current Y 95 give +5. When Gain is below zero the direction is reversed. The reference Y
+        /// moves only when the new index is accepted, so a rejected step is retried with the larger
+        /// offset on the next move.
+        /// </summary>
+        protected void DragQ(EQPointObj objQ, Point ptCur)
+        {
+            int nDeltaQ = Convert.ToInt32(m_ptPrev.Y - ptCur.Y);
+            if (Gain < 0)
+                nDeltaQ *= -1;
+            if (objQ.SetQIndex(objQ.GetQIndex() + nDeltaQ))
+                m_ptPrev.Y = ptCur.Y;
         }
 
         /// <summary>

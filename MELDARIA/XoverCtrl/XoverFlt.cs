@@ -147,19 +147,7 @@ namespace MELDARIA.XoverCtrl
                                 e.Handled = true;
                                 if (Parent is GraphWnd)
                                 {
-                                    GraphWnd _parent = Parent as GraphWnd;
-                                    // Dragging up raises the Q index one step per pixel. For
-                                    // example, previous Y 100 and current Y 95 give +5. When Gain
-                                    // is below zero the direction is reversed.
-                                    int iifDeltaQ = Convert.ToInt32(m_ptPrev.Y - ptCur.Y);
-                                    if (Gain < 0)
-                                        iifDeltaQ *= -1;
-                                    int nQIndex = GetObject(1).GetQIndex();
-                                    // The reference Y moves only when the new index is accepted,
-                                    // so a rejected step is retried with the larger offset on the
-                                    // next move.
-                                    if (GetObject(1).SetQIndex(nQIndex + iifDeltaQ))
-                                        m_ptPrev.Y = ptCur.Y;
+                                    DragQ(GetObject(1), ptCur);
                                 }
                             }
                         }
