@@ -226,8 +226,7 @@ namespace MELDARIA.DataGridSetting
         {
             get
             {
-                int nChannelNum = this.ChannelArea == CHAREA.None ? 0 : DataConfig.GetDB(this.UnitID).GetChannelNum(this.ChannelArea);
-                return Enumerable.Range(1, nChannelNum);
+                return this.ChannelArea == CHAREA.None ? Enumerable.Empty<int>() : DataConfig.GetDB(this.UnitID).ChannelEnumeration(this.ChannelArea);
             }
         }
 
