@@ -120,13 +120,9 @@ namespace MELDARIA.DynamicsCtrl
             SetBinding(TypeNoProperty, typeBinding);
             // A null object is accepted here; the area check is skipped and SWITCH mode then
             // leaves visibility unchanged.
-            if ((objCompLeveler != null) && (objCompLeveler.ChArea == CHAREA.MONOAMIX))
+            if (objCompLeveler != null)
             {
-                this.m_grdType.Visibility = Visibility.Hidden;
-            }
-            else if (objCompLeveler != null)
-            {
-                this.m_grdType.Visibility = Visibility.Visible;
+                this.m_grdType.Visibility = objCompLeveler.ChArea == CHAREA.MONOAMIX ? Visibility.Hidden : Visibility.Visible;
             }
 
             ShowOrHideControls();
