@@ -34,12 +34,24 @@ namespace D2000GUI.Tests
             // one input pair on the first fader key, so that input 1's parameters are in use
             ChannelAttribute ca = DataConfig.GetDB(nUnitID).GetChannelInfo().Keys.First();
             DataConfig.GetDB(nUnitID).SetChannelInfo(new ChannelInfoCollection { { ca, new ChannelInfo(CHAREA.Input, 1) } });
-            // ApplyUnitConfig: D2KSPUnit.OnChannelInfoChanged, then the work area is loaded
+            ApplyChannelInfo(nUnitID, dtNow);
+            CompleteLoading(nUnitID);
+        }
+
+        /// <summary>ApplyUnitConfig: D2KSPUnit.OnChannelInfoChanged, then the work area is loaded.</summary>
+        internal static void ApplyChannelInfo(UnitIDType nUnitID, DateTime dtNow)
+        {
             DataParam.GetDB(nUnitID).ChannelInfoChanged(dtNow);
             DataDynamic.GetDB(nUnitID).ChannelInfoChanged();
             DataParam.GetDB(nUnitID).Load(DataStatic.CurrentMemoryNo, true, false);
-            // CreateUnit's end, as OpenFile's (D2KSPUnit.InitializeDataDynamic between the two is
-            // left out: nothing here reads the dynamic tables)
+        }
+
+        /// <summary>
+        /// CreateUnit's end, as OpenFile's (D2KSPUnit.InitializeDataDynamic between the two is left
+        /// out: nothing here reads the dynamic tables).
+        /// </summary>
+        internal static void CompleteLoading(UnitIDType nUnitID)
+        {
             DataStatic.GetDB(nUnitID).OnCompleteLoading();
             DataStatic.OnCompleteLoadingAll();
         }

@@ -42,14 +42,8 @@ namespace D2000GUI.Tests
                         { keys[1], new ChannelInfo(CHAREA.Input, 3) },
                         { keys[2], new ChannelInfo(CHAREA.Input, 5) },
                         { keys[3], new ChannelInfo(CHAREA.Output, 1) } });
-                    // ApplyUnitConfig: D2KSPUnit.OnChannelInfoChanged, then the work area is loaded
-                    DataParam.GetDB(Unit).ChannelInfoChanged(dtNow);
-                    DataDynamic.GetDB(Unit).ChannelInfoChanged();
-                    DataParam.GetDB(Unit).Load(DataStatic.CurrentMemoryNo, true, false);
-                    // CreateUnit's end, as OpenFile's (D2KSPUnit.InitializeDataDynamic between the two is
-                    // left out: nothing here reads the dynamic tables)
-                    DataStatic.GetDB(Unit).OnCompleteLoading();
-                    DataStatic.OnCompleteLoadingAll();
+                    DataTests.ApplyChannelInfo(Unit, dtNow);
+                    DataTests.CompleteLoading(Unit);
                     s_bInitialized = true;
                 }
             }

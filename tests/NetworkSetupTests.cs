@@ -88,11 +88,7 @@ namespace D2000GUI.Tests
 
             // VersionCheck.BeginFinalize: the restarted unit is connected once more, for no unit
             // of the document
-            DataConnectManager dc = new DataConnectManager(UnitIDType.NONE, IPAddress.Loopback);
-            bool bComplete = false;
-            dc.NotifyCompleteEvent += (s, e) => bComplete = true;
-            dc.BeginConnect();
-            Assert.True(NetworkTests.WaitFor(() => bComplete, 10000));
+            DataConnectManager dc = NetworkTests.Connect(UnitIDType.NONE);
             dc.ReleasePCConnection();
             dc.Disconnect(true);
         }

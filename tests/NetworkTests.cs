@@ -71,9 +71,10 @@ namespace D2000GUI.Tests
             return cond();
         }
 
-        private DataConnectManager Connect()
+        /// <summary>A unit connected as LANVEMEXDocument connects it: the connect ends once the queries complete.</summary>
+        internal static DataConnectManager Connect(UnitIDType nUnitID)
         {
-            DataConnectManager dcm = new DataConnectManager(Unit, IPAddress.Loopback);
+            DataConnectManager dcm = new DataConnectManager(nUnitID, IPAddress.Loopback);
             bool bComplete = false;
             dcm.NotifyCompleteEvent += (s, e) => bComplete = true;
             dcm.BeginConnect();
@@ -163,7 +164,7 @@ namespace D2000GUI.Tests
             Assert.True(aryConfig.All(n => n > 0) && nWorkRows > 0);
 
             // bulk send: configuration, names, edit data and every memory go up by FTP
-            DataConnectManager dcm = Connect();
+            DataConnectManager dcm = Connect(Unit);
             DataSyncManager tx = Sync(dcm, DataSyncType.BulkTx, SyncStatus.CompleteSync);
             Assert.Equal(1 + NetworkConst.MemoryAreaEnumeration().Count(), m_device.StoreFiles.Count);
             tx.Disconnect(true);
@@ -173,7 +174,7 @@ namespace D2000GUI.Tests
             DataConfig.GetDB(Unit).Delete();
             DataStatic.GetDB(Unit).Delete();
             dp.Delete();
-            dcm = Connect();
+            dcm = Connect(Unit);
             DataSyncManager rx = Sync(dcm, DataSyncType.BulkRx, SyncStatus.CompleteBulkRX);
             Assert.Equal(aryConfig, new[] { nConfigRows("DBChannel"), nConfigRows("DBSlot"), nConfigRows("DBAudioBus") });
             Assert.Equal(nStaticStamp, DataStatic.GetDB(Unit).GetTimeStamp());

@@ -83,18 +83,13 @@ namespace D2000GUI.Tests
                 { ChannelAttribute.GetAttribute(PhysicalNo.CobraTxA, 0), new ChannelInfo(CHAREA.COBRAOutput, 1) } });
             // LANVEMEXDocument.ApplyUnitConfig: D2KSPUnit.OnChannelInfoChanged and the work area
             // loaded, then the filters as ApplyFilterNumInfo makes them and RecreateEQChnl loads them
-            DataParam.GetDB(Unit).ChannelInfoChanged(dtNow);
-            DataDynamic.GetDB(Unit).ChannelInfoChanged();
-            DataParam.GetDB(Unit).Load(DataStatic.CurrentMemoryNo, true, false);
+            DataTests.ApplyChannelInfo(Unit, dtNow);
             DataParam.GetDB(Unit).NewFilter(1, BOXTYPE.IN_FILTER, 4);
             DataParam.GetDB(Unit).NewFilter(1, BOXTYPE.NCM_FILTER, 4);
             DataParam.GetDB(Unit).NewFilter(1, BOXTYPE.BUS_FBS, 12);
             DataParam.GetDB(Unit).New(1, DataParam.TableName.DBFBSMode);
             DataParam.GetDB(Unit).LoadToWorkAreaForEQ();
-            // CreateUnit's end, as OpenFile's (D2KSPUnit.InitializeDataDynamic between the two is
-            // left out: nothing here reads the dynamic tables)
-            DataStatic.GetDB(Unit).OnCompleteLoading();
-            DataStatic.OnCompleteLoadingAll();
+            DataTests.CompleteLoading(Unit);
 
             var trims = new TrimObjCollection(Unit);
             var comps = new CompLevelerObjCollection(Unit);
