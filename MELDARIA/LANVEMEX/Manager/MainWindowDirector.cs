@@ -806,10 +806,7 @@ namespace MELDARIA.LANVEMEX.Manager
             if (IsShowView(ViewKind.Contents) && vs.GetDockState(ViewKind.Contents))
             {
                 CloseFloatingWindow(m_ctrlContents, ViewKind.Contents);
-                DetachFromParent(m_ctrlContents);
-                m_ctrlContents.Height = vs.GetViewPARAM(ViewKind.Contents).DockHeight;
-                DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
-                dockMainView.Children.Add(m_ctrlContents);
+                DockContentsView(dockMainView);
             }
             // レベルモニタはコンソールとプロセッサ。内容は続く RefreshMainViewFloatingWindow が入れる
             if (IsShowView(ViewKind.ConsoleLevelMonitor) && vs.GetDockState(ViewKind.ConsoleLevelMonitor))
@@ -886,17 +883,24 @@ namespace MELDARIA.LANVEMEX.Manager
             {
                 if (m_ctrlContents.Parent != m_dockMainView)
                 {
-                    DetachFromParent(m_ctrlContents);
-                    m_ctrlContents.Height = vs.GetViewPARAM(ViewKind.Contents).DockHeight;
-                    DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
-                    // ReplaceDockPanelChildren と同じく先頭(メインビューより前)に置く
-                    m_dockMainView.Children.Insert(0, m_ctrlContents);
+                    DockContentsView(m_dockMainView);
                 }
             }
             else if (m_ctrlContents.Parent == m_dockMainView)
             {
                 m_dockMainView.Children.Remove(m_ctrlContents);
             }
+        }
+
+        /// <summary>
+        /// コンテンツビューを設定の高さでメインビューの下にドッキングする。先頭(メインビューより前)に置く。
+        /// </summary>
+        private void DockContentsView(DockPanel dockMainView)
+        {
+            DetachFromParent(m_ctrlContents);
+            m_ctrlContents.Height = ViewSettings.GetInstance().GetViewPARAM(ViewKind.Contents).DockHeight;
+            DockPanel.SetDock(m_ctrlContents, Dock.Bottom);
+            dockMainView.Children.Insert(0, m_ctrlContents);
         }
 
         private void RefreshFloatingWindow(UserControl ctrl, ViewKind nViewKind, bool bFloating)
