@@ -171,24 +171,6 @@ namespace MELDARIA.LANVEMEX.Manager
         }
         #endregion
 
-        #region GetWndManager -  指定されたボックスからウィンドウマネージャを取得する
-        /// <summary>
-        /// 指定されたボックスからウィンドウマネージャを取得する。
-        /// </summary>
-        /// <param name="boxTarget">
-        /// ターゲットボックス。
-        /// </param>
-        /// <returns>
-        /// ウィンドウマネージャ。
-        /// </returns>
-        public WindowManagerBase GetWndManager(TargetBox boxTarget)
-        {
-            BOXORDERTYPE typeOrder = boxTarget.BoxOrderType;
-            ChannelAreaInfo ai = boxTarget.ChAreaInfo;
-            return this.GetWndManager(typeOrder, ai);
-        }
-        #endregion
-
         #region GetWndManager - ボックスIDからウィンドウマネージャを取得する
         /// <summary>
         /// ボックスIDからウィンドウマネージャを取得する。
