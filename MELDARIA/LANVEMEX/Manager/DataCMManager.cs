@@ -21,7 +21,7 @@ namespace MELDARIA.LANVEMEX.Manager
         /// <summary>
         /// A fresh queue is created for each connection this instance makes.
         /// </summary>
-        private FIFOQueue m_rcvQueue = new FIFOQueue(g_nReceiveBufferLength);
+        private FIFOQueue m_rcvQueue;
 
         protected IPAddress m_ipaTarget;
 

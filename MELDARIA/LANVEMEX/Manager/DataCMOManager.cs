@@ -335,9 +335,8 @@ namespace MELDARIA.LANVEMEX.Manager
                 {
                     this.m_lstSendEID = nlEID;
                     this.m_sSendTableName = m_dicDBTableName[command].ToString();
+                    iCount = nlEID.Count;
                 }
-                // A null result from the database counts as no rows written.
-                iCount = nlEID != null ? nlEID.Count : 0;
             }
             return iCount;
         }
