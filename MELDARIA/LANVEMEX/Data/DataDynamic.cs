@@ -155,7 +155,9 @@ namespace MELDARIA.LANVEMEX.Data
         {
             get
             {
-                return m_dicDisableMonSelChange[UnitID];
+                // A unit that never stored a value counts as not disabled.
+                bool bDisabled;
+                return m_dicDisableMonSelChange != null && m_dicDisableMonSelChange.TryGetValue(UnitID, out bDisabled) && bDisabled;
             }
             set
             {
@@ -521,8 +523,7 @@ namespace MELDARIA.LANVEMEX.Data
             m_lstVCAFaderStatusObj = new VCAFaderStatusObjCollection(UnitID, this);
             m_lstModuleStatusObj = new ModuleStatusObjCollection(UnitID, this);
             m_lstMonitorSelectStatusObj = new MonitorSelectStatusObjCollection(UnitID, this);
-            // Recreated empty on each Initialize, so IsDisabledMonSelChange must be set before it
-            // is read; reading it first throws KeyNotFoundException.
+            // Recreated empty on each Initialize; IsDisabledMonSelChange reads false until it is set.
             m_dicDisableMonSelChange = new Dictionary<UnitIDType,bool>();
 
             m_objUnitStatus = new UnitStatusObj(UnitID);
@@ -1689,12 +1690,7 @@ namespace MELDARIA.LANVEMEX.Data
                                     // M1K、IOのモニタボタンを押して本画面にてCh有効化状態でモニタースルー状態で、本画面からAPP画面に切り替えるときに低確率でダニるⅱ 対策
                                     DataDynamic dyn = DataDynamic.GetDB(m_nUnitID);
                                     // GetDB returns null for a unit with no registered instance.
-                                    // The disable flag is read from its dictionary by UnitID; a
-                                    // unit that never stored a value counts as not disabled.
-                                    bool bDisabled = false;
-                                    if (dyn != null && dyn.m_dicDisableMonSelChange != null)
-                                        dyn.m_dicDisableMonSelChange.TryGetValue(dyn.UnitID, out bDisabled);
-                                    if (dyn != null && bDisabled == false)
+                                    if (dyn != null && dyn.IsDisabledMonSelChange == false)
                                         DataDynamic.MonitorSelectChanged(this, new NotifyMonitorSelectChangedEventArgs(m_nUnitID, m_nChArea, m_nChannel));
                                 }
                             }
