@@ -393,11 +393,9 @@ namespace MELDARIA.LANVEMEX.Data
 			if (dtSelect != null) {
 				string sExpr = String.Format("BOXNO > 0");
 				DataRow[] arrRows = dtSelect.Select(sExpr);
-				if (arrRows.Length > 0) {
-					// Every matching row is returned, one RID per enabled channel.
-					foreach (DataRow dr in arrRows) {
-						lstVal.Add(Convert.ToInt32(dr["RID"]));
-					}
+				// Every matching row is returned, one RID per enabled channel.
+				foreach (DataRow dr in arrRows) {
+					lstVal.Add(Convert.ToInt32(dr["RID"]));
 				}
 			}
 
