@@ -4828,14 +4828,13 @@ namespace MELDARIA.D2000GUI
                 {
                     DataDynamic.UserLogonLevel = ProtectionLevel.High;
                 }
-                RefreshUserLogOnLevelIndicator();
             }
             else
             {
                 // Without user level no logon is asked and every setting is open.
                 DataDynamic.UserLogonLevel = ProtectionLevel.High;
-                RefreshUserLogOnLevelIndicator();
             }
+            RefreshUserLogOnLevelIndicator();
         }
 
 
