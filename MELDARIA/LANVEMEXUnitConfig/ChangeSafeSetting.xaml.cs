@@ -29,8 +29,8 @@ namespace MELDARIA.LANVEMEXUnitConfig
 		
 		
 		/// <summary>
-		/// Channel groups as passed in; replaced by an all-Nothing copy when protection is switched
-		/// off.
+		/// Channel groups as passed in; OK compares against them, also after protection is
+		/// switched off.
 		/// </summary>
 		private Dictionary<ChannelAreaInfo, ChangeSafeGroup> OriginalChannel { get; set; }
 		/// <summary>
@@ -223,15 +223,11 @@ namespace MELDARIA.LANVEMEXUnitConfig
 
 		private void ClearControls()
 		{
-			Dictionary<ChannelAreaInfo, ChangeSafeGroup> dic = new Dictionary<ChannelAreaInfo, ChangeSafeGroup>();
+			// OriginalChannel stays the baseline, so OK also reports the channels the reset cleared.
 			foreach (var kvp in OriginalChannel)
 			{
-				dic[kvp.Key] = ChangeSafeGroup.None;
 				m_dicChannelInfo[kvp.Key.ChArea][kvp.Key.Channel] = CreateNewChannelChangeSafeInfo(kvp.Key, ChangeSafeGroup.None);
 			}
-			// After clearing, the all-Nothing map becomes the baseline, so OK reports only groups
-			// set after the reset.
-			OriginalChannel = dic;
 
 			foreach (int nMemNo in DataConst.MemoryEnumeration())
 			{
