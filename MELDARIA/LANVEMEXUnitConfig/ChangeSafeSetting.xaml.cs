@@ -122,6 +122,13 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					dw.Owner = this;
 					if (dw.ShowDialog() == true)
 					{
+						// The memory locked so far gets its own entry and an editable panel back.
+						if (m_dicMemoryInfo.ContainsKey(ResultPrimaryMemory))
+						{
+							m_dicMemoryInfo[ResultPrimaryMemory] = new MemoryChangeSafeInfo(ResultPrimaryMemory, OriginalMemory[ResultPrimaryMemory]);
+							m_dicPanelMemory[ResultPrimaryMemory].IsEnabled = true;
+							m_dicPanelMemory[ResultPrimaryMemory].SetMemoryChangeSafeInfo(m_dicMemoryInfo[ResultPrimaryMemory]);
+						}
 						ResultPrimaryMemory = dw.ResultPrimaryMemory;
 						SetupPrimaryMemoryControl(ResultPrimaryMemory);
 					}
