@@ -188,9 +188,6 @@ namespace MELDARIA.AudioModuleCtrl
         
         public void BindObject(AudioModuleObj objAudioModule)
         {
-            // Clear first so that repeated binds, including the one from a mode change, never
-            // stack a second set of items.
-            this.m_LineSelectItemList.Clear();
             this.ActiveObject = objAudioModule;
             //Protection Level binding
             this.SetBinding(LineSelectCtrl.ProtectionLevelProperty,
@@ -204,6 +201,9 @@ namespace MELDARIA.AudioModuleCtrl
             // refresh the items.
             this.SetBinding(LineSelectCtrl.LineSelProperty, b);
             this.DataContext = objAudioModule;
+            // Cleared after DataContext, whose change can select a mode in the D936R combo and
+            // re-enter this method, so repeated binds never stack a second set of items.
+            this.m_LineSelectItemList.Clear();
             //Set source for Line Sel
             for (Int32 i = 1; i <= LINESEL_NUM; i++)
             {
