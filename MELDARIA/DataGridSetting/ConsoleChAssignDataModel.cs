@@ -41,6 +41,10 @@ namespace MELDARIA.DataGridSetting
                 this.ConsoleID = consoleID;
                 this.PosNo = posNo;
 
+                // The layer comes from the position number, not from the stored assignment, so
+                // it is set whether or not a stored setting exists.
+                this.LayerNo = (FaderLayer)DataConst.GetConsoleLayerNo(PosNo);
+
                 var ret = DataStatic.GetConsoleChInfo(ConsoleID, PosNo);
 
                 // With no stored setting, unit, area, channel, meter position and colour stay at
@@ -48,9 +52,6 @@ namespace MELDARIA.DataGridSetting
                 if (ret != null)
                 {
                     this.UnitID = ret.CCA.TargetUnitID;
-                    // The layer comes from the position number, not from the stored assignment, so
-                    // it is set only when a stored setting exists and otherwise keeps its default.
-                    this.LayerNo = (FaderLayer)DataConst.GetConsoleLayerNo(PosNo);
                     this.ChannelArea = ret.CCA.ChAreaInfo.ChArea;
                     this.Channel = ret.CCA.ChAreaInfo.Channel;
                     this.LMPos = DataConst.GetLMPos(ret.CCA.MeterArea);
