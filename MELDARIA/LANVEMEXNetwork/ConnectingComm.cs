@@ -172,6 +172,13 @@ namespace MELDARIA.LANVEMEXNetwork
         {
             try
             {
+                // An answer that arrives after the window closed is dropped, so no manager is
+                // created that Window_Closed can no longer disconnect.
+                if (this.m_lstQueryID == null)
+                {
+                    return;
+                }
+
                 int nUnitID = -1;
                 // Maps the answering address back to its unit. If two units share an address, the
                 // first entry found wins. nUnitID stays -1 when no entry matches.
