@@ -206,6 +206,11 @@ namespace MELDARIA.LANVEMEXNetwork
                 {
                     // 연결시도 실패. Host가 인식
                     this.GetUnitNode((UnitIDType)nUnitID).Status = ConnectingCommStatus.NotFound;
+
+                    // The unit has finished, so it leaves the pending list; if it was the last
+                    // one, the completion summary runs as for a finished connection.
+                    this.m_lstQueryID.Remove((UnitIDType)nUnitID);
+                    this.dcMan_NotifyCompleteEvent(this, new NotifyDataConnectEventArgs(null));
                 }
             }
             catch (Exception ex)
@@ -275,8 +280,12 @@ namespace MELDARIA.LANVEMEXNetwork
 
                 // Removes the unit from the pending list. The summary runs only when this list
                 // empties. Units without a stored address were never added to it, so they never
-                // hold it up.
-                this.m_lstQueryID.Remove(dcMan.UnitID);
+                // hold it up. A unit whose address query failed was removed in ResultIDConfig,
+                // which passes no manager.
+                if (dcMan != null)
+                {
+                    this.m_lstQueryID.Remove(dcMan.UnitID);
+                }
                 if (this.m_lstQueryID.Count == 0)
                 {
                     // 모든 처리 완료되었을 경우
