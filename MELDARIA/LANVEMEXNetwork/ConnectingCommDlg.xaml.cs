@@ -252,6 +252,10 @@ namespace MELDARIA.LANVEMEXNetwork
                             if (m_lstQueryID.Count == 0)
                             {
                                 m_btnConfig.IsEnabled = true;
+                                if (AvailableUnits.Count > 0)
+                                {
+                                    m_btnSkip.IsEnabled = true;
+                                }
                             }
                         }
                     }
