@@ -342,6 +342,14 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
+        public void CrossoverHeadIsOnlyTheMemberAtOffsetZero()
+        {
+            XoverCombinationCollection xcc = ThreeWaySet(5);
+
+            Assert.False(xcc.IsCombinationHead(6));
+        }
+
+        [Fact]
         public void CrossoverSetNeedsSixFiltersOnEveryMember()
         {
             XoverCombinationCollection xcc = ThreeWaySet(5);

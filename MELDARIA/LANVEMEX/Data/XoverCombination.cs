@@ -338,7 +338,7 @@ namespace MELDARIA.LANVEMEX.Data
 
         public bool IsCombinationHead(int nChannel)
         {
-            return (this[nChannel].CombinationNum > 0);
+            return ((this[nChannel].CombinationNum > 0) && (this[nChannel].ChOffset == 0));
         }
 
         /// <summary>
