@@ -345,6 +345,14 @@ namespace D2000GUI.Tests
         }
 
         [Fact]
+        public void ConsoleParserTakesTheConsoleIDFromTheHeader()
+        {
+            ParseDataCMMessage cm = new ParseDataCMMessage();
+            Assert.True(cm.Parsing(Queue(new byte[] { (byte)'D', (byte)'2', 0, 0 })));
+            Assert.Equal(ConsoleIDType.ID2, cm.ConsoleID);
+        }
+
+        [Fact]
         public void FirmwareParserRejectsShortFrames()
         {
             Assert.ThrowsAny<Exception>(() => new ParseMessage(Encoding.ASCII.GetBytes("D1")));

@@ -102,6 +102,7 @@ namespace MELDARIA.LANVEMEX.Manager
                     {
                         throw (new Exception("Format Error"));
                     }
+                    ConsoleID = (ConsoleIDType)nID;
 
                     //ブロック数
                     ContentsLength = bDataHeader[3] * 4;
