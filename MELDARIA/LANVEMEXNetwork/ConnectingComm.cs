@@ -108,7 +108,7 @@ namespace MELDARIA.LANVEMEXNetwork
             {
                 // Abort (IsCancel) and the version branch both close with DialogResult false, so
                 // every open connection is unhooked and disconnected. On success the managers stay
-                // in DataConnectList for the caller, unhooked from this window.
+                // in DataConnectList for the caller.
                 if (this.DialogResult == false)
                 {
                     // 작업을 취소한 경우에는....
@@ -117,16 +117,6 @@ namespace MELDARIA.LANVEMEXNetwork
                         dcMan.NotifyCompleteEvent -= this.dcMan_NotifyCompleteEvent;
                         dcMan.NotifyCloseEvent -= this.dcMan_NotifyCloseEvent;
                         dcMan.Disconnect(true);
-                    }
-                }
-                else if (this.DialogResult == true)
-                {
-                    // The managers go to the caller; only this window's handlers are removed, so a
-                    // later close no longer starts a new manager from the closed window.
-                    foreach (DataConnectManager dcMan in this.DataConnectList)
-                    {
-                        dcMan.NotifyCompleteEvent -= this.dcMan_NotifyCompleteEvent;
-                        dcMan.NotifyCloseEvent -= this.dcMan_NotifyCloseEvent;
                     }
                 }
 
