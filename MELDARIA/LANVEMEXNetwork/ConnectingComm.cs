@@ -276,14 +276,11 @@ namespace MELDARIA.LANVEMEXNetwork
                             conInfo.Status = ConnectingCommStatus.NewerVersion;
                         }
                     }
-                }
 
-                // Removes the unit from the pending list. The summary runs only when this list
-                // empties. Units without a stored address were never added to it, so they never
-                // hold it up. A unit whose address query failed was removed in ResultIDConfig,
-                // which passes no manager.
-                if (dcMan != null)
-                {
+                    // Removes the unit from the pending list. The summary runs only when this list
+                    // empties. Units without a stored address were never added to it, so they never
+                    // hold it up. A unit whose address query failed was removed in ResultIDConfig,
+                    // which passes no manager.
                     this.m_lstQueryID.Remove(dcMan.UnitID);
                 }
                 if (this.m_lstQueryID.Count == 0)
