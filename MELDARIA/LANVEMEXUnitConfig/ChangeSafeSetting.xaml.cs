@@ -122,14 +122,14 @@ namespace MELDARIA.LANVEMEXUnitConfig
 					dw.Owner = this;
 					if (dw.ShowDialog() == true)
 					{
-						// The memory locked so far gets its own entry and an editable panel back.
+						// The memory locked so far gets its own entry back, and SetupControls
+						// re-enables its panel before the new power-on memory is locked.
 						if (m_dicMemoryInfo.ContainsKey(ResultPrimaryMemory))
 						{
 							m_dicMemoryInfo[ResultPrimaryMemory] = new MemoryChangeSafeInfo(ResultPrimaryMemory, OriginalMemory[ResultPrimaryMemory]);
-							m_dicPanelMemory[ResultPrimaryMemory].IsEnabled = true;
-							m_dicPanelMemory[ResultPrimaryMemory].SetMemoryChangeSafeInfo(m_dicMemoryInfo[ResultPrimaryMemory]);
 						}
 						ResultPrimaryMemory = dw.ResultPrimaryMemory;
+						SetupControls();
 						SetupPrimaryMemoryControl(ResultPrimaryMemory);
 					}
 					else
